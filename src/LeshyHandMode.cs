@@ -1,0 +1,8 @@
+/// <summary>
+/// The two attack modes used by the Leshy hand.
+/// </summary>
+public enum LeshyHandMode
+{
+    LeshyHandModeSweep,
+    LeshyHandModeSmash
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Whether a dialogue entry is plain text or offers choices.
+/// </summary>
+public enum RaltenexDialogType
+{
+    Dialogue,
+    Choice
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// Top-level overlay screens.
+/// </summary>
+public enum RaltenexOverlayState
+{
+    RaltenexOverlatStateTitle,
+    RaltenexOverlayStateMenu,
+    RaltenexOverlayStateGame,
+    RaltenexOverlayStateLoading,
+    RaltenexOverlayStateStory
+}

@@ -1,0 +1,96 @@
+using UnityEngine;
+using dorvino.code.game;
+
+public class UINavigationControllerAnvilUpgrades : UIInventoryNavigationController
+{
+	public bool UseFallBackIndex;
+	public int FallBackXIndex;
+	public int FallBackYIndex;
+
+	protected override void UpdateUpDownIndex(string input)
+	{
+		if(input == "MenuDown")
+		{
+			yIndex++;
+		}
+		else if(input == "MenuUp")
+		{
+			yIndex--;
+		}
+		
+		yIndex = Mathf.Clamp(yIndex, 0, NumberOfLinesPerScreen - 1);
+		
+		int tmpIndex = yIndex * NumberOfItemsPerLine + xIndex;
+		
+		if(tmpIndex > UIElements.Count - 1)
+		{
+			xIndex--;
+		}
+		
+		if(tmpIndex < 0)
+		{
+			xIndex++;
+		}
+		
+		currentIndex = Mathf.Clamp(tmpIndex, 0, UIElements.Count - 1);
+		
+		ValidateIndex();
+
+		if(UIElements[currentIndex].isInteractable == false)
+		{
+			UpdateLeftRightIndex("MenuRight");
+		}
+	}
+
+	protected override void UpdateLeftRightIndex(string input)
+	{
+		int lastIndex = currentIndex;
+		bool foundInteractable = false;
+		for(int i = 0; !foundInteractable &&  i < UIElements.Count; i ++)
+		{
+			if(input == "MenuLeft")
+			{
+				xIndex--;
+			}
+			else if(input == "MenuRight")
+			{
+				xIndex++;
+			}
+
+			xIndex = Mathf.Clamp(xIndex, 0, NumberOfItemsPerLine - 1);
+			
+			int tmpIndex = yIndex * NumberOfItemsPerLine + xIndex;
+			
+			if(tmpIndex > UIElements.Count - 1)
+			{
+				if(UseFallBackIndex)
+				{
+					xIndex = FallBackXIndex;
+					yIndex = FallBackYIndex;
+					tmpIndex = yIndex * NumberOfItemsPerLine + xIndex;
+				}
+				else
+				{
+					xIndex--;
+				}
+			}
+			
+			if(tmpIndex < 0)
+			{
+				xIndex++;
+			}
+
+			currentIndex = Mathf.Clamp(tmpIndex, 0, UIElements.Count - 1);
+			
+			ValidateIndex();
+	
+			foundInteractable = UIElements[currentIndex].isInteractable;
+		}
+	
+		if(foundInteractable == false)
+		{
+			currentIndex = lastIndex;
+			ValidateIndex();
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no members; adding it to an object has no effect.
+/// </summary>
+public class ZaldezoEditorTeleporter : MonoBehaviour
+{
+
+}

@@ -1,0 +1,32 @@
+using UnityEngine;
+using dorvino.code.engine;
+using dorvino.code.game.utils;
+
+namespace dorvino.code.game.behaviours
+{
+    public class HammerTrailSelfdrestuct : DorvinoBehaviour
+    {
+        public bool StartCountdown;
+        public float Countdown = 3.0f;
+
+        private float timelapse;
+
+        private void Update()
+        {
+            if (StartCountdown)
+            {
+                timelapse += DorvinoTime.GetElapsedGameTime(entity);
+                // The counter is never reset, so a recycled object that still has StartCountdown
+                // set recycles itself again on its next update.
+                if (timelapse >= Countdown)
+                {
+            
+                    // When there is a parent, the whole parent is recycled, because the trail is
+                    // expected to sit under the hammer object it belongs to.
+                    if (transform.parent) { transform.parent.gameObject.Recycle(); }
+                    else { gameObject.Recycle(); }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using UnityEngine;
+using dorvino.code.engine.tools;
+using dorvino.code.engine;
+using dorvino.code.game.combat.tools;
+using dorvino.code.game.utils;
+
+namespace dorvino.code.game.behaviours
+{
+    /// <summary>
+    /// When destroyed, recycles the rock and frees its footprint on the pathfinding grid.
+    /// </summary>
+    class RockLogic : DorvinoBehaviour
+    {
+        protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
+        {
+            base.OnSelfEvent(eventId, eventArgs);
+            if (eventId == (uint)DorvinoEventsEnum.Generic_Destroyed)
+            {
+                OnDestroyed(eventArgs);
+            }
+        }
+
+        private void OnDestroyed(DorvinoEventArgs eventArgs)
+        {
+            this.gameObject.Recycle();
+            
+            // Reads the collider bounds after recycling, so the position must still be the rock's
+            // final one.
+            var box = GetComponent<BoxCollider2D>();
+            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEventsEnum.Level_RemoveObstacleFromGrid, new ObstacleColliderBoundsEventArgs() { ColliderBounds = box.bounds });
+        }
+    }
+}

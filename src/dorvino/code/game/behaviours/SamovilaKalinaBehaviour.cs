@@ -1,0 +1,44 @@
+using Cinemachine;
+using UnityEngine;
+using dorvino.code.engine;
+using dorvino.code.game.enums;
+using dorvino.code.game.utils;
+using DG.Tweening;
+using dorvino.code.game.camera;
+using dorvino.code.game.world.interactions;
+using dorvino.code.game.ui;
+using dorvino.code.game.components.charactersounds;
+using dorvino.code.game.components.pathgenerator.paths;
+using dorvino.code.game.scriptable_objects.narrative;
+using dorvino.code.game.map.interactions;
+using dorvino.code.game.combat;
+using Spine.Unity;
+using dorvino.code.game.brains.nodecanvas.features.states;
+
+namespace dorvino.code.game.behaviours
+{
+    /// <summary>
+    /// Tracks whether this enemy has been killed. The flag is set here and not read in this class.
+    /// </summary>
+    public class SamovilaKalinaBehaviour : DorvinoBehaviour
+    {
+        private CombatMoves cm;
+
+        private bool isAlive = true;
+
+        public override void GetReferences()
+        {
+            base.GetReferences();
+            cm = GetComponent<CombatMoves>();
+        }
+        protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
+        {
+            base.OnSelfEvent(eventId, eventArgs);
+            // The flag goes one way only: once the entity is killed it stays false.
+            if(eventId == BusEventIds.EntityKilled)
+            {
+              isAlive = false;
+            }
+        }
+    }
+}

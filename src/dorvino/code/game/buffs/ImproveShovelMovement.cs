@@ -1,0 +1,56 @@
+using UnityEngine;
+using dorvino.code.game.combat;
+using dorvino.code.engine;
+using dorvino.code.engine.systems;
+using dorvino.code.game.behaviours;
+using DG.Tweening;
+
+
+namespace dorvino.code.game.buffs
+{
+    /// <summary>
+    /// When TargetCombatMove starts, swaps the move's speed curve and raises its input scale.
+    /// </summary>
+    class ImproveShovelMovement : BuffEffect
+    {
+        [Strings.DorvinoProperty( Strings.CombatMoveNames.Values)]
+        public string TargetCombatMove;
+        public float SpeedScaleBonus = 2f;
+
+        public AnimationCurve NewAnimationCurve;
+
+        private Entity buffTarget;
+        private ZaldezoCombatMoves zaldezoCM;
+        public override void OnApply(Entity buffTarget, float buffDuration)
+        {
+            base.OnApply(buffTarget, buffDuration);
+            this.buffTarget = buffTarget;
+            zaldezoCM = buffTarget.GetComponent<ZaldezoCombatMoves>();
+            
+            buffTarget.RegisterForEvents(OnEntityEvents);
+        }
+        
+        public override void OnRemoved(Entity buffTarget)
+        {
+            base.OnRemoved(buffTarget);
+            buffTarget.UnregisterFromEvents(OnEntityEvents);
+        }
+
+        private void OnEntityEvents(uint eventId, DorvinoEventArgs eventArgs)
+        {
+            if ((GameEventId)eventId == GameEventId.Combat_StartMoveEvent)
+            {
+                CombatMoveEventArgs args = eventArgs as CombatMoveEventArgs;
+
+                if (args.Settings.Name == TargetCombatMove)
+                {
+                    zaldezoCM.ActiveCombatMove.Settings.Speed.Curve = NewAnimationCurve;
+                    // The bonus is added on top of the current input scale on every start. If the
+                    // settings persist between uses, the value keeps growing. Example: 1 becomes
+                    // 3, then 5.
+                    zaldezoCM.ActiveCombatMove.Settings.Speed.InputScale += SpeedScaleBonus;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,78 @@
+using Spine.Unity;
+using Strings;
+using UnityEngine;
+using dorvino.code.engine;
+using dorvino.code.game.behaviours;
+using dorvino.code.game.combat.datatypes;
+using dorvino.code.game.utils;
+
+namespace dorvino.code.game.combat.moves
+{
+    /// <summary>
+    /// Level 3 Leshy hand melee, the same as the level 2 one but reading LeshyHand_L3_Behaviour.
+    /// </summary>
+    public class CM_LeshyHandMeleeAttack_L3 : CombatMoveScript
+    {
+        public GameObject BigPuffVFX;
+
+        [DorvinoProperty(typeof(Strings.AnimationEvents.Values))]
+        public string DamagerAnimationEvent;
+
+        [DorvinoProperty(typeof(Strings.AnimationEvents.Values))]
+        public string VFXAnimationEvent;
+
+        private LeshyHand_L3_Behaviour leshy;
+        Vector2 targetPos;
+
+        private Vector3 VFXPos;
+        public override void OnCombatMoveStart()
+        {
+            leshy = sourceEntity.GetComponent<LeshyHand_L3_Behaviour>();
+            leshy.HitTarget.transform.position = state.CurrentTarget.transform.position;
+            Vector3 targetVector = leshy.HitTarget.transform.position - sourceEntity.transform.position;
+            if (targetVector.magnitude < 0.75)
+            {
+                // The push adds 0.75 along the direction, so a target at distance 0.5 ends at
+                // 1.25, not 0.75.
+                leshy.HitTarget.transform.position = leshy.HitTarget.transform.position + targetVector.normalized * 0.75f;
+            }
+
+            VFXPos = leshy.HitTarget.transform.position;
+            targetPos = new Vector2(leshy.HitTarget.transform.position.x, leshy.HitTarget.transform.position.y);
+        }
+
+        public override void OnUpdate()
+        {
+            base.OnUpdate();
+            // Re-pins the hit target every frame so it cannot drift; a stored zero position is
+            // treated as unset and skipped.
+            if (state.CurrentTarget && targetPos != Vector2.zero)
+            {
+                leshy.HitTarget.transform.position = targetPos;
+            }
+        }
+
+        public override void OnAnimationEvent(string animationName, string eventName, float floatParam, int intParam, string stringParam)
+        {
+            if (animationName == "melee_attack")
+            {
+                if (eventName == DamagerAnimationEvent)
+                {
+                    Damager damager = GetComponent<Damager>();
+                    // Damage lands at the locked hit target, not at the player's current position.
+                    damager.DamagerData.Offset = leshy.HitTarget.transform.position - sourceEntity.transform.position;
+                    entity.PostSelfEvent((uint)EngineEvents.Fire, null);
+                }
+                
+            }
+            if (animationName == "melee_attack")
+            {
+                if (eventName == VFXAnimationEvent && BigPuffVFX)
+                {
+                    var vfx = ObjectPoolExtensions.Spawn(BigPuffVFX, VFXPos);
+                }
+
+            }
+        }
+    }
+}

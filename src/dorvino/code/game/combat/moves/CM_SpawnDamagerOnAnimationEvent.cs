@@ -1,0 +1,42 @@
+using dorvino.code.game.Strings;
+using dorvino.code.game.combat.datatypes;
+using dorvino.code.game.utils;
+using dorvino.code.utils;
+using dorvino.code.engine;
+
+namespace dorvino.code.game.combat.moves
+{
+    /// <summary>
+    /// Posts one damager spawn event each time the chosen animation event fires.
+    /// </summary>
+    class CM_SpawnDamagerOnAnimationEvent : CombatMoveScript
+    {
+        [DorvinoProperty(typeof(AnimationEvents.Values))]
+        public string AnimationEvent;
+
+        public override void OnAnimationEvent(string animationName, string eventName, float floatParam, int intParam, string stringParam)
+        {
+            if (eventName == AnimationEvent)
+            {
+                entity.PostSelfEvent(506);
+            }
+        }
+    }
+    /// <summary>
+    /// Same as above, but the event only counts when the animation name matches too.
+    /// </summary>
+    class CM_SpawnDamagerOnEventForAnimation : CombatMoveScript
+    {
+        [DorvinoProperty(typeof(AnimationEvents.Values))]
+        public string AnimationEvent;
+        public string Animation;
+
+        public override void OnAnimationEvent(string animationName, string eventName, float floatParam, int intParam, string stringParam)
+        {
+            if (Animation == animationName && eventName == AnimationEvent)
+            {
+                entity.PostSelfEvent(506);
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace dorvino.code.game.enums {
+    /// <summary>
+    /// Controls when a speech bubble is shown.
+    /// </summary>
+    public enum SpeechBubbleVisibility {
+        AlwaysOn,
+        AlwaysOff,
+        OnPlayerApproach,
+    }
+}

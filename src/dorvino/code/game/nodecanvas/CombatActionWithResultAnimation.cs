@@ -1,0 +1,86 @@
+using System;
+using ParadoxNotion.Design;
+using UnityEngine;
+using NodeCanvas.Framework;
+using dorvino.code.engine;
+
+namespace dorvino.code.game.nodecanvas
+{
+    [Category("Dorvino")]
+    [Name("Combat Action With Result Animation")]
+    [Icon("Dorvino")]
+    public class CombatActionWithResultAnimation : CombatAction
+    {
+        public string MissAnimation;
+        public string HitAnimation;
+        public string TargetTag;
+
+        private HitMissState hitMissState;
+        private string CurrentAnimation;
+
+        /// <summary>
+        /// This runs at init, before OnExecute of the base class has assigned entity.
+        /// </summary>
+        protected override string OnInit()
+        {
+            entity.RegisterForEvents(OnEntityEvent);
+            return base.OnInit();
+        }
+
+        /// <summary>
+        /// Left empty so the base class does not end the action when the move stops; completion
+        /// comes only from animation events.
+        /// </summary>
+        protected override void OnUpdate()
+        {
+
+        }
+
+        private void OnEntityEvent(uint eventId, DorvinoEventArgs eventArgs)
+        {
+            // Only animation events with id 603 are handled; all others are ignored.
+            if (eventId != 603u)
+            {
+                return;
+            }
+
+            var anim = eventArgs as AnimationEventArgs;
+            OnAnimationEvent(anim.AnimationName, anim.AnimationEvent, anim.FloatParam, anim.IntParam, anim.StringParam);
+        }
+
+        private void OnAnimationEvent(string animationName, string eventName, float floatParam, int intParam,
+            string stringParam)
+        {
+            if (eventName == "Complete")
+            {
+                // When the main animation finishes, a set hit or miss state chains into the
+                // matching follow-up animation, posted non-looping with id 601.
+                if (animationName == Animation)
+                {
+                    if (hitMissState != HitMissState.NoState)
+                    {
+                        CurrentAnimation = hitMissState == HitMissState.Hit ? HitAnimation : MissAnimation;
+                        entity.PostSelfEvent(601u,
+                            new AnimationChangingEventArgs
+                            {
+                                AnimationName = CurrentAnimation,
+                                Loop = false,
+                            });
+                    }
+                    else
+                    {
+                        // With no hit or miss state the action ends straight after the main
+                        // animation.
+                        EndAction(true);
+                    }
+                }
+                else if (animationName == MissAnimation || animationName == HitAnimation)
+                {
+                    // Reset so the next run does not reuse this outcome.
+                    hitMissState = HitMissState.NoState;
+                    EndAction(true);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace dorvino.code.game.nodecanvas
+{
+    /// <summary>
+    /// Whether a node finishes when its animation ends or after a set time.
+    /// </summary>
+    public enum FinishAfter
+    {
+        AnimationEnd,
+        Time
+    }
+}

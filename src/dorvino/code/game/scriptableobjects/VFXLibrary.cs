@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace dorvino.code.game.scriptableobjects
+{
+    /// <summary>
+    /// Entries are looked up by asset name.
+    /// </summary>
+    [System.Serializable]
+    public class VFXLibrary : ContentTypeLibrary<GameObject>
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace dorvino.code.game.scriptableobjects
+{
+    /// <summary>
+    /// Entries are looked up by asset name.
+    /// </summary>
+    [System.Serializable]
+    public class WorldCharmsLibrary : ContentTypeLibrary<WorldCharmDefinition>
+    {
+    }
+}

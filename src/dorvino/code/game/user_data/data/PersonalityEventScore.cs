@@ -1,0 +1,18 @@
+using System;
+using UnityEngine;
+using dorvino.code.game.localization;
+
+namespace dorvino.code.game.user_data.data
+{
+    /// <summary>
+    /// One history entry recording how much a story event added to a personality.
+    /// </summary>
+    [Serializable]
+    public class PersonalityEventScore
+    {
+        public string PersonalityId;
+        public string EventId;
+        public int TotalScore;
+        public string EventDescription;
+    }
+}

@@ -1,0 +1,15 @@
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.Rendering.PostProcessing;
+
+namespace dorvino.code.game.utils {
+    /// <summary>
+    /// The post-processing profiles the game can switch between.
+    /// </summary>
+    public enum PostProcType {
+        None,
+        Regular,
+        ThroneRoom,
+        PauseScreen
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace dorvino.code.game.utils
+{
+    /// <summary>
+    /// Empty component; it carries no state or behaviour.
+    /// </summary>
+    class XboxOneState : MonoBehaviour
+    {
+    }
+}
