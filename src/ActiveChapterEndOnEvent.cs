@@ -6,7 +6,7 @@ using dorvino.code.game.utils;
 /// </summary>
 public class ActiveChapterEndOnEvent : DorvinoBehaviour
 {
-    public DorvinoEventsEnum Event;
+    public uint Event;
     
     protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
     {

@@ -44,7 +44,7 @@ public class AddPathfindingBlocker : DorvinoBehaviour
     {
         // Posted as persistent, so the obstacle's bounds still reach listeners that subscribe
         // later.
-        Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEventsEnum.ObstacleColliderChanged,
+        Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.UpdateGridForObject,
             new ObstacleColliderBoundsEventArgs {ColliderBounds = obstacleCollider.bounds});
     }
 }

@@ -31,7 +31,7 @@ public class AnimationRandomizer: MonoBehaviour
     }
 
     private void OnAnimationEvent(uint eventId, DorvinoEventArgs eventArgs) {
-        if (eventId == EventTable.EVENT_ID_ANIMATED) {
+        if (eventId == DorvinoEvents.AnimationEvent) {
             var ea = eventArgs as AnimationEventArgs;
             if (ea.AnimationEvent == CompleteAnimation) {
                 var next = animations[UnityEngine.Random.Range(0, animations.Length)];

@@ -16,7 +16,7 @@ public class BanditLeaderBehaviour: DorvinoBehaviour {
 
 		// After the leader dies, the sibling dialogue is disabled. The chapter ends only if the
 		// active quest has brother_tied set to "true".
-		if (eventId == EventTable.EVENT_ID_BEHAVIOUR_POSTDEATH) {
+		if (eventId == DorvinoEvents.Destroyed) {
 			dialogueEncounter.gameObject.SetActive(false);	
 			
 			string activeQuest = DorvinoGame.CurrentGame.Narrative.CurrentActiveQuestState.QuestId;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using dorvino.code.game.buffs;
-using dorvino.code.game.Strings;
+using static dorvino.code.game.Strings;
 using dorvino.code.game.utils;
 using dorvino.code.game.user_data.data;
 

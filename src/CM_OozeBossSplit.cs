@@ -2,7 +2,7 @@ using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.map_generation;
-using dorvino.code.game.Strings;
+using static dorvino.code.game.Strings;
 using dorvino.code.game.utils;
 
 public class CM_OozeBossSplit : CombatMoveScript
@@ -30,7 +30,7 @@ public class CM_OozeBossSplit : CombatMoveScript
                 Damager damager = GetComponent<Damager>();
                 // Searches around the room centre when the boss is inside a room, otherwise around
                 // a random point one unit from the boss.
-                Vector2 spawnPoint = room != null ? (Vector2)room.transform.position : (Vector2)sourceEntity.transform.position + DorvinoMath.RandomOnUnitCircle2();
+                Vector2 spawnPoint = room != null ? (Vector2)room.transform.position : (Vector2)sourceEntity.transform.position + DorvinoMath.RandomOnUnitCircle2(1f);
 
                 targetDir = spawnPoint - (Vector2)sourceEntity.transform.position;
                 // Candidates are taken within the room's smaller side on each axis, or 2 units
@@ -61,7 +61,7 @@ public class CM_OozeBossSplit : CombatMoveScript
                 }
 
                 // Fires once per limb with the direction picked above.
-                entity.PostSelfEvent((uint)EntityEvents.Shoot, new SpawnDamagerEventArgs
+                entity.PostSelfEvent((uint)DorvinoEvents.SpawnDamager, new SpawnDamagerEventArgs
                 {
                     AttackDirection = targetDir.normalized,
                 });

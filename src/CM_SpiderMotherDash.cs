@@ -1,11 +1,9 @@
-using DarkTonic.MasterAudio;
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.components;
 using dorvino.code.game.utils;
-using static dorvino.code.game.utils.DorvinoRandoms;
 
 /// <summary>
 /// Dash toward the current target that stops at the last free spot before environment geometry,
@@ -66,7 +64,7 @@ public class CM_SpiderMotherDash : CombatMoveScript
                 // time already divided by the speed multiplier.
                 damager.DamagerData.CircleLifetime = DashInAirTime;
 
-                entity.PostSelfEvent((uint)EntityEvents.WeaponToggled, null);
+                entity.PostSelfEvent((uint)DorvinoEvents.SpawnDamager, null);
             }
         }
     }

@@ -4,7 +4,6 @@ using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.components;
 using dorvino.code.game.utils;
-using static dorvino.code.game.utils.DorvinoRandoms;
 
 /// <summary>
 /// Leap away from the target, or back to the last dash start, stopping short of obstacles on Layer.

@@ -4,7 +4,6 @@ using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.map_generation;
 using dorvino.code.game.utils;
 using static dorvino.code.game.Strings.AnimationEvents;
-using static dorvino.code.game.utils.DorvinoRandoms;
 using static dorvino.code.game.Strings;
 
 /// <summary>
@@ -54,7 +53,7 @@ public class CM_SplitLesserOoze : CombatMoveScript
 
                 // With no free sample, the projectile flies toward the centre at the damager's
                 // previous maximum distance.
-                entity.PostSelfEvent((uint)EntityEvents.WeaponToggled, new SpawnDamagerEventArgs() { AttackDirection = dir.normalized });
+                entity.PostSelfEvent((uint)DorvinoEvents.SpawnDamager, new SpawnDamagerEventArgs() { AttackDirection = dir.normalized });
             }
         }
     }

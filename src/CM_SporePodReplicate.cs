@@ -125,7 +125,7 @@ public class CM_SporePodReplicate : CombatMoveScript
         damager.DamagerData.BallisticProjectileMaxDistance = distance;
 
         var attack = CombatRules.ComputeAttackValues(sourceEntity, damager);
-        replicateResult.SetProperties(damager.DamagerData, attack);
+        replicateResult.SetProperties(damager.DamagerData, attack, default(CombatMoveInstanceData), 1f);
         replicateResult.Configure(sourceEntity, parent.Settings, direction, LineOfSightLayer, null);
     }
 

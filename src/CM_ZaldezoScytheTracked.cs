@@ -2,7 +2,7 @@ using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.components;
-using dorvino.code.game.Strings;
+using static dorvino.code.game.Strings;
 using dorvino.code.game.utils;
 
 /// <summary>
@@ -47,7 +47,7 @@ public class CM_ZaldezoScytheTracked : CombatMoveScript
 				CurrentMoveWeapon = instanceData.weapon
 			};
 
-			sourceEntity.PostSelfEvent((uint)Events.COMBAT_MOVE_STARTING_REQUEST, moveEvtData);
+			sourceEntity.PostSelfEvent((uint)DorvinoEvents.CombatMoveRequested, moveEvtData);
 		}
 	}
 }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.ui;
-using dorvino.code.game.data;
 
 /// <summary>
 /// Adds nothing to CharacterScreenExpandingCell; all behaviour comes from the base class.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.engine.audio;
-using dorvino.code.game.audio;
 using dorvino.code.game.utils;
 using System.Collections.Generic;
 using System.Linq;
@@ -88,13 +87,13 @@ public class CharacterSounds : DorvinoBehaviour
         }
 
         base.OnSelfEvent(eventId, eventArgs);
-        if (eventId == DorvinoEventIDs.EVENT_HURT_ENTITY_HIT)
+        if (eventId == DorvinoEvents.Hit)
         {
             TryPlayCharacterSound("onhit");
 
         }
 
-        if (eventId == DorvinoEventIDs.EVENT_SPINE_EVENT)
+        if (eventId == DorvinoEvents.AnimationEvent)
         {
             var animListener = eventArgs as AnimationEventArgs;
             var animName = animListener.AnimationName;

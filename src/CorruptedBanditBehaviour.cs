@@ -37,12 +37,12 @@ public class CorruptedBanditBehaviour : DorvinoBehaviour
     {
         base.OnSelfEvent(eventId, eventArgs);
 
-        if (eventId == Events.ENTITY_DAMAGED)
+        if (eventId == DorvinoEvents.Hit)
         {
             OnHit(eventArgs);
         }
 
-        if (eventId == Events.ANIMATION_CUSTOM_EVENT)
+        if (eventId == DorvinoEvents.AnimationEvent)
         {
             AnimationEventArgs args = eventArgs as AnimationEventArgs;
             if (args.AnimationName == "death" && args.AnimationEvent == "Complete")

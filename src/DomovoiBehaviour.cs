@@ -1,3 +1,4 @@
+using dorvino.code.engine;
 using dorvino.code.game.behaviours.dialogue.triggers;
 using dorvino.code.game.utils;
 

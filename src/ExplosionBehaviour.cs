@@ -21,7 +21,7 @@ public class ExplosionBehaviour : DorvinoBehaviour
     {
         base.OnSelfEvent(eventId, eventArgs);
 
-        if (eventId != EventIDs.AnimationEvent)
+        if (eventId != DorvinoEvents.AnimationEvent)
         {
             return;
         }

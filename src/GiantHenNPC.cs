@@ -33,7 +33,7 @@ public class GiantHenNPC : DorvinoBehaviour
         base.OnSelfEvent(eventId, eventArgs);
         switch (eventId)
         {
-            case Events.HitResults_ID:
+            case DorvinoEvents.Hit:
                 HitResultsEventArgs hitResult = eventArgs as HitResultsEventArgs;
                 TryEnableChickenRage(hitResult.Attacker);
                 break;
@@ -68,7 +68,7 @@ public class GiantHenNPC : DorvinoBehaviour
         {
             CombatEncounter.StartCombat();
         }
-        Globals.Instance.Events.PostPersistentEvent(Events.ShowBossHealthBar_ID, new ShowBossHealthBarEventArgs() { CharStats = GetComponent<CharacterStats>() });
+        Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ShowBossHealthBar, new ShowBossHealthBarEventArgs() { CharStats = GetComponent<CharacterStats>() });
     }
 
     void DisableNPC()

@@ -38,7 +38,7 @@ public class KoscheiGatesBehaviour : DorvinoBehaviour
     {
         base.OnSelfEvent(eventId, eventArgs);
         
-        if (eventId != DorvinoEvents.Animation)
+        if (eventId != DorvinoEvents.AnimationEvent)
         {
             return;
         }
@@ -54,7 +54,7 @@ public class KoscheiGatesBehaviour : DorvinoBehaviour
                 mv.Facing = RightOrientation ? Vector2.right : Vector2.left;
                 inst.GetComponent<KoscheiSteedBehaviour>().TargetGate = TargetGate;
                 entity.PostSelfEvent(
-                    DorvinoEvents.ChangeAnimation, 
+                    DorvinoEvents.AnimationChanging, 
                     new AnimationChangingEventArgs() {
                         AnimationName = "disappear",
                         Loop = false,
@@ -64,7 +64,7 @@ public class KoscheiGatesBehaviour : DorvinoBehaviour
             }
             else {
                 entity.PostSelfEvent(
-                    DorvinoEvents.ChangeAnimation, 
+                    DorvinoEvents.AnimationChanging, 
                     new AnimationChangingEventArgs() {
                         AnimationName = "idle",
                         Loop = true,

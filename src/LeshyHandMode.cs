@@ -4,5 +4,6 @@
 public enum LeshyHandMode
 {
     LeshyHandModeSweep,
-    LeshyHandModeSmash
+    LeshyHandModeSmash,
+    LeshyHandModeDoNotUse
 }

@@ -18,7 +18,7 @@ public class MoveToLayerOnAnimation : DorvinoBehaviour
 	{
 		base.OnSelfEvent(eventId, eventArgs);
 
-		if (eventId == (uint)DORVINOEventIndex.ANIM_SPINE_ANIMEVENT)
+		if (eventId == (uint)DorvinoEvents.AnimationEvent)
 		{
 			OnAnimationEvent(eventArgs);
 		}

@@ -8,12 +8,9 @@ using dorvino.code.game.behaviours;
 using dorvino.code.game.buffs;
 using dorvino.code.game.combat;
 using dorvino.code.game.combat.damagers;
-using dorvino.code.game.scriptable;
 using dorvino.code.game.scriptableobjects.crafting;
-using dorvino.code.game.systems.containers;
 using dorvino.code.game.utils;
 using dorvino.libs.yagaspineextensions;
-using static FrameEvent;
 
 /// <summary>
 /// One limb of the boss. TargetEntity is set while the limb is out as a separate entity; isAlive
@@ -146,7 +143,7 @@ public class OozeBossBehaviour : DorvinoBehaviour
     {
         base.OnUpdate();
         // Killed events are polled every frame rather than pushed.
-        Globals.Instance.Events.ProcessPersistentEvents(FrameEvent.EventType.EntityKilledEvent, UniqueName, HandleEntityKilledEvent_cb);
+        Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.EntityKilled, UniqueName, HandleEntityKilledEvent_cb);
         CheckReuniteConditions();
         SpawnTrail();
     }
@@ -159,9 +156,9 @@ public class OozeBossBehaviour : DorvinoBehaviour
 
         switch (eventId)
         {
-            case FrameEvent.EventType.CombatMoveEndedEvent: CombatMoveEndedHandler(eventArgs); break;
-            case FrameEvent.EventType.AnimationCompleteEvent: AnimationEventHandler(eventArgs); break;
-            case FrameEvent.EventType.HitResultsEvent: HitEventHandler(eventArgs); break;
+            case DorvinoEvents.CombatMoveEnded: CombatMoveEndedHandler(eventArgs); break;
+            case DorvinoEvents.AnimationEvent: AnimationEventHandler(eventArgs); break;
+            case DorvinoEvents.Hit: HitEventHandler(eventArgs); break;
         }
     }
 
@@ -374,7 +371,7 @@ public class OozeBossBehaviour : DorvinoBehaviour
         // again.
         OozeBossState = OozeBossState.OozeBossStateUnited;
         // Every part consumes this event and plays its recall move.
-        Globals.Instance.Events.PostPersistentEvent(FrameEvent.EventType.bOozeBossReuniteEvent, null);
+        Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.OozeBossReunite, null);
         StartCoroutine(OozeBossReunite());
     }
 
@@ -493,12 +490,12 @@ public class OozeBossBehaviour : DorvinoBehaviour
     {
         var args = eventArgs as AnimationEventArgs;
 
-        if (args.AnimationName == "split" && args.AnimationEvent == AnimationEventArgs.AnimationCompleteEvent)
+        if (args.AnimationName == "split" && args.AnimationEvent == dorvino.code.game.Strings.AnimationEvents.Complete)
         {
             HideShowOozeBoss(false);
         }
 
-        if (args.AnimationName == "rise" && args.AnimationEvent == AnimationEventArgs.AnimationCompleteEvent)
+        if (args.AnimationName == "rise" && args.AnimationEvent == dorvino.code.game.Strings.AnimationEvents.Complete)
         {
             HideMissingParts();
             ApplyReunitedBuffs();

@@ -1,12 +1,11 @@
 using DG.Tweening;
 using UnityEngine;
 using dorvino.code.engine.systems;
+using dorvino.code.engine;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat;
-using dorvino.code.game.scriptable;
 using dorvino.code.game.utils;
 using dorvino.libs.yagaspineextensions;
-using static FrameEvent;
 
 /// <summary>
 /// Detached limb that leaves goo while it moves and plays a recall move when the boss reunites.
@@ -37,7 +36,7 @@ public class OozeBossPartBehaviour : DorvinoBehaviour
     public override void OnUpdate()
     {
         base.OnUpdate();
-        Globals.Instance.Events.ProcessPersistentEvents(FrameEvent.EventType.bOozeBossReuniteEvent, UniqueName, HandleReuniteEvent_cb);
+        Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.OozeBossReunite, UniqueName, HandleReuniteEvent_cb);
         SpawnTrail();
     }
 

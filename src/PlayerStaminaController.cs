@@ -43,7 +43,7 @@ public class PlayerStaminaController : DorvinoBehaviour
 		base.OnSelfEvent (eventId, eventArgs);
 
 		switch (eventId) {
-		case (uint)EventID.StaminaUsed:
+		case (uint)DorvinoEvents.StaminaUsed:
 			OnStaminaUsed (eventArgs);
 			break;
 		}

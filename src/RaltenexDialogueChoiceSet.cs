@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using dorvino.code.game.events;
 
 /// <summary>
 /// A struct, so AddChoice on a copy still fills the same list, but a copy made with a null list

@@ -7,5 +7,6 @@ public enum RaltenexOverlayState
     RaltenexOverlayStateMenu,
     RaltenexOverlayStateGame,
     RaltenexOverlayStateLoading,
-    RaltenexOverlayStateStory
+    RaltenexOverlayStateStory,
+    RaltenexOverlayStateUnknown
 }

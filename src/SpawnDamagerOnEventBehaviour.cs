@@ -17,13 +17,13 @@ public class SpawnDamagerOnEventBehaviour : DorvinoBehaviour
 {
     public LayerMask TargetLayer;
     [SpineAnimation] public List<string> Animations;
-    [Strings.DorvinoProperty(typeof(Strings.AnimationEvents.Values))]
+    [Strings.DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
     public string AnimationEvent;
     public float SpawnDMGDelay = .1f;
     protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
     {
         base.OnSelfEvent(eventId, eventArgs);
-        if(eventId == BusEventIds.Animation)
+        if(eventId == DorvinoEvents.AnimationEvent)
         {
             AnimationEventArgs args = eventArgs as AnimationEventArgs;
             // The event must match and the animation must be in the list. Matches on separate

@@ -16,9 +16,8 @@ using dorvino.code.game.scriptable_objects.narrative;
 using dorvino.code.game.scriptableobjects;
 using dorvino.code.game.user_data;
 using dorvino.code.game.user_data.data;
-using dorvino.code.game.user_data.quest_giving;
 using dorvino.code.game.utils;
-using dorvino.code.game.world.level_transition_data;
+using dorvino.code.game;
 using Random = UnityEngine.Random;
 
 /// <summary>
@@ -49,8 +48,8 @@ public class StoryManager : MonoBehaviour
         if (Globals.Instance)
         {
             // Events are polled every frame under a fixed name, and only once Globals exists.
-            Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoCoreEvents.ChapterTransition, UniqueName, OnChapterTransition_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoMsg.PlayerDeath, UniqueName, OnPlayerDeath_cb);
+            Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.ChapterTransition, UniqueName, OnChapterTransition_cb);
+            Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.PlayerDied, UniqueName, OnPlayerDeath_cb);
         }
     }
 
@@ -392,7 +391,7 @@ public class StoryManager : MonoBehaviour
                     continue;
                 }
 
-                if (quest.CurrentQuestState == ProgressState.Finished || quest.CurrentQuestState == ProgressState.NotStarted)
+                if (quest.CurrentQuestState == ProgressState.Finished || quest.CurrentQuestState == ProgressState.Uninitialized)
                 {
                     continue;
                 }
@@ -703,7 +702,7 @@ public class StoryManager : MonoBehaviour
         // stays blocked on the death screen.
         if (doFallback)
         {
-            Globals.Instance.Events.PostPersistentEvent((uint) DorvinoCoreEvents.ReviveAfterDeath,
+            Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.RevivePlayersOnNextGameplayStart,
                 new DeathReviveEventArgs
                 {
                     ReviveType = DeathReviveType.RevivedByMagic,
@@ -722,7 +721,7 @@ public class StoryManager : MonoBehaviour
                     DorvinoGame.CurrentGame.WorldFlags.UpdateOrCreateNewFlag(deathChoice.Choice.FlagID, deathChoice.Choice.FlagNewValue);
                 }
 
-                Globals.Instance.Events.PostPersistentEvent((uint) DorvinoCoreEvents.ReviveAfterDeath,
+                Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.RevivePlayersOnNextGameplayStart,
                     new DeathReviveEventArgs
                     {
                         ReviveType = DeathReviveType.RevivedByMagic,
@@ -734,7 +733,7 @@ public class StoryManager : MonoBehaviour
             // Only the revive type is set here. The item and gold cost is not taken in this
             // method.
             case DeathOptionSubtype.PayACostOption:
-                Globals.Instance.Events.PostPersistentEvent((uint) DorvinoCoreEvents.ReviveAfterDeath,
+                Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.RevivePlayersOnNextGameplayStart,
                     new DeathReviveEventArgs
                     {
                         ReviveType = DeathReviveType.RevivedAtACost,
@@ -769,7 +768,7 @@ public class StoryManager : MonoBehaviour
                         StartCoroutine(SpawnHelpers(deathChoice.Choice, playerEntity));
                     }
 
-                    Globals.Instance.Events.PostPersistentEvent((uint) DorvinoCoreEvents.ReviveAfterDeath,
+                    Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.RevivePlayersOnNextGameplayStart,
                         new DeathReviveEventArgs
                         {
                             ReviveType = DeathReviveType.RevivedByMagic,
@@ -778,7 +777,7 @@ public class StoryManager : MonoBehaviour
                 }
                 else
                 {
-                    Globals.Instance.Events.PostPersistentEvent((uint) DorvinoCoreEvents.ReviveAfterDeath,
+                    Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.RevivePlayersOnNextGameplayStart,
                         new DeathReviveEventArgs
                         {
                             ReviveType = DeathReviveType.RevivedByMagic,
@@ -823,8 +822,8 @@ public class StoryManager : MonoBehaviour
     {
         // These events are posted before the quest is moved to endgame, so the changes they
         // trigger happen before that chapter loads.
-        Globals.Instance.Events.PostPersistentEvent((uint) DorvinoMsg.GlobalSC_CheatBrezhnev_End, null);
-        Globals.Instance.Events.PostPersistentEvent((uint) DorvinoMsg.Toolbag_Refresh, null);
+        Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.CheatBrezhnevEnd, null);
+        Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.UpdateWeaponsDisplay, null);
         DorvinoGame.CurrentGame.Narrative.SetQuestFlag("zaldezo_main_quest", "zaldezo_end", "early_dead");
         // The active chapter is closed before endgame becomes active, so the quest records the
         // earlier chapter as ended.
@@ -866,7 +865,7 @@ public class StoryManager : MonoBehaviour
 
         DorvinoGame.SaveCurrentGameData();
 
-        Globals.Instance.Events.PostPersistentEvent((uint)DorvinoCoreEvents.EventCharmSelected, null);
+        Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.RefreshCharmUI, null);
         DorvinoGame.Director.StartGameplay();
     }
 

@@ -21,7 +21,7 @@ public class StuhacWaveBehaviour : DorvinoBehaviour
 
     protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
     {
-        if(eventId == EntityEventDispatcher.EVT_ANIMATION_EVENT)
+        if(eventId == DorvinoEvents.AnimationEvent)
         {
             var animEvent = eventArgs as AnimationEventArgs;
             // Any animation's Peak event triggers the damager, not one specific animation.

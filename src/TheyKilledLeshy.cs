@@ -31,7 +31,7 @@ public class TheyKilledLeshy : DorvinoBehaviour
     private void Update()
     {
         // Polled every frame; the callback must be able to run before Start has set UniqueName.
-        Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.OnLeshyKilled, UniqueName,OnLeshyKilled);
+        Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.LeshyWasKilled, UniqueName,OnLeshyKilled);
     }
 
     private void OnLeshyKilled(DorvinoEventArgs eventArgs)

@@ -6,19 +6,9 @@ using dorvino;
 using dorvino.code.engine;
 using dorvino.code.engine.systems;
 using dorvino.code.game.behaviours;
-using dorvino.code.game.entities;
-using dorvino.code.game.entities.composition;
 using dorvino.code.game.items;
-using dorvino.code.game.items.data;
-using dorvino.code.game.items.player;
-using dorvino.code.game.player.data;
-using dorvino.code.game.systems;
-using dorvino.code.game.systems.physics;
 using dorvino.code.game.ui;
-using dorvino.code.game.ui.widget.icon;
-using dorvino.code.game.ui.widget.prompt;
 using dorvino.code.game.utils;
-using dorvino.code.game.view;
 
 using UnityEngine;
 using UnityEngine.UI;
@@ -288,26 +278,26 @@ public class TouchControllerManager : MonoBehaviour
         // here rather than by direct subscription.
         if (Globals.Instance != null)
         {
-            Globals.Instance.Events.ProcessPersistentEvents(DorvinoBusEvents.EventType.StartTransitionToNewScene, "TouchController", OnStartTransitionToNewScene_callback);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.StartTransitionToNewScene, "TouchController", OnStartTransitionToNewScene_callback);
 
-            Globals.Instance.Events.ProcessPersistentEvents(DorvinoBusEvents.EventType.ActiveSecondaryWeaponChanged, "TouchController", OnSecondaryWeaponChanged_callback);
-            Globals.Instance.Events.ProcessPersistentEvents(DorvinoBusEvents.EventType.HammerReturned, "TouchController", OnHammerReturned_callback);
-            Globals.Instance.Events.ProcessPersistentEvents(DorvinoBusEvents.EventType.HammerReleased, "TouchController", OnHammerReleased_callback);
-            Globals.Instance.Events.ProcessPersistentEvents(DorvinoBusEvents.EventType.ActiveWeaponChanged, "TouchController", OnHammerChanged_callback);
-            Globals.Instance.Events.ProcessPersistentEvents(DorvinoBusEvents.EventType.ActiveMagicItemChanged, "TouchController", OnMagicItemChanged_callback);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.SecondaryWeaponChanged, "TouchController", OnSecondaryWeaponChanged_callback);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.HammerReturned, "TouchController", OnHammerReturned_callback);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.HammerReleased, "TouchController", OnHammerReleased_callback);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.HammerChanged, "TouchController", OnHammerChanged_callback);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.MagicItemChanged, "TouchController", OnMagicItemChanged_callback);
 
-            Globals.Instance.Events.ProcessPersistentEvents(DorvinoBusEvents.EventType.EnterTouchSensor, "TouchController", OnSensorEnter_callback);
-            Globals.Instance.Events.ProcessPersistentEvents(DorvinoBusEvents.EventType.HammerSensorHit, "TouchController", OnSensorEnter_callback);
-            Globals.Instance.Events.ProcessPersistentEvents(DorvinoBusEvents.EventType.ExitTouchSensor, "TouchController", OnSensorExit_callback);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.TouchSensorEnter, "TouchController", OnSensorEnter_callback);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.TouchSensorEnter, "TouchController", OnSensorEnter_callback);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.TouchSensorExit, "TouchController", OnSensorExit_callback);
 
-            Globals.Instance.Events.ProcessPersistentEvents(DorvinoBusEvents.EventType.PlayerDeath, "TouchController", OnPlayerDeath_callback);
-            Globals.Instance.Events.ProcessPersistentEvents(DorvinoBusEvents.EventType.HideGameplayUI, "TouchController", OnHideGameplayUI_callback);
-            Globals.Instance.Events.ProcessPersistentEvents(DorvinoBusEvents.EventType.ShowGameplayUI, "TouchController", OnShowGameplayUI_callback);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.PlayerDied, "TouchController", OnPlayerDeath_callback);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.HideGameplayUI, "TouchController", OnHideGameplayUI_callback);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ShowGameplayUI, "TouchController", OnShowGameplayUI_callback);
             // HideCutsceneGameplayUI goes to the show handler.
-            Globals.Instance.Events.ProcessPersistentEvents(DorvinoBusEvents.EventType.HideCutsceneGameplayUI, "TouchController", OnShowGameplayUI_callback);
-            Globals.Instance.Events.ProcessPersistentEvents(DorvinoBusEvents.EventType.HideDialogue, "TouchController", OnDialogueUIHidden_callback);
-            Globals.Instance.Events.ProcessPersistentEvents(DorvinoBusEvents.EventType.ShowDialogue, "TouchController", OnDialogueUIShown_callback);
-            Globals.Instance.Events.ProcessPersistentEvents(DorvinoBusEvents.EventType.PlayerSpawned, "TouchController", OnNewPlayerSpawned_callback);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.HideCutsceneGameplayUI, "TouchController", OnShowGameplayUI_callback);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.DialogueUIWasHidden, "TouchController", OnDialogueUIHidden_callback);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.StartDialogueConversation, "TouchController", OnDialogueUIShown_callback);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.NewPlayerSpawned, "TouchController", OnNewPlayerSpawned_callback);
         }
     }
 

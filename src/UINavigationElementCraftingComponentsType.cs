@@ -1,4 +1,3 @@
-using com.tinylabproductions.TLPLib.Extensions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using DG.Tweening;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using dorvino.code.game.ui.core;
 using dorvino.code.game.user_data;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using dorvino.code.game.gamecore.extensions;
 using Color = UnityEngine.Color;
 
 /// <summary>

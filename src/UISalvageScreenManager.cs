@@ -2,6 +2,7 @@ using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.engine.ui;
 using dorvino.code.engine.ui.menus;
+using dorvino.code.game.scriptableobjects.datatypes;
 using dorvino.code.game.utils;
 
 /// <summary>
@@ -33,7 +34,7 @@ public class UISalvageScreenManager : DorvinoShowHideScreenManager
 
         // Posted as a persistent event, so listeners that poll later in the frame still receive
         // it.
-        Globals.Instance.Events.PostPersistentEvent(EVENT_ID_UI.HideSalvageUI);
+        Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.HideSalvageUI);
     }
 
     protected override void ListenToUserInput()

@@ -18,7 +18,7 @@ public class ZaldezoCharacterSounds : CharacterSounds {
     protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs) {
         base.OnSelfEvent(eventId, eventArgs);
         switch (eventId) {
-            case StandardEvents.TOOL_HIT_RESPONSE_ID:
+            case DorvinoEvents.HammerReturned:
                 {
                     TryPlayCharacterSound("hammer_catch");
                     break;

@@ -8,12 +8,10 @@ using TMPro;
 using dorvino.code.engine;
 using dorvino.code.game;
 using dorvino.code.game.behaviours;
-using dorvino.code.game.scene;
 using dorvino.code.game.scriptableobjects;
 using dorvino.code.game.utils;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.U2D;
 
 namespace DorvinoScreenManagement
 {

@@ -4,7 +4,6 @@ using dorvino.code.engine;
 using dorvino.code.engine.systems;
 using dorvino.code.game.gameplay;
 using dorvino.code.game.UI;
-using dorvino.code.game.UI.components;
 using dorvino.code.game.utils;
 
 namespace PixelCrushers.DialogueSystem.SequencerCommands
@@ -51,7 +50,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 		
 		void OnReceiverEvent(uint eventId, DorvinoEventArgs eventArgs)
 		{
-			if (eventId == (uint)DorvinoEvents.TradeAnimationsStackEmpty)
+			if (eventId == (uint)DorvinoEvents.ItemReceived)
 			{
 				// The event alone is not trusted; the command ends only when the stack is really
 				// at zero items.
@@ -78,7 +77,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 			{
 				// Polled every frame because the cancel arrives as a persistent event rather than
 				// a callback on the receiver.
-				Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.UiPopupCancelled, "SequencerCommandOpenSellUi", OnGiftProcessCanceled);
+				Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.GiftProcessCanceled, "SequencerCommandOpenSellUi", OnGiftProcessCanceled);
 			}
 		}
 		

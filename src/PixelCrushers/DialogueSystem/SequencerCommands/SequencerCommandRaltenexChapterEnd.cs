@@ -1,9 +1,7 @@
 using UnityEngine;
 using dorvino.code.engine;
-using dorvino.code.engine.data_loaders.json_definitions;
 using dorvino.code.game.map_generation;
 using dorvino.code.game.utils;
-using dorvino.code.game.utils.definitions;
 
 namespace PixelCrushers.DialogueSystem.SequencerCommands
 {

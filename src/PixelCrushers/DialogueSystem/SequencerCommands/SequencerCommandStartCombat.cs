@@ -41,7 +41,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 						{
 							// Cleans up death-related state such as loot before the enemy joins
 							// the combat.
-							entities[i].PostSelfEvent((uint)DorvinoEvents.DeathCleanup); //remove loot etc
+							entities[i].PostSelfEvent((uint)DorvinoEvents.FightActor); //remove loot etc
 							// Uses combatTrigger even when no CombatEncounter was found.
 							combatTrigger.MoveEnemy(entities[i].transform);
 						}

@@ -1,5 +1,4 @@
 using dorvino.code.engine;
-using dorvino.code.engine.data_loaders.json_definitions;
 using dorvino.code.game.items;
 using dorvino.code.game.utils;
 
@@ -40,7 +39,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 			if (!string.IsNullOrEmpty(talisman))
 			{
 				Globals.Instance.TradeAnimationsStackController.GiftItem(talisman, trinketKid.transform.position, trinketKid.Id, player.Id, false);
-				Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.VendorBoughtTalisman);
+				Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.StartTradeStackAnimation);
 				var flagId = TalismanFlagPrefix + talisman;
 				// Flagged as bought_<itemId> under the trinket_kid quest, so the next call skips
 				// this talisman.

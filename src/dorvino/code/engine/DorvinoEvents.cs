@@ -4,8 +4,6 @@ using dorvino.code.game.enums;
 using dorvino.code.game.scriptableobjects;
 using dorvino.code.game.scriptable_objects.narrative;
 using dorvino.code.game.scriptable_objects;
-using dorvino.code.game.scriptable_objects.combat;
-using dorvino.code.game.scriptableObjects.entities;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.engine
@@ -60,10 +58,15 @@ namespace dorvino.code.engine
         public const uint CombatEncounterStarted = 21;
         public const uint GoToCutscene = 22;
         /// <summary>
-        /// KeyRemappingEvent is the last miscellaneous id; 24 to 100 are not used by any constant
-        /// here.
+        /// KeyRemappingEvent ends the first run of miscellaneous ids; 24 to 28 follow it and 29 to
+        /// 100 are not used by any constant here.
         /// </summary>
         public const uint KeyRemappingEvent = 23;
+        public const uint ChapterTransition = 24;
+        public const uint SaveGame = 25;
+        public const uint EndGameDone = 26;
+        public const uint ApplicationLanguageChanged = 27;
+        public const uint CheatBrezhnevEnd = 28;
         
         // Game world
         public const uint InteractedWith = 101;
@@ -139,7 +142,7 @@ namespace dorvino.code.engine
         // Combat 
         public const uint Hit = 401;
         /// <summary>
-        /// Combat ids run 401 to 434, with 412 unused, so the next id above the group would be 435.
+        /// Combat ids run 401 to 436, with 412 unused, so the next id above the group would be 437.
         /// </summary>
         public const uint Destroyed = 402;
         public const uint StunnedEvent = 403;
@@ -173,6 +176,8 @@ namespace dorvino.code.engine
         public const uint LeshyArmDissapeared = 432;
         public const uint LeshyWasKilled = 433;
         public const uint ReadyMilitiaLeaderForBattle = 434;
+        public const uint GrapplingHookActivated = 435;
+        public const uint AttackStop = 436;
         
         // Combat movements
         public const uint CombatMoveRequested = 501;
@@ -266,6 +271,8 @@ namespace dorvino.code.engine
         public const uint FadeToBlackStart = 850;
         public const uint FadeToBlackPitchBlack = 851;
         public const uint FadeToBlackBackToNormal = 852;
+        public const uint HideCutsceneGameplayUI = 853;
+        public const uint ClearWillpowerBarAnimation = 854;
 
         // Inventory Events
         public const uint InventoryChanged = 1201;

@@ -6,8 +6,7 @@ using dorvino.code.game;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.components;
 using dorvino.code.game.utils;
-using Sirenix.OdinInspector;
-using dorvino.code.game.Strings;
+using static dorvino.code.game.Strings;
 
 namespace dorvino.code.engine
 {

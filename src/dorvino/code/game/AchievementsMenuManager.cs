@@ -1,4 +1,3 @@
-using Kittehface.Framework20;
 
 using System;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ using UnityEngine.Serialization;
 using UnityEngine.UI;
 using dorvino.code.engine;
 using dorvino.code.game.behaviours;
-using dorvino.code.game.scriptableobjects.collections;
 using dorvino.code.game.scriptableobjects.crafting;
 using dorvino.code.game.ui;
 using dorvino.code.game.utils;

@@ -94,7 +94,7 @@ namespace dorvino.code.game
         /// focus. Back input, the Cancel prompt and restoring after a confirmation all depend on
         /// this value.
         /// </summary>
-        FocusTarget focusTarget;
+        UISalvageController.FocusTarget focusTarget;
 
         /// <summary>
         /// Prompt and navigation states saved when a confirmation dialog opens, so closing the
@@ -879,7 +879,7 @@ namespace dorvino.code.game
         /// </summary>
         public void FocusOnComponentTypeSelection(bool focusOnTypeSelection)
         {
-            focusTarget = focusOnTypeSelection ? FocusTarget.FocusTargetLeft : FocusTarget.FocusTargetRight;
+            focusTarget = focusOnTypeSelection ? UISalvageController.FocusTarget.FocusTargetLeft : UISalvageController.FocusTarget.FocusTargetRight;
             ChooseComponent.gameObject.SetActive(focusOnTypeSelection);
             ComnponentTypeNavigationController.enabled = focusOnTypeSelection;
             ChooseComponent.gameObject.SetActive(focusOnTypeSelection);
@@ -902,9 +902,9 @@ namespace dorvino.code.game
             CancelAction.gameObject.SetActive(true);
             ChooseComponent.gameObject.SetActive(lastStateForChoseComponentPrompt);
             SelectAction.gameObject.SetActive(lastStateForSelectActionPrompt);
-            ComponentsSelectionManager.ShouldDisableNavigationControllers(focusTarget == FocusTarget.FocusTargetLeft);
-            ComponentsSelectionManager.ShouldDisablePrompts(focusTarget == FocusTarget.FocusTargetLeft);
-            FocusOnComponentTypeSelection(focusTarget == FocusTarget.FocusTargetLeft);
+            ComponentsSelectionManager.ShouldDisableNavigationControllers(focusTarget == UISalvageController.FocusTarget.FocusTargetLeft);
+            ComponentsSelectionManager.ShouldDisablePrompts(focusTarget == UISalvageController.FocusTarget.FocusTargetLeft);
+            FocusOnComponentTypeSelection(focusTarget == UISalvageController.FocusTarget.FocusTargetLeft);
         }
         
         /// <summary>
@@ -1130,7 +1130,7 @@ namespace dorvino.code.game
             // With a gamepad, back works only when the slots have focus. On the right side the
             // gamepad back belongs to the open panel. Mouse/keyboard can always back out. The
             // Cancel prompt must be visible, which is false while a dialog is open.
-            bool canUserBack = (IsUsingController() == false) || (focusTarget == FocusTarget.FocusTargetLeft);
+            bool canUserBack = (IsUsingController() == false) || (focusTarget == UISalvageController.FocusTarget.FocusTargetLeft);
             if (canUserBack) {
                 
                 // GetButtonUp fires on release, so holding the button does not retrigger it.
@@ -1156,9 +1156,9 @@ namespace dorvino.code.game
             CancelAction.gameObject.SetActive(true);
             ChooseComponent.gameObject.SetActive(lastStateForChoseComponentPrompt);
             SelectAction.gameObject.SetActive(lastStateForSelectActionPrompt);
-            ComponentsSelectionManager.ShouldDisableNavigationControllers(focusTarget == FocusTarget.FocusTargetLeft);
-            ComponentsSelectionManager.ShouldDisablePrompts(focusTarget == FocusTarget.FocusTargetLeft);
-            FocusOnComponentTypeSelection(focusTarget == FocusTarget.FocusTargetLeft);
+            ComponentsSelectionManager.ShouldDisableNavigationControllers(focusTarget == UISalvageController.FocusTarget.FocusTargetLeft);
+            ComponentsSelectionManager.ShouldDisablePrompts(focusTarget == UISalvageController.FocusTarget.FocusTargetLeft);
+            FocusOnComponentTypeSelection(focusTarget == UISalvageController.FocusTarget.FocusTargetLeft);
         }
         
         /// <summary>
@@ -1246,7 +1246,7 @@ namespace dorvino.code.game
                     return;
                 }
                 
-                FocusOnComponentTypeSelection(focusTarget == FocusTarget.FocusTargetLeft);
+                FocusOnComponentTypeSelection(focusTarget == UISalvageController.FocusTarget.FocusTargetLeft);
             }
         }
     }

@@ -71,7 +71,7 @@ namespace dorvino.code.game
             // hidden.
             Globals.Instance.Events.ProcessPersistentEvents(848u, UniqueName, DisplayFavourites_cb);
             Globals.Instance.Events.ProcessPersistentEvents(849u, UniqueName, CloseFavourites_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)MenuEvents.OnControllerDisconnected, UniqueName, ControllerDisconnected_cb);
+            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ControllerDisconnected, UniqueName, ControllerDisconnected_cb);
             // Input is ignored until a display event has supplied a player controller.
             if (!isOnScreen || !playerController)
             {
@@ -97,7 +97,7 @@ namespace dorvino.code.game
                 }
             }
 
-            if (DorvinoInput.GetCurrentDorvinoController(playerController) != SupportedController.MouseKeyboard)
+            if (DorvinoInput.GetCurrentDorvinoController(playerController) != SupportedController.Keyboard)
             {
                 HandleWheelRotation();
             }

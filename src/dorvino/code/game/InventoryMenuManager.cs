@@ -3,9 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using dorvino.code.engine;
-using dorvino.code.engine.behaviours;
 using dorvino.code.engine.systems;
-using dorvino.code.game.audio;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.enums;
 using dorvino.code.game.items;
@@ -247,9 +245,9 @@ namespace dorvino.code.game
         /// </summary>
         private void Update()
         {
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvent.EventType.Event_OnEquipedHammerCHanged, UniqueName, UpdateCurrentEquipment_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvent.EventType.Event_OnEquipedToolCHanged, UniqueName, UpdateCurrentEquipment_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvent.EventType.Event_OnEquipedMagicItemChanged, UniqueName, UpdateCurrentEquipment_cb);
+            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.HammerChanged, UniqueName, UpdateCurrentEquipment_cb);
+            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.SecondaryWeaponChanged, UniqueName, UpdateCurrentEquipment_cb);
+            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.MagicItemChanged, UniqueName, UpdateCurrentEquipment_cb);
         }
 
         /// <summary>
@@ -429,7 +427,7 @@ namespace dorvino.code.game
             
             // Weapons are passed as objects and magic items by ID, so exactly one of the two
             // fields is set in the posted event.
-            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvent.EventType.Event_StoreItemInSpellBook, new FavouritesMenuEventArgs
+            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.FavouritesMenuOpen, new FavouritesMenuEventArgs
             {
                 InventoryMenuManager = this,
                 PlayerController = playerController,
@@ -548,7 +546,7 @@ namespace dorvino.code.game
                 return;
             }
 
-            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvent.EventType.Event_PlayerDropItem, new ItemInventoryActionEventArgs
+            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.ItemDrop, new ItemInventoryActionEventArgs
             {
                 Item = item,
                 EntityId = playerController.EntityId,

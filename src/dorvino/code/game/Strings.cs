@@ -447,6 +447,7 @@ namespace dorvino.code.game
             public const string WorldItemDrop = "drop";
             public const string WorldItemFallFromSky = "fall_from_sky";
             public const string WorldItemCollect = "collect";
+            public const string WorldItemGive = "give";
 
             // Night Flower
             public const string NuzdhaCrackerdIdle = "cracked_rock";
@@ -2508,6 +2509,10 @@ namespace dorvino.code.game
             public const string HenGuardianSeen = "seen";
             public const string HenGuardianGiven = "given";
             public const string HenGuardianMad = "mad";
+
+            /// Appended to a quest id to form the flag of an objective item held or lost
+            public const string ObjectiveFoundFlagSuffix = "_objective_found";
+            public const string ObjectiveLostFlagSuffix = "_objective_lost";
 
 
             public static string[] Values { get { return values; } }

@@ -120,19 +120,19 @@ namespace dorvino.code.game.behaviours {
             base.OnSelfEvent(eventId, eventArgs);
 
             switch (eventId) {
-                case EventTable.EVENT_ID_ANIMATION_CHANGED:
+                case DorvinoEvents.AnimationChanging:
                     AnimationChangedHandler(eventArgs);
                     break;
-                case EventTable.EVENT_ID_ANIMATION_QUEUED:
+                case DorvinoEvents.QueueAnimation:
                     AnimationQueuedHandler(eventArgs);
                     break;
-                case EventTable.EVENT_ID_SKELETON_CHANGED:
+                case DorvinoEvents.SkeletonChanging:
                     SkeletonChangedHandler(eventArgs);
                     break;
-                case EventTable.EVENT_ID_DEFAULT_ANIMATION_CHANGED:
+                case DorvinoEvents.PlayDefaultAnimation:
                     OnPlayDefaultAnimation(eventArgs);
                     break;
-                case EventTable.EVENT_ID_ANIMATION_START:
+                case DorvinoEvents.PlayCurrentAnimation:
                     PlayCurrentAnimation();
                     break;
             }
@@ -326,10 +326,10 @@ namespace dorvino.code.game.behaviours {
             }
 
             if (e.data.name == "Screenshake" && Globals.Instance) {
-                Globals.Instance.Events.PostPersistentEvent(EventTable.EVENT_ID_SCREEN_SHAKE, new CameraShakeEventArgs() {Type = ShakeType.Tiny});
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ShakeCameraCustom, new CameraShakeEventArgs() {Type = ShakeType.Tiny});
             }
 
-            entity.PostSelfEvent(EventTable.EVENT_ID_ANIMATED, new AnimationEventArgs() {
+            entity.PostSelfEvent(DorvinoEvents.AnimationEvent, new AnimationEventArgs() {
                 AnimationName = trackEntry.Animation.Name.TrimModifiedAnimationName(),
                 AnimationRawName = trackEntry.Animation.Name,
                 AnimationEvent = e.Data.name,
@@ -342,24 +342,24 @@ namespace dorvino.code.game.behaviours {
         private void animation_Start(TrackEntry trackEntry) {
             onAnimationStartArgs.AnimationName = trackEntry.Animation.Name.TrimModifiedAnimationName();
             onAnimationStartArgs.AnimationRawName = trackEntry.Animation.Name;
-            entity.PostSelfEvent(EventTable.EVENT_ID_ANIMATED, onAnimationStartArgs);
+            entity.PostSelfEvent(DorvinoEvents.AnimationEvent, onAnimationStartArgs);
         }
 
         private void animation_Complete(TrackEntry trackEntry) {
             onAnimationCompleteArgs.AnimationName = trackEntry.Animation.Name.TrimModifiedAnimationName();
-            entity.PostSelfEvent(EventTable.EVENT_ID_ANIMATED, onAnimationCompleteArgs);
+            entity.PostSelfEvent(DorvinoEvents.AnimationEvent, onAnimationCompleteArgs);
         }
 
         private void animation_EndOrInterrupted(TrackEntry trackEntry) {
             onAnimationInterruptedArgs.AnimationName = trackEntry.Animation.Name.TrimModifiedAnimationName();
-            entity.PostSelfEvent(EventTable.EVENT_ID_ANIMATED, onAnimationInterruptedArgs);
+            entity.PostSelfEvent(DorvinoEvents.AnimationEvent, onAnimationInterruptedArgs);
         }
 
         private void PlayAnimation(string animationName, bool loop, float timeScale = 1f) {
             // The no-blood variant is only used if the skeleton has it; otherwise the bloody
             // animation plays.
-            if (animationName.IsAnimationBloody() && !DorvinoGame.MetaData.Settings.IsBloodEnabled) {
-                var noBloodName = animationName.GetNoBloodName();
+            if (DorvinoAnimsHelper.IsAnimationBloody(animationName) && !DorvinoGame.MetaData.Settings.IsBloodEnabled) {
+                var noBloodName = DorvinoAnimsHelper.GetNoBloodName(animationName);
                 if (HasAnimation(noBloodName)) {
                     animationName = noBloodName;
                 }

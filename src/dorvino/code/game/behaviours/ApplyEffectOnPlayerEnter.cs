@@ -48,7 +48,7 @@ namespace dorvino.code.game.behaviours {
 					playerBuffHolder.RemoveBuff(Effect.Id);
 				}
 
-				entity.PostSelfEvent(EventTable.EVENT_ID_CHANGE_ANIMATION, new AnimationChangingEventArgs {
+				entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs {
 					AnimationName = "death",
 					Loop = false
 				});
@@ -62,10 +62,10 @@ namespace dorvino.code.game.behaviours {
 		protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs) {
 			base.OnSelfEvent(eventId, eventArgs);
 			if (!deathTriggered) {
-				if (eventId == EventTable.EVENT_ID_ANIMATED) {
+				if (eventId == DorvinoEvents.AnimationEvent) {
 					var tokens = (eventArgs as AnimationEventArgs);
 					if (tokens.AnimationName == "appear" && tokens.AnimationEvent == "Complete") {
-						entity.PostSelfEvent(EventTable.EVENT_ID_CHANGE_ANIMATION, new AnimationChangingEventArgs {
+						entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs {
 							AnimationName = "idle",
 							Loop = true,
 						});

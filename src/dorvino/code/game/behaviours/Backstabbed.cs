@@ -27,11 +27,11 @@ namespace dorvino.code.game.behaviours {
 		protected override void OnSelfEvent (uint eventId, DorvinoEventArgs eventArgs) {
 			base.OnSelfEvent (eventId, eventArgs);
 
-			if (eventId == EventTable.EVENT_ID_HIT_STAT) {
+			if (eventId == DorvinoEvents.Hit) {
 				OnHit (eventArgs);
 			}
 
-			if (eventId == EventTable.EVENT_ID_COMBAT_MOVE_ENDED) {
+			if (eventId == DorvinoEvents.CombatMoveEnded) {
 				OnCombatMoveEnded(eventArgs);
 			}
 		}
@@ -70,7 +70,7 @@ namespace dorvino.code.game.behaviours {
 			// interrupt it; it is restored when the move ends.
 			charState.RemoveFromAvailableStates(LifecycleState.Stunned);
 			
-			Globals.Instance.Events.PostPersistentEvent (EventTable.EVENT_ID_STATUS_EFFECT, new StatusEffectEventArgs () {
+			Globals.Instance.Events.PostPersistentEvent (DorvinoEvents.NewStatusEffect, new StatusEffectEventArgs () {
 				EffectName = "stunned",
 				Duration = this.StunDuration,
 				Entity = this.entity

@@ -39,7 +39,7 @@ namespace dorvino.code.game.behaviours {
 
 			// This runs on every post-hit event, not only on death, and kills all listed minions.
 			// Entries that are destroyed or null are not skipped here.
-			if (eventId == EventTable.EVENT_ID_BEHAVIOUR_POSTHIT)
+			if (eventId == DorvinoEvents.Destroyed)
 			{
 				OnDestroyedHandler(eventArgs);
 			}

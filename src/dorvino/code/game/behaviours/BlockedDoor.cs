@@ -14,7 +14,7 @@ namespace dorvino.code.game.behaviours {
 		}
 
 		private void OnSwitchEvents(uint eventId, DorvinoEventArgs eventArgs) {
-			if (eventId == EventTable.EVENT_ID_SWITCH) {
+			if (eventId == DorvinoEvents.SwitchToggled) {
 				this.OnSwitchToggled(eventArgs);
 			}
 		}

@@ -3,7 +3,6 @@ using System.Linq;
 using dorvino.code.engine;
 using dorvino.code.game.buffs;
 using dorvino.code.game.combat;
-using dorvino.code.game.configs;
 using dorvino.code.game.map_generation;
 using dorvino.code.game.utils;
 using UnityEngine;
@@ -134,7 +133,7 @@ namespace dorvino.code.game.behaviours
 
         private void OnCombatEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if (eventId == DorvinoEventIDs.EVENT_COMBAT_ADD_REMOVE_PLAYER)
+            if (eventId == DorvinoEvents.CombatEncounterCleared)
             {
                 if (RemoveEffectOnEncounterClear)
                 {

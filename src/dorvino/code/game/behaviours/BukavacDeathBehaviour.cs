@@ -27,17 +27,17 @@ namespace dorvino.code.game.behaviours
 
             // This is polled every update; the UniqueName key is passed along with each persistent
             // event it processes.
-            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEventIDs.EVENT_USER_SPARE_KILL_ANIMAL,
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.BukavacKilled,
                                                                UniqueName, OnUserSelectedKill);
 
-            Globals.Instance.Events.ProcessPersistentEvents( DorvinoEventIDs.EVENT_USER_SPARE_COMPASSION_ANIMAL,
+            Globals.Instance.Events.ProcessPersistentEvents( DorvinoEvents.BukavacSpared,
                                                                UniqueName, OnUserSelectedSpare);
         }
 
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if (eventId != DorvinoEventIDs.EVENT_SPINE_EVENT)
+            if (eventId != DorvinoEvents.AnimationEvent)
             {
                 return;
             }

@@ -74,7 +74,7 @@ namespace dorvino.code.game.behaviours
             protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if (eventId != DorvinoEventIDs.EVENT_SPINE_EVENT)
+            if (eventId != DorvinoEvents.AnimationEvent)
             {
                 return;
             }

@@ -1,7 +1,5 @@
 using dorvino.code.engine;
 using UnityEngine;
-using dorvino.code.game.achievements;
-using dorvino.code.game.configs;
 using dorvino.code.game.items;
 using dorvino.code.game.utils;
 
@@ -21,7 +19,7 @@ namespace dorvino.code.game.behaviours
         {
             base.OnSelfEvent(eventId, eventArgs);
 
-            if (eventId != DorvinoEventIDs.EVENT_HARVESTABLE_WORLD_ITEM)
+            if (eventId != DorvinoEvents.TresureDigged)
             {
                 return;
             }

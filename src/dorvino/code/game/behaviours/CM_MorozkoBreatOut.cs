@@ -70,7 +70,7 @@ namespace dorvino.code.game.behaviours
             base.OnAnimationEvent(animationName, eventName, floatParam, intParam, stringParam);
 
             // The loop starts at the start animation's peak rather than when it completes.
-            if (animationName == "breathe_out_start" && eventName == Strings.AnimationEvents.Peak)
+            if (animationName == "breathe_out_start" && eventName == Strings.AnimationEvents.AnimationPeak)
             {
                 ChangeEntityAnimation("breathe_out_loop", true);
                 ZaldezoTransform = Globals.Instance.CurentGameState.Players[0].transform;
@@ -112,7 +112,7 @@ namespace dorvino.code.game.behaviours
 
             if (VFXEntity)
             {
-                VFXEntity.PostSelfEvent(ECustomEvents.Animation.AnimationChanged, new AnimationChangingEventArgs { AnimationName = "end", Loop = false, TimeScale = 1f });
+                VFXEntity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = "end", Loop = false, TimeScale = 1f });
             }
         }
         public override void OnCanceled()

@@ -121,7 +121,7 @@ namespace dorvino.code.game.behaviours
             }
             if (VFXEntity)
             {
-                VFXEntity.PostSelfEvent(ECustomEvents.Animation.AnimationChanged, new AnimationChangingEventArgs { AnimationName = "end", Loop = false, TimeScale = 1f });
+                VFXEntity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = "end", Loop = false, TimeScale = 1f });
             }
         }
         public override void OnCanceled()

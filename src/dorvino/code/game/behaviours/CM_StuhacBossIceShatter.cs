@@ -59,7 +59,7 @@ namespace dorvino.code.game.behaviours
 
             // Attack values come from this move's own Damager, scaled by the boss's stats.
             AttackValues attackValues = CombatRules.ComputeAttackValues(sourceEntity, damager);
-            damagerAttackScript.SetProperties(damager.DamagerData, attackValues);
+            damagerAttackScript.SetProperties(damager.DamagerData, attackValues, default(CombatMoveInstanceData), 1f);
             damagerAttackScript.Configure(entity, new CombatMoveData { }, Vector2.zero, TargetLayer);
         }
 	}

@@ -6,7 +6,6 @@ using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.components;
 using dorvino.code.game.scriptableobjects;
 using dorvino.code.game.utils;
-using dorvino.code.game.engine;
 
 namespace dorvino.code.game.behaviours
 {
@@ -144,7 +143,7 @@ namespace dorvino.code.game.behaviours
 			}
 			if (VFXEntity)
 			{
-				VFXEntity.PostSelfEvent((uint)EntityEventType.ANIMATION_STARTING, new AnimationChangingEventArgs
+				VFXEntity.PostSelfEvent((uint)DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs
 				{
 					AnimationName = "end",
 					Loop = false,

@@ -6,16 +6,11 @@ using Pathfinding;
 using Spine.Unity;
 using Spine;
 using dorvino.code.game.components;
-using dorvino.code.game.scriptable_objects.units;
 using dorvino.code.game.utils;
 using dorvino.code.engine;
 using dorvino.code.engine.audio;
-using dorvino.code.game.utils.runtime_data;
-using dorvino.code.game.utils.runtime_data.global;
 using dorvino.code.engine.systems;
 using dorvino.code.engine.unityextensions;
-using dorvino.code.game.behaviours.units;
-using dorvino.code.game.Behaviours;
 using dorvino.code.game.scriptable_objects;
 using dorvino.code.game.scriptable_objects.narrative;
 using dorvino.code.game.combat;
@@ -144,80 +139,80 @@ namespace dorvino.code.game.behaviours
 			base.OnSelfEvent(eventId, eventArgs);
 			switch (eventId)
 			{
-				case DorvinoEventId.CombatMoveStarted:
+				case DorvinoEvents.CombatMoveStarted:
 					CombatMoveStartedHandler(eventArgs);
 					break;
-				case DorvinoEventId.CombatMoveEnded:
+				case DorvinoEvents.CombatMoveEnded:
 					CombatMoveEndedHandler(eventArgs);
 					break;
-				case DorvinoEventId.HurtboxChanged:
+				case DorvinoEvents.HurtboxChanged:
 					HurtboxChangedHandler(eventArgs);
 					break;
-				case DorvinoEventId.CollidersChanged:
+				case DorvinoEvents.CollidersChanged:
 					CollidersChangedHandler(eventArgs);
 					break;
-				case DorvinoEventId.Stun:
+				case DorvinoEvents.StunnedEvent:
 					StunEventHandler(eventArgs);
 					break;
-				case DorvinoEventId.RemoveStun:
+				case DorvinoEvents.RemoveStunState:
 					OnRemoveStun(eventArgs);
 					break;
-				case DorvinoEventId.Pushedback:
+				case DorvinoEvents.PushbackEvent:
 					PushbackEventHandler(eventArgs);
 					break;
-				case DorvinoEventId.Invisibility:
+				case DorvinoEvents.InvisibilityEnabled:
 					OnInvisibilityEnabled(eventArgs);
 					break;
-				case DorvinoEventId.Underground:
+				case DorvinoEvents.Underground:
 					OnUndergroundEnabled(eventArgs);
 					break;
-				case DorvinoEventId.Feared:
+				case DorvinoEvents.FearedEvent:
 					FearedHandler(eventArgs);
 					break;
-				case DorvinoEventId.StartDodge:
+				case DorvinoEvents.StartDodge:
 					StartDodgeHandler(eventArgs);
 					break;
-				case DorvinoEventId.EndDodge:
+				case DorvinoEvents.EndDodge:
 					EndDodgeHandler(eventArgs);
 					break;
-				case DorvinoEventId.Hit:
+				case DorvinoEvents.Hit:
 					OnHit(eventArgs);
 					break;
-				case DorvinoEventId.StartDeflecting:
+				case DorvinoEvents.StartDeflecting:
 					StartDeflectingHandler(eventArgs);
 					break;
-				case DorvinoEventId.EndDeflecting:
+				case DorvinoEvents.EndDeflecting:
 					EndDeflectingHandler(eventArgs);
 					break;
-				case DorvinoEventId.AddShieldDash:
+				case DorvinoEvents.AddShieldDash:
 					AddShieldDashHandler(eventArgs);
 					break;
-				case DorvinoEventId.StartBlinded:
+				case DorvinoEvents.StartBlinded:
 					StartBlindedHandler(eventArgs);
 					break;
-				case DorvinoEventId.EndBlinded:
+				case DorvinoEvents.EndBlinded:
 					EndBlindedHandler(eventArgs);
 					break;
-				case DorvinoEventId.Tired:
+				case DorvinoEvents.TiredStarted:
 					TiredStartedHandler(eventArgs);
 					break;
-				case DorvinoEventId.Charged:
+				case DorvinoEvents.ChargedStarted:
 					ChargedStartedHandler(eventArgs);
 					break;
-				case DorvinoEventId.StartFlying:
+				case DorvinoEvents.StartFlying:
 					StartFlyingHandler(eventArgs);
 					break;
-				case DorvinoEventId.EndFlying:
+				case DorvinoEvents.EndFlying:
 					EndFlyingHandler(eventArgs);
 					break;
-				case DorvinoEventId.Parryable:
+				case DorvinoEvents.ParryableEvent:
 					ParryableHandler(eventArgs);
 					break;
-				case DorvinoEventId.StaggerFlash:
+				case DorvinoEvents.FlashRequested:
 					break;
-				case DorvinoEventId.StaggerPushback:
+				case DorvinoEvents.FocusedPushbackEvent:
 					break;
-				case DorvinoEventId.Stagger:
+				case DorvinoEvents.StaggeredEvent:
 					StaggerHandler(eventArgs);
 					break;
 				default:
@@ -389,7 +384,7 @@ namespace dorvino.code.game.behaviours
 			}
 			else if (!DelayDeathDialogueDeathTrigger)
 			{
-				Globals.Instance.Events.PostPersistentEvent(DorvinoEventId.EnableBossDialogue, new EnableBossDialogueArgs()
+				Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.EnableBossDialogue, new EnableBossDialogueArgs()
 				{
 					BossEntity = entity,
 					MovementType = MovementType,
@@ -515,7 +510,7 @@ namespace dorvino.code.game.behaviours
 			// The AI is disabled here and again every frame in UpdateStunState, so other code
 			// re-enabling it can't bring it back while stunned.
 			DisableAIComponents();
-			Globals.Instance.Events.PostPersistentEvent(DorvinoEventId.AddStatusEffectDisplay, new StatusEffectEventArgs()
+			Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.NewStatusEffect, new StatusEffectEventArgs()
 			{
 				EffectName = "stunned",
 				Duration = stunDuration,
@@ -799,7 +794,7 @@ namespace dorvino.code.game.behaviours
 				if (!HasActiveState(state))
 					continue;
 				State &= ~state;
-				entity.PostSelfEvent(DorvinoEventId.LifecycleStateChanged,new LifecycleStateEventArgs()
+				entity.PostSelfEvent(DorvinoEvents.StateEnded,new LifecycleStateEventArgs()
                 {
 					State = state
 				});
@@ -1019,7 +1014,7 @@ namespace dorvino.code.game.behaviours
         {
 			var go = collision.transform.GetComponent<Entity>();
 			if (!go) return;
-			entity.PostSelfEvent(DorvinoEventId.CollisionEnter, new CollisionEventArgs()
+			entity.PostSelfEvent(DorvinoEvents.CollisionEvent, new CollisionEventArgs()
 			{
 				CollidedWith = go
 			});

@@ -536,12 +536,12 @@ namespace dorvino.code.game.behaviours
 
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if (eventId == EventIDs.OnHealthRegeneration)
+            if (eventId == DorvinoEvents.EntityHealthRegeneration)
             {
                 var args = eventArgs as HealthRegenerationEventArgs;
                 HealUp(args.HealthRegenerated);
             }
-            else if(eventId == EventIDs.OnAnimationEvent)
+            else if(eventId == DorvinoEvents.AnimationEvent)
             {
                 OnAnimationEvent(eventArgs);
             }
@@ -674,7 +674,7 @@ namespace dorvino.code.game.behaviours
                 // UseStamina applies StaminaCostMultiplier again, so the stat is applied twice on
                 // this path.
                 UseStamina(amount);
-                this.entity.PostSelfEvent(EventIDs.OnUseStamina, new QuantityEventArgs() { Amount = amount });
+                this.entity.PostSelfEvent(DorvinoEvents.StaminaUsed, new QuantityEventArgs() { Amount = amount });
             }
             return true;
         }
@@ -738,13 +738,13 @@ namespace dorvino.code.game.behaviours
             amount *= this[Stat.XPGainMultiplier];
             float dummyXP = CurrentXP + amount;
             this.CurrentXP = Mathf.Clamp(dummyXP, 0.0f, this[Stat.MaxXP]);
-            Globals.Instance.Events.PostPersistentEvent(EventIDs.OnPlayerXpChange);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.PresentXPDisplay);
         }
 
         public void ClearXP()
         {
             this.CurrentXP = 0.0f;
-            Globals.Instance.Events.PostPersistentEvent(EventIDs.OnPlayerXpChange);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.PresentXPDisplay);
         }
 
         private void ChangeBadLuck(float delta, bool canReachZero = false)
@@ -755,8 +755,8 @@ namespace dorvino.code.game.behaviours
             // Without canReachZero bad luck floors at 1, so only explicit clears make the player
             // lucky.
             this.CurrentBadLuck = Mathf.Clamp(dummyLuck, canReachZero ? 0.0f : 1.0f, this[Stat.MaxBadLuck]);
-            Globals.Instance.Events.PostPersistentEvent(EventIDs.OnPlayerBadLuckChange);
-            this.entity.PostSelfEvent(EventIDs.OnPlayerBadLuckChange, new QuantityEventArgs() { Amount = delta });
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.BadLuckChanged);
+            this.entity.PostSelfEvent(DorvinoEvents.BadLuckChanged, new QuantityEventArgs() { Amount = delta });
 
             // The hint appears only on the transition into being unlucky, not on each further
             // increase.
@@ -843,8 +843,8 @@ namespace dorvino.code.game.behaviours
             }
 
             // The self event fires for any death, players included, despite its name.
-            this.entity.PostSelfEvent(EventIDs.OnEnemyKilled, new EntityKilledEventArgs() { Killer = attacker, });
-            Globals.Instance.Events.PostPersistentEvent(EventIDs.OnKilled, new EntityKilledEventArgs() { Entity = entity, Killer = attacker, StateBeforeDeath = state });
+            this.entity.PostSelfEvent(DorvinoEvents.Destroyed, new EntityKilledEventArgs() { Killer = attacker, });
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.EntityKilled, new EntityKilledEventArgs() { Entity = entity, Killer = attacker, StateBeforeDeath = state });
         }
     }
 }

@@ -27,7 +27,7 @@ namespace dorvino.code.game.behaviours
         {
             base.OnSelfEvent(eventId, eventArgs);
 
-            if (eventId == EventIDs.OnAttackHit && !open)
+            if (eventId == DorvinoEvents.Hit && !open)
             {
                 var args = eventArgs as HitResultsEventArgs;
                 // Hits that leave health above zero do nothing; the chest only opens on the
@@ -45,7 +45,7 @@ namespace dorvino.code.game.behaviours
                     loot_config.DropItems(spawnPos.position, null, 1f, 1f);
                 }
 
-                entity.PostSelfEvent(EventIDs.OnAnimationChanging, new AnimationChangingEventArgs()
+                entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs()
                 {
                     AnimationName = "open",
                     Loop = false,

@@ -1,6 +1,5 @@
 using UnityEngine;
 using dorvino.code.engine;
-using dorvino.code.engine.factories;
 using dorvino.code.game.buffs;
 using dorvino.code.game.map_generation;
 using dorvino.code.game.utils;
@@ -62,7 +61,7 @@ namespace dorvino.code.game.behaviours
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if (eventId == EventIDs.OnAnimationEvent)
+            if (eventId == DorvinoEvents.AnimationEvent)
             {
                 var args = eventArgs as AnimationEventArgs;
                 if (args.AnimationName == "fart" && args.AnimationEvent == "Peak")

@@ -23,7 +23,7 @@ namespace dorvino.code.game.behaviours
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if (eventId == EventIDs.OnAnimationEvent)
+            if (eventId == DorvinoEvents.AnimationEvent)
             {
                 var args = eventArgs as AnimationEventArgs;
                 if (args.AnimationName == "idle" && args.AnimationEvent == "Complete")

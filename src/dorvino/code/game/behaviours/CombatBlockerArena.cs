@@ -3,7 +3,6 @@ using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.enums;
 using dorvino.code.game.map_generation;
-using dorvino.code.game.map_generation.Pooling;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.behaviours

@@ -2,7 +2,6 @@ using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.scriptableobjects;
 using dorvino.code.game.utils;
-using dorvino.code.game.controls;
 using dorvino.code.game.enums;
 using Spine.Unity;
 using Spine;
@@ -34,7 +33,7 @@ namespace dorvino.code.game.behaviours
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if (eventId == (uint)CharacterEvent.HealthDamageRecieved)
+            if (eventId == (uint)DorvinoEvents.Targeted)
             {
                 EnableOutline();
             }

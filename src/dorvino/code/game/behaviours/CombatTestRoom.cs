@@ -1,15 +1,14 @@
 using System.Collections.Generic;
 using UnityEngine;
 using dorvino.code.engine;
-using dorvino.code.game.Events;
 using dorvino.code.game.items;
 using dorvino.code.game.scriptableobjects;
-using dorvino.code.game.scriptableobjects.definitions;
 using dorvino.code.game.utils;
 using dorvino.code.game.user_data.data;
 using dorvino.code.game.user_data;
 using dorvino.code.game.gameplay;
-using Strings;
+using static dorvino.code.game.Strings;
+using Input = UnityEngine.Input;
 using dorvino.code.game.scriptableobjects.datatypes;
 using dorvino.code.game.enums;
 

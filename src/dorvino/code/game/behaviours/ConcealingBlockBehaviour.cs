@@ -19,7 +19,7 @@ namespace dorvino.code.game.behaviours
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if (eventId == (uint)InventoryEvents.ItemPickedUpFromWorld)
+            if (eventId == (uint)DorvinoEvents.ItemPickedUp)
             {
                 OnPickUPHandler(eventArgs);
             }

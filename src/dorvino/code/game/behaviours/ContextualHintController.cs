@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using dorvino.code.engine;
-using dorvino.code.engine.input;
-using dorvino.code.engine.input.datatypes;
 using dorvino.code.engine.systems;
 using dorvino.code.game.combat;
 using dorvino.code.game.components;
@@ -94,13 +92,13 @@ namespace dorvino.code.game.behaviours
 
             switch (eventId)
             {
-                case Events.BURROW: OnBurrow(eventArgs); break;
-                case Events.ZALDEZO_ACQUIRED_TOOL:
+                case DorvinoEvents.Underground: OnBurrow(eventArgs); break;
+                case DorvinoEvents.SecondaryWeaponChanged:
                     {
                         if (playerController.CanZaldezoUseTools) { ShowToolHint(); }
                         break;
                     }
-                case Events.ZALDEZO_ACQUIRED_MAGIC:
+                case DorvinoEvents.MagicItemChanged:
                     {
                         MagicItemChangedEventArgs args = eventArgs as MagicItemChangedEventArgs;
                         // A null MagicItemId means the magic slot was cleared rather than filled,
@@ -117,10 +115,10 @@ namespace dorvino.code.game.behaviours
 
             // Persistent events are drained once per frame here rather than delivered as self
             // events.
-            Globals.Instance.Events.ProcessPersistentEvents(Events.ZALDEZO_SHIELD_WAS_HIT, UniqueName, OnZaldezoShieldWasHit_cb);
-            Globals.Instance.Events.ProcessPersistentEvents(Events.ENEMY_SHIELD_WAS_HIT, UniqueName, OnEnemyShieldWasHit_cb);
-            Globals.Instance.Events.ProcessPersistentEvents(Events.COMBAT_ENCOUNTER_STARTED, UniqueName, OnCombatEncounterStarted_cb);
-            Globals.Instance.Events.ProcessPersistentEvents(Events.PLAYER_ENTERED_ROOM, UniqueName, OnPlayerEnteredRoom_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.IvansShieldWasHit, UniqueName, OnZaldezoShieldWasHit_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.EnemyShieldHit, UniqueName, OnEnemyShieldWasHit_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.CombatEncounterStarted, UniqueName, OnCombatEncounterStarted_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.PlayerEnteredRoom, UniqueName, OnPlayerEnteredRoom_cb);
         }
 
         void OnBurrow(DorvinoEventArgs eventArgs)

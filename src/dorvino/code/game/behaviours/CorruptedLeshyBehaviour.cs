@@ -3,9 +3,7 @@ using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.combat;
 using dorvino.code.game.components;
-using dorvino.code.game.datatypes;
 using dorvino.code.game.utils;
-using dorvino.code.lib;
 
 namespace dorvino.code.game.behaviours
 {
@@ -100,13 +98,13 @@ namespace dorvino.code.game.behaviours
         {
             base.OnSelfEvent(eventId, eventArgs);
 
-            if (eventId == Events.COMBAT_MOVE_STARTED)
+            if (eventId == DorvinoEvents.CombatMoveStarted)
                 CombatMoveStartedHandler(eventArgs);
 
-            if (eventId == Events.COMBAT_MOVE_ENDED)
+            if (eventId == DorvinoEvents.CombatMoveEnded)
                 CombatMoveEndedHandler(eventArgs);
 
-            if (eventId == Events.ENTITIES_KILLED_TOTAL)
+            if (eventId == DorvinoEvents.Destroyed)
                 EntityKilledEventHandler(eventArgs);
         }
 
@@ -215,7 +213,7 @@ namespace dorvino.code.game.behaviours
             BackArmEntity_L2.GetComponent<CharacterState>().ReviveNonZaldezoEntity("spawn");
             FrontArmEntity_L2.GetComponent<CharacterState>().ReviveNonZaldezoEntity("spawn");
 
-            var zaldezoEntity = Globals.Instance.EntityStore.GetEntityWithTag(EntityTag.ZALDEZO);
+            var zaldezoEntity = Globals.Instance.EntityStore.GetEntityWithTag(Strings.EntityTags.Zaldezo);
             BackArmEntity_L2.GetComponent<LeshyHand_L2_Behaviour>().Target = zaldezoEntity.transform;
             FrontArmEntity_L2.GetComponent<LeshyHand_L2_Behaviour>().Target = zaldezoEntity.transform;  
         }
@@ -254,7 +252,7 @@ namespace dorvino.code.game.behaviours
             // pairs that exist.
             if (LeshyHandMode == LeshyHandMode.LeshyHandModeSmash)
             {
-                var zaldezoEntity = Globals.Instance.EntityStore.GetEntityWithTag(EntityTag.ZALDEZO);
+                var zaldezoEntity = Globals.Instance.EntityStore.GetEntityWithTag(Strings.EntityTags.Zaldezo);
                 if (BackArmEntity_L2)
                     BackArmEntity_L2.GetComponent<LeshyHand_L2_Behaviour>().Target = zaldezoEntity.transform;
 
@@ -277,7 +275,7 @@ namespace dorvino.code.game.behaviours
         Vector2 GetHandSpawnLocation(bool isLeftHand)
         {
             int tryNum = 0;
-            var zaldezoEntity = Globals.Instance.EntityStore.GetEntityWithTag(EntityTag.ZALDEZO);
+            var zaldezoEntity = Globals.Instance.EntityStore.GetEntityWithTag(Strings.EntityTags.Zaldezo);
             while (tryNum < 10)
             {
                 tryNum++;
@@ -324,7 +322,7 @@ namespace dorvino.code.game.behaviours
         void EntityKilledEventHandler(DorvinoEventArgs eventArgs)
         {
             // Any ENTITIES_KILLED_TOTAL self event counts as the level being won.
-            Globals.Instance.Events.PostPersistentEvent(Events.LEVEL_WINNED);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.LeshyWasKilled);
         }
         public void ReadyLeshyForBattle()
         {

@@ -109,7 +109,7 @@ namespace dorvino.code.game.behaviours
 
             switch (controller)
             {
-                case SupportedController.MouseKeyboard:
+                case SupportedController.Keyboard:
                     UpdatePositionUntilCursor();
                     break;
                 default:

@@ -25,20 +25,20 @@ namespace dorvino.code.game.behaviours
 
             switch (eventId)
             {
-                case (uint)DorvinoEventIds.EnemyShieldHit:
+                case (uint)DorvinoEvents.EnemyShieldHit:
                     OnEnemyShieldHit(eventArgs);
                     break;
-                case (uint)DorvinoEventIds.CombatMoveFinished:
+                case (uint)DorvinoEvents.CombatMoveStarted:
                     var finishArgs = eventArgs as CombatMoveEventArgs;
-                    // The tag is removed after any move except Block and MinionTaunt, so it stays
-                    // on through those two.
+                    // The tag is removed when any move except Block and MinionTaunt starts, so it
+                    // stays on through those two.
                     if (finishArgs.Settings.Name != "Block" && finishArgs.Settings.Name != "MinionTaunt" && entity.HasTag("deflect"))
                     {
                         entity.RemoveTag("deflect");
                     }
                     break;
-                // Any move that starts adds the tag back.
-                case (uint)DorvinoEventIds.CombatMoveStarted:
+                // Any move that ends adds the tag back.
+                case (uint)DorvinoEvents.CombatMoveEnded:
                     if (!entity.HasTag("deflect"))
                     {
                         entity.AddTag("deflect");

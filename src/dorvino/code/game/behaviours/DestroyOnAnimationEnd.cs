@@ -21,7 +21,7 @@ namespace dorvino.code.game.behaviours
 
             switch (eventId)
             {
-                case (uint)DorvinoEventIds.AnimationTriggerEventFired:
+                case (uint)DorvinoEvents.AnimationEvent:
                     var animationInfo = eventArgs as AnimationEventArgs;
                     if (Animations.Contains(animationInfo.AnimationName) && animationInfo.AnimationEvent == "Complete")
                     {

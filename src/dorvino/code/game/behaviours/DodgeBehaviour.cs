@@ -16,20 +16,20 @@ namespace dorvino.code.game.behaviours {
 
             switch (eventId)
             {
-                // Any combat move start adds the tag; the HasTag check avoids adding it twice.
-                case EventIDs.CombatMoveAttackStart:
-                    if (!entity.HasTag(TagIDs.DodgeRanged))
+                // Any combat move end adds the tag; the HasTag check avoids adding it twice.
+                case DorvinoEvents.CombatMoveEnded:
+                    if (!entity.HasTag(Strings.EntityTags.DodgeRanged))
                     {
-                        entity.AddTag(TagIDs.DodgeRanged);
+                        entity.AddTag(Strings.EntityTags.DodgeRanged);
                     }
                     break;
-                case EventIDs.CombatMoveAttackEnd:
+                case DorvinoEvents.CombatMoveStarted:
                     CombatMoveEventArgs caArgs = eventArgs as CombatMoveEventArgs;
-                    // Dodge and MinionTaunt moves leave the tag in place when they end; every
+                    // Dodge and MinionTaunt moves leave the tag in place when they start; every
                     // other move removes it.
-                    if (caArgs.Settings.Name != "Dodge" && caArgs.Settings.Name != "MinionTaunt" && entity.HasTag(TagIDs.DodgeRanged))
+                    if (caArgs.Settings.Name != "Dodge" && caArgs.Settings.Name != "MinionTaunt" && entity.HasTag(Strings.EntityTags.DodgeRanged))
                     {
-                        entity.RemoveTag(TagIDs.DodgeRanged);
+                        entity.RemoveTag(Strings.EntityTags.DodgeRanged);
                     }
                     break;
             }

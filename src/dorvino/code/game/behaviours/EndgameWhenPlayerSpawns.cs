@@ -34,7 +34,7 @@ namespace dorvino.code.game.behaviours {
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if (eventId == EventIDs.SpawnPointActivated) {
+            if (eventId == DorvinoEvents.SpawnPointActivated) {
                 OnSpawnPointActivated(eventArgs);
             }
         }
@@ -44,7 +44,7 @@ namespace dorvino.code.game.behaviours {
             if (Globals.Instance) {
                 // Checked every update; OnGameplayStarted runs when the persistent FrameEnd event
                 // is processed under this name.
-                Globals.Instance.Events.ProcessPersistentEvents(EventIDs.FrameEnd, UniqueName, OnGameplayStarted);
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.GameplayStart, UniqueName, OnGameplayStarted);
             }
             base.OnUpdate();
         }
@@ -57,7 +57,7 @@ namespace dorvino.code.game.behaviours {
                 var playerController = playerEntity.GetComponent<PlayerController>();
                 playerController.enabled = false;
 
-                Globals.Instance.Events.PostPersistentEvent(EventIDs.EndGameDone);
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.EndGameDone);
 
                 DorvinoGame.Director.DoMenuFromGameplay(playerController, "end_game");
                 // Loaders from index 1 onward are loaded only once, even if this runs again; index

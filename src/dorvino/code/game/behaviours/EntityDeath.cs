@@ -56,7 +56,7 @@ namespace dorvino.code.game.behaviours
 
             switch (eventId)
 			{
-				case EventIDs.EntityDeath:
+				case DorvinoEvents.Destroyed:
                 // Resets the entity's base time scale to 1 so the death plays at normal speed.
                 entity.TimeScaleBase = 1f;
 
@@ -107,7 +107,7 @@ namespace dorvino.code.game.behaviours
 
 				break;
 
-				case EventIDs.AnimationEvent:
+				case DorvinoEvents.AnimationEvent:
                     if(CheckGroundWhenDying) { 
 						AnimationEventArgs aeArgs = eventArgs as AnimationEventArgs;
 

@@ -78,7 +78,7 @@ namespace dorvino.code.game.behaviours {
                 string key = GetKey(animationName, eventName);
                 // The inner key "animation:event" becomes the parameter, giving lookups such as
                 // "CustomAnimationEvent:death:Start".
-                TryPlaySound(AudibleEventId.CustomAnimationEvent, key);
+                TryPlaySound(Strings.AudibleEvents.CustomAnimationEvent, key);
             }
         }
 
@@ -86,7 +86,7 @@ namespace dorvino.code.game.behaviours {
         {
             base.OnSelfEvent(eventId, eventArgs);
 
-            if(eventId!=EventIDs.AnimationEvent)
+            if(eventId!=DorvinoEvents.AnimationEvent)
             {
                 return;
             }
@@ -96,7 +96,7 @@ namespace dorvino.code.game.behaviours {
             if (hasCustomAnimationEvents)
             {
                 string key = GetKey(aeArgs.AnimationName, aeArgs.AnimationEvent);
-                TryPlaySound(AudibleEventId.CustomAnimationEvent, key);
+                TryPlaySound(Strings.AudibleEvents.CustomAnimationEvent, key);
             }
         }
 

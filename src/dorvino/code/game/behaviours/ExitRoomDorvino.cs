@@ -15,9 +15,9 @@ namespace dorvino.code.game.behaviours {
 
 			switch (eventId)
 			{
-				case EventIDs.GameplayResumed:
+				case DorvinoEvents.GameplayStart:
                 {
-                    entity.PostSelfEvent(EventIDs.DialogueStart);
+                    entity.PostSelfEvent(DorvinoEvents.StartDialogueConversation);
                     break;
                 }
 			}

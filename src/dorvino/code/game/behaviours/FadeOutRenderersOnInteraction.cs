@@ -18,7 +18,7 @@ namespace dorvino.code.game.behaviours {
 
 			switch (eventId)
 			{
-				case EventIDs.InteractionStart:
+				case DorvinoEvents.InteractedWith:
                     {
 						OnFadeOut();
 						break;

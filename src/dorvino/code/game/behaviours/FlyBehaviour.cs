@@ -93,7 +93,7 @@ namespace dorvino.code.game.behaviours
             base.OnSelfEvent(eventId, eventArgs);
             switch (eventId)
             {
-                case Events.ObjectDie_ID:
+                case DorvinoEvents.Destroyed:
                     if (spawnedFlyPrefab != null)
                         for (var i = 0; i < spawnedFlyCount; i++)
                         {

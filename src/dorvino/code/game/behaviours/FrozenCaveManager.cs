@@ -1,7 +1,6 @@
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.behaviours.dialogue.actors;
-using dorvino.code.game.quests;
 using dorvino.code.game.utils;
 using dorvino.code.game.behaviours.dialogue.triggers;
 
@@ -39,7 +38,7 @@ namespace dorvino.code.game.behaviours
 			if (action.Equals("forge"))
 			{
 				Entity playersEntity = Globals.Instance.EntityStore.GetEntityWithTag("zaldezo");
-				Globals.Instance.Events.PostPersistentEvent(Events.CraftingUIRequested_ID,
+				Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.AddMenu,
 					new CraftingUIRequestedArgs
 					{
 						MenuName = "crafting_menu",
@@ -66,7 +65,7 @@ namespace dorvino.code.game.behaviours
 				return;
 			}
 
-			DialogueEncounterEntity.PostSelfEvent(Events.InteractedWith_ID,
+			DialogueEncounterEntity.PostSelfEvent(DorvinoEvents.InteractedWith,
 				new InteractedWithEventArgs
 				{
 					SourceEntity = playersEntity,

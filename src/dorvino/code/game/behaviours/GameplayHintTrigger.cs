@@ -16,7 +16,7 @@ namespace dorvino.code.game.behaviours
             base.OnSelfEvent(eventId, eventArgs);
             switch (eventId)
             {
-                case Events.InteractedWith_ID:
+                case DorvinoEvents.InteractedWith:
                     DorvinoEventsHelper.ShowGameplayHintText(HintKey, UITipDisplayManager.HintType.GenericHint);
                     break;
 

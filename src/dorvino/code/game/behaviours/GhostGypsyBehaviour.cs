@@ -5,6 +5,7 @@ using NodeCanvas.BehaviourTrees;
 using dorvino.code.engine;
 using dorvino.code.game.behaviours.dialogue.actors;
 using dorvino.code.game.combat;
+using dorvino.code.game.map_generation;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.behaviours
@@ -40,7 +41,7 @@ namespace dorvino.code.game.behaviours
                 }
 
                 DialogueSysRoot.SetActive(false);
-                Globals.Instance.Events.PostPersistentEvent(Events.ShowBossHealthBar_ID, new ShowBossHealthBarEventArgs() { Entity = entity, CharStats = GetComponent<CharacterStats>() });
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ShowBossHealthBar, new ShowBossHealthBarEventArgs() { Entity = entity, CharStats = GetComponent<CharacterStats>() });
                 entity.MovementEnable(true);
                 entity.CollidersEnable(true);
                 // Moved to the Enemy layer so that player attacks and enemy logic treat the ghost
@@ -105,7 +106,7 @@ namespace dorvino.code.game.behaviours
         {
             base.OnSelfEvent(eventId, eventArgs);
 
-            if (eventId == Events.ObjectDie_ID)
+            if (eventId == DorvinoEvents.Destroyed)
             {
                 SetStoryFlag();
                 ActiveChapterEnd();

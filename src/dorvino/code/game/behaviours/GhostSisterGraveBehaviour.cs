@@ -2,7 +2,6 @@ using UnityEngine;
 using dorvino.code.game.utils;
 using dorvino.code.game.behaviours;
 using dorvino.code.engine;
-using UnityEngine.AI;
 
 namespace dorvino.code.game.behaviours
 {
@@ -27,7 +26,7 @@ namespace dorvino.code.game.behaviours
 
 			switch (eventId)
 			{
-				case Events.BoulderDestroyed_ID:
+				case DorvinoEvents.TresureDigged:
 					TresureDiggedHandler(eventArgs);
 					break;
 			}

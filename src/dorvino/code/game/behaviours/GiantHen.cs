@@ -261,7 +261,7 @@ namespace dorvino.code.game.behaviours
             base.OnSelfEvent(eventId, eventArgs);
             switch (eventId)
             {
-                case Events.MeleeAttackEnded_ID:
+                case DorvinoEvents.CombatMoveEnded:
                     if (HasState(HenState.Attacking))
                     {
                         RemoveState(HenState.Attacking);
@@ -272,7 +272,7 @@ namespace dorvino.code.game.behaviours
                     }
                     break;
 
-                case Events.MovementEnded_ID:
+                case DorvinoEvents.ReachedTarget:
                     if (HasState(HenState.WalkingRandomly))
                     {
                         RemoveState(HenState.WalkingRandomly);
@@ -292,11 +292,11 @@ namespace dorvino.code.game.behaviours
                     }
                     break;
 
-                case Events.ObjectDie_ID:
+                case DorvinoEvents.Destroyed:
                     enabled = false;
                     break;
 
-                case Events.AnimationEvent_ID:
+                case DorvinoEvents.AnimationEvent:
                     AnimationEventArgs animationEvent = eventArgs as AnimationEventArgs;
                     if (HasState(HenState.GettingUp) && animationEvent.AnimationName == "getting_on_feet")
                     {
@@ -324,12 +324,12 @@ namespace dorvino.code.game.behaviours
                     {
                         if (animationEvent.AnimationEvent == "Complete")
                         {
-                            entity.PostSelfEvent(Events.ChangeAnimation_ID, new AnimationChangingEventArgs { AnimationName = "sitting_idle", Loop = true });
+                            entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = "sitting_idle", Loop = true });
                         }
                     }
                     break;
 
-                case Events.HitResults_ID:
+                case DorvinoEvents.Hit:
                     HitResultsEventArgs hitResult = eventArgs as HitResultsEventArgs;
                     // Only an attacked hen that is sitting enters attack mode; hits with no
                     // attacker are ignored.
@@ -488,7 +488,7 @@ namespace dorvino.code.game.behaviours
             AddState(HenState.WaitIdle);
             if (playAnimation)
             {
-                entity.PostSelfEvent(Events.ChangeAnimation_ID, new AnimationChangingEventArgs { AnimationName = "idle", Loop = true });
+                entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = "idle", Loop = true });
             }
             idleTime = UnityEngine.Random.Range(MinIdleTime, MaxIdleTime);
             pathfinder.DestroyCurrentPath();
@@ -500,14 +500,14 @@ namespace dorvino.code.game.behaviours
             // again.
             GetComponent<CharacterState>().enabled = true;
             AddState(HenState.GettingUp);
-            entity.PostSelfEvent(Events.ChangeAnimation_ID, new AnimationChangingEventArgs { AnimationName = "getting_on_feet", Loop = false });
+            entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = "getting_on_feet", Loop = false });
         }
 
         void SitDown()
         {
             GetComponent<CharacterState>().enabled = false;
             SetState(HenState.SittingDown);
-            entity.PostSelfEvent(Events.ChangeAnimation_ID, new AnimationChangingEventArgs { AnimationName = "sitting_on_ground", Loop = false });
+            entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = "sitting_on_ground", Loop = false });
         }
     }
 }

@@ -14,7 +14,7 @@ namespace dorvino.code.game.behaviours
             base.OnSelfEvent(eventId, eventArgs);
             switch (eventId)
             {
-                case Events.InteractedWith_ID:
+                case DorvinoEvents.InteractedWith:
                     OnPickupApple(eventArgs);
                     break;
             }
@@ -24,14 +24,14 @@ namespace dorvino.code.game.behaviours
         {
             // Assumes the event carries a SourceEntity; a null source throws here.
             InteractedWithEventArgs args = eventArgs as InteractedWithEventArgs;
-            Globals.Instance.Events.PostPersistentEvent(Events.ItemReceived_ID,
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ItemReceived,
                     new ItemReceivedEventArgs
                     {
                         EntityId = args.SourceEntity.Id,
                         ItemId = "item_golden_apple"
 
                     });
-            entity.PostSelfEvent(Events.DestroyObject_ID, null);
+            entity.PostSelfEvent(DorvinoEvents.Destroyed, null);
 
             // The animator and sprite are switched off right away, so the apple vanishes even if
             // DestroyObject is handled later.

@@ -1,11 +1,8 @@
 using UnityEngine;
 
-using dorvino.code.engine.pickups;
-using dorvino.code.game.data;
 using dorvino.code.game.scriptableobjects;
 using dorvino.code.game.utils;
 
-using Yarn.Unity;
 
 
 namespace dorvino.code.game.behaviours

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using UnityEngine;
 using dorvino.code.engine;
-using dorvino.code.game.data.world;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.behaviours

@@ -3,7 +3,6 @@ using UnityEngine;
 namespace dorvino.code.game.behaviours
 {
     using engine;
-    using engine.data;
     using utils;
     using Rewired;
     using Phases = game.Strings.UIInteractionsSet.Values;

@@ -135,7 +135,7 @@ namespace dorvino.code.game.behaviours {
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs) {
             base.OnSelfEvent(eventId, eventArgs);
             switch (eventId) {
-                case StandardEvents.SENSOR_ENTER_ID:
+                case DorvinoEvents.SensorEnter:
                     var enterSensorData = eventArgs as SensorEventArgs;
 
                     // An entity has entered the highlight sensor
@@ -158,16 +158,16 @@ namespace dorvino.code.game.behaviours {
                         // CheckForPromptProximity if this prompt is the nearest one.
                         AddMultiPrompt(transform);
 
-                        Globals.Instance.Events.PostPersistentEvent(BoxingEvents.INTERACTIONPROMPT_TRIGGERED_ID,
+                        Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.InteractionPromptShown,
                             new EntityRefEventArgs() { entity = entity});
 
                         TouchSensorEventArgs touchSensorEventArgs = new TouchSensorEventArgs();
                         touchSensorEventArgs.entityID = actionSensor.EntityId;
 
-                        Globals.Instance.Events.PostPersistentEvent(StandardEvents.TOUCH_ENTER_ID, touchSensorEventArgs);
+                        Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.TouchSensorEnter, touchSensorEventArgs);
                     }
                     break;
-                case StandardEvents.SENSOR_EXIT_ID:
+                case DorvinoEvents.SensorExit:
                     var exitSensorData = eventArgs as SensorEventArgs;
 
                     // An entity has left the highlight sensor
@@ -187,7 +187,7 @@ namespace dorvino.code.game.behaviours {
                         TouchSensorEventArgs touchSensorEventArgs = new TouchSensorEventArgs();
                         touchSensorEventArgs.entityID = actionSensor.EntityId;
 
-                        Globals.Instance.Events.PostPersistentEvent(StandardEvents.TOUCH_EXIT_ID, touchSensorEventArgs);
+                        Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.TouchSensorExit, touchSensorEventArgs);
                     }
 
                     break;
@@ -242,7 +242,7 @@ namespace dorvino.code.game.behaviours {
             TouchSensorEventArgs touchSensorEventArgs = new TouchSensorEventArgs();
             touchSensorEventArgs.entityID = actionSensor.EntityId;
 
-            Globals.Instance.Events.PostPersistentEvent(StandardEvents.TOUCH_EXIT_ID, touchSensorEventArgs);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.TouchSensorExit, touchSensorEventArgs);
 
 
             // This fakes a sensor exit so the normal exit path removes the prompt from the
@@ -250,7 +250,7 @@ namespace dorvino.code.game.behaviours {
             SensorEventArgs args = new SensorEventArgs();
             args.EntityId = actionSensor.EntityId;
 
-            entity.PostSelfEvent(StandardEvents.SENSOR_EXIT_ID, args);
+            entity.PostSelfEvent(DorvinoEvents.SensorExit, args);
 
             UserLeftActionZone();
         }
@@ -260,7 +260,7 @@ namespace dorvino.code.game.behaviours {
             TouchSensorEventArgs touchSensorEventArgs = new TouchSensorEventArgs();
             touchSensorEventArgs.entityID = actionSensor.EntityId;
 
-            Globals.Instance.Events.PostPersistentEvent(StandardEvents.TOUCH_EXIT_ID, touchSensorEventArgs);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.TouchSensorExit, touchSensorEventArgs);
             base.OnDestroy();
 
             UserLeftActionZone();
@@ -343,7 +343,7 @@ namespace dorvino.code.game.behaviours {
 
             Entity owner = Owner ?? entity;
 
-            owner.PostSelfEvent(StandardEvents.INTERACTED_ID, new InteractedWithEventArgs {
+            owner.PostSelfEvent(DorvinoEvents.InteractedWith, new InteractedWithEventArgs {
                 SourceEntity = other,
             });
         }

@@ -21,7 +21,7 @@ namespace dorvino.code.game.behaviours
             foreach (Entity entity in entities)
             {
                 // The death animation does not loop, so each child stays on its final frame.
-                entity.PostSelfEvent(StandardEvents.CHARACTER_TRANSITION_REQUEST_ID,
+                entity.PostSelfEvent(DorvinoEvents.AnimationChanging,
                     new AnimationChangingEventArgs()
                     {
                         AnimationName = "death",

@@ -15,15 +15,15 @@ namespace dorvino.code.game.behaviours
         {
             base.OnSelfEvent(eventId, eventArgs);
 
-            if (eventId == StandardEvents.ANIMATION_EVENT_ID)
+            if (eventId == DorvinoEvents.AnimationEvent)
             {
                 var args = eventArgs as AnimationEventArgs;
 
                 // Only the end of "appear" starts the looping "idle" animation; other animation
                 // events are ignored.
-                if(args.AnimationName == "appear" && args.AnimationEvent == StandardEvents.COMPLETE_EVENT)
+                if(args.AnimationName == "appear" && args.AnimationEvent == Strings.AnimationEvents.Complete)
                 {
-                    entity.PostSelfEvent(StandardEvents.CHARACTER_TRANSITION_REQUEST_ID,//event to change animations
+                    entity.PostSelfEvent(DorvinoEvents.AnimationChanging,//event to change animations
                     new AnimationChangingEventArgs()
                     {
                         AnimationName = "idle", //name of the animation

@@ -5,7 +5,6 @@ using dorvino.code.game.buffs;
 using dorvino.code.game.combat;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.components;
-using dorvino.code.game.resource;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.behaviours
@@ -111,7 +110,7 @@ namespace dorvino.code.game.behaviours
 
             switch (eventId)
             {
-                case DorvinoEvents.Animation:
+                case DorvinoEvents.AnimationEvent:
                     AnimationEventArgs animationArgs = eventArgs as AnimationEventArgs;
 
                     if (animationArgs.AnimationName == FallAnimation)
@@ -146,7 +145,7 @@ namespace dorvino.code.game.behaviours
                             {
                                 AddAsObstacle();
                                 entity.PostSelfEvent(
-                                    DorvinoEvents.ChangeAnimation,
+                                    DorvinoEvents.AnimationChanging,
                                     new AnimationChangingEventArgs()
                                     {
                                         AnimationName = "idle",
@@ -195,7 +194,7 @@ namespace dorvino.code.game.behaviours
         {
             // Pathfinding is told only the collider's bounds, so the area refreshed is the
             // bounding box and not the exact shape.
-            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.NewObstacle, new ObstacleColliderBoundsEventArgs { ColliderBounds = obstacleCollider.bounds });
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.UpdateGridForObject, new ObstacleColliderBoundsEventArgs { ColliderBounds = obstacleCollider.bounds });
         }
 
         protected void SpawnDamager()

@@ -4,7 +4,6 @@ using PixelCrushers.DialogueSystem;
 
 using dorvino.code.engine;
 using dorvino.code.game.combat;
-using dorvino.code.game.save;
 using dorvino.code.game.ui;
 using dorvino.code.game.utils;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 
 using dorvino.code.engine;
 using dorvino.code.engine.systems;
-using dorvino.code.game.save;
 using dorvino.code.game.ui;
 using dorvino.code.game.utils;
 using dorvino.code.game.combat;
@@ -28,7 +27,7 @@ namespace dorvino.code.game.behaviours
             if (Globals.Instance)
             {
                 // UniqueName identifies this listener when persistent events are processed.
-                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.OnPlayerDeath, UniqueName, OnPlayerDeath_cb);
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.PlayerDied, UniqueName, OnPlayerDeath_cb);
             }
         }
 

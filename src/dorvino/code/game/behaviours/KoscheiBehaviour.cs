@@ -12,7 +12,6 @@ using dorvino.code.engine;
 using dorvino.code.game.behaviours.dialogue.actors;
 using dorvino.code.game.combat;
 using dorvino.code.game.map_generation;
-using dorvino.code.game.resource.reference;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.behaviours
@@ -63,11 +62,11 @@ namespace dorvino.code.game.behaviours
                     OnHitHandler(eventArgs);
                     break;
 
-              case DorvinoEvents.Animation:
+              case DorvinoEvents.AnimationEvent:
                     OnAnimationHandler(eventArgs);
                     break;
 
-              case DorvinoEvents.Killed:
+              case DorvinoEvents.Destroyed:
                     OnKilledHandler(eventArgs);
                     break;
             }

@@ -57,7 +57,7 @@ namespace dorvino.code.game.behaviours
 
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if (eventId == DorvinoEvents.Animation)
+            if (eventId == DorvinoEvents.AnimationEvent)
             {
                 AnimationEventArgs animationArgs = eventArgs as AnimationEventArgs;
                 if (animationArgs.AnimationName == "appear" && animationArgs.AnimationEvent == "Complete")

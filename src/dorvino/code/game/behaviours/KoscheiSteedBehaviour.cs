@@ -59,7 +59,7 @@ namespace dorvino.code.game.behaviours
                 lifetimeExceded = true;
 
                 entity.PostSelfEvent(
-                    DorvinoEvents.ChangeAnimation, 
+                    DorvinoEvents.AnimationChanging, 
                     new AnimationChangingEventArgs() {
                         AnimationName = "disappear",
                         Loop = false,
@@ -72,7 +72,7 @@ namespace dorvino.code.game.behaviours
                 Entity TargetEntity = TargetGate.GetComponent<Entity>();
                 if (TargetEntity){
                     TargetEntity.PostSelfEvent(
-                        DorvinoEvents.ChangeAnimation, 
+                        DorvinoEvents.AnimationChanging, 
                         new AnimationChangingEventArgs() {
                             AnimationName = "disappear",
                             Loop = false,
@@ -113,7 +113,7 @@ namespace dorvino.code.game.behaviours
                     Entity TargetEntity = hits[i].GetComponent<Entity>();
                     if (TargetEntity){
                         TargetEntity.PostSelfEvent(
-                            DorvinoEvents.ChangeAnimation, 
+                            DorvinoEvents.AnimationChanging, 
                             new AnimationChangingEventArgs() {
                                 AnimationName = "disappear",
                                 Loop = false,
@@ -122,7 +122,7 @@ namespace dorvino.code.game.behaviours
                         );
                     }
                     entity.PostSelfEvent(
-                        DorvinoEvents.ChangeAnimation, 
+                        DorvinoEvents.AnimationChanging, 
                         new AnimationChangingEventArgs() {
                             AnimationName = "disappear",
                             Loop = false,
@@ -138,7 +138,7 @@ namespace dorvino.code.game.behaviours
         {
             base.OnSelfEvent(eventId, eventArgs);
 
-            if (eventId != DorvinoEvents.Animation)
+            if (eventId != DorvinoEvents.AnimationEvent)
             {
                 return;
             }
@@ -148,7 +148,7 @@ namespace dorvino.code.game.behaviours
             if (animationEventArgs.AnimationName == "appear" && animationEventArgs.AnimationEvent == "Complete")
             {
                 entity.PostSelfEvent(
-                    DorvinoEvents.ChangeAnimation,
+                    DorvinoEvents.AnimationChanging,
                     new AnimationChangingEventArgs() {
                         AnimationName = "run",
                         Loop = true,

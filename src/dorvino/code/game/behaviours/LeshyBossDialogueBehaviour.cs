@@ -8,10 +8,8 @@ using dorvino.code.engine;
 using dorvino.code.game.behaviours.dialogue.actors;
 using dorvino.code.game.combat;
 using dorvino.code.game.components;
-using dorvino.code.game.components.particlesystem;
 using dorvino.code.game.enums;
 using dorvino.code.game.gameplay;
-using dorvino.code.game.gameplay_events;
 using dorvino.code.game.map_generation;
 using dorvino.code.game.utils;
 
@@ -41,7 +39,7 @@ namespace dorvino.code.game.behaviours
 
             // Only this entity's own death reaches here, so the remaining fight members are
             // force-killed to let the encounter finish.
-            if (eventId == (uint)GameEvents.EntityKilled)
+            if (eventId == (uint)DorvinoEvents.Destroyed)
             {
                 //after leshy dies kill all remaining entities in the fight
                 Entity[] orcs = combatEncounter.GetComponentsInChildren<Entity>();
@@ -66,7 +64,7 @@ namespace dorvino.code.game.behaviours
         /// </summary>
         private void OnCombatEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if (eventId == (uint)Game.CombatEvents.Finished)
+            if (eventId == (uint)DorvinoEvents.CombatEncounterCleared)
             {
                 GoToCutscene();
             }
@@ -83,7 +81,7 @@ namespace dorvino.code.game.behaviours
                 ZaldezoCombatMoves zaldezoCombatMoves = playerEntity.GetComponent<ZaldezoCombatMoves>();
                 zaldezoCombatMoves.FlushBufferedMoves();
                 zaldezoCombatMoves.ForceCancelActiveMove(true);
-                playerEntity.PostSelfEvent((uint)GameEvents.AttackStop);
+                playerEntity.PostSelfEvent((uint)DorvinoEvents.AttackStop);
 
                 MovementData data = playerEntity.GetComponent<MovementData>();
                 data.StopMovement();
@@ -150,7 +148,7 @@ namespace dorvino.code.game.behaviours
 
                 // Persistent event, so listeners that poll later still see that the boss fight
                 // started.
-                Globals.Instance.Events.PostPersistentEvent((uint)GameEvents.Dlc4BossStarted);
+                Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.CombatEncounterStarted);
 
                 combatEncounter = DorvinoRoom.GetComponentInSameRoom<CombatEncounter>(this.transform);
                 if (combatEncounter)

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using NodeCanvas.BehaviourTrees;
 using PixelCrushers.DialogueSystem;
-using Strings;
+using static dorvino.code.game.Strings;
 using dorvino.code.engine;
 using dorvino.code.game.behaviours.dialogue.actors;
 using dorvino.code.game.combat;

@@ -86,9 +86,9 @@ namespace dorvino.code.game.behaviours
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            switch((EventTypeId)eventId)
+            switch(eventId)
             {
-                case EventTypeId.Death:
+                case DorvinoEvents.Destroyed:
                     // Killing the soldier also opens the room, the same as the run-away ending.
                     LowerBlocker();
                     break;

@@ -73,7 +73,7 @@ namespace dorvino.code.game.behaviours
 		{
 			obstacleCollider.enabled = true;
 			UpdatePathfinding();
-			entity.PostSelfEvent((uint)GameEventIndex.ANIM_SPINE_ANIMSTATE_SET, new AnimationChangingEventArgs { AnimationName = "idle", Loop = false });
+			entity.PostSelfEvent((uint)DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = "idle", Loop = false });
 		}
 
 		/// <summary>
@@ -87,7 +87,7 @@ namespace dorvino.code.game.behaviours
 		void UpdatePathfinding()
 		{
 			// Pathfinding gets the collider bounds, so they must be current when this posts.
-			Globals.Instance.Events.PostPersistentEvent((uint)DORVINOEventIndex.PATHFINDING_ADD_COLLIDERFOR_AVOIDANCE,
+			Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.UpdateGridForObject,
 				new ObstacleColliderBoundsEventArgs {
 					ColliderBounds = obstacleCollider.bounds });
 		}

@@ -1,13 +1,7 @@
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.behaviours.dialogue.triggers;
-using dorvino.code.game.cutscenes;
-using dorvino.code.game.cutscenes.properties;
-using dorvino.code.game.systems.dialogues;
-using dorvino.code.game.systems.dialogues.events;
-using dorvino.code.game.systems.dialogues.scriptable;
 using dorvino.code.game.utils;
-using dorvino.code.io;
 using dorvino.libs.yagaspineextensions;
 
 namespace dorvino.code.game.behaviours
@@ -63,7 +57,7 @@ namespace dorvino.code.game.behaviours
             DorvinoEventsHelper.ChangeAnimation(DorvinoEntity, "appear", false, 1);
 
             // Opens the dialogue as if the entering entity had interacted with the encounter.
-            DialogueEncounter.PostSelfEvent(FrameEvent.EventType.InteractedWithEvent, new InteractedWithEventArgs { SourceEntity = entity });
+            DialogueEncounter.PostSelfEvent(DorvinoEvents.InteractedWith, new InteractedWithEventArgs { SourceEntity = entity });
         }
 
         private void TakeItem()
@@ -103,11 +97,11 @@ namespace dorvino.code.game.behaviours
 
         private void OnExecutorEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if (eventId == FrameEvent.EventType.AnimationCompleteEvent)
+            if (eventId == DorvinoEvents.AnimationEvent)
             {
                 var animEventArgs = eventArgs as AnimationEventArgs;
 
-                if (animEventArgs.AnimationName == "appear" && animEventArgs.AnimationEvent == AnimationEventArgs.AnimationCompleteEvent)
+                if (animEventArgs.AnimationName == "appear" && animEventArgs.AnimationEvent == Strings.AnimationEvents.Complete)
                 {
                     DorvinoEventsHelper.ChangeAnimation(DorvinoEntity, "idle", true);
                 }

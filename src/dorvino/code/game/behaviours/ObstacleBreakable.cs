@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.utils;
 using dorvino.code.engine;
-using dorvino.code.game.systems;
 
 namespace dorvino.code.game.behaviours
 {
@@ -47,12 +46,12 @@ namespace dorvino.code.game.behaviours
         {
             base.OnSelfEvent(eventId, eventArgs);
 
-            if (eventId == FrameEvent.EventType.HitResultsEvent)
+            if (eventId == DorvinoEvents.Hit)
             {
                 OnHit(eventArgs as HitResultsEventArgs);
             }
 
-            if (eventId == FrameEvent.EventType.HitEvent)
+            if (eventId == DorvinoEvents.Destroyed)
             {
                 DestroyObstacle();
             }
@@ -70,7 +69,7 @@ namespace dorvino.code.game.behaviours
 
             // Posts the collider bounds before recycling, while the collider is still on a live
             // object.
-            Globals.Instance.Events.PostPersistentEvent(FrameEvent.EventType.ObstacleColliderBoundsEvent, new ObstacleColliderBoundsEventArgs{ColliderBounds = ObstacleCollider.bounds});
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.UpdateGridForObject, new ObstacleColliderBoundsEventArgs{ColliderBounds = ObstacleCollider.bounds});
             gameObject.Recycle();
         }
 

@@ -25,7 +25,7 @@ namespace dorvino.code.game.behaviours {
 
             switch (eventId) {
                 //add and remove parry tags
-                case (uint)EventId.FRDM_OnUsedCombatMove:
+                case (uint)DorvinoEvents.CombatMoveStarted:
                     CombatMoveEventArgs args = eventArgs as CombatMoveEventArgs;
                     // Blocking and taunting keep the shield up; any other move lowers it.
                     if (args.Settings.Name != "Block"
@@ -35,18 +35,18 @@ namespace dorvino.code.game.behaviours {
                     }
                     break;
 
-                case (uint)EventId.ApplyDamage:
+                case (uint)DorvinoEvents.CombatMoveEnded:
                     if (!entity.HasTag("shield") && enabled) {
                         entity.AddTag("shield");
                     }
                     break;
 
-                case (uint)EventId.OnEnemyShieldHit:
+                case (uint)DorvinoEvents.EnemyShieldHit:
                     OnEnemyShieldHit(eventArgs);
                     break;
 
                 //detect when an escudeiro is disarmed
-                case (uint)FRDM_EventId.FRDM_ON_ANIMATION_EVENT:
+                case (uint)DorvinoEvents.AnimationEvent:
                     AnimationEventArgs animArgs = eventArgs as AnimationEventArgs;
                     // Any animation event after a disarm has started finishes the disarm, in case
                     // the Complete event is missed.

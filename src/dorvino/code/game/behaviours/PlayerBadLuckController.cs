@@ -1,13 +1,10 @@
 using PixelCrushers.DialogueSystem;
 using dorvino.code.engine;
-using dorvino.code.game.interfaces;
 using dorvino.code.game.utils;
 using dorvino.code.game.user_data;
 using dorvino.code.game.buffs;
 using dorvino.code.game.enums;
 using dorvino.code.game.user_data.data;
-using dorvino.code.game.scriptableobjects.data;
-using dorvino.code.game.general_database;
 using UnityEngine;
 using dorvino.code.game.scriptableobjects.crafting;
 

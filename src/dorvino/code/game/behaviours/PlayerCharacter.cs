@@ -51,14 +51,14 @@ namespace dorvino.code.game.behaviours {
 				var bus = Globals.Instance.Events;
 				// Each handler is stored in a field once so the same delegate instance is passed
 				// every frame rather than a fresh one per call.
-				bus.ProcessPersistentEvents ((uint)DorvinoEvents.PlayerReviveRequest, uniqueName, HandlePlayersReviveRequest_cb);
+				bus.ProcessPersistentEvents ((uint)DorvinoEvents.RevivePlayersOnNextGameplayStart, uniqueName, HandlePlayersReviveRequest_cb);
 				// Revive only runs when the Gameplay event arrives after a revive request has been
 				// stored, so the revive request is kept in a flag until then.
-				bus.ProcessPersistentEvents ((uint)DorvinoEvents.Gameplay, uniqueName, HandleGameplayStart_cb);
-				bus.ProcessPersistentEvents ((uint)DorvinoEvents.XpGain, uniqueName, HandleXPGain_cb);
-				bus.ProcessPersistentEvents ((uint)DorvinoEvents.XpReset, uniqueName, ResetXP_cb);
-				bus.ProcessPersistentEvents ((uint)DorvinoEvents.BadLuckReset, uniqueName, ResetBadLuck_cb);
-				bus.ProcessPersistentEvents ((uint)DorvinoEvents.BadLuckGain, uniqueName, HandleBadLuckGain_cb);
+				bus.ProcessPersistentEvents ((uint)DorvinoEvents.GameplayStart, uniqueName, HandleGameplayStart_cb);
+				bus.ProcessPersistentEvents ((uint)DorvinoEvents.AwardXP, uniqueName, HandleXPGain_cb);
+				bus.ProcessPersistentEvents ((uint)DorvinoEvents.ResetXP, uniqueName, ResetXP_cb);
+				bus.ProcessPersistentEvents ((uint)DorvinoEvents.ResetBadLuck, uniqueName, ResetBadLuck_cb);
+				bus.ProcessPersistentEvents ((uint)DorvinoEvents.AwardBadLuck, uniqueName, HandleBadLuckGain_cb);
 			}
 		}
 
@@ -89,7 +89,7 @@ namespace dorvino.code.game.behaviours {
             // events on this entity are ignored.
             if (eventData.AnimationName == "death" && eventData.AnimationEvent == "Complete")
             {
-                Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.DeathAnimationDone, 
+                Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.PlayerDied, 
                     new PlayerRefEventArgs(){ Player = GetComponent<dorvino.code.game.gameplay.PlayerReference>() });
             }
         }
@@ -151,7 +151,7 @@ namespace dorvino.code.game.behaviours {
 				Globals.Instance.GameActions.ShowBodyPartsNotification(transform.position, reticulatedDelta);
 			}
 			// The visual update is posted even when nothing changed.
-			Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.CoinsVisualUpdate);
+			Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.ShakeCoinsUI);
 		}
 
 		private void HandleCoinsChanged(DorvinoEventArgs eventArgs)
@@ -177,7 +177,7 @@ namespace dorvino.code.game.behaviours {
 			{
 				Globals.Instance.GameActions.ShowKopekNotification(transform.position, reticulatedDelta);
 			}
-			Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.CoinsVisualUpdate);
+			Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.ShakeCoinsUI);
 		}
 
 		void HandleGameplayStart(DorvinoEventArgs args) {

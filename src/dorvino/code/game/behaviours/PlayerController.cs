@@ -1,5 +1,4 @@
 using Rewired;
-using Rewired.ControllerExtensions;
 using Spine.Unity;
 using System.Collections.Generic;
 using UnityEngine;
@@ -96,7 +95,7 @@ namespace dorvino.code.game.behaviours
                 case (uint)DorvinoEvents.HammerReleased:
                     HammerReleasedHandler(eventArgs);
                     break;
-                case (uint)DorvinoEvents.WeaponChanged:
+                case (uint)DorvinoEvents.HammerChanged:
                     HammerChangedHandler(eventArgs);
                     break;
             }
@@ -140,7 +139,7 @@ namespace dorvino.code.game.behaviours
 
         private void OnControllerDisconnected(ControllerStatusChangedEventArgs args)
         {
-            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.ControllerDisconnectedEvent);
+            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.ControllerDisconnected);
         }
 
         //Look for real input
@@ -456,11 +455,11 @@ namespace dorvino.code.game.behaviours
             }
             if (PlayerInput.GetButtonUp("Minimap") && !prevRequestSystemPause)
             {
-                Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.ToggleExtMap);
+                Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.EnlargeMinimap);
             }
             if (PlayerInput.GetButtonDown("QuickMenu"))
             {
-                Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.FavouritesAccess, new FavouritesMenuEventArgs()
+                Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.FavouritesMenuOpen, new FavouritesMenuEventArgs()
                 {
                     PlayerController = this,
                     FavoritesScreenType = FavoritesScreenType.FavoritesScreenTypeSelectItem
@@ -565,7 +564,7 @@ namespace dorvino.code.game.behaviours
                 // Incrementing this id lets PlayerSprint tell that a new combat button was pressed
                 // since the sprint began.
                 inputData.LastButtonPressedId = inputData.LastButtonPressedId + 1;
-                entity.PostSelfEvent((uint)DorvinoEvents.ZaldezoCombatMoveChanging, new ZaldezoCombatMoveChangingEventArgs
+                entity.PostSelfEvent((uint)DorvinoEvents.CombatMoveRequested, new ZaldezoCombatMoveChangingEventArgs
                 {
                     CombatMoveAction = combatMove,
                     CombatMoveName = weaponAttackMove,

@@ -1,5 +1,4 @@
 using Rewired;
-using Rewired.ControllerExtensions;
 using Spine.Unity;
 using UnityEngine;
 using dorvino.code.engine;
@@ -135,7 +134,7 @@ namespace dorvino.code.game.behaviours
 
             switch (eventId)
             {
-                case (uint)DorvinoEvents.ZaldezoCombatMoveEnded:
+                case (uint)DorvinoEvents.CombatMoveEnded:
 
                     var remoteArg = eventArgs as CombatMoveEndedEventArgs;
 

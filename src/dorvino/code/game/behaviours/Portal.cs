@@ -25,7 +25,7 @@ namespace dorvino.code.game.behaviours
             base.OnSelfEvent (eventId, eventArgs);
 
             switch (eventId) {
-            case (uint)EventID.InteractedWith:
+            case (uint)DorvinoEvents.InteractedWith:
                 InteractedWithEventArgs interactedWithEventArgs = eventArgs as InteractedWithEventArgs;
 
                 // Event 104 asks for the room change, carrying this portal so arrival can be

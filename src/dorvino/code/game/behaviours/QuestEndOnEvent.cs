@@ -12,7 +12,7 @@ namespace dorvino.code.game.behaviours
     public class QuestEndOnEvent : DorvinoBehaviour
     {
         public string QuestId;
-        public DorvinoEventsEnum Event;
+        public uint Event;
         
        
         [UnityEngine.Header("Any conditions?")]

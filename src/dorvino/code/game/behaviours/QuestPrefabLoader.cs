@@ -79,7 +79,7 @@ namespace dorvino.code.game.behaviours
             
             if (Globals.Instance)
             {
-                Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEventsEnum.PERSISTENT_EVENT_LEVEL_LOADED, UniqueName, OnLevelLoaded_cb);
+                Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.LevelGenerationCompleted, UniqueName, OnLevelLoaded_cb);
             }
         }
 
@@ -121,7 +121,7 @@ namespace dorvino.code.game.behaviours
         {
             if (CheckOnInteractedWith)
             {
-                if(eventId == (uint)DorvinoEventsEnum.Generic_Get_Action)
+                if(eventId == (uint)DorvinoEvents.InteractedWith)
                 {
                     CheckAndLoad();
 

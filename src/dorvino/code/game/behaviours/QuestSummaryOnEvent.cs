@@ -14,7 +14,7 @@ namespace dorvino.code.game.behaviours
         
         public string QuestId;
         public string SummaryId;
-        public DorvinoEventsEnum Event;
+        public uint Event;
         
         [UnityEngine.Header("Any conditions?")]
         public List<Check> Checks;

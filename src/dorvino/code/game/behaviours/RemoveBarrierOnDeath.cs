@@ -12,9 +12,9 @@ namespace dorvino.code.game.behaviours
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if (eventId == (uint)DorvinoEventsEnum.Generic_Destroyed)
+            if (eventId == (uint)DorvinoEvents.Destroyed)
             {
-                barrierRoot.PostSelfEvent((uint)DorvinoEventsEnum.Generic_Use_Action, null);
+                barrierRoot.PostSelfEvent((uint)DorvinoEvents.SkazkaPathRemoveBarrier, null);
             }
         }
     }

@@ -1,7 +1,5 @@
 using UnityEngine;
-using dorvino.code.engine.tools;
 using dorvino.code.engine;
-using dorvino.code.game.combat.tools;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.behaviours
@@ -14,7 +12,7 @@ namespace dorvino.code.game.behaviours
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if (eventId == (uint)DorvinoEventsEnum.Generic_Destroyed)
+            if (eventId == (uint)DorvinoEvents.Destroyed)
             {
                 OnDestroyed(eventArgs);
             }
@@ -27,7 +25,7 @@ namespace dorvino.code.game.behaviours
             // Reads the collider bounds after recycling, so the position must still be the rock's
             // final one.
             var box = GetComponent<BoxCollider2D>();
-            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEventsEnum.Level_RemoveObstacleFromGrid, new ObstacleColliderBoundsEventArgs() { ColliderBounds = box.bounds });
+            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.UpdateGridForObject, new ObstacleColliderBoundsEventArgs() { ColliderBounds = box.bounds });
         }
     }
 }

@@ -6,7 +6,6 @@ using dorvino.code.engine;
 using dorvino.code.game.components;
 using dorvino.code.game.scriptableobjects.crafting;
 using dorvino.code.game.utils;
-using Action = PixelCrushers.DialogueSystem.Action;
 
 namespace dorvino.code.game.behaviours
 {
@@ -27,7 +26,7 @@ namespace dorvino.code.game.behaviours
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if (eventId == (uint)DorvinoEventsEnum.Generic_Get_Action)
+            if (eventId == (uint)DorvinoEvents.InteractedWith)
             {
                 UnlockRune();
             }

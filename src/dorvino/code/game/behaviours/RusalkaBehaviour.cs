@@ -1,17 +1,13 @@
 using NodeCanvas.BehaviourTrees;
 using UnityEngine;
 using dorvino.code.engine;
-using dorvino.code.engine.scene_management;
 using dorvino.code.engine.systems;
-using dorvino.code.engine.tools;
 using dorvino.code.engine.UI;
 using dorvino.code.game.behaviours.dialogue;
 using dorvino.code.game.behaviours.dialogue.actors;
-using dorvino.code.game.behaviours.npc_logic;
 using dorvino.code.game.combat;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.ui;
-using dorvino.code.game.ui.popup_messages;
 using dorvino.code.game.utils;
 using Object = System.Object;
 
@@ -74,7 +70,7 @@ namespace dorvino.code.game.behaviours
                 }
             }
 
-            if (eventId == (uint)DorvinoEventsEnum.Animation_Event_Generic)
+            if (eventId == (uint)DorvinoEvents.AnimationEvent)
             {
                 // Assumes animation events always come with AnimationEventArgs.
                 AnimationEventArgs aea = (eventArgs as AnimationEventArgs);
@@ -99,7 +95,7 @@ namespace dorvino.code.game.behaviours
         /// </summary>
         private void TransformationDone()
         {
-            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEventsEnum.Game_Event_Boss_IsActive_Healthbar,
+            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.ShowBossHealthBar,
                 new ShowBossHealthBarEventArgs()
                 {
                     Entity = entity,

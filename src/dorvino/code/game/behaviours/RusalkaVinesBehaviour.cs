@@ -17,13 +17,13 @@ namespace dorvino.code.game.behaviours
 
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if (eventId == BusEventIds.Animation)
+            if (eventId == DorvinoEvents.AnimationEvent)
             {
                 var args = eventArgs as AnimationEventArgs;
                 // The switch happens on the Complete event of AppearAnim only, so the loop never
                 // cuts the appear animation short.
                 if (args.AnimationName == AppearAnim && args.AnimationEvent == "Complete")
-                    entity.PostSelfEvent(BusEventIds.AnimationChanging, new AnimationChangingEventArgs() { AnimationName = LoopAnim, Loop = true });
+                    entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs() { AnimationName = LoopAnim, Loop = true });
             }
         }
 

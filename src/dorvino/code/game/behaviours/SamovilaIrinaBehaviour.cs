@@ -1,13 +1,10 @@
-using Cinemachine;
 using Spine.Unity;
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.enums;
 using dorvino.code.game.combat;
 using dorvino.code.game.combat.datatypes;
-using dorvino.code.game.brains.nodecanvas.features.states;
 using dorvino.code.game.components;
-using dorvino.code.game.brains;
 
 namespace dorvino.code.game.behaviours
 {
@@ -26,7 +23,7 @@ namespace dorvino.code.game.behaviours
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if(eventId == BusEventIds.MoveTransitionEnded)
+            if(eventId == DorvinoEvents.Hit)
             {
                 if(cm != null && cm.ActiveCombatMove != null)
                 {

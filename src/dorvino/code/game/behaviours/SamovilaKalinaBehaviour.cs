@@ -1,19 +1,12 @@
-using Cinemachine;
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.enums;
 using dorvino.code.game.utils;
 using DG.Tweening;
-using dorvino.code.game.camera;
-using dorvino.code.game.world.interactions;
 using dorvino.code.game.ui;
-using dorvino.code.game.components.charactersounds;
-using dorvino.code.game.components.pathgenerator.paths;
 using dorvino.code.game.scriptable_objects.narrative;
-using dorvino.code.game.map.interactions;
 using dorvino.code.game.combat;
 using Spine.Unity;
-using dorvino.code.game.brains.nodecanvas.features.states;
 
 namespace dorvino.code.game.behaviours
 {
@@ -35,7 +28,7 @@ namespace dorvino.code.game.behaviours
         {
             base.OnSelfEvent(eventId, eventArgs);
             // The flag goes one way only: once the entity is killed it stays false.
-            if(eventId == BusEventIds.EntityKilled)
+            if(eventId == DorvinoEvents.Destroyed)
             {
               isAlive = false;
             }

@@ -5,15 +5,10 @@ using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.combat;
 using dorvino.code.game.components;
 using dorvino.code.game.enums;
-using dorvino.code.game.events;
-using dorvino.code.game.scriptable_objects.localization;
 using dorvino.code.game.scriptable_objects.narrative;
 using dorvino.code.game.ui;
 using dorvino.code.game.utils;
 using DG.Tweening;
-using dorvino.code.game.components.charactersounds;
-using dorvino.code.game.progression;
-using dorvino.code.game.world.interactions;
 
 namespace dorvino.code.game.behaviours
 {

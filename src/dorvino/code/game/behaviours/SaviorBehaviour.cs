@@ -5,19 +5,11 @@ using dorvino.code.game.combat;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.components;
 using dorvino.code.game.utils;
-using dorvino.code.game.progression;
-using dorvino.code.game.brains;
-using dorvino.code.game.grid;
 using NodeCanvas.Framework;
 using NodeCanvas.BehaviourTrees;
-using UnityEngine.AI;
 using UnityEngine;
-using Steamworks;
 using Spine.Unity;
-using Cinemachine;
 using dorvino.code.game.scriptable_objects.narrative;
-using DialogueSystem.Conditions;
-using dorvino.code.game.scriptable_objects.resources;
 
 namespace dorvino.code.game.behaviours
 {
@@ -28,7 +20,7 @@ namespace dorvino.code.game.behaviours
     public class SaviorBehaviour : DorvinoBehaviour
     {
         public string AnimationName;
-        [Strings.DorvinoProperty(typeof(Strings.AnimationEvents.Values))]
+        [Strings.DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string AnimationEvent;
         [Range(0f, 1f)]
         public float HealthQuantity = .25f;
@@ -42,7 +34,7 @@ namespace dorvino.code.game.behaviours
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if (eventId == BusEventIds.Animation)
+            if (eventId == DorvinoEvents.AnimationEvent)
             {
                 var args = eventArgs as AnimationEventArgs;
                 // On the animation's Start event, godMode protects the helper until the revive

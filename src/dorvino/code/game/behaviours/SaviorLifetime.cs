@@ -39,7 +39,7 @@ namespace dorvino.code.game.behaviours
             {
                 // Polls for the persistent player death event under a fixed key that every
                 // instance of this class shares.
-                Globals.Instance.Events.ProcessPersistentEvents(BusEventIds.PlayerDied, UniqueName, OnPlayerDeath_cb);
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.PlayerDied, UniqueName, OnPlayerDeath_cb);
             }
             timelapse += DorvinoTime.GetElapsedGameTime(entity);
             // Leaving waits for any active move to finish, and does not happen while the helper
@@ -53,7 +53,7 @@ namespace dorvino.code.game.behaviours
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if (eventId != BusEventIds.Animation) return;
+            if (eventId != DorvinoEvents.AnimationEvent) return;
 
             var args = eventArgs as AnimationEventArgs;
             if (runningAway && args.AnimationName == EndAnimation && args.AnimationEvent == "Complete")

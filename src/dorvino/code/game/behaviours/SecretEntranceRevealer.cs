@@ -25,7 +25,7 @@ namespace dorvino.code.game.behaviours
         {
             if (Globals.Instance != null)
             {
-                Globals.Instance.Events.ProcessPersistentEvents(BusEventIds.EntranceRevealerTriggered, UniqueName, OnRevealEntrance_cb);
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.RevealSecretRoomEntrances, UniqueName, OnRevealEntrance_cb);
             }
         }
         private void EnableMinimapIcon(DorvinoEventArgs eventArgs)

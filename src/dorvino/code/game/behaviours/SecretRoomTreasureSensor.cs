@@ -84,7 +84,7 @@ namespace dorvino.code.game.behaviours
             // The found event is posted only once per instance, but the prompt is updated on every
             // entry.
             if (!entranceAlreadyFound) {
-                Globals.Instance.Events.PostPersistentEvent(BusEventIds.SecretEntranceFound, new EntityRefEventArgs { entity = selfEntity });
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.SecretRoomPortalFound, new EntityRefEventArgs { entity = selfEntity });
                 entranceAlreadyFound = true;
             }
             DorvinoRoom room = GetComponentInParent<DorvinoRoom>();

@@ -11,7 +11,7 @@ namespace dorvino.code.game.behaviours
         public string QuestId;
         public string FlagId;
         public string FlagValue;
-        public DorvinoEventsEnum Event;
+        public uint Event;
 
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {

@@ -12,7 +12,7 @@ namespace dorvino.code.game.behaviours
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if (eventId == BusEventIds.EntityPickedUp)
+            if (eventId == DorvinoEvents.ItemPickedUp)
             {
                 DorvinoGame.CurrentGame.WorldFlags.UpdateOrCreateNewFlag(FlagId, FlagValue);
             }

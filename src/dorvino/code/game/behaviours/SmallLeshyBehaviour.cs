@@ -1,4 +1,3 @@
-using Cinemachine;
 using System.Collections.Generic;
 using UnityEngine;
 using dorvino.code.engine;
@@ -35,7 +34,7 @@ namespace dorvino.code.game.behaviours
             BehaviourTree.enabled = true;
             entity.MovementEnable(true);
             Stats.GodMode = false;
-            Globals.Instance.Events.PostPersistentEvent(BusEventIds.ShowEnemyHealthBar, new ShowBossHealthBarEventArgs() { Entity = entity, CharStats = GetComponent<CharacterStats>() });
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ShowBossHealthBar, new ShowBossHealthBarEventArgs() { Entity = entity, CharStats = GetComponent<CharacterStats>() });
             gameObject.layer = LayerMask.NameToLayer("Enemy");
         }
 
@@ -66,14 +65,14 @@ namespace dorvino.code.game.behaviours
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if (eventId != BusEventIds.EntityKilled) return;
+            if (eventId != DorvinoEvents.Destroyed) return;
 
             EntityKilledEventHandler(eventArgs);
         }
 
         private void EntityKilledEventHandler(DorvinoEventArgs eventArgs)
         {
-            Globals.Instance.Events.PostPersistentEvent(BusEventIds.EnemyLeshyDefeated, null);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.LeshyWasKilled, null);
         }
     }
 }

@@ -38,7 +38,7 @@ namespace dorvino.code.game.behaviours
 
       switch (eventId)
       {
-        case EventID.ANIMATION_COMPLETE:
+        case DorvinoEvents.AnimationEvent:
           // The flag stops repeated completions from the landing animation from spawning the hut a
           // second time.
           if (!landed)
@@ -62,8 +62,8 @@ namespace dorvino.code.game.behaviours
       dorvinoHut.gameObject.SetActive(true);
 
       // The fall plays once, then the looping idle queued after it takes over.
-      dorvinoHut.PostSelfEvent(EventID.CHANGE_ANIMATION, new AnimationChangingEventArgs { AnimationName = "fall", Loop = false });
-      dorvinoHut.PostSelfEvent(EventID.QUEUE_ANIMATION, new AnimationChangingEventArgs { AnimationName = "idle", Loop = true });
+      dorvinoHut.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = "fall", Loop = false });
+      dorvinoHut.PostSelfEvent(DorvinoEvents.QueueAnimation, new AnimationChangingEventArgs { AnimationName = "idle", Loop = true });
     }
   }
 }

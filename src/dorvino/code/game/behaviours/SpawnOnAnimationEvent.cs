@@ -29,7 +29,7 @@ namespace dorvino.code.game.behaviours
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if (eventId != BusEventIds.Animation) return;
+            if (eventId != DorvinoEvents.AnimationEvent) return;
 
             AnimationEventArgs args = eventArgs as AnimationEventArgs;
             // Only the event name is checked, so a matching event in any animation spawns the

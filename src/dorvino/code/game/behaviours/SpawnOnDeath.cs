@@ -1,4 +1,3 @@
-using Cinemachine;
 using Spine.Unity;
 using UnityEngine;
 using dorvino.code.engine;
@@ -26,7 +25,7 @@ namespace dorvino.code.game.behaviours
             if (alreadySpawned)
                 return;
 
-            if (eventId == BusEventIds.EntityKilled)
+            if (eventId == DorvinoEvents.Destroyed)
             {
                 // z is forced to 0, so clones sit on the plane whatever this object's depth.
                 var spawnPosition = new Vector3(base.transform.position.x, base.transform.position.y, 0);

@@ -13,7 +13,7 @@ namespace dorvino.code.game.behaviours
         {
             base.OnSelfEvent(eventId, eventArgs);
 
-            if (eventId != BusEventIds.CharacterTeleported) return;
+            if (eventId != DorvinoEvents.PositionChanged) return;
             if(spawnPointToMove != null)
             {
                 // Zaldezo must be registered with the dialogue system, or zaldezoPosition can be null.

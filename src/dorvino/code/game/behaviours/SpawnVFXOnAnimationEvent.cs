@@ -34,7 +34,7 @@ namespace dorvino.code.game.behaviours
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if (eventId == BusEventIds.Animation)
+            if (eventId == DorvinoEvents.AnimationEvent)
             {
                 OnAnimationEvent(eventArgs as AnimationEventArgs);
             }
@@ -67,7 +67,7 @@ namespace dorvino.code.game.behaviours
             Entity entity = instance.GetComponent<Entity>();
             // Sets the animation time scale back to 1, so a pooled instance does not keep an old
             // speed.
-            entity.PostSelfEvent(BusEventIds.AnimationTimeScale, new AnimationChangingEventArgs() { TimeScale = 1f });
+            entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs() { TimeScale = 1f });
         }
     }
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using dorvino.code.engine;
 using dorvino.code.game.utils;
-using dorvino.code.game.world.interactions;
 
 namespace dorvino.code.game.behaviours
 {

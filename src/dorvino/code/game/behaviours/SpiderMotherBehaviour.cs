@@ -47,7 +47,7 @@ namespace dorvino.code.game.behaviours
 
       // On death, one spider spawns at once and the rest spawn through the coroutine, so
       // ClonesNumber spiders appear in total.
-      if (eventId == EventID.ON_DEATH)
+      if (eventId == DorvinoEvents.Destroyed)
       {
         Vector3 offset = transform.position;
         MovementData movement = entity.GetComponent<MovementData>();

@@ -27,7 +27,7 @@ namespace dorvino.code.game.behaviours
       var attackScript = damagerID.GetComponent<DamagerAttackScript>();
       var damager = this.GetComponent<Damager>();
       var attackValues = CombatRules.ComputeAttackValues(this.entity, damager);
-      attackScript.SetProperties(damager.DamagerData, attackValues, new CombatMoveInstanceData());
+      attackScript.SetProperties(damager.DamagerData, attackValues, new CombatMoveInstanceData(), 1f);
       attackScript.Configure(this.entity, new CombatMoveData(), Vector2.zero, TargetMask);
     }
 
@@ -38,7 +38,7 @@ namespace dorvino.code.game.behaviours
       switch (eventId)
       {
         // The damager is a separate object, so it is destroyed explicitly when the spikes die.
-        case EventID.ON_DEATH:
+        case DorvinoEvents.Destroyed:
           if (damagerID && damagerID.gameObject)
           {
             Destroy(damagerID.gameObject);

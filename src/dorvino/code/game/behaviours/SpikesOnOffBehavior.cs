@@ -53,7 +53,7 @@ namespace dorvino.code.game.behaviours
       base.OnSelfEvent(eventId, eventArgs);
       switch (eventId)
       {
-        case EventID.ANIMATION_EVENT:
+        case DorvinoEvents.AnimationEvent:
           AnimationEventArgs args = eventArgs as AnimationEventArgs;
           if (args.AnimationName == "appear" && args.AnimationEvent == "Complete")
           {

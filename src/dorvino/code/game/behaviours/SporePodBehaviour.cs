@@ -56,7 +56,7 @@ namespace dorvino.code.game.behaviours
       }
 
       // Polled every update, so kills are collected only while this pod is updating.
-      Globals.Instance.Events.ProcessPersistentEvents(EventID.ENTITY_KILLED, uniqueName, OnEntityKilled);
+      Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.EntityKilled, uniqueName, OnEntityKilled);
     }
 
     //having a list containing them will help us to make them do something (like reborn)

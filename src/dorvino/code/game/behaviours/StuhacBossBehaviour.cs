@@ -186,7 +186,7 @@ namespace dorvino.code.game.behaviours
 
       switch (eventId)
       {
-        case EventID.ON_DEATH:
+        case DorvinoEvents.Destroyed:
           if (this.portalBlockerFront)
           {
             ObstacleBreakable breakable = this.portalBlockerFront.GetComponent<ObstacleBreakable>();

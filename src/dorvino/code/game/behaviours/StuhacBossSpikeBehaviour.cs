@@ -31,7 +31,7 @@ namespace dorvino.code.game.behaviours
 
       switch (eventId)
       {
-        case EventID.ANIMATION_EVENT:
+        case DorvinoEvents.AnimationEvent:
           AnimationEventArgs args = eventArgs as AnimationEventArgs;
           // At the appear Peak, the spike begins to deal damage and to block paths.
           if (args.AnimationName == AppearAnim && args.AnimationEvent == "Peak")
@@ -63,7 +63,7 @@ namespace dorvino.code.game.behaviours
       var attackScript = damagerID.GetComponent<DamagerAttackScript>();
       var damager = GetComponent<Damager>();
       var attackValues = CombatRules.ComputeAttackValues(entity, damager);
-      attackScript.SetProperties(damager.DamagerData, attackValues, new CombatMoveInstanceData());
+      attackScript.SetProperties(damager.DamagerData, attackValues, new CombatMoveInstanceData(), 1f);
       attackScript.Configure(entity, new CombatMoveData(), Vector2.zero, this.TargetLayer);
     }
 
@@ -82,7 +82,7 @@ namespace dorvino.code.game.behaviours
     /// </summary>
     private void UpdatePathfinding()
     {
-      Globals.Instance.Events.PostPersistentEvent(EventID.OBSTACLE_COLLIDER_BOUNDS,
+      Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.UpdateGridForObject,
         new ObstacleColliderBoundsEventArgs { ColliderBounds = this.obstacleCollider.bounds });
     }
   }

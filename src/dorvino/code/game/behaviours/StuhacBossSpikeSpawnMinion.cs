@@ -17,7 +17,7 @@ namespace dorvino.code.game.behaviours
         {
             base.OnSelfEvent(eventId, eventArgs);
 
-            if (eventId == EntityEventDispatcher.EVT_ANIMATION_EVENT)
+            if (eventId == DorvinoEvents.AnimationEvent)
             {
                 var animEvent = eventArgs as AnimationEventArgs;
                 if (animEvent.AnimationName == DeathAnim && animEvent.AnimationEvent == "Start")

@@ -19,14 +19,14 @@ namespace dorvino.code.game.behaviours
         {
             base.OnSelfEvent(eventId, eventArgs);
 
-            if(eventId == EntityEventDispatcher.EVT_ANIMATION_EVENT)
+            if(eventId == DorvinoEvents.AnimationEvent)
             {
                 var animEvent = eventArgs as AnimationEventArgs;
                 if(animEvent.AnimationName == "start" && animEvent.AnimationEvent == "Complete")
                 {
                     // DoNothingIfSameAnimation keeps a repeated Complete event from restarting an
                     // idle that is already playing.
-                    entity.PostSelfEvent(EntityEventDispatcher.EVT_CHANGE_ANIMATION, new AnimationChangingEventArgs()
+                    entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs()
                     {
                         AnimationName = "idle",
                         Loop = true,

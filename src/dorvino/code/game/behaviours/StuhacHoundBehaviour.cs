@@ -20,7 +20,7 @@ namespace dorvino.code.game.behaviours
         {
             base.OnSelfEvent(eventId, eventArgs);
 
-            if (eventId == EntityEventDispatcher.EVT_DEATH)
+            if (eventId == DorvinoEvents.Destroyed)
             {
                 // At most 10 colliders are collected; any beyond that in the circle are ignored.
                 var hits = new Collider2D[10];

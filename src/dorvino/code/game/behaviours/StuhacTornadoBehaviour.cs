@@ -45,7 +45,7 @@ namespace dorvino.code.game.behaviours
         /// </summary>
         void OnPlayerEvents(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if(eventId == DorvinoEvents.UniqueMoveStarted)
+            if(eventId == DorvinoEvents.CombatMoveStarted)
             {
                 CombatMoveEventArgs args = eventArgs as CombatMoveEventArgs;
                 if(args.Settings.Name == "ZaldezoDodge")
@@ -53,7 +53,7 @@ namespace dorvino.code.game.behaviours
                     isPlayerDodging = true;
                 }
             }
-            else if(eventId == DorvinoEvents.UniqueMoveEnded)
+            else if(eventId == DorvinoEvents.CombatMoveEnded)
             {
                 CombatMoveEndedEventArgs args = eventArgs as CombatMoveEndedEventArgs;
                 if (args != null)
@@ -93,7 +93,7 @@ namespace dorvino.code.game.behaviours
         {
             base.OnSelfEvent(eventId, eventArgs);
 
-            if (eventId == EntityEventDispatcher.EVT_ANIMATION_EVENT)
+            if (eventId == DorvinoEvents.AnimationEvent)
             {
                 var animEvent = eventArgs as AnimationEventArgs;
                 // Behaviour tree, character state, movement and the damage circle are enabled only

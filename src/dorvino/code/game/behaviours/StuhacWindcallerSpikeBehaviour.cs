@@ -28,7 +28,7 @@ namespace dorvino.code.game.behaviours
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if (eventId == EntityEventDispatcher.EVT_ANIMATION_EVENT)
+            if (eventId == DorvinoEvents.AnimationEvent)
             {
                 var animEvent = eventArgs as AnimationEventArgs;
                 // Damage and obstacle registration share one moment, so the spike blocks paths
@@ -88,7 +88,7 @@ namespace dorvino.code.game.behaviours
         void UpdatePathfinding()
         {
             // Posted as a persistent event so listeners that process later still receive it.
-            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ObstacleColliderModified, new ObstacleColliderBoundsEventArgs()
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.UpdateGridForObject, new ObstacleColliderBoundsEventArgs()
             {
                 ColliderBounds = obstacleCollider.bounds
             });

@@ -4,6 +4,7 @@ namespace dorvino.code.game.behaviours
     using combat;
     using combat.datatypes;
     using engine;
+    using utils;
     using UnityEngine;
 
     /// <summary>
@@ -60,7 +61,7 @@ namespace dorvino.code.game.behaviours
             {
                 deathTriggered = true;
 
-                entity.PostSelfEvent(EntityEventDispatcher.EVT_CHANGE_ANIMATION, new AnimationChangingEventArgs()
+                entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs()
                 {
                     AnimationName = "death",
                     Loop = false
@@ -77,12 +78,12 @@ namespace dorvino.code.game.behaviours
             // pool back to idle.
             if (deathTriggered) return;
 
-            if (eventId == EntityEventDispatcher.EVT_ANIMATION_EVENT)
+            if (eventId == DorvinoEvents.AnimationEvent)
             {
                 var animEvent = eventArgs as AnimationEventArgs;
                 if (animEvent.AnimationName == "appear" && animEvent.AnimationEvent == "Complete")
                 {
-                    entity.PostSelfEvent(EntityEventDispatcher.EVT_CHANGE_ANIMATION, new AnimationChangingEventArgs()
+                    entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs()
                     {
                         AnimationName = "idle",
                         Loop = true

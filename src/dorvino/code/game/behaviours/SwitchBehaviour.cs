@@ -16,7 +16,7 @@ namespace dorvino.code.game.behaviours
         {
             base.OnSelfEvent(eventId, eventArgs);
 
-            if(eventId == EntityEventDispatcher.EVT_SPELL_HIT)
+            if(eventId == DorvinoEvents.Hit)
             {
                 OnHitHandler();
             }
@@ -25,14 +25,14 @@ namespace dorvino.code.game.behaviours
         private void OnHitHandler()
         {
             state = !state;
-            entity.PostSelfEvent(EntityEventDispatcher.EVT_CHANGE_ANIMATION, new AnimationChangingEventArgs()
+            entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs()
             {
                 AnimationName = state ? "on" : "off",
                 Loop = true
             });
 
             // Posted after the animation change, with the already flipped state.
-            entity.PostSelfEvent(EntityEventDispatcher.EVT_SWITCH, new SwitchEventArgs()
+            entity.PostSelfEvent(DorvinoEvents.SwitchToggled, new SwitchEventArgs()
             {
                 On = state
             });

@@ -145,8 +145,8 @@ namespace dorvino.code.game.behaviours
         /// </summary>
         private void UpdatePathfindingGrid()
         {
-            Globals.Instance.Events.PostPersistentEvent(DorvinoRoom.DorvinoRoomObstacleAvailabilityChanged, new ObstacleColliderBoundsEventArgs { ColliderBounds = this.startingPositionBounds });
-            Globals.Instance.Events.PostPersistentEvent(DorvinoRoom.DorvinoRoomObstacleAvailabilityChanged, new ObstacleColliderBoundsEventArgs { ColliderBounds = this.ObstacleCollider.bounds });
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.UpdateGridForObject, new ObstacleColliderBoundsEventArgs { ColliderBounds = this.startingPositionBounds });
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.UpdateGridForObject, new ObstacleColliderBoundsEventArgs { ColliderBounds = this.ObstacleCollider.bounds });
         }
     }
 }

@@ -4,7 +4,6 @@ namespace dorvino.code.game.behaviours
 
     using dorvino.code.engine;
     using dorvino.code.game.utils;
-    using dorvino.code.game.utils.ObjectPool;
 
     /// <summary>
     /// Interacting gifts itemId from this entity to the interacting one, posts a checkpoint event
@@ -19,13 +18,13 @@ namespace dorvino.code.game.behaviours
 
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if (eventId == EntityEventDispatcher.EVT_INTERACTION)
+            if (eventId == DorvinoEvents.InteractedWith)
             {
                 var args = eventArgs as InteractedWithEventArgs;
 
                 // args must be InteractedWithEventArgs; the SourceEntity receives the item.
                 Globals.Instance.TradeAnimationsStackController.GiftItem(itemId, transform.position, this.entity.Id, args.SourceEntity.Id);
-                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.OnCheckPointActivated, null);
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.StartTradeStackAnimation, null);
 
                 // itemRoot is optional; without it nothing is hidden and interacting again gifts
                 // the item again.

@@ -2,10 +2,8 @@ namespace dorvino.code.game.behaviours
 {
   using System.Collections;
   using dorvino.code.engine;
-  using dorvino.code.engine.utils;
   using dorvino.code.game.ui;
   using dorvino.code.game.utils;
-  using dorvino.code.game.utils.ObjectPool;
 
   using UnityEngine;
 
@@ -64,10 +62,10 @@ namespace dorvino.code.game.behaviours
 
       switch (eventId)
       {
-        case EntityEventDispatcher.EVT_THOUGHTS_INTERACTED:
+        case DorvinoEvents.SensorEnter:
           PlayerApproached(eventArgs);
           break;
-        case EntityEventDispatcher.EVT_THOUGHTS_NOT_INTERACTED:
+        case DorvinoEvents.SensorExit:
           PlayerLeft();
           break;
       }
@@ -101,7 +99,7 @@ namespace dorvino.code.game.behaviours
         }
 
         // The thought is shown by the entering entity under its own name, not by this object.
-        insideEntity.PostSelfEvent(EntityEventDispatcher.EVT_SHOW_THOUGHTS, new ThinkOutLoudEventArgs()
+        insideEntity.PostSelfEvent(DorvinoEvents.ThinkOutLoud, new ThinkOutLoudEventArgs()
         {
           TextKey = this.ThoughtText,
           ThinkerName = insideEntity.EntityName,

@@ -4,7 +4,6 @@ namespace dorvino.code.game.behaviours
     using game.scriptableobjects;
     using game.ui;
     using game.utils;
-    using game.utils.ObjectPool;
     using UnityEngine;
 
     /// <summary>
@@ -26,7 +25,7 @@ namespace dorvino.code.game.behaviours
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if (eventId == EntityEventDispatcher.EVT_THOUGHTS_INTERACTED)
+            if (eventId == DorvinoEvents.SensorEnter)
             {
                 // The count lives in quest flags, not the field, so it survives saves and is
                 // shared between houses.

@@ -1,4 +1,5 @@
 using UnityEngine;
+using dorvino.code.engine.systems;
 using dorvino.code.engine;
 using dorvino.code.game.behaviours.dialogue;
 using dorvino.code.game.components;
@@ -44,7 +45,7 @@ namespace dorvino.code.game.behaviours
 
             switch (eventId)
             {
-                case SpawnPoint.SpawnPointActivatedEventID:
+                case DorvinoEvents.SpawnPointActivated:
                     OnSpawnPointActivated(eventArgs);
                     break;
                 default:
@@ -58,7 +59,7 @@ namespace dorvino.code.game.behaviours
             {
                 // Polled every frame; the callback acts only after a spawn point activation has
                 // armed triggerOnGameplayStarted.
-                Globals.Instance.Events.ProcessPersistentEvents(DorvinoGameScene.GameplayStartedEventID, UniqueName, this.OnGameplayStarted_cb);
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.GameplayStart, UniqueName, this.OnGameplayStarted_cb);
             }
 
             base.OnUpdate();
@@ -76,7 +77,7 @@ namespace dorvino.code.game.behaviours
             // A direct dialogue reference takes priority over the tag search.
             if (this.dialogueToTrigger != null)
             {
-                dialogueToTrigger.Entity.PostSelfEvent(DialogueEncounter.RequestDialogueTriggerEventID, new InteractedWithEventArgs { SourceEntity = this.playerEntity });
+                dialogueToTrigger.Entity.PostSelfEvent(DorvinoEvents.InteractedWith, new InteractedWithEventArgs { SourceEntity = this.playerEntity });
                 return;
             }
             if (dialogueToTriggerByTags.Count >= 0)
@@ -90,7 +91,7 @@ namespace dorvino.code.game.behaviours
                 {
                     if(e.Entity.HasAllTags(dialogueToTriggerByTags))
                     {
-                        e.Entity.PostSelfEvent(DialogueEncounter.RequestDialogueTriggerEventID, new InteractedWithEventArgs { SourceEntity = this.playerEntity });
+                        e.Entity.PostSelfEvent(DorvinoEvents.InteractedWith, new InteractedWithEventArgs { SourceEntity = this.playerEntity });
                     }
                 }
             }

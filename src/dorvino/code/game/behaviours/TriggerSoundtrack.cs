@@ -44,7 +44,7 @@ namespace dorvino.code.game.behaviours
 
             switch (eventId)
             {
-                case SpawnPoint.SpawnPointActivatedEventID:
+                case DorvinoEvents.SpawnPointActivated:
                     OnSpawnPointActivated(eventArgs);
                     break;
             }

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using dorvino.code.engine;
 using dorvino.code.engine.systems;
 using dorvino.code.game.items;
-using dorvino.code.game.item_definitions;
 using dorvino.code.game.ui;
 using dorvino.code.game.utils;
 
@@ -67,14 +66,14 @@ namespace dorvino.code.game.behaviours
         private void Update()
         {
             // Events are polled each frame under UniqueName rather than subscribed to.
-            Globals.Instance.Events.ProcessPersistentEvents((uint)GameEvents.ApplicationLanguageChanged, UniqueName, UpdateItemIndicatorsSprites_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)GameEvents.OnMagicItemsUpdated, UniqueName, UpdateItemIndicatorsSprites_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)GameEvents.OnConversationEnded, UniqueName, OnShowZaldezoUI_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)GameEvents.OnConversationStarted, UniqueName, OnHideZaldezoUI_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)GameEvents.OnCutSceneStarted, UniqueName, OnHideZaldezoUI_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)GameEvents.EnableUI, UniqueName, ShowItemDisplay_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)GameEvents.MagicItemsUseDisabled, UniqueName, MagicItemDisabled_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)GameEvents.MagicItemsUseEnabled, UniqueName, MagicItemEnabled_cb);
+            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ApplicationLanguageChanged, UniqueName, UpdateItemIndicatorsSprites_cb);
+            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.UpdateItemsUIDisplay, UniqueName, UpdateItemIndicatorsSprites_cb);
+            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ShowZaldezoUI, UniqueName, OnShowZaldezoUI_cb);
+            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.HideZaldezoUI, UniqueName, OnHideZaldezoUI_cb);
+            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.GoToCutscene, UniqueName, OnHideZaldezoUI_cb);
+            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.DialogueUIWasHidden, UniqueName, ShowItemDisplay_cb);
+            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.MagicItemUseDisabled, UniqueName, MagicItemDisabled_cb);
+            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.MagicItemUseEnabled, UniqueName, MagicItemEnabled_cb);
         }
 
         private void OnHideZaldezoUI(DorvinoEventArgs eventArgs)

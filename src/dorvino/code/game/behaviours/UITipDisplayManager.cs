@@ -81,9 +81,9 @@ namespace dorvino.code.game.behaviours
 
         void Update()
         {
-            Globals.Instance.Events.ProcessPersistentEvents(EVENT_ID_ENGINE.OnShowTip, UniqueName, ShowTipEvent_cb);
-            Globals.Instance.Events.ProcessPersistentEvents(EVENT_ID_ENGINE.OnHideTip, UniqueName, HideTipEvent_cb);
-            Globals.Instance.Events.ProcessPersistentEvents(EVENT_ID_ENGINE.OnShowDialogueUI, UniqueName, OnShowDialogueUI_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ShowGameTip, UniqueName, ShowTipEvent_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.HideGameTip, UniqueName, HideTipEvent_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.StartDialogueConversation, UniqueName, OnShowDialogueUI_cb);
 
             if (isOnScreen)
             {

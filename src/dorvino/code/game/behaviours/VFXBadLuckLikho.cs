@@ -5,7 +5,6 @@ using dorvino.code.game.components;
 using dorvino.code.game.combat;
 using dorvino.code.game.scriptableobjects.crafting;
 using dorvino.code.game.utils;
-using dorvino.code.game.vfx;
 
 namespace dorvino.code.game.behaviours
 {
@@ -33,14 +32,14 @@ namespace dorvino.code.game.behaviours
 
             switch (eventId)
             {
-                case AnimationEventListener.AnimationEventID:
+                case DorvinoEvents.AnimationEvent:
                     AnimationEventArgs animArgs = eventArgs as AnimationEventArgs;
 
                     if(animArgs.AnimationEvent == "Peak")
                     {
                         // Reports the peak as CastLandedEventID together with the arguments stored
                         // earlier.
-                        this.peakCallback(CharacterOnMPCast.CastLandedEventID, this.callbackArgs);
+                        this.peakCallback(DorvinoEvents.BadLuckVFXPeak, this.callbackArgs);
                     }
                     break;
 

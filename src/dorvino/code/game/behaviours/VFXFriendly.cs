@@ -17,7 +17,7 @@ namespace dorvino.code.game.behaviours
         {
             base.OnSelfEvent(eventId, eventArgs);
 
-            if(eventId != AnimationEventListener.AnimationEventID)
+            if(eventId != DorvinoEvents.AnimationEvent)
             {
                 return;
             }

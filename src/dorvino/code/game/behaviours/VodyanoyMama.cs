@@ -16,7 +16,7 @@ namespace dorvino.code.game.behaviours
     /// </summary>
     class VodyanoyMama : DorvinoBehaviour
     {
-        [DorvinoProperty(typeof(CombatMoveNames.Values))]
+        [DorvinoProperty("dorvino.code.game.Strings+CombatMoveNames.Values")]
         public string SpawnCombatMove;
 
         public GameObject VFXPuddlePuff;
@@ -96,7 +96,7 @@ namespace dorvino.code.game.behaviours
         {
             ChooseRandomPuddle();
             // Assumes the list is not empty; with no puddles the index lookup would throw.
-            entity.PostSelfEvent(AnimationSystem.StandPositionChangedEventID, new MovementChangedEventArgs { Position = puddles[currentPuddle].position });
+            entity.PostSelfEvent(DorvinoEvents.PositionChanged, new MovementChangedEventArgs { Position = puddles[currentPuddle].position });
         }
 
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
@@ -104,10 +104,10 @@ namespace dorvino.code.game.behaviours
             base.OnSelfEvent(eventId, eventArgs);
             switch (eventId)
             {
-                case AIAgentBase.AgentDetectsPoint:
+                case DorvinoEvents.SensorEnter:
                     OnEnemyDetected(eventArgs);
                     break;
-                case EntityDeath.EnemyDeathEventID:
+                case DorvinoEvents.Destroyed:
                     // Plays the death animation on detached puddles, since they no longer die with
                     // their parent.
                     this.DestroyPuddles();
@@ -119,7 +119,7 @@ namespace dorvino.code.game.behaviours
         {
             foreach(var p in puddles)
             {
-                p.GetComponent<Entity>().PostSelfEvent(AnimationSystem.ChangeAnimationEventID, new AnimationChangingEventArgs { AnimationName = "death", Loop = false });
+                p.GetComponent<Entity>().PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = "death", Loop = false });
             }
         }
 
@@ -132,7 +132,7 @@ namespace dorvino.code.game.behaviours
             {
                 puddle.SetParent(null, true);
                 var pEntity = puddle.GetComponent<Entity>();
-                pEntity.PostSelfEvent(AnimationSystem.ChangeAnimationEventID, new AnimationChangingEventArgs { AnimationName = SpawnCombatMove, Loop = false });
+                pEntity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = SpawnCombatMove, Loop = false });
                 GameObject vfxPuddlePuff = VFXPuddlePuff.Spawn();
                 vfxPuddlePuff.transform.SetParent(puddle);
                 vfxPuddlePuff.transform.localPosition = Vector2.zero;

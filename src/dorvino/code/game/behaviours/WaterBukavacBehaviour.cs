@@ -65,7 +65,7 @@ namespace dorvino.code.game.behaviours
 
             switch (eventId)
             {
-                case EntityDeath.EnemyDeathEventID:
+                case DorvinoEvents.Destroyed:
                     StartCoroutine(SelfDestructFrogs());
                     break;
             }

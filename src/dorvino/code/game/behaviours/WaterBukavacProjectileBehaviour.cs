@@ -14,7 +14,7 @@ namespace dorvino.code.game.behaviours
     [RequireComponent(typeof(AnimationPlayback))]
     public class WaterBukavacProjectileBehaviour : DorvinoBehaviour
     {
-        [Strings.DorvinoProperty(typeof(Strings.AnimationEvents.Values))]
+        [Strings.DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string AnimationEvent;
         
         public List<GameObject> Minion;
@@ -35,7 +35,7 @@ namespace dorvino.code.game.behaviours
 
             switch (eventId)
             {
-                case AnimationEventListener.AnimationEventID:
+                case DorvinoEvents.AnimationEvent:
                     AnimationEventArgs args = eventArgs as AnimationEventArgs;
                     if (args.AnimationEvent == this.AnimationEvent)
                     {

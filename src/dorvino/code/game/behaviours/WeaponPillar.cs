@@ -1,7 +1,6 @@
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.engine.systems;
-using dorvino.code.game.inventory;
 using dorvino.code.game.scriptableobjects.crafting;
 using dorvino.code.game.utils;
 
@@ -21,11 +20,11 @@ namespace dorvino.code.game.behaviours
 
             switch (eventId)
             {
-                case InteractionPrompt.InteractedWithEventID:
+                case DorvinoEvents.InteractedWith:
                     var args = eventArgs as InteractedWithEventArgs;
                     // Posted persistently with the weapon asset's name and the interacting
                     // entity's id, for the inventory to pick up.
-                    Globals.Instance.Events.PostPersistentEvent(Inventory.NewWeaponReceivedEventID, new NewWeaponReceivedEventArgs { WeaponName = this.Weapon.name, EntityId = args.SourceEntity.Id });
+                    Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.NewWeaponReceived, new NewWeaponReceivedEventArgs { WeaponName = this.Weapon.name, EntityId = args.SourceEntity.Id });
                     // Disabling after one use prevents granting the weapon twice.
                     Enable(false);
                     break;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.utils;
-using static AnimationEventListener;
 using static dorvino.code.game.utils.ObjectPoolExtensions;
 
 namespace dorvino.code.game.behaviours
@@ -17,7 +16,7 @@ namespace dorvino.code.game.behaviours
             base.OnSelfEvent(eventId, eventArgs);
             switch (eventId)
             {
-                case AnimationEventID:
+                case DorvinoEvents.AnimationEvent:
                     var animArgs = eventArgs as AnimationEventArgs;
                     // Fires only on the "Start" event of the "death" clip, so once per death.
                     if (animArgs.AnimationName == "death" && animArgs.AnimationEvent == "Start")

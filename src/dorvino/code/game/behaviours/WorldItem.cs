@@ -5,6 +5,7 @@ using dorvino.code.engine;
 using dorvino.code.game.components;
 using dorvino.code.game.items;
 using dorvino.code.game.utils;
+using static dorvino.code.game.Strings;
 using Random = UnityEngine.Random;
 
 namespace dorvino.code.game.behaviours {
@@ -74,16 +75,16 @@ namespace dorvino.code.game.behaviours {
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs) {
             base.OnSelfEvent(eventId, eventArgs);
             switch (eventId) {
-                case EventNames.ItemSpawned:
+                case DorvinoEvents.ItemSpawned:
                     OnItemSpawned(eventArgs);
                     break;
-                case EventNames.ItemGifted:
+                case DorvinoEvents.ItemGift:
                     OnItemGifted(eventArgs);
                     break;
-                case EventNames.SensorEnter:
+                case DorvinoEvents.SensorEnter:
                     OnSensorEnter(eventArgs);
                     break;
-                case EventNames.AnimationEvent:
+                case DorvinoEvents.AnimationEvent:
                     OnAnimationEvent(eventArgs);
                     break;
             }
@@ -94,7 +95,7 @@ namespace dorvino.code.game.behaviours {
             // Any animation start other than ItemIdle revokes pickup, so drop and give animations
             // cannot be collected mid-flight.
             if (entityArgs.AnimationEvent == AnimationEvents.Start) {
-                canBePickedUp = entityArgs.AnimationName == AnimationNames.ItemIdle;
+                canBePickedUp = entityArgs.AnimationName == Animations.Idle;
             }
 
             if (entityArgs.AnimationEvent == AnimationEvents.Pickup) {
@@ -104,16 +105,16 @@ namespace dorvino.code.game.behaviours {
             if (entityArgs.AnimationEvent == AnimationEvents.Complete) {
                 // Once a falling or drop animation finishes, the item settles into a looping idle,
                 // which in turn re-enables pickup through the Start branch above.
-                if (entityArgs.AnimationName == AnimationNames.Drop ||
-                    entityArgs.AnimationName == AnimationNames.AppleFall ||
-                    entityArgs.AnimationName == AnimationNames.CrowDrop) {
-                    entity.PostSelfEvent(EventNames.AnimationChanging, new AnimationChangingEventArgs {
-                        AnimationName = AnimationNames.ItemIdle,
+                if (entityArgs.AnimationName == Animations.WorldItemDrop ||
+                    entityArgs.AnimationName == Animations.WorldItemFallFromSky ||
+                    entityArgs.AnimationName == Animations.CrowDropItem) {
+                    entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs {
+                        AnimationName = Animations.Idle,
                         Loop = true
                     });
                 }
 
-                if (entityArgs.AnimationName == AnimationNames.Pickup) {
+                if (entityArgs.AnimationName == Animations.WorldItemCollect) {
                     // The pickup animation ends the item's life. The object goes back to the pool
                     // rather than being destroyed.
                     gameObject.Recycle();
@@ -158,10 +159,10 @@ namespace dorvino.code.game.behaviours {
 
             var senArgs = (SensorEventArgs) eventArgs;
 
-            entity.PostSelfEvent(EventNames.AnimationChanging,
-                new AnimationChangingEventArgs {AnimationName = AnimationNames.Pickup, Loop = false});
+            entity.PostSelfEvent(DorvinoEvents.AnimationChanging,
+                new AnimationChangingEventArgs {AnimationName = Animations.WorldItemCollect, Loop = false});
 
-            Globals.Instance.Events.PostPersistentEvent(EventNames.ItemPickedUp,
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ItemReceived,
                 new ItemReceivedEventArgs {EntityId = senArgs.OtherEntityId, ItemId = ItemID});
             // Colliders and movement are switched off right away so a second sensor hit during the
             // pickup animation cannot post ItemPickedUp twice.
@@ -193,7 +194,7 @@ namespace dorvino.code.game.behaviours {
             transform.position = args.Position;
             facingAtSpawn = dir;
 
-            entity.PostSelfEvent(EventNames.AnimationChanging, new AnimationChangingEventArgs {
+            entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs {
                 AnimationName = args.Animation,
                 Loop = false
             });
@@ -211,7 +212,7 @@ namespace dorvino.code.game.behaviours {
             
             var recipient = Globals.Instance.EntityStore.GetEntityFromId(args.DestinationEntityId);
             var tf = recipient.transform;
-            var animationTime = skeleton.skeleton.Data.FindAnimation(AnimationNames.Give).duration;
+            var animationTime = skeleton.skeleton.Data.FindAnimation(Animations.WorldItemGive).duration;
             // The animation plays at GiftingTimeScale, so the real duration is longer. For
             // example, a 1 s clip at 0.5 scale takes 2 s, and the move tween is matched to it.
             animationTime /= GiftingTimeScale;
@@ -224,7 +225,7 @@ namespace dorvino.code.game.behaviours {
             // The recipient is credited only when the tween lands. The pickup animation is skipped
             // and the object is recycled directly.
             tweener.OnComplete(() => {
-                Globals.Instance.Events.PostPersistentEvent(EventNames.ItemPickedUp,
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ItemReceived,
                     new ItemReceivedEventArgs {
                         EntityId = args.DestinationEntityId,
                         ItemId = ItemID,
@@ -234,8 +235,8 @@ namespace dorvino.code.game.behaviours {
                 gameObject.Recycle();
             });
 
-            entity.PostSelfEvent(EventNames.AnimationChanging, new AnimationChangingEventArgs {
-                AnimationName = AnimationNames.Give,
+            entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs {
+                AnimationName = Animations.WorldItemGive,
                 Loop = false,
                 TimeScale = GiftingTimeScale
             });

@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.components;
-using dorvino.code.game.data.other;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.behaviours

@@ -47,7 +47,7 @@ namespace dorvino.code.game.behaviours
             base.OnSelfEvent(eventId, eventArgs);
             switch (eventId)
             {
-                case StandardEvents.THINK_OUT_LOUD_ID:
+                case DorvinoEvents.ThinkOutLoud:
                     {
                         ThinkOutLoud(eventArgs);
                         break;

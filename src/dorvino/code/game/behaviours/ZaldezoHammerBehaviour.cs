@@ -30,9 +30,9 @@ namespace dorvino.code.game.behaviours
             var name = UniqueName + GetInstanceID();
             // This event is processed under a name shared by all instances. The pause events below
             // use a per-instance name.
-            Globals.Instance.Events.ProcessPersistentEvents(StandardEvents.WEAPON_ON_GROUND_DESTROYED, UniqueName, OnHammerDestroyed_cb);
-            Globals.Instance.Events.ProcessPersistentEvents(StandardEvents.ON_HAMMER_RELEASED, name, OnPauseSound_cb);
-            Globals.Instance.Events.ProcessPersistentEvents(StandardEvents.ON_HAMMER_RETURNED, name, OnUnpauseSound_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.WeaponDestroyedByLikho, UniqueName, OnHammerDestroyed_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.HammerReleased, name, OnPauseSound_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.HammerReturned, name, OnUnpauseSound_cb);
         }
 
         private void OnPauseSound(DorvinoEventArgs args)

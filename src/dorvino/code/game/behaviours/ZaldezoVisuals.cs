@@ -23,22 +23,22 @@ namespace dorvino.code.game.behaviours {
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs) {
             base.OnSelfEvent(eventId, eventArgs);
             switch (eventId) {
-                case StandardEvents.TOOL_HIT_RESPONSE_ID:
+                case DorvinoEvents.HammerReturned:
                     HammerReturnedHandler(eventArgs);
                     break;
-                case StandardEvents.HAMMER_RELEASE_ID:
+                case DorvinoEvents.HammerReleased:
                     HammerReleasedHandler(eventArgs);
                     break;
-                case StandardEvents.WEAPON_CHANGED_ID:
+                case DorvinoEvents.SecondaryWeaponChanged:
                     OnSecondaryWeaponChanged(eventArgs);
                     break;
-                case StandardEvents.HAMMER_CHANGED_ID:
+                case DorvinoEvents.HammerChanged:
                     OnHammerChanged(eventArgs);
                     break;
-                case StandardEvents.MAGIC_ITEM_CHANGED_ID:
+                case DorvinoEvents.MagicItemChanged:
                     OnMagicItemChanged(eventArgs);
                     break;
-                case StandardEvents.ANIMATION_EVENT_ID:
+                case DorvinoEvents.AnimationEvent:
                     OnAnimationEvent(eventArgs);
                     break;
             }
@@ -61,7 +61,7 @@ namespace dorvino.code.game.behaviours {
 
         private void OnAnimationEvent(DorvinoEventArgs eventArgs) {
             var args = eventArgs as AnimationEventArgs;
-            if(args.AnimationEvent == StandardEvents.ANIMATION_EVENT_ARGS_HAMMER_TRAIL_ENABLED) {
+            if(args.AnimationEvent == Strings.AnimationEvents.HammerTrailEnabled) {
                 // An IntParam of 1 turns the trail on; any other value turns it off.
                 var visibility = args.IntParam == 1;
                 ToggleHammerTrailVisibility(visibility, quick: true);
@@ -72,7 +72,7 @@ namespace dorvino.code.game.behaviours {
             var args = eventArgs as WeaponChangedEventArgs;
             UpdateToolGraphics(args.NewWeapon);
 
-            Globals.Instance.Events.PostPersistentEvent(StandardEvents.CHARACTER_BOUNCE_ACCELERATE, null);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.UpdateWeaponsDisplay, null);
         }
 
         private void OnHammerChanged(DorvinoEventArgs eventArgs) {
@@ -80,7 +80,7 @@ namespace dorvino.code.game.behaviours {
             SetHammerGraphics(args.NewWeapon);
             ShowHammerInHand();
 
-            Globals.Instance.Events.PostPersistentEvent(StandardEvents.CHARACTER_BOUNCE_ACCELERATE, null);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.UpdateWeaponsDisplay, null);
         }
 
         private void OnMagicItemChanged(DorvinoEventArgs eventArgs) {
@@ -89,7 +89,7 @@ namespace dorvino.code.game.behaviours {
 
             // The change is re-posted as a persistent event so listeners outside this entity also
             // receive it.
-            Globals.Instance.Events.PostPersistentEvent(StandardEvents.MAGIC_ITEM_CHANGED_ID, eventArgs);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.MagicItemChanged, eventArgs);
         }
 
         private void HideHammerInHand() {

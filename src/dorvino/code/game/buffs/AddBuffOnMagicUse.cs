@@ -41,10 +41,10 @@ namespace dorvino.code.game.buffs
         {
             switch (eventId)
             {
-                case BuffEvent.HasActivatedBody:
+                case BuffEvent.Update:
                     // Registration is keyed by UniqueId, so repeated activations share one
                     // listener per buff type instead of adding one per buff.
-                    Globals.Instance.Events.ProcessPersistentEvents(EventIds.OnCombatMoveStarted, UniqueId, OnCombatMoveStarted_cb);
+                    Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.CombatMoveStarted, UniqueId, OnCombatMoveStarted_cb);
                     break;
             }
             

@@ -38,8 +38,8 @@ namespace dorvino.code.game.buffs
 
             switch (eventId)
             {
-                case BuffEvent.HasActivatedBody:
-                    Globals.Instance.Events.ProcessPersistentEvents(EventIds.ReputationChanged, uniqueName, HandlePersonalityEvent_cb);
+                case BuffEvent.Update:
+                    Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ReputationChanged, uniqueName, HandlePersonalityEvent_cb);
                     break;
             }
         }

@@ -40,7 +40,7 @@ namespace dorvino.code.game.buffs
         {
             switch (eventId)
             {
-                case EventIds.OnCombatMoveStarted:
+                case DorvinoEvents.CombatMoveStarted:
                     var args = (eventArgs as CombatMoveEventArgs);
                     // Matching is by move name; cm must exist because the active move is read from
                     // it.

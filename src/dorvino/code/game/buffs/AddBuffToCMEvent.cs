@@ -3,7 +3,6 @@ using dorvino.code.engine;
 using dorvino.code.game.combat;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.combat.moves;
-using dorvino.code.editor.table;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.buffs
@@ -38,7 +37,7 @@ namespace dorvino.code.game.buffs
         {
             switch (eventId)
             {
-                case EventIds.OnCombatMoveStarted:
+                case DorvinoEvents.CombatMoveStarted:
                     var args = (eventArgs as CombatMoveEventArgs);
                     // Move names are compared as plain strings, so a name that differs in case
                     // does not match.

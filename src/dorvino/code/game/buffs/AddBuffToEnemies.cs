@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
-using dorvino.code.editor.table;
 using dorvino.code.engine;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat;
-using dorvino.code.game.props.breakables;
 using dorvino.code.game.ui;
 using dorvino.code.game.utils;
 

@@ -16,13 +16,13 @@ namespace dorvino.code.game.buffs
         public override void OnApply(Entity buffTarget, float buffDuration)
         {
             // Start and stop events are posted symmetrically in OnApply and OnRemoved.
-            buffTarget.PostSelfEvent(EventIds.StartDeflection);
+            buffTarget.PostSelfEvent(DorvinoEvents.StartDeflecting);
             base.OnApply(buffTarget, buffDuration);
         }
 
         public override void OnRemoved(Entity buffTarget)
         {
-            buffTarget.PostSelfEvent(EventIds.StopDeflection);
+            buffTarget.PostSelfEvent(DorvinoEvents.EndDeflecting);
             base.OnRemoved(buffTarget);
         }
     }

@@ -5,8 +5,6 @@ using dorvino.code.game.combat;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.combat.damagers;
 using dorvino.code.game.combat.moves;
-using dorvino.code.editor.table;
-using dorvino.code.game.combat.actions.attacks;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.buffs
@@ -48,7 +46,7 @@ namespace dorvino.code.game.buffs
         {
             switch (eventId)
             {
-                case EventIds.OnCombatMoveStarted:
+                case DorvinoEvents.CombatMoveStarted:
                     var args = (eventArgs as CombatMoveEventArgs);
                     if (args.Settings.Name == TargetCombatMove && cm)
                     {
@@ -58,7 +56,7 @@ namespace dorvino.code.game.buffs
                         gh.HookBehaviourType = HookBehaviourType;
                     }
                     break;
-                case EventIds.OnHookHit:
+                case DorvinoEvents.HookHit:
                     var hookHitArgs = (eventArgs as HookHitEventArgs);
                     // Source and target must both exist, and the target must carry the "enemy"
                     // tag.

@@ -41,7 +41,7 @@ namespace dorvino.code.game.buffs
                     other.DealPureDamage(damageToApply, constrained: true, sourceId: Id);
                     if (lowHealth)
                     {
-                        buffTarget.PostSelfEvent(EventIds.HasAssasinatedEnemy, hitResult);
+                        buffTarget.PostSelfEvent(DorvinoEvents.HasKilledEnemy, hitResult);
                     }
 
                     if (LostGoldMultiplier > 0f)

@@ -1,8 +1,6 @@
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.engine.systems;
-using dorvino.code.editor.table;
-using dorvino.code.game.builder;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.buffs
@@ -55,11 +53,11 @@ namespace dorvino.code.game.buffs
         {
             switch (eventId)
             {
-                case BuffEvent.HasActivatedBody:
+                case BuffEvent.Update:
                     // Both listeners share uniqueName, so one pair of listeners serves every
                     // instance of this buff.
-                    Globals.Instance.Events.ProcessPersistentEvents(EventIds.OnWeaponChanged, uniqueName, AddHammerEnhancement_cb);
-                    Globals.Instance.Events.ProcessPersistentEvents(EventIds.OnSecondaryWeaponChanged, uniqueName, AddSecondaryWeaponEnhancement_cb);
+                    Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.HammerChanged, uniqueName, AddHammerEnhancement_cb);
+                    Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.SecondaryWeaponChanged, uniqueName, AddSecondaryWeaponEnhancement_cb);
                     break;
             }
         }

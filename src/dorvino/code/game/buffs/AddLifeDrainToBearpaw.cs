@@ -3,7 +3,6 @@ using dorvino.code.engine;
 using dorvino.code.game.combat;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.combat.moves;
-using dorvino.code.editor.table;
 using dorvino.code.engine.systems;
 using dorvino.code.game.utils;
 

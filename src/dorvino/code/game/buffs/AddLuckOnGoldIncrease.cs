@@ -1,4 +1,5 @@
 using UnityEngine;
+using dorvino.code.engine;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.utils;
 
@@ -30,7 +31,7 @@ namespace dorvino.code.game.buffs
         {
             switch (eventId)
             {
-                case BuffEvent.HasActivatedBody:
+                case BuffEvent.Update:
                     // Without ConsumeGold the same gain is counted again on every activation. With
                     // it, the coins drop back to the baseline, so each new gain counts once.
                     coinDiff = (DorvinoGame.CurrentGame.Player.NrOfCoins - initialCoins); 

@@ -2,7 +2,6 @@ using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.combat;
 using dorvino.code.game.combat.moves;
-using dorvino.code.editor.table;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.buffs
@@ -40,7 +39,7 @@ namespace dorvino.code.game.buffs
         {
             switch (eventId)
             {
-                case EventIds.OnCombatMoveStarted:
+                case DorvinoEvents.CombatMoveStarted:
                     var args = (eventArgs as CombatMoveEventArgs);
                     if (args.Settings.Name == TargetCombatMove && cm)
                     {

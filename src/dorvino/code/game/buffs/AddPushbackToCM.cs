@@ -1,4 +1,4 @@
-using Strings;
+using static dorvino.code.game.Strings;
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.combat;
@@ -16,7 +16,7 @@ namespace dorvino.code.game.buffs
         /// <summary>
         /// Only a combat move whose name matches this value gets the extra pushback.
         /// </summary>
-        [DorvinoProperty(typeof(Strings.CombatMoveNames.Values))] public string TargetCombatMove;
+        [DorvinoProperty("dorvino.code.game.Strings+CombatMoveNames.Values")] public string TargetCombatMove;
 
         public float PushbackDistance = 3;
 
@@ -43,7 +43,7 @@ namespace dorvino.code.game.buffs
 
         void OnEntityEvents(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if(eventId == EventId.CMStarted)
+            if(eventId == DorvinoEvents.CombatMoveStarted)
             {   
                 var cmEventArgs = eventArgs as CombatMoveEventArgs;
                 // Acts only when the started move matches by name and the target has a CombatMoves

@@ -19,7 +19,7 @@ namespace dorvino.code.game.buffs
             // This buff keeps no state. Shield dash is turned on and off only through these paired
             // self events.
             buffTarget.PostSelfEvent(
-               EventId.AddShieldDash,
+               DorvinoEvents.AddShieldDash,
                new AddShieldDashEventArgs
                {
                    ShieldDashEnabled = true
@@ -34,7 +34,7 @@ namespace dorvino.code.game.buffs
 
             // Posted after the base removal, so listeners switch shield dash back off.
             buffTarget.PostSelfEvent(
-              EventId.AddShieldDash,
+              DorvinoEvents.AddShieldDash,
               new AddShieldDashEventArgs
               {
                   ShieldDashEnabled = false

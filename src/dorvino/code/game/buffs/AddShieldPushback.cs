@@ -30,7 +30,7 @@ namespace dorvino.code.game.buffs
             // are handled only while this buff is updating.
             if (eventId == BuffEvent.Update)
             {
-                Globals.Instance.Events.ProcessPersistentEvents(EventId.ShieldWasHit, uniqueName, HandleShieldHit);            
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.IvansShieldWasHit, uniqueName, HandleShieldHit);            
             }
         }
 
@@ -43,7 +43,7 @@ namespace dorvino.code.game.buffs
                 var executor = shieldHitEventArgs.Attacker;
                 // The pushback goes to the attacker, away from this buff's position. The shield
                 // holder's Weight is sent as the pusher weight.
-                executor.PostSelfEvent(EventId.DoPushback,
+                executor.PostSelfEvent(DorvinoEvents.PushbackEvent,
                        new PushbackEventArgs
                        {
                            Distance = PushbackDistance,

@@ -29,7 +29,7 @@ namespace dorvino.code.game.buffs
             // Queued PickedUpCoins events are drained on each update under uniqueName.
             if (eventId == BuffEvent.Update)
             {
-                Globals.Instance.Events.ProcessPersistentEvents(EventId.PickedUpCoins, uniqueName, CoinsPickedUp);             
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.CoinsPickedUP, uniqueName, CoinsPickedUp);             
             }
         }
 

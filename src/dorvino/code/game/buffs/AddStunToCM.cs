@@ -1,4 +1,4 @@
-using Strings;
+using static dorvino.code.game.Strings;
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.combat;
@@ -13,7 +13,7 @@ namespace dorvino.code.game.buffs
     [AddComponentMenu("Dorvino/Buffs/Buff - Add stun to CM")]
     class AddStunToCM : BuffEffect
     {
-        [DorvinoProperty(typeof(Strings.CombatMoveNames.Values))] public string TargetCombatMove;
+        [DorvinoProperty("dorvino.code.game.Strings+CombatMoveNames.Values")] public string TargetCombatMove;
 
         /// <summary>
         /// StunChance is a percentage from 0 to 100.
@@ -40,7 +40,7 @@ namespace dorvino.code.game.buffs
 
         void OnEntityEvents(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if(eventId == EventId.CMStarted)
+            if(eventId == DorvinoEvents.CombatMoveStarted)
             {   
                 var cmEventArgs = eventArgs as CombatMoveEventArgs;
                 // Acts only when the started move matches by name and the target has a CombatMoves

@@ -26,7 +26,7 @@ namespace dorvino.code.game.buffs
 
         void OnEntityEvents(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if (eventId == EventId.CMStarted)
+            if (eventId == DorvinoEvents.CombatMoveStarted)
             {
                 var cmEventArgs = eventArgs as CombatMoveEventArgs;
                 // Other argument types arriving with this id are ignored.
@@ -41,7 +41,7 @@ namespace dorvino.code.game.buffs
             }
 
             // The tag is removed when a move with the same name ends.
-            if (eventId == EventId.CombatMoveEnded)
+            if (eventId == DorvinoEvents.CombatMoveEnded)
             {
                 var cmEndedEventArgs = eventArgs as CombatMoveEndedEventArgs;
                 if (cmEndedEventArgs == null)

@@ -29,7 +29,7 @@ namespace dorvino.code.game.buffs
             if (eventId == BuffEvent.Update)
             {
                 // Queued ItemConsumed events are drained on each update under UniqueId.
-                Globals.Instance.Events.ProcessPersistentEvents(EventId.ItemConsumed, UniqueId, OnMagicItemConsumed);
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ItemConsumed, UniqueId, OnMagicItemConsumed);
             }
             base.OnBuffEvent(eventId, buffTarget, other);
 

@@ -32,7 +32,7 @@ namespace dorvino.code.game.buffs
 
         void OnEntityEvents(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if(eventId == EventId.CMStarted)
+            if(eventId == DorvinoEvents.CombatMoveStarted)
             {
                 var args = eventArgs as CombatMoveEventArgs;
                 // Only the move with this exact name counts as holding the shield.
@@ -43,7 +43,7 @@ namespace dorvino.code.game.buffs
                 }   
             }
 
-            if(eventId == EventId.CombatMoveEnded)
+            if(eventId == DorvinoEvents.CombatMoveEnded)
             {
                 var args = eventArgs as CombatMoveEndedEventArgs;
                 // Checks HasBuff first so the buff is removed only while it is present.

@@ -35,7 +35,7 @@ namespace dorvino.code.game.buffs {
         }
 
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs) {
-            if (eventId == EventNames.CollisionOccured) {
+            if (eventId == DorvinoEvents.CollisionEvent) {
                 var senArgs = eventArgs as CollisionEventArgs;
                 var other = senArgs.CollidedWith;
                 // Touching an enemy raises both HasTouchedOther and HasTouchedAnything, in that
@@ -52,14 +52,14 @@ namespace dorvino.code.game.buffs {
                     buffRecord.buffObject.OnEvent(BuffEvent.HasTouchedAnything, entity, other);
                 }
             }
-            else if (eventId == EventNames.HitOccured) {
+            else if (eventId == DorvinoEvents.Hit) {
                 var hitArgs = eventArgs as HitResultsEventArgs;
                 var attacker = hitArgs.Attacker;
                 foreach (var buffRecord in activeBuffs) {
                     buffRecord.buffObject.OnEvent(BuffEvent.WasHit, entity, attacker, hitArgs);
                 }
             }
-            else if (eventId == EventNames.HasHitOccured) {
+            else if (eventId == DorvinoEvents.HasHitOther) {
                 var hitArgs = eventArgs as HitResultsEventArgs;
                 var other = hitArgs.Defender;
                 
@@ -67,7 +67,7 @@ namespace dorvino.code.game.buffs {
                     buffRecord.buffObject.OnEvent(BuffEvent.HasHitOther, entity, other, hitArgs);
                 }
             }
-            else if (eventId == EventNames.CharacterBadLuckChanged) {
+            else if (eventId == DorvinoEvents.BadLuckChanged) {
                 var hitArgs = eventArgs as QuantityEventArgs;
                 // An Amount of zero is reported as a decrease.
                 if (hitArgs.Amount > 0) {
@@ -81,7 +81,7 @@ namespace dorvino.code.game.buffs {
                     }
                 }
             }
-            else if (eventId == EventNames.HasKilledOccured) {
+            else if (eventId == DorvinoEvents.HasKilledOther) {
                 var hitArgs = eventArgs as HitResultsEventArgs;
                 // Only this branch tolerates missing hit arguments. The other branches assume the
                 // cast succeeds.
@@ -100,14 +100,14 @@ namespace dorvino.code.game.buffs {
                     }
                 }
             }
-            else if (eventId == EventNames.HasKilledEnemy) {
+            else if (eventId == DorvinoEvents.HasKilledEnemy) {
                 var hitArgs = eventArgs as HitResultsEventArgs;
                 var other = hitArgs.Defender;
                 foreach (var buffRecord in activeBuffs) {
                     buffRecord.buffObject.OnEvent(BuffEvent.HasKilledEnemy, entity, other, hitArgs);
                 }
             }
-            else if (eventId == EventNames.DodgeUsed) {
+            else if (eventId == DorvinoEvents.StartDodge) {
                 foreach (var buffRecord in activeBuffs) {
                     buffRecord.buffObject.OnEvent(BuffEvent.UsedDodge, entity);
                 }

@@ -2,7 +2,6 @@ using dorvino.code.game.combat;
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.behaviours;
-using dorvino.code.game.cutscenematics;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.buffs {

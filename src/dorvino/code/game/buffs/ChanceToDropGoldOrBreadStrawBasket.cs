@@ -27,7 +27,7 @@ namespace dorvino.code.game.buffs {
         }
 
         public override void OnBuffEvent(BuffEvent eventId, Entity buffTarget, Entity other = null, HitResultsEventArgs hitResults = null) {
-            if (eventId == BuffEvent.OnApply) {
+            if (eventId == BuffEvent.Update) {
                 // This registers on every OnApply event. The unique name is what keeps the handler
                 // from being added more than once.
                 Globals.Instance.Events.ProcessPersistentEvents(316, uniqueName, HandlePersonalityEvent_cb);

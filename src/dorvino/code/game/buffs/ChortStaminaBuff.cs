@@ -44,7 +44,7 @@ namespace dorvino.code.game.buffs {
             }
         }
         public override void OnBuffEvent(BuffEvent eventId, Entity buffTarget, Entity other = null, HitResultsEventArgs hitResults = null) {
-            if (eventId == BuffEvent.OnApply) {
+            if (eventId == BuffEvent.Update) {
                 // The flag prevents repeated RemoveBuff calls on later ticks before the removal
                 // takes effect.
                 if (!ZaldezoIsInRoom() && !buffRemoved) {

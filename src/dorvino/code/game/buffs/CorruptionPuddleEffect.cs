@@ -36,7 +36,7 @@ namespace dorvino.code.game.buffs {
             OnGoToCutscene_cb = new DorvinoBusSystem.FrameEventCallback(OnGoToCutscene);
         }
         public override void OnBuffEvent(BuffEvent eventId, Entity buffTarget, Entity other = null, HitResultsEventArgs hitResults = null) {
-            if (eventId == BuffEvent.OnApply) {
+            if (eventId == BuffEvent.Update) {
                 // Removes this buff when event 22 arrives. The unique id keeps one registration
                 // per effect.
                 Globals.Instance.Events.ProcessPersistentEvents(22, UniqueId, OnGoToCutscene_cb);

@@ -18,7 +18,7 @@ namespace dorvino.code.game.buffs {
         public override void OnBuffEvent(BuffEvent eventId, Entity buffTarget, Entity other = null, HitResultsEventArgs hitResults = null) {
             base.OnBuffEvent(eventId, buffTarget, other);
 
-            if (eventId == BuffEvent.OnApply) {
+            if (eventId == BuffEvent.Update) {
                 Globals.Instance.Events.ProcessPersistentEvents(8, "DealerRingExtraDrop", OnEntityKilled);
                 Globals.Instance.Events.ProcessPersistentEvents(21, "DealerRingExtraDrop", OnCombatEncounterStarted);
             }

@@ -13,7 +13,7 @@ namespace dorvino.code.game.buffs
         CharacterStats stats;
         public override void OnBuffEvent(BuffEvent eventId, Entity buffTarget, Entity other = null, HitResultsEventArgs hitResults = null)
         {
-            if (eventId == BuffEvent.Updated)
+            if (eventId == BuffEvent.Update)
             {
                 // Scaled by the entity's game time, so a DrainRate of 1 removes about 1 stamina
                 // per second; 2.5 seconds removes 2.5.

@@ -4,6 +4,7 @@ using dorvino.code.engine;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat;
 using dorvino.code.game.utils;
+using static dorvino.code.game.Strings;
 
 namespace dorvino.code.game.buffs
 {
@@ -13,7 +14,7 @@ namespace dorvino.code.game.buffs
     /// </summary>
     class DropBodypartOnSickleHit : BuffEffect
     {
-        [DorvinoProperty(Strings.CombatMoveNames.ValuesArgs)]
+        [DorvinoProperty("dorvino.code.game.Strings+CombatMoveNames.Values")]
         public string TargetCombatMove;
 
         private CombatMoves cm;
@@ -43,7 +44,7 @@ namespace dorvino.code.game.buffs
                     if (MathHelpers.Chance01(BodyPartDropChance))               
                     {
                         Vector2 spawnPos = (other != null) ? other.transform.position : buffTarget.transform.position;
-                        Globals.Instance.GameActions.SpawnItem(Strings.PickUps.item_body_part_pickup_version_1, spawnPos, "drop");
+                        Globals.Instance.GameActions.SpawnItem(Strings.PickUps.BodyPartPickUp_1, spawnPos, "drop");
                     }
                 }
             }

@@ -32,7 +32,7 @@ namespace dorvino.code.game.buffs
 
         private void OnEntityEvents(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if (eventId == (uint)EntityEvents.ChainFork)
+            if (eventId == (uint)DorvinoEvents.HookHit)
             {
                 // The roll happens before the target check, so a roll can be used up on a
                 // non-enemy target.
@@ -42,7 +42,7 @@ namespace dorvino.code.game.buffs
 
                     if (hookHitEventArgs.Target != null && hookHitEventArgs.Target.HasTag("enemy"))
                     {
-                        Globals.Instance.GameActions.SpawnItem(Strings.PickUps.item_coin_pickup, hookHitEventArgs.Target.transform.position, "drop");
+                        Globals.Instance.GameActions.SpawnItem(Strings.PickUps.GoldPickUp, hookHitEventArgs.Target.transform.position, "drop");
                     }
                 }
             }

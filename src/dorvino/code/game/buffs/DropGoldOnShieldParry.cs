@@ -5,6 +5,7 @@ using dorvino.code.engine.systems;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat;
 using dorvino.code.game.utils;
+using static dorvino.code.game.Strings;
 
 namespace dorvino.code.game.buffs
 {
@@ -14,7 +15,7 @@ namespace dorvino.code.game.buffs
     /// </summary>
     class DropGoldOnShieldParry : BuffEffect
     {
-        [DorvinoProperty(Strings.CombatMoveNames.ValuesArgs)]
+        [DorvinoProperty("dorvino.code.game.Strings+CombatMoveNames.Values")]
         public string TargetCombatMove;
 
         private CombatMoves cm;
@@ -41,11 +42,11 @@ namespace dorvino.code.game.buffs
         {
             base.OnBuffEvent(eventId, buffTarget, other, hitResults);
 
-            if(eventId == BuffEvent.Updated)
+            if(eventId == BuffEvent.Update)
             {
                 // Parry hits are polled each update from the persistent event queue instead of
                 // arriving as buff events.
-                Globals.Instance.Events.ProcessPersistentEvents((uint)EntityEvents.ParryHit, uniqueName, HandleParryEvent);
+                Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ParryEffect, uniqueName, HandleParryEvent);
             }
         }
 
@@ -59,12 +60,12 @@ namespace dorvino.code.game.buffs
                 // The two rolls are independent, so a single parry can drop both, one or neither.
                 if (MathHelpers.Chance01(GoldDropChance))
                 {
-                    Globals.Instance.GameActions.SpawnItem(Strings.PickUps.item_coin_pickup, parryEventArgs.Target.transform.position, "drop");
+                    Globals.Instance.GameActions.SpawnItem(Strings.PickUps.GoldPickUp, parryEventArgs.Target.transform.position, "drop");
                 }
 
                 if (MathHelpers.Chance01(BodyPartDropChance))
                 {
-                    Globals.Instance.GameActions.SpawnItem(Strings.PickUps.item_body_part_pickup_version_1, parryEventArgs.Target.transform.position, "drop");
+                    Globals.Instance.GameActions.SpawnItem(Strings.PickUps.BodyPartPickUp_1, parryEventArgs.Target.transform.position, "drop");
                 }
             }
         }

@@ -16,7 +16,7 @@ namespace dorvino.code.game.buffs
 
         public override void OnBuffEvent(BuffEvent eventId, Entity buffTarget, Entity other = null, HitResultsEventArgs hitResults = null)
         {
-            if (eventId == BuffEvent.Updated)
+            if (eventId == BuffEvent.Update)
             {
                 timelapse += DorvinoTime.GetElapsedGameTime(buffTarget);
 

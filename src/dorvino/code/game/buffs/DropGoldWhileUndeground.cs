@@ -2,6 +2,7 @@ using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.combat;
 using dorvino.code.game.utils;
+using static dorvino.code.game.Strings;
 
 namespace dorvino.code.game.buffs
 {
@@ -11,7 +12,7 @@ namespace dorvino.code.game.buffs
     /// </summary>
     class DropGoldWhileUndeground : BuffEffect
     {
-        [DorvinoProperty(Strings.CombatMoveNames.ValuesArgs)]
+        [DorvinoProperty("dorvino.code.game.Strings+CombatMoveNames.Values")]
         public string TargetCombatMove;
 
         private float timelapse;
@@ -47,7 +48,7 @@ namespace dorvino.code.game.buffs
         private void OnEntityEvents(uint eventId, DorvinoEventArgs eventArgs)
         {
             // Going underground only counts when the active move matches TargetCombatMove.
-            if (eventId == (uint)EntityEvents.EnteredUnderground && cm.ActiveCombatMove.Settings.Name == TargetCombatMove)
+            if (eventId == (uint)DorvinoEvents.Underground && cm.ActiveCombatMove.Settings.Name == TargetCombatMove)
             {
                 isUnderground = true;
                 // Seeds the last position so the first update does not measure distance from a
@@ -56,7 +57,7 @@ namespace dorvino.code.game.buffs
             }
 
             // Leaving underground is accepted whatever move is active.
-            if (eventId == (uint)EntityEvents.ExitedUnderground)
+            if (eventId == (uint)DorvinoEvents.Underground)
             {
                 isUnderground = false;
             }
@@ -66,7 +67,7 @@ namespace dorvino.code.game.buffs
         {
             base.OnBuffEvent(eventId, buffTarget, other, hitResults);
 
-            if (isUnderground && eventId == BuffEvent.Updated)
+            if (isUnderground && eventId == BuffEvent.Update)
             {
                 travelDistance = Vector2.Distance(targetTransform.position, previousTargetPosition);
 
@@ -80,7 +81,7 @@ namespace dorvino.code.game.buffs
                     {
                         timelapse = 0f;
                         currentDropTime = UnityEngine.Random.Range(MinTimeDelay, MaxTimeDelay);
-                        Globals.Instance.GameActions.SpawnItem(Strings.PickUps.item_coin_pickup, buffTarget.transform.position, "drop");
+                        Globals.Instance.GameActions.SpawnItem(Strings.PickUps.GoldPickUp, buffTarget.transform.position, "drop");
                     }
                 }
 

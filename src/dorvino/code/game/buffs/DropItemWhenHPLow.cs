@@ -30,7 +30,7 @@ namespace dorvino.code.game.buffs
         {
             base.OnBuffEvent(eventId, buffTarget, other, hitResults);
 
-            if (eventId == BuffEvent.Updated)
+            if (eventId == BuffEvent.Update)
             {
                 // Climbing back above half re-arms the drop; a ratio of exactly 0.5 neither
                 // re-arms nor triggers.

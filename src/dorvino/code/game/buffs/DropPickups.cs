@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.utils;
+using static dorvino.code.game.Strings;
 
 namespace dorvino.code.game.buffs
 {
@@ -12,7 +13,7 @@ namespace dorvino.code.game.buffs
     internal class DropPickups : BuffEffect
     {
 
-        [DorvinoProperty(Strings.PickUps.ValuesArgs)]
+        [DorvinoProperty("dorvino.code.game.Strings+PickUps.Values")]
         public List<string> PickUpId;
         public int Amount = 1;
         public float TimeBetweenDrops = 0.25f;

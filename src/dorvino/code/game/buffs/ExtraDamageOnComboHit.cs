@@ -43,7 +43,7 @@ namespace dorvino.code.game.buffs
 
             // The forget timer keeps counting across hits and is never reset by a new hit, so a
             // combo is cleared ForgetComboTime after it starts.
-            if(eventId == BuffEvent.Updated && comboHitCounts > 0)
+            if(eventId == BuffEvent.Update && comboHitCounts > 0)
             {
                 timelapse += DorvinoTime.GetElapsedGameTime(buffTarget);
 

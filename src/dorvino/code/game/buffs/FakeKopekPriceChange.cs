@@ -5,7 +5,6 @@ using dorvino.code.game.behaviours;
 using dorvino.code.game.utils;
 using dorvino.code.game.user_data;
 using dorvino.code.engine.systems;
-using static dorvino.code.game.Strings.Particles;
 
 namespace dorvino.code.game.buffs
 {
@@ -51,9 +50,9 @@ namespace dorvino.code.game.buffs
             // Hit results are deliberately not passed on to the base handler here.
             base.OnBuffEvent(eventId, buffTarget, other, null);
 
-            if (eventId == BuffEvent.Updated)
+            if (eventId == BuffEvent.Update)
             {
-                Globals.Instance.Events.ProcessPersistentEvents((uint)EntityEvents.VendingMachineBuySuccess, UniqueId, OnItemBought);
+                Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ItemBought, UniqueId, OnItemBought);
             }
         }
 
@@ -92,7 +91,7 @@ namespace dorvino.code.game.buffs
             }
 
             // Posted on every check, even when nothing changed.
-            Globals.Instance.Events.PostPersistentEvent((uint)EntityEvents.FakeKopekUpdate);
+            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.PricesChanged);
         }
     }
 }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using dorvino.code.engine;
+using dorvino.code.game.behaviours;
 using dorvino.code.game.buffs;
 using dorvino.code.game.utils;
 

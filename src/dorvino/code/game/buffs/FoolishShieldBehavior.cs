@@ -1,16 +1,12 @@
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.engine.systems;
-using dorvino.code.game.audio;
 using dorvino.code.game.components;
 using dorvino.code.game.utils;
 using dorvino.code.game.behaviours;
-using dorvino.code.game.pickups;
 using DG.Tweening;
-using dorvino.code.game.datatypes;
 using dorvino.code.game.combat;
 using dorvino.code.game.combat.datatypes;
-using dorvino.code.game.gamestate;
 using Object = System.Object;
 
 
@@ -26,7 +22,7 @@ namespace dorvino.code.game.buffs
         public float Damage = 10f;
         public Buff EnrangeBuff;
 
-        [Strings.DorvinoProperty( Strings.CombatMoveNames.Values)]
+        [Strings.DorvinoProperty("dorvino.code.game.Strings+CombatMoveNames.Values")]
         public string TargetCombatMove;
         
         /// <summary>
@@ -46,11 +42,11 @@ namespace dorvino.code.game.buffs
         public override void OnBuffEvent(BuffEvent eventId, Entity buffTarget, Entity other = null, HitResultsEventArgs hitResults = null)
         {
             base.OnBuffEvent(eventId, buffTarget, other, hitResults);
-            if (eventId == BuffEvent.OnTick)
+            if (eventId == BuffEvent.Update)
             {
                 // Parry events are pulled once per tick instead of being pushed, so a parry is
                 // only handled while this buff is ticking.
-                Globals.Instance.Events.ProcessPersistentEvents((uint)GameEventId.Combat_ParryEvent, uniqueName,
+                Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ParryEffect, uniqueName,
                     HandleParryEvent);
             }
         }
@@ -83,7 +79,7 @@ namespace dorvino.code.game.buffs
                         Entity entity = args.Target.GetComponent<Entity>();
                         if (entity != null)
                         {
-                            entity.PostSelfEvent((uint) GameEventId.Combat_StunnedEvent, new StunnedEventArgs()
+                            entity.PostSelfEvent((uint) DorvinoEvents.StunnedEvent, new StunnedEventArgs()
                             {
                                 Duration = StunDuration,
                             });

@@ -1,7 +1,6 @@
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.engine.systems;
-using dorvino.code.game.audio;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.components;
 using dorvino.code.game.combat;
@@ -9,12 +8,7 @@ using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.combat.moves;
 using dorvino.code.game.utils;
 using DG.Tweening;
-using ItemWheel.Behaviours;
 using dorvino.code.game.buffs.passives;
-using dorvino.code.game.statuseffects;
-using dorvino.code.game.ui.items;
-using dorvino.code.game.ui.player;
-using dorvino.code.game.ui.worldspace;
 
 namespace dorvino.code.game.buffs
 {
@@ -24,7 +18,7 @@ namespace dorvino.code.game.buffs
     /// </summary>
     class FoolishShovelBehaviour : BuffEffect
     {
-        [Strings.DorvinoProperty( Strings.CombatMoveNames.Values)]
+        [Strings.DorvinoProperty("dorvino.code.game.Strings+CombatMoveNames.Values")]
         public string TargetCombatMove;
         public string TargetAnimation;
         
@@ -63,7 +57,7 @@ namespace dorvino.code.game.buffs
 
         private void OnEntityEvents(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if ((GameEventId)eventId == GameEventId.Combat_ShowDamagerEvent)
+            if (eventId == DorvinoEvents.AnimationChanging)
             {
                 
                 AnimationChangingEventArgs args = eventArgs as AnimationChangingEventArgs;
@@ -88,7 +82,7 @@ namespace dorvino.code.game.buffs
                 
             }
             
-            if ((GameEventId)eventId == GameEventId.Combat_ShowDamagerEndEvent)
+            if (eventId == DorvinoEvents.CombatMoveEnded)
             {
                 if (damagerInstance && damagerInstance.activeInHierarchy)
                 {
@@ -102,7 +96,7 @@ namespace dorvino.code.game.buffs
             base.OnBuffEvent(eventId, buffTarget, other, hitResults);
             // Time only builds up while no touch test is armed. Once armed, the timer waits until
             // a touch clears the flag.
-            if (BuffEvent.OnTick == eventId && testForTouching == false)
+            if (BuffEvent.Update == eventId && testForTouching == false)
             {
                 // Example: with JumpUpTickDuration 1 and ticks of 0.25 s, the test arms on the
                 // fourth tick and the timer resets to 0.

@@ -3,17 +3,11 @@ using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.utils;
 using dorvino.code.engine.systems;
-using dorvino.code.game.audio;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat;
-using dorvino.code.game.combat.datamodel;
 using dorvino.code.game.combat.datatypes;
-using dorvino.code.game.combat.events;
 using DG.Tweening;
 using dorvino.code.game.components;
-using dorvino.code.game.datatypes;
-using dorvino.code.game.gamestate;
-using dorvino.code.game.statuseffects;
 
 namespace dorvino.code.game.buffs
 {
@@ -60,7 +54,7 @@ namespace dorvino.code.game.buffs
                         // Example: MaxWillpower 200 and percent 0.1 give 20 points, spread over
                         // HealthRegenerationRate seconds.
                         float maxEffectValue = stats[Stat.MaxWillpower] * HealthRegenerationPercent;
-                        entity.PostSelfEvent((uint)GameEventId.Character_RegenerateHealthEvent, new HealthRegenerationEventArgs()
+                        entity.PostSelfEvent((uint)DorvinoEvents.EntityHealthRegeneration, new HealthRegenerationEventArgs()
                         {
                             HealthRegenerated = maxEffectValue,
                             Duration = HealthRegenerationRate,

@@ -4,11 +4,7 @@ using dorvino.code.engine.systems;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat;
 using dorvino.code.game.combat.datatypes;
-using dorvino.code.game.combat.events;
 using dorvino.code.game.components;
-using dorvino.code.game.datatypes;
-using dorvino.code.game.gamestate;
-using dorvino.code.game.statuseffects;
 using dorvino.code.game.utils;
 
 
@@ -21,7 +17,7 @@ namespace dorvino.code.game.buffs
     {
         public Buff BuffToAdd;
 
-        [Strings.DorvinoProperty( Strings.CombatMoveNames.Values)]
+        [Strings.DorvinoProperty("dorvino.code.game.Strings+CombatMoveNames.Values")]
         public string TargetCombatMove;
         
         private string uniqueName = "HealOnShieldParry";
@@ -39,11 +35,11 @@ namespace dorvino.code.game.buffs
         public override void OnBuffEvent(BuffEvent eventId, Entity buffTarget, Entity other = null, HitResultsEventArgs hitResults = null)
         {
             base.OnBuffEvent(eventId, buffTarget, other, hitResults);
-            if (eventId == BuffEvent.OnTick)
+            if (eventId == BuffEvent.Update)
             {
                 // Parries are pulled on tick under this buff's own key, so they are only seen
                 // while the buff ticks.
-                Globals.Instance.Events.ProcessPersistentEvents((uint)GameEventId.Combat_ParryEvent, uniqueName,
+                Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ParryEffect, uniqueName,
                     HandleParryEvent);
             }
         }

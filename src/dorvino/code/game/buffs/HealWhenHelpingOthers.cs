@@ -4,8 +4,6 @@ using dorvino.code.game.utils;
 using dorvino.code.engine;
 using dorvino.code.game.buffs;
 using dorvino.code.game.combat;
-using dorvino.code.game.datatypes;
-using dorvino.code.game.statuseffects;
 using Object = UnityEngine.Object;
 
 namespace dorvino.code.game.buffs
@@ -29,11 +27,11 @@ namespace dorvino.code.game.buffs
         public override void OnBuffEvent(BuffEvent eventId, Entity buffTarget, Entity other = null,
             HitResultsEventArgs hitResults = null)
         {
-            if (BuffEvent.OnTick == eventId)
+            if (BuffEvent.Update == eventId)
             {
                 // The help events are pulled on tick under this buff's key, and each one calls
                 // OnHelpedOthers once.
-                Globals.Instance.Events.ProcessPersistentEvents((uint) GameEventId.AI_HasHelpedOtherEvent, UniqueId, OnHelpedOthers);
+                Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.HelpedOthers, UniqueId, OnHelpedOthers);
             }
 
             // Hit results are not passed on to the base handler.

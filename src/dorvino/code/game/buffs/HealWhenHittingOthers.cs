@@ -4,8 +4,6 @@ using dorvino.code.game.utils;
 using dorvino.code.engine;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat;
-using dorvino.code.game.datatypes;
-using dorvino.code.game.statuseffects;
 using Object = UnityEngine.Object;
 
 namespace dorvino.code.game.buffs
@@ -42,7 +40,7 @@ namespace dorvino.code.game.buffs
                     healAmount = Amount;
                 }
                 
-                buffTarget.PostSelfEvent((uint) GameEventId.Character_RegenerateHealthEvent, new HealthRegenerationEventArgs()
+                buffTarget.PostSelfEvent((uint) DorvinoEvents.EntityHealthRegeneration, new HealthRegenerationEventArgs()
                 {
                     HealthRegenerated = healAmount,
                     Duration = 0.1f,

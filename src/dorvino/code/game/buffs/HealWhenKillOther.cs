@@ -4,9 +4,6 @@ using dorvino.code.engine.systems;
 using dorvino.code.game.utils;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat;
-using dorvino.code.game.datatypes;
-using dorvino.code.game.gamestate;
-using dorvino.code.game.statuseffects;
 
 
 namespace dorvino.code.game.buffs
@@ -27,7 +24,7 @@ namespace dorvino.code.game.buffs
             // ChanceToHeal uses a 0–100 scale, unlike the 0–1 chances in other buffs.
             if (BuffEvent.HasKilledOther == eventId && MathHelpers.Chance100(ChanceToHeal))
             {
-                buffTarget.PostSelfEvent((uint) GameEventId.Character_RegenerateHealthEvent, new HealthRegenerationEventArgs()
+                buffTarget.PostSelfEvent((uint) DorvinoEvents.EntityHealthRegeneration, new HealthRegenerationEventArgs()
                 {
                     HealthRegenerated = HealAmount,
                     Duration = 0.1f,

@@ -14,7 +14,7 @@ namespace dorvino.code.game.buffs
     /// </summary>
     class ImproveCombatMoveMovement : BuffEffect
     {
-        [Strings.DorvinoProperty( Strings.CombatMoveNames.Values)]
+        [Strings.DorvinoProperty("dorvino.code.game.Strings+CombatMoveNames.Values")]
         public string TargetCombatMove;
         public float NewSpeedScale = 2f;
         
@@ -46,7 +46,7 @@ namespace dorvino.code.game.buffs
 
         private void OnEntityEvents(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if ((GameEventId)eventId == GameEventId.Combat_StartMoveEvent)
+            if (eventId == DorvinoEvents.CombatMoveStarted)
             {
                 // The settings of the active move are changed in place. Nothing is restored when
                 // the buff is removed.

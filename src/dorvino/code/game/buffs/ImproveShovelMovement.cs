@@ -13,7 +13,7 @@ namespace dorvino.code.game.buffs
     /// </summary>
     class ImproveShovelMovement : BuffEffect
     {
-        [Strings.DorvinoProperty( Strings.CombatMoveNames.Values)]
+        [Strings.DorvinoProperty("dorvino.code.game.Strings+CombatMoveNames.Values")]
         public string TargetCombatMove;
         public float SpeedScaleBonus = 2f;
 
@@ -38,7 +38,7 @@ namespace dorvino.code.game.buffs
 
         private void OnEntityEvents(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if ((GameEventId)eventId == GameEventId.Combat_StartMoveEvent)
+            if (eventId == DorvinoEvents.CombatMoveStarted)
             {
                 CombatMoveEventArgs args = eventArgs as CombatMoveEventArgs;
 

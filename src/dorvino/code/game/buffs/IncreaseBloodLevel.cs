@@ -19,7 +19,7 @@ namespace dorvino.code.game.buffs
             base.OnApply(buffTarget, buffDuration);
 
             DorvinoBusSystem dorvinoBusSystem = Globals.Instance.Events;
-            EventId eventId = EventNames.Combat.IncreaseBloodSpillIntensity;
+            uint eventId = DorvinoEvents.BloodSpillIntensity;
             BloodSpillIntensityEventArgs eventArgs = new BloodSpillIntensityEventArgs();
             eventArgs.BloodSpillIntensity = BloodSpillBonus;
             // The event is posted as persistent on the global bus, not on the target entity.
@@ -31,7 +31,7 @@ namespace dorvino.code.game.buffs
             base.OnRemoved(buffTarget);
 
             DorvinoBusSystem dorvinoBusSystem = Globals.Instance.Events;
-            EventId eventId = EventNames.Combat.IncreaseBloodSpillIntensity;
+            uint eventId = DorvinoEvents.BloodSpillIntensity;
             BloodSpillIntensityEventArgs eventArgs = new BloodSpillIntensityEventArgs();
             eventArgs.BloodSpillIntensity = -BloodSpillBonus;
             dorvinoBusSystem.PostPersistentEvent((uint)eventId, eventArgs);

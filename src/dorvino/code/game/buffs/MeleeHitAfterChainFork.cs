@@ -3,7 +3,6 @@ namespace dorvino.code.game.buffs
     using UnityEngine;
     using dorvino.code.engine;
     using dorvino.code.game.behaviours;
-    using dorvino.code.game.behaviours.interactions;
     using dorvino.code.game.utils;
 
     internal class MeleeHitAfterChainFork : BuffEffect
@@ -27,7 +26,7 @@ namespace dorvino.code.game.buffs
         {
 			// The target of the latest hook command is remembered, because later animation events
 			// rely on it.
-			if (eventId == (uint)EventNames.Combat.HookCommandChanged) {
+			if (eventId == (uint)DorvinoEvents.HookHit) {
 
                 DorvinoEventArgs dorvinoEventArgs1 = eventArgs;
                 HookHitEventArgs  hookHitEventArgs = dorvinoEventArgs1 as HookHitEventArgs;
@@ -35,7 +34,7 @@ namespace dorvino.code.game.buffs
             }
             // The check uses Unity's bool test, so a destroyed target is skipped. Only targets
             // tagged "enemy" count.
-            if (eventId == (uint)(EventNames.Animation.ActiveAnimationEvent) && hookTarget
+            if (eventId == (uint)(DorvinoEvents.AnimationEvent) && hookTarget
                 && hookTarget.HasTag("enemy"))
             {
 
@@ -52,7 +51,7 @@ namespace dorvino.code.game.buffs
                     // current move.
                     if (enemyStats[Stat.Weight] > playerStats[Stat.Weight])
                     {
-                        buffTarget.PostSelfEvent((uint)EventNames.Combat.ZaldezoCombatMoveChanging, new ZaldezoCombatMoveChangingEventArgs()
+                        buffTarget.PostSelfEvent((uint)DorvinoEvents.CombatMoveRequested, new ZaldezoCombatMoveChangingEventArgs()
                         {
                             CombatMoveName = "ZaldezoMeleeInstant3",
                             CombatMoveAction = "Melee",

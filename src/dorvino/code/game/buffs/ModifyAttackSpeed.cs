@@ -41,7 +41,7 @@ namespace dorvino.code.game.buffs
         {
             // The base time scale is set when the target move starts. It is reset to 1 when that
             // move ends, not back to any earlier value.
-            if (eventId == (uint)EventNames.Combat.CombatMoveChanged)
+            if (eventId == (uint)DorvinoEvents.CombatMoveStarted)
             {
                 var castEventArgs = eventArgs as CombatMoveEventArgs;
                 if (castEventArgs.Settings.Name == TargetCombatMove)
@@ -49,7 +49,7 @@ namespace dorvino.code.game.buffs
                     this.animPlayback.baseTimeScale = AttackSpeedMultiplier;
                 }
             }
-            if (eventId == (uint)EventNames.Combat.CombatMoveEnded)
+            if (eventId == (uint)DorvinoEvents.CombatMoveEnded)
             {
                 var castEventArgs = eventArgs as CombatMoveEndedEventArgs;
                 // The ended event carries the move name directly, not settings.

@@ -1,16 +1,11 @@
 using UnityEngine;
 using dorvino.code.engine;
-using dorvino.code.engine.input;
-using dorvino.code.game.adapters;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.combat.moves;
-using dorvino.code.game.combat.skills;
 using dorvino.code.game.components;
-using dorvino.code.game.entity;
 using dorvino.code.game.scriptableobjects.crafting;
 using dorvino.code.game.utils;
-using dorvino.code.game.utils.debug;
 
 namespace dorvino.code.game.buffs
 {

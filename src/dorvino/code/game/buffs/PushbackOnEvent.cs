@@ -3,10 +3,7 @@ using dorvino.code.engine;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.combat.moves;
-using dorvino.code.game.combat.skills;
 using dorvino.code.game.components;
-using dorvino.code.game.entity;
-using dorvino.code.game.controllers.player;
 using dorvino.code.game.scriptableobjects.crafting;
 using dorvino.code.game.utils;
 

@@ -1,6 +1,6 @@
 using dorvino.code.engine;
 using dorvino.code.game.behaviours;
-using Strings;
+using static dorvino.code.game.Strings;
 
 namespace dorvino.code.game.buffs {
     /// <summary>
@@ -33,7 +33,7 @@ namespace dorvino.code.game.buffs {
 
         void OnEntityEvents( uint eventId, DorvinoEventArgs eventArgs ) {
 
-            if(eventId == Event.EVENT_COMBAT_MOVE_STARTED) {
+            if(eventId == DorvinoEvents.CombatMoveStarted) {
                 CombatMoveEventArgs args = eventArgs as CombatMoveEventArgs;
                 // Exact, case-sensitive match against the move's settings name; an empty
                 // TargetCombatMove matches only a move with an empty name.

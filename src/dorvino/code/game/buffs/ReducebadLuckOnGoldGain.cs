@@ -1,17 +1,12 @@
 using dorvino.code.engine;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.utils;
-using dorvino.code.engine.animation;
-using dorvino.code.game.utils.debug;
-using static Strings;
+using static dorvino.code.game.Strings;
 using Rewired;
 using UnityEngine;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.combat.moves;
-using dorvino.code.game.combat.skills;
 using dorvino.code.game.components;
-using dorvino.code.game.controllers.player;
-using dorvino.code.game.entity;
 using dorvino.code.game.scriptableobjects.crafting;
 
 namespace dorvino.code.game.buffs

@@ -26,7 +26,7 @@ namespace dorvino.code.game.buffs {
         protected float idealRate;
 
         public override void OnBuffEvent(BuffEvent eventId, Entity buffTarget, global::dorvino.code.engine.Entity other, HitResultsEventArgs hitResults) {
-            if (eventId == BuffEvent.Tick) {
+            if (eventId == BuffEvent.Update) {
                 if (ApplyPerSecond) {
                     // Per-second mode never reduces Amount, so CheckExpired cannot end the buff
                     // from here.

@@ -20,7 +20,7 @@ namespace dorvino.code.game.buffs {
             base.OnApply(buffTarget, buffDuration);
         }
         public override void OnBuffEvent(BuffEvent eventId, Entity buffTarget, Entity other = null, HitResultsEventArgs hitResults = null) {
-            if(eventId == BuffEvent.Tick) {
+            if(eventId == BuffEvent.Update) {
                 // Zero willpower blocks recovery, so this buff cannot revive depleted willpower.
                 if(stats != null && stats.IsUnlucky && stats.CurrentWillpower > 0) {
                     // RecoveryMultiplier is the amount per second; 1 restores 1 per second of game

@@ -26,11 +26,11 @@ namespace dorvino.code.game.buffs {
         public override void OnBuffEvent(BuffEvent eventId, Entity buffTarget, Entity other = null, HitResultsEventArgs hitResults = null) {
             base.OnBuffEvent(eventId, buffTarget, other);
 
-            if(eventId == BuffEvent.Tick) {
+            if(eventId == BuffEvent.Update) {
                 // Cleared encounters are polled on every tick rather than pushed, so a handler
                 // runs only while the buff ticks.
                 Globals.Instance.Events.ProcessPersistentEvents(
-                    dorvino.code.engine.Event.EVENT_COMBAT_ENCOUNTER_CLEARED, 
+                    DorvinoEvents.CombatEncounterCleared, 
                     uniqueName, 
                     HandleCombatEncounterCleared);
             }

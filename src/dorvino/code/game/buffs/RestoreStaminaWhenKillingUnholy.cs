@@ -30,10 +30,10 @@ namespace dorvino.code.game.buffs {
         }
 
         public override void OnBuffEvent(BuffEvent eventId, Entity buffTarget, Entity other = null, HitResultsEventArgs hitResults = null) {
-            if(eventId == BuffEvent.Tick) {
+            if(eventId == BuffEvent.Update) {
                 // Kill events are polled on each tick, so kills are handled only while this buff
                 // ticks.
-                Globals.Instance.Events.ProcessPersistentEvents(global::dorvino.code.engine.Event.EVENT_ENTITY_KILLED, UniqueName, OnEntityKilled_cb);                
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.EntityKilled, UniqueName, OnEntityKilled_cb);                
             }
 
             base.OnBuffEvent(eventId, buffTarget, other);

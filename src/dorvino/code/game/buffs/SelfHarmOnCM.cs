@@ -3,7 +3,7 @@ using dorvino.code.engine;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat;
 using dorvino.code.game.combat.moves;
-using Strings;
+using static dorvino.code.game.Strings;
 
 namespace dorvino.code.game.buffs {
     /// <summary>
@@ -37,7 +37,7 @@ namespace dorvino.code.game.buffs {
 
         void OnEntityEvents( uint eventId, DorvinoEventArgs eventArgs ) {
 
-            if (eventId == global::dorvino.code.engine.Event.EVENT_COMBAT_MOVE_STARTED) {
+            if (eventId == DorvinoEvents.CombatMoveStarted) {
                 CombatMoveEventArgs args = eventArgs as CombatMoveEventArgs;
                 // Exact string match against the move settings name.
                 if (args.Settings.Name == TargetCombatMove) {

@@ -2,9 +2,8 @@ using System;
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.behaviours;
-using dorvino.code.game.interactions;
 using dorvino.code.game.utils;
-using Strings;
+using static dorvino.code.game.Strings;
 
 namespace dorvino.code.game.buffs {
     /// <summary>
@@ -51,14 +50,14 @@ namespace dorvino.code.game.buffs {
         /// The two checks read different argument types: settings name on start, plain name on end.
         /// </summary>
         void OnEntityEvents(uint eventId, DorvinoEventArgs eventArgs) {
-            if (eventId == global::dorvino.code.engine.Event.EVENT_COMBAT_MOVE_STARTED) {
+            if (eventId == DorvinoEvents.CombatMoveStarted) {
                 CombatMoveEventArgs args = eventArgs as CombatMoveEventArgs;
                 if(args.Settings.Name == TargetCombatMove) {
                     // If the end event is missed, drops stay enabled until the move next ends.
                     enableDrop = true;
                 }
             }
-            if (eventId == global::dorvino.code.engine.Event.EVENT_COMBAT_MOVE_ENDED) {
+            if (eventId == DorvinoEvents.CombatMoveEnded) {
                 CombatMoveEndedEventArgs args = eventArgs as CombatMoveEndedEventArgs;
                 if (args.Name == TargetCombatMove) {
                     enableDrop = false;
@@ -67,10 +66,10 @@ namespace dorvino.code.game.buffs {
         }
 
         public override void OnBuffEvent(BuffEvent eventId, Entity buffTarget, Entity other = null, HitResultsEventArgs hitResults = null) {
-            if (eventId == BuffEvent.Tick) {
+            if (eventId == BuffEvent.Update) {
                 // Shield hits are handled only when the buff ticks, so hits are processed one tick
                 // late.
-                Globals.Instance.Events.ProcessPersistentEvents(global::dorvino.code.engine.Event.EVENT_IVANS_SHIELD_WAS_HIT, uniqueName, HandleShieldHit);
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.IvansShieldWasHit, uniqueName, HandleShieldHit);
             }
             base.OnBuffEvent(eventId, buffTarget, other);
         }

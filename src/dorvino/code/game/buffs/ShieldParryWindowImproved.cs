@@ -47,7 +47,7 @@ namespace dorvino.code.game.buffs
 
             // The clock only runs between the start of the target move and the close of the
             // window. After that it stays idle until the move starts again.
-            if (updateTimelapse && eventId == BuffEvent.PreUpdate)
+            if (updateTimelapse && eventId == BuffEvent.Update)
             {
                 timelapse += DorvinoTime.GetElapsedGameTime(buffTarget);
 
@@ -103,7 +103,7 @@ namespace dorvino.code.game.buffs
             Entity targetEntity = target.GetComponent<Entity>();
 
 
-            targetEntity.PostSelfEvent(SelfEntityEvents.KnockbackRequested,
+            targetEntity.PostSelfEvent(DorvinoEvents.PushbackEvent,
                 new PushbackEventArgs()
                 {
                     Distance = PushbackDistance,   
@@ -113,13 +113,13 @@ namespace dorvino.code.game.buffs
                 });
 
 
-            targetEntity.PostSelfEvent(SelfEntityEvents.StunRequested, new StunnedEventArgs()
+            targetEntity.PostSelfEvent(DorvinoEvents.StunnedEvent, new StunnedEventArgs()
             {
                 Duration = StunDuration,
 
             });
 
-            Globals.Instance.Events.PostPersistentEvent(GlobalEvents.ParryNotify, new ParryEffectArgs() { Source = source.transform, Target = target });
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ParryEffect, new ParryEffectArgs() { Source = source.transform, Target = target });
 
             // Zero damage skips the damage step. Damage is dealt only when the attacker carries
             // every tag listed in EnemyTags.
@@ -145,7 +145,7 @@ namespace dorvino.code.game.buffs
         {
             // Each start of the target move resets the clock and closes any open window, so the
             // timing is measured from the latest start.
-            if (eventId == EntityEvents.CombatMove)
+            if (eventId == DorvinoEvents.CombatMoveStarted)
             {
                 var data = eventArgs as CombatMoveEventArgs;
                 if (data.Settings.Name == TargetCombatMove)

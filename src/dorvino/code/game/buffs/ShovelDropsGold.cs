@@ -49,7 +49,7 @@ namespace dorvino.code.game.buffs
 
         private void OnEntityEvents(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if (eventId == EntityEvents.AnimationEvent)
+            if (eventId == DorvinoEvents.AnimationEvent)
             {
                 var data = eventArgs as AnimationEventArgs;
                 if (data.AnimationName == TargetAnimation && data.AnimationEvent == TargetEvent)

@@ -26,7 +26,7 @@ namespace dorvino.code.game.buffs
         {
             if (eventId == Event)
             {
-                Globals.Instance.Events.PostPersistentEvent(GlobalEvents.FrameFreeze, new FrameFreezeEventArgs()
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.FrameFreeze, new FrameFreezeEventArgs()
                 {
                     Duration = SlowTimeDuration,
                     TimeScale = SlowTimeScale,

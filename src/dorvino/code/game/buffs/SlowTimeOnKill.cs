@@ -20,7 +20,7 @@ namespace dorvino.code.game.buffs
         {
             if (eventId == BuffEvent.HasKilledOther)
             {
-                Globals.Instance.Events.PostPersistentEvent(GlobalEvents.FrameFreeze, new FrameFreezeEventArgs()
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.FrameFreeze, new FrameFreezeEventArgs()
                 {
                     Duration = SlowTimeDuration,
                     TimeScale = SlowTimeScale,

@@ -6,6 +6,7 @@ using dorvino.code.game.combat;
 using dorvino.code.game.user_data;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.utils;
+using static dorvino.code.game.Strings;
 
 namespace dorvino.code.game.buffs
 {
@@ -33,7 +34,7 @@ namespace dorvino.code.game.buffs
         {
             // The scale is reapplied every frame, so other code that resets it only holds for the
             // rest of that frame.
-            if(eventId == BuffEvent.PreUpdate)
+            if(eventId == BuffEvent.Update)
             {
                 if(shouldSlowTime)
                 {
@@ -47,7 +48,7 @@ namespace dorvino.code.game.buffs
 
         private void OnEntityEvents(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if(eventId == EntityEvents.CombatMove)
+            if(eventId == DorvinoEvents.CombatMoveStarted)
             {
                 var data = eventArgs as CombatMoveEventArgs;
 
@@ -59,7 +60,7 @@ namespace dorvino.code.game.buffs
                 }
             }
 
-            if(eventId == EntityEvents.AnimationEvent && listenForAnimationLoop)
+            if(eventId == DorvinoEvents.AnimationEvent && listenForAnimationLoop)
             {
                 var data = eventArgs as AnimationEventArgs;
 
@@ -71,7 +72,7 @@ namespace dorvino.code.game.buffs
                     shouldSlowTime = true;
                 }
             }
-            if (eventId == EntityEvents.CombatMoveEnded)
+            if (eventId == DorvinoEvents.CombatMoveEnded)
             {
                 var data = eventArgs as CombatMoveEndedEventArgs;
                 if (data.Name == TargetCombatMove)
@@ -82,7 +83,7 @@ namespace dorvino.code.game.buffs
                 }
             }
             // Death resets the scale because the move-ended event may never arrive.
-            if (eventId == SelfEntityEvents.EntityDeath)
+            if (eventId == DorvinoEvents.Destroyed)
             {
                 shouldSlowTime = false;
                 DorvinoTime.SetGameplayTimeScale(1);

@@ -6,6 +6,7 @@ using dorvino.code.game.combat;
 using dorvino.code.game.user_data;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.utils;
+using static dorvino.code.game.Strings;
 
 namespace dorvino.code.game.buffs
 {
@@ -31,7 +32,7 @@ namespace dorvino.code.game.buffs
 
         public override void OnBuffEvent(BuffEvent eventId, Entity buffTarget, Entity other = null, HitResultsEventArgs hitResults = null)
         {
-            if(eventId == BuffEvent.PreUpdate)
+            if(eventId == BuffEvent.Update)
             {
                 // The scale is reapplied every frame while active, overriding other changes to it.
                 if(shouldSlowTime)
@@ -46,7 +47,7 @@ namespace dorvino.code.game.buffs
 
         private void OnEntityEvents(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if(eventId == EntityEvents.CombatMove)
+            if(eventId == DorvinoEvents.CombatMoveStarted)
             {
                 var data = eventArgs as CombatMoveEventArgs;
 
@@ -56,7 +57,7 @@ namespace dorvino.code.game.buffs
                 }
             }
 
-            if(eventId == EntityEvents.AnimationEvent && listenForAnimationLoop)
+            if(eventId == DorvinoEvents.AnimationEvent && listenForAnimationLoop)
             {
                 var data = eventArgs as AnimationEventArgs;
 
@@ -70,7 +71,7 @@ namespace dorvino.code.game.buffs
             }
             // Unlike the other aiming variants, listenForAnimationLoop is left set here. A
             // ranged_start arriving before the next move start would still turn the slowdown on.
-            if (eventId == EntityEvents.CombatMoveEnded)
+            if (eventId == DorvinoEvents.CombatMoveEnded)
             {
                 var data = eventArgs as CombatMoveEndedEventArgs;
                 if (data.Name == TargetCombatMove)
@@ -80,7 +81,7 @@ namespace dorvino.code.game.buffs
                 }
             }
             // Any hit ends the slowdown for the rest of the move.
-            if (eventId == EntityEvents.HitSomething)
+            if (eventId == DorvinoEvents.HasHitOther)
             {
                 shouldSlowTime = false;
                 DorvinoTime.SetGameplayTimeScale(1);

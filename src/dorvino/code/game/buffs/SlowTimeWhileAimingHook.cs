@@ -6,6 +6,7 @@ using dorvino.code.game.combat;
 using dorvino.code.game.user_data;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.utils;
+using static dorvino.code.game.Strings;
 
 namespace dorvino.code.game.buffs
 {
@@ -36,7 +37,7 @@ namespace dorvino.code.game.buffs
 
         public override void OnBuffEvent(BuffEvent eventId, Entity buffTarget, Entity other = null, HitResultsEventArgs hitResults = null)
         {
-            if(eventId == BuffEvent.PreUpdate)
+            if(eventId == BuffEvent.Update)
             {
                 // The scale is reapplied each frame, so the slowdown persists against other
                 // resets.
@@ -52,7 +53,7 @@ namespace dorvino.code.game.buffs
 
         private void OnEntityEvents(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if(eventId == EntityEvents.CombatMove)
+            if(eventId == DorvinoEvents.CombatMoveStarted)
             {
                 var data = eventArgs as CombatMoveEventArgs;
 
@@ -62,7 +63,7 @@ namespace dorvino.code.game.buffs
                 }
             }
 
-            if(eventId == EntityEvents.AnimationEvent && listenForAnimationLoop)
+            if(eventId == DorvinoEvents.AnimationEvent && listenForAnimationLoop)
             {
                 var data = eventArgs as AnimationEventArgs;
 
@@ -75,7 +76,7 @@ namespace dorvino.code.game.buffs
                 }
             }
 
-            if (eventId == EntityEvents.CombatMoveEnded)
+            if (eventId == DorvinoEvents.CombatMoveEnded)
             {
                 var data = eventArgs as CombatMoveEndedEventArgs;
                 if (data.Name == TargetCombatMove)
@@ -88,7 +89,7 @@ namespace dorvino.code.game.buffs
             }
             // Any HookEnemyDead event stops the slowdown, whether or not the target move is
             // active.
-            if (eventId == EntityEvents.HookEnemyDead)
+            if (eventId == DorvinoEvents.HasKilledEnemy)
             {
                 listenForAnimationLoop = false;
                 shouldSlowTime = false;

@@ -54,14 +54,14 @@ namespace dorvino.code.game.buffs
         {
             base.OnBuffEvent(eventId, buffTarget, other, hitResults);
             
-            if (eventId == BuffEvent.PreUpdate)
+            if (eventId == BuffEvent.Update)
             {
             }
         }
 
         private void OnEntityEvents(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if(eventId == EntityEvents.CombatMove)
+            if(eventId == DorvinoEvents.CombatMoveStarted)
             {
                 var data = eventArgs as CombatMoveEventArgs;
                 if(data.Settings.Name == TargetCombatMove)
@@ -72,7 +72,7 @@ namespace dorvino.code.game.buffs
             }
 
             // The end of any combat move recycles the damager, not only the target move.
-            if(eventId == EntityEvents.CombatMoveEnded && damagerSpawned)
+            if(eventId == DorvinoEvents.CombatMoveEnded && damagerSpawned)
             {
                 damagerSpawned = false;
                 if(dmgGO)

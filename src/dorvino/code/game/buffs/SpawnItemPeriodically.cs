@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using dorvino.code.engine;
 
 using dorvino.code.game.utils;
-using dorvino.code.game.util;
 
 namespace dorvino.code.game.buffs
 {
@@ -22,7 +21,7 @@ namespace dorvino.code.game.buffs
 
         public override void OnBuffEvent(BuffEvent eventId, Entity buffTarget, Entity other = null, HitResultsEventArgs hitResults = null)
         {
-            if(eventId == BuffEvent.PreUpdate)
+            if(eventId == BuffEvent.Update)
             {
                 // The clock only advances while more drops are due, so nothing runs once the limit
                 // is reached.

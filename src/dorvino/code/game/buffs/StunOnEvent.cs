@@ -28,7 +28,7 @@ namespace dorvino.code.game.buffs
                         return;
                     }
 
-                    other.PostSelfEvent(EventId.Combat.BeginStun, new StunnedEventArgs() { Duration = StunDuration });
+                    other.PostSelfEvent(DorvinoEvents.StunnedEvent, new StunnedEventArgs() { Duration = StunDuration });
                 }
             }
 

@@ -10,14 +10,14 @@ namespace dorvino.code.game.buffs
         {
             base.OnApply(buffTarget, buffDuration);
             buffTarget.AddTag("vile_tongue");
-            Globals.Instance.Events.PostPersistentEvent(EventId.Combat.VileTongueStart);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.VileTongueEquiped);
         }
 
         public override void OnRemoved(Entity buffTarget)
         {
             base.OnRemoved(buffTarget);
             buffTarget.RemoveTag("vile_tongue");
-            Globals.Instance.Events.PostPersistentEvent(EventId.Combat.VileTongueEnd);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.VileTongueUnequiped);
         }
     }
 }

@@ -17,7 +17,7 @@ namespace dorvino.code.game.buffs
 
         private void OnEntityEvents(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if(eventId == EventId.Combat.StartMove)
+            if(eventId == DorvinoEvents.CombatMoveStarted)
             {
                 if(eventArgs is CombatMoveEventArgs arg)
                 {
@@ -30,7 +30,7 @@ namespace dorvino.code.game.buffs
                 }
             }
 
-            if(eventId == EventId.Combat.FinishMove)
+            if(eventId == DorvinoEvents.CombatMoveEnded)
             {
                 if(eventArgs is CombatMoveEndedEventArgs arg)
                 {

@@ -194,7 +194,7 @@ namespace dorvino.code.game.combat
 
             triggeredCombatStart = true;
 
-            Globals.Instance.Events.PostPersistentEvent((uint) GameEvent.PrepareCombatMusicTransition, null);
+            Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.CombatEncounterStarted, null);
 
             if (blockerArena != null)
             {
@@ -336,9 +336,9 @@ namespace dorvino.code.game.combat
             }
 
             Globals.Instance.Soundtrack.StopCombatMusic();
-            Globals.Instance.Events.PostPersistentEvent((uint) CommonBehaviour.EntityBehaviourType.CombatEncounter, new RoomRefEventArgs {room = room});
+            Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.CombatEncounterCleared, new RoomRefEventArgs {room = room});
             
-            Globals.Instance.Events.PostPersistentEvent((uint)GameEvent.CameraShakeFrameFreeze,
+            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.FrameFreeze,
                 new FrameFreezeEventArgs
                 {
                     Duration = 1.0f,
@@ -349,7 +349,7 @@ namespace dorvino.code.game.combat
                 ChangeDialogueStatus(true);
             }
 
-            entity.PostSelfEvent((uint) CommonBehaviour.EntityBehaviourType.CombatEncounter, null);
+            entity.PostSelfEvent((uint) DorvinoEvents.CombatEncounterCleared, null);
 
             if (setFlagOnCombatEnd)
             {
@@ -462,7 +462,7 @@ namespace dorvino.code.game.combat
             {
                 // Kill events are read using this object's name as the key, so encounters need
                 // unique names to keep their own kill streams.
-                Globals.Instance.Events.ProcessPersistentEvents((uint) EntityEvent.OnEntityKilled, gameObject.name, OnEntityKilled);
+                Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.EntityKilled, gameObject.name, OnEntityKilled);
             }
         }
 

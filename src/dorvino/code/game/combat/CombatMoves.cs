@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using dorvino.code.engine.systems;
 using dorvino.code.engine;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.datatypes;
@@ -46,7 +47,7 @@ namespace dorvino.code.game.combat
             UpdateCooldowns();
             // Cooldown triggers go through the shared event key "combat_moves", not the entity's
             // own events.
-            Globals.Instance.Events.ProcessPersistentEvents((uint) CombatEvent.TriggerCD, "combat_moves", OnTriggerCooldown_cb);
+            Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.TriggerCooldown, "combat_moves", OnTriggerCooldown_cb);
         }
 
         private void OnTriggerCooldown(DorvinoEventArgs eventArgs)
@@ -61,13 +62,13 @@ namespace dorvino.code.game.combat
 
             switch (eventId)
             {
-                case (uint) EntityEvent.OnCombatMoveRequest:
+                case (uint) DorvinoEvents.CombatMoveRequested:
                     OnCombatMoveRequested(eventArgs);
                     break;
-                case (uint) EntityEvent.RecoveryStart:
+                case (uint) DorvinoEvents.AnimationReachedRecoveryStart:
                     OnRecoveryStart(eventArgs);
                     break;
-                case (uint) EntityEvent.OnAnimationEvent:
+                case (uint) DorvinoEvents.AnimationEvent:
                     OnAnimationEvent(eventArgs);
                     break;
                 default:
@@ -79,7 +80,7 @@ namespace dorvino.code.game.combat
         private void OnSourceEntityEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             // On death, buffered moves are dropped and the active move ends without playing idle.
-            if (eventId == (uint) EntityEvent.OnEntityDeath)
+            if (eventId == (uint) DorvinoEvents.Destroyed)
             {
                 FlushBufferedMoves();
                 ForceCancelActiveMove(false);

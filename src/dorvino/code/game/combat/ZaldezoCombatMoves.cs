@@ -3,7 +3,6 @@ using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.utils;
-using dorvino.code.game.utils.triggers;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.user_data;
 using dorvino.code.game.items;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using dorvino.code.engine;
-using dorvino.code.game.map_generation.entities;
 using dorvino.code.game.ui;
 
 namespace dorvino.code.game.components

@@ -1,12 +1,11 @@
 using System.Collections;
 using dorvino.code.engine;
 using dorvino.code.engine.audio;
-using dorvino.code.game.attributes;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.scriptableobjects;
 using dorvino.code.game.ui;
 using dorvino.code.game.utils;
-using Strings;
+using static dorvino.code.game.Strings;
 using UnityEngine;
 
 namespace dorvino.code.game.components
@@ -17,7 +16,7 @@ namespace dorvino.code.game.components
     /// </summary>
     class SpawnPoint : DorvinoBehaviour
     {
-        [DorvinoProperty(typeof(Strings.SpawnPoints.Values))] public string Name;
+        [DorvinoProperty("dorvino.code.game.Strings+SpawnPoints.Values")] public string Name;
         public Vector2 EntityFacing;
 
         public bool StartZaldezoSleeping;

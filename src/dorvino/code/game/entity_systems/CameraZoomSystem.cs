@@ -4,7 +4,6 @@ using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.engine.systems;
 using dorvino.code.game.utils;
-using Event = dorvino.code.game.utils.Event;
 
 namespace dorvino.code.game.entity_systems
 {
@@ -19,7 +18,7 @@ namespace dorvino.code.game.entity_systems
         protected override void OnUpdate()
         {
             base.OnUpdate();
-            Globals.Instance.Events.ProcessPersistentEvents((uint) Event.ENTITIY_DAMAGED, UniqueIdentifier, OnEntityDamaged);
+            Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.EntityDamaged, UniqueIdentifier, OnEntityDamaged);
         }
 
         private void OnEntityDamaged(DorvinoEventArgs eventArgs)

@@ -1,5 +1,4 @@
 using FMODUnity;
-using ProjectDawn.Navigation;
 using UnityEngine;
 using dorvino.code.game.ui;
 

@@ -4,7 +4,6 @@ using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.engine.systems;
 using dorvino.code.game.utils;
-using Event = dorvino.code.game.utils.Event;
 
 namespace dorvino.code.game.entitysystems
 {
@@ -32,8 +31,8 @@ namespace dorvino.code.game.entitysystems
             base.OnUpdate();
             // The identifier lets the bus track what this system has already consumed from each
             // persistent event.
-            Globals.Instance.Events.ProcessPersistentEvents((uint) Event.ENTITIY_DAMAGED, UniqueIdentifier, EntityDamaged_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint) Event.CAMERA_SHAKE, UniqueIdentifier, CustomShake_cb);
+            Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.EntityDamaged, UniqueIdentifier, EntityDamaged_cb);
+            Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.ShakeCameraCustom, UniqueIdentifier, CustomShake_cb);
         }
 
         /// <summary>
@@ -127,7 +126,7 @@ namespace dorvino.code.game.entitysystems
             
             // The actual camera movement is left to whichever listener handles SHAKE_CAMERA.
             Globals.Instance.Events.PostPersistentEvent(
-                (uint) Event.SHAKE_CAMERA,
+                (uint) DorvinoEvents.ShakeCamera,
                 new ShakeCameraEventArgs { ShakeParams = shakeParams }
             );
         }

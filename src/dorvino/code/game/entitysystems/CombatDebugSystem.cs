@@ -4,7 +4,6 @@ using dorvino.code.engine;
 using dorvino.code.engine.systems;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.utils;
-using Event = dorvino.code.game.utils.Event;
 
 namespace dorvino.code.game.entitysystems
 {
@@ -33,7 +32,7 @@ namespace dorvino.code.game.entitysystems
         protected override void OnUpdate()
         {
             base.OnUpdate();
-            Globals.Instance.Events.ProcessPersistentEvents((uint) Event.ENTITY_SPAWNED, UniqueName, OnEntitySpawned);
+            Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.EntitySpawned, UniqueName, OnEntitySpawned);
         }
 
         private void OnEntitySpawned(DorvinoEventArgs eventArgs)

@@ -4,7 +4,6 @@ using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.engine.systems;
 using dorvino.code.game.utils;
-using Event = dorvino.code.game.utils.Event;
 
 namespace dorvino.code.game.entitysystems
 {
@@ -40,9 +39,9 @@ namespace dorvino.code.game.entitysystems
         protected override void OnUpdate()
         {
             base.OnUpdate();
-            Globals.Instance.Events.ProcessPersistentEvents((uint) Event.ENTITIY_DAMAGED, UniqueName, EntityDamaged_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint) Event.FLASH_REQUESTED, UniqueName, FlashRequested_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint) Event.OnPowershotReady, UniqueName, OnPowershotReady_cb);
+            Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.EntityDamaged, UniqueName, EntityDamaged_cb);
+            Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.FlashRequested, UniqueName, FlashRequested_cb);
+            Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.PowershotReady, UniqueName, OnPowershotReady_cb);
         }
 
         private void OnPowershotReady(DorvinoEventArgs eventArgs)

@@ -3,7 +3,6 @@ using dorvino.code.engine;
 using dorvino.code.engine.systems;
 using dorvino.code.game.components;
 using dorvino.code.game.utils;
-using Event = dorvino.code.game.utils.Event;
 
 namespace dorvino.code.game.entitysystems
 {
@@ -41,9 +40,9 @@ namespace dorvino.code.game.entitysystems
         protected override void OnUpdate()
         {
             base.OnUpdate();
-            Globals.Instance.Events.ProcessPersistentEvents((uint) Event.OnCombatEncounterCleared, UniqueIdentifier, OnCombatEncounterCleared_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint) Event.ENTITIY_DAMAGED, UniqueIdentifier, OnEntityDamaged_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint) Event.FrameFreeze, UniqueIdentifier, OnFrameFreeze_cb);
+            Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.CombatEncounterCleared, UniqueIdentifier, OnCombatEncounterCleared_cb);
+            Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.EntityDamaged, UniqueIdentifier, OnEntityDamaged_cb);
+            Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.FrameFreeze, UniqueIdentifier, OnFrameFreeze_cb);
             
             // Runs after the events, so a slowdown requested this frame starts counting in the
             // same update.

@@ -56,17 +56,17 @@ namespace dorvino.code.game.entitysystems {
 
         protected override void OnUpdate() {
             base.OnUpdate();
-            const EngineEventTypeIdentifiers.EventType type1 = EngineEventTypeIdentifiers.EventType.EntityDamaged;
+            const uint type1 = DorvinoEvents.EntityDamaged;
             Globals.Instance.Events.ProcessPersistentEvents(type1, UniqueName, OnEntityDamaged_call);
-            const EngineEventTypeIdentifiers.EventType type2 = EngineEventTypeIdentifiers.EventType.NewStatusEffect;
+            const uint type2 = DorvinoEvents.NewStatusEffect;
             Globals.Instance.Events.ProcessPersistentEvents(type2, UniqueName, OnNewStatusEffect_call);
-            const EngineEventTypeIdentifiers.EventType type3 = EngineEventTypeIdentifiers.EventType.EntityKilled;
+            const uint type3 = DorvinoEvents.EntityKilled;
             Globals.Instance.Events.ProcessPersistentEvents(type3, UniqueName, OnEntityKilled_call);
-            const EngineEventTypeIdentifiers.EventType type4 = EngineEventTypeIdentifiers.EventType.ParryEffect;
+            const uint type4 = DorvinoEvents.ParryEffect;
             Globals.Instance.Events.ProcessPersistentEvents(type4, UniqueName, OnParryEffect_call);
-            const EngineEventTypeIdentifiers.EventType type5 = EngineEventTypeIdentifiers.EventType.RemoveStatusEffect;
+            const uint type5 = DorvinoEvents.RemoveStatusEffect;
             Globals.Instance.Events.ProcessPersistentEvents(type5, UniqueName, RemoveStatusEffect_call);
-            const EngineEventTypeIdentifiers.EventType type6 = EngineEventTypeIdentifiers.EventType.DefaultBloodSpill;
+            const uint type6 = DorvinoEvents.BloodSpillIntensity;
             Globals.Instance.Events.ProcessPersistentEvents(type6, UniqueName, OnBloodSpillIntensity_call);
 
             // Walks backwards so RemoveAt does not shift entries that are still to be visited. The
@@ -349,8 +349,8 @@ namespace dorvino.code.game.entitysystems {
     [System.Serializable]
     public class VFXEffect {
         public GameObject Effect;
-        [Strings.DorvinoProperty(typeof(Strings.EntityMaterial.Values))] public string EntityMaterial;
-        [Strings.DorvinoProperty(typeof(Strings.VFXNames.Values))] public string Name;
+        [Strings.DorvinoProperty("dorvino.code.game.Strings+EntityMaterial.Values")] public string EntityMaterial;
+        [Strings.DorvinoProperty("dorvino.code.game.Strings+VFXNames.Values")] public string Name;
         public VFXOrientation Orientation;
     }
 

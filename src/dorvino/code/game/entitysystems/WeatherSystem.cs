@@ -2,7 +2,6 @@ using DG.Tweening;
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.engine.systems;
-using dorvino.code.game.controllers;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.entitysystems {
@@ -75,8 +74,8 @@ public class WeatherSystem : DorvinoSystem {
             PreviousWeather = CurrentWeather;
         }
         
-        Globals.Instance.Events.ProcessPersistentEvents(EngineEventTypeIdentifiers.EventType.StopWeatherEffects,uniqueName,StopWeatherEffects_cb);
-        Globals.Instance.Events.ProcessPersistentEvents(EngineEventTypeIdentifiers.EventType.StartWeatherEffects,uniqueName,StartWeatherEffects_cb);
+        Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.StopWeatherEffect,uniqueName,StopWeatherEffects_cb);
+        Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.StartWeatherEffect,uniqueName,StartWeatherEffects_cb);
         
     }
     /// <summary>

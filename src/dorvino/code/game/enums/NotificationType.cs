@@ -27,6 +27,8 @@ namespace dorvino.code.game.enums
         /// <summary>
         /// Add new notification types after this line so existing numbers stay the same.
         /// </summary>
-        BodyPartsChanged
+        BodyPartsChanged,
+        MoneyGained,
+        MoneyLost
     }
 }

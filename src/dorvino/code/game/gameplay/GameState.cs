@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using dorvino.code.game.behaviours;
+using dorvino.code.game.components;
 using dorvino.code.game.enums;
 using dorvino.code.game.user_data;
 using dorvino.code.game.utils;
@@ -92,7 +93,7 @@ namespace dorvino.code.game.gameplay
             DorvinoBusSystem events = Globals.Instance.Events;
             // PlayerAdded is posted last, once the indices are set, so listeners see a fully
             // configured player.
-            events.PostPersistentEvent(DorvinoEvents.PlayerAdded, new PlayerRefEventArgs()
+            events.PostPersistentEvent(DorvinoEvents.NewPlayerSpawned, new PlayerRefEventArgs()
             {
                 Player = player
             });
@@ -111,7 +112,7 @@ namespace dorvino.code.game.gameplay
             var player = Players[playerIndex];
 
             Entity entity = player.GetComponent<Entity>();
-            entity.PostSelfEvent(DorvinoEvents.EquipNewWeapon);
+            entity.PostSelfEvent(DorvinoEvents.NewWeaponReceived);
 
             DorvinoDebug.Log($"{player.Name} received weapon {eventData.WeaponName}");
         }
@@ -135,7 +136,7 @@ namespace dorvino.code.game.gameplay
             // queued, so the gift visually leaves an inventory already updated.
             Inventory inventory = DorvinoGame.CurrentGame.Player.Inventory;
             inventory.RemoveItem(eventData.Item.Id, owner);
-            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ItemInventoryChanged, null);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.InventoryChanged, null);
 
             int targetEntityID = eventData.TargetEntityId;
 
@@ -155,7 +156,7 @@ namespace dorvino.code.game.gameplay
 
             Globals.Instance.GameActions.ShowNotification(owner.transform.position, NotificationType.ItemPasiveLost, 0, eventData.Item.DisplayName);
 
-            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ItemInventoryChanged, null);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.InventoryChanged, null);
 
             // The drop spawns at the player's position, either in a random direction or toward
             // where the player faces.

@@ -52,7 +52,7 @@ namespace dorvino.code.game.gameplay
 
             DorvinoBusSystem events = Globals.Instance.Events;
             events.ProcessPersistentEvents(DorvinoEvents.LevelGenerationCompleted, UniqueName, LevelLoaded_cb);
-            events.ProcessPersistentEvents(DorvinoEvents.ChangeRooms, UniqueName, ChangingRoomsHandler_cb);
+            events.ProcessPersistentEvents(DorvinoEvents.TransitionToAnotherRoom, UniqueName, ChangingRoomsHandler_cb);
         }
 
         void LevelLoaded(DorvinoEventArgs eventArgs)
@@ -118,8 +118,8 @@ namespace dorvino.code.game.gameplay
 
             Entity spawnPointEntity = spawnPoint.GetComponent<Entity>();
             if (spawnPointEntity)
-                spawnPointEntity.PostSelfEvent(DorvinoEvents.EntityTreleported, new EntityRefEventArgs() { entity = entity });
-            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.EntityTreleported, new EntityRefEventArgs() { entity = entity });
+                spawnPointEntity.PostSelfEvent(DorvinoEvents.SpawnPointActivated, new EntityRefEventArgs() { entity = entity });
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.SpawnPointActivated, new EntityRefEventArgs() { entity = entity });
 
             // A null MagicItemId is posted on every teleport, so magic item listeners are reset
             // each time.

@@ -61,7 +61,7 @@ namespace dorvino.code.game.gameplay
             // PlayerAdded events are left unread here.
             if (ShowZaldezoUI)
             {
-                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.PlayerAdded, "world_scene", OnNewPlayerSpawned);
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.NewPlayerSpawned, "world_scene", OnNewPlayerSpawned);
             }
         }
 
@@ -70,7 +70,7 @@ namespace dorvino.code.game.gameplay
             var playerRefEvent = eventArgs as PlayerRefEventArgs;
             PlayerController pc = playerRefEvent.Player.GetComponent<PlayerController>();
 
-            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.UIRequested, new UIRequestedEventArgs()
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ShowZaldezoUI, new UIRequestedEventArgs()
             {
                 PlayerController = pc
             });

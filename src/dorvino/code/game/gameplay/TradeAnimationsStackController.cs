@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using dorvino.code.engine.systems;
 using dorvino.code.engine;
 using dorvino.code.game.user_data;
 using dorvino.code.game.utils;
@@ -36,7 +37,7 @@ namespace dorvino.code.game.gameplay
         void Update()
         {
             Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ItemReceived, uniqueName, ItemReachedDestination_cb);
-            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.TriggerTradeAnimation, uniqueName, TriggerAnimation_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.StartTradeStackAnimation, uniqueName, TriggerAnimation_cb);
 
             TriggerAnimationIfAvialable();
         }
@@ -51,7 +52,7 @@ namespace dorvino.code.game.gameplay
                 inventory.AddItem(TradeAnimation.Item.Id);
             }
             TradeAnimationsStack.Clear();
-            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ItemInventoryChanged, null);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.InventoryChanged, null);
         }
 
         public void GiftItem(string ItemID, Vector2 Position, int SourceID = 0, int TargetID = 0, bool forceSavePostAnim = false)

@@ -14,7 +14,7 @@ namespace dorvino.code.game.items
             Item item = gameObject.GetComponent<Item>();
             // The item's monetary value is reused as the body-part count change.
             int BodyPartsDelta = item.MonetaryValue;
-            targetEntity.PostSelfEvent(DorvinoEvents.BodyParstChanged, new BodyPartsChangedEventArgs { BodyPartsDelta = BodyPartsDelta });
+            targetEntity.PostSelfEvent(DorvinoEvents.BodyPartsChanged, new BodyPartsChangedEventArgs { BodyPartsDelta = BodyPartsDelta });
             GameObjectExtensions.SpawnAsVFX(PickupVFX, targetEntity.transform);
         }
     }

@@ -15,7 +15,7 @@ namespace dorvino.code.game.items
 
         public override void OnPickUp(Entity targetEntity)
         {
-            targetEntity.PostSelfEvent(DorvinoEvents.HealthRegenerated, new HealthRegenerationEventArgs { HealthRegenerated = HealthRegenerated, Duration = 1f });
+            targetEntity.PostSelfEvent(DorvinoEvents.EntityHealthRegeneration, new HealthRegenerationEventArgs { HealthRegenerated = HealthRegenerated, Duration = 1f });
             GameObjectExtensions.SpawnAsVFX(PickupVFX, targetEntity.transform);
         }
     }

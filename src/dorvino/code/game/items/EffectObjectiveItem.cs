@@ -17,14 +17,14 @@ namespace dorvino.code.game.items
         {
             base.OnEquip(targetEntity);
 
-            Globals.Instance.GameActions.SetQuestFlag(targetEntity.transform, QuestId, QuestId + Quest.ObjectiveFoundFlagSuffix);
+            Globals.Instance.GameActions.SetQuestFlag(targetEntity.transform, QuestId, QuestId + Strings.QuestState.ObjectiveFoundFlagSuffix);
         }
 
         public override void OnUnequip(Entity targetEntity)
         {
             base.OnUnequip(targetEntity);
 
-            Globals.Instance.GameActions.SetQuestFlag(targetEntity.transform, QuestId, QuestId + Quest.ObjectiveLostFlagSuffix);
+            Globals.Instance.GameActions.SetQuestFlag(targetEntity.transform, QuestId, QuestId + Strings.QuestState.ObjectiveLostFlagSuffix);
         }
     }
 }

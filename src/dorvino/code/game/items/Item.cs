@@ -1,7 +1,6 @@
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.engine.systems;
-using dorvino.code.game.core;
 using dorvino.code.game.user_data;
 using dorvino.code.game.utils;
 

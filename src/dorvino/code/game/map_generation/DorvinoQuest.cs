@@ -129,14 +129,14 @@ namespace dorvino.code.game.map_generation {
                 if (room != null)
                 {
                     AddRoomToQuestData(destination, room);
-                    if (room.LinkType == RoomLinkType.None)
+                    if (room.LinkType == RoomLinkType.Root)
                         rootRoomCount += 1;
                 }
                 var roomGroup = child.GetComponent<DorvinoRoomGroup>();
                 if (roomGroup != null)
                 {
                     AddRoomGroupToQuestData(destination, roomGroup);
-                    if (roomGroup.LinkType == RoomLinkType.None)
+                    if (roomGroup.LinkType == RoomLinkType.Root)
                         rootRoomCount += 1;
                 }
                 // A child holding both a DorvinoRoom and a DorvinoRoomGroup is exported twice, once for
@@ -185,7 +185,7 @@ namespace dorvino.code.game.map_generation {
             
             destination.Rooms.Add(roomData);
 
-            if (room.LinkType != RoomLinkType.None && room.LinkType != RoomLinkType.Isolated && room.LinkType != RoomLinkType.Oven && room.LinkParent == null)
+            if (room.LinkType != RoomLinkType.Root && room.LinkType != RoomLinkType.Isolated && room.LinkType != RoomLinkType.Oven && room.LinkParent == null)
             {
                 ThrowValidationError("Room without proper Parent Link", room.name);
             }
@@ -234,7 +234,7 @@ namespace dorvino.code.game.map_generation {
 
             // Unlike single rooms, a group with LinkType Oven and no LinkParent is reported here,
             // because Oven is not exempted in this check.
-            if (roomGroup.LinkType != RoomLinkType.None && roomGroup.LinkType != RoomLinkType.Isolated && roomGroup.LinkParent == null)
+            if (roomGroup.LinkType != RoomLinkType.Root && roomGroup.LinkType != RoomLinkType.Isolated && roomGroup.LinkParent == null)
             {
                 ThrowValidationError("Room without proper Parent Link", roomGroup.name);
             }

@@ -2,14 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.engine.systems;
-using dorvino.code.fights;
-using dorvino.code.game.configuration.packages;
-using dorvino.code.game.juice;
-using dorvino.code.game.level;
-using dorvino.code.game.quests;
-using dorvino.code.game.quests.Scripts;
 using dorvino.code.game.scriptableobjects;
-using dorvino.code.game.shared;
 using dorvino.code.game.user_data.data;
 using dorvino.code.game.utils;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using game.scripts.code.scriptableobjects;
 using UnityEngine;
 using dorvino.code.engine;
 
@@ -170,7 +169,7 @@ namespace dorvino.code.game.map_generation
         {
             foreach (var roomExit in room.Room.Exits)
             {
-                if (roomExit.Direction == exit.ExitData.Direction.Invert() && roomExit.Type != ExitType.CriticalExit)
+                if (roomExit.Direction == MapGenHelpers.Invert(exit.ExitData.Direction) && roomExit.Type != ExitType.CriticalExit)
                 {
                     return true;
                 }
@@ -286,7 +285,7 @@ namespace dorvino.code.game.map_generation
                 {
                     // Shuffling with the state's seeded random keeps the layout reproducible for
                     // the same seed.
-                    candidates.ShuffleList(state);
+                    MapGenHelpers.ShuffleList(candidates, state);
 
                     for (int i = 0; i < candidates.Count; i++)
                     {
@@ -367,7 +366,7 @@ namespace dorvino.code.game.map_generation
 
             // The entrance faces the exit it came from; with a null exit this is the inverse of
             // Direction.None.
-            newRoom.Entrance = theExit.ExitData.Direction.Invert();
+            newRoom.Entrance = MapGenHelpers.Invert(theExit.ExitData.Direction);
 
             //Adding new exits from the room
             foreach (var newRoomExit in room.Exits)
@@ -391,7 +390,7 @@ namespace dorvino.code.game.map_generation
                 state.availableExits.Add(newExit);
             }
 
-            var positionA = theExit.ComputeExitPosition();
+            var positionA = MapGenHelpers.ComputeExitPosition(theExit);
             var offsetB = MapGenHelpers.ComputeExitOffset(newRoom.Room, newRoom.Entrance);
             var positionB = newRoom.Position + offsetB;
 

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using game.scripts.code.gameplay;
-using game.scripts.code.scriptableobjects;
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.scriptableobjects;

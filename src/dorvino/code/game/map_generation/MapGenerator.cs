@@ -1,9 +1,5 @@
 using System;
 using System.Collections.Generic;
-using game.scripts.code.gameplay;
-using game.scripts.code.scripts.code.utils;
-using game.scripts.code.scriptableobjects;
-using game.scripts.code.ui.common.states;
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game;

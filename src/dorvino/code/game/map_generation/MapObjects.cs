@@ -2,17 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using dorvino.code.game.configuration;
+using dorvino.code.engine;
 using dorvino.code.game.content;
-using dorvino.code.game.juice;
-using dorvino.code.game.level;
-using dorvino.code.game.level.interactive_placeholders;
-using dorvino.code.game.opens_state;
 using dorvino.code.game.scriptableobjects;
-using dorvino.code.game.tutorial;
 using dorvino.code.game.user_data.data;
 using dorvino.code.game.utils;
-using dorvino.code.game.vfx;
 
 namespace dorvino.code.game.map_generation
 {

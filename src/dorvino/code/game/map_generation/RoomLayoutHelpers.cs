@@ -1,4 +1,3 @@
-using UnityEngine.SocialPlatforms;
 using dorvino.code.game.utils;
 using UnityEngine;
 

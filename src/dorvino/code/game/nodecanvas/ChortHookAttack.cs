@@ -4,7 +4,6 @@ using NodeCanvas.Framework;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat;
 using dorvino.code.game.utils;
-using dorvino.code.utils;
 
 namespace dorvino.code.game.nodecanvas
 {

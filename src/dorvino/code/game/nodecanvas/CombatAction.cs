@@ -6,7 +6,6 @@ using dorvino.code.engine;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat;
 using dorvino.code.game.components;
-using dorvino.code.game.deprecated;
 
 namespace dorvino.code.game.nodecanvas
 {

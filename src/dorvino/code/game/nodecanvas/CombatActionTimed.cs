@@ -3,7 +3,7 @@ using UnityEngine;
 using NodeCanvas.Framework;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat;
-using dorvino.code.game.Strings;
+using static dorvino.code.game.Strings;
 
 namespace dorvino.code.game.nodecanvas
 {

@@ -7,7 +7,6 @@ using dorvino.code.game.utils;
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.engine.systems;
-using dorvino.code.engine.systems.animation;
 
 namespace dorvino.code.game.nodecanvas{
     [Name("Drop Item")]

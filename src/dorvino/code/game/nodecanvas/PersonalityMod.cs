@@ -1,6 +1,5 @@
 using ParadoxNotion.Design;
 using NodeCanvas.Framework;
-using dorvino.code.behaviours;
 using dorvino.code.engine;
 using dorvino.code.game.utils;
 

@@ -30,7 +30,7 @@ namespace dorvino.code.game.nodecanvas{
             // Registration is done on every execute, not once in init.
             entity.RegisterForEvents(OnEntityEvent);
             timer = PlayDuration.value;
-            entity.PostSelfEvent((uint)EventType.EventRequestAnimationChange, new AnimationChangingEventArgs()
+            entity.PostSelfEvent((uint)DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs()
             {
                 AnimationName = AnimationName,
                 Loop = finishAfter == FinishAfter.Time
@@ -53,7 +53,7 @@ namespace dorvino.code.game.nodecanvas{
 
         private void OnEntityEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if (eventId != (uint)EventType.EventAnimationEvent)
+            if (eventId != (uint)DorvinoEvents.AnimationEvent)
             {
                 return;
             }
@@ -66,7 +66,7 @@ namespace dorvino.code.game.nodecanvas{
         private void OnAnimationEvent(string animationName, string eventName, float floatParam, int intParam, string stringParam)
         {
 
-            if(finishAfter != FinishAfter.Animation)
+            if(finishAfter != FinishAfter.AnimationEnd)
             {
                  return;
             }

@@ -3,7 +3,6 @@ using NodeCanvas.Framework;
 using ParadoxNotion.Design;
 using UnityEngine;
 using dorvino.code.game.behaviours;
-using dorvino.code.game.systems.mapsystem;
 using dorvino.code.game.utils;
 
 

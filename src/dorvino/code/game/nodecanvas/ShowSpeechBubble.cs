@@ -2,7 +2,6 @@ using NodeCanvas.Framework;
 using ParadoxNotion.Design;
 using UnityEngine;
 using dorvino.code.engine;
-using dorvino.code.engine.cutscenes;
 using dorvino.code.engine.systems;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.ui;

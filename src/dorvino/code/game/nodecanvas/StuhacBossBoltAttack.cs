@@ -4,11 +4,9 @@ using dorvino.code.engine;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat;
 using dorvino.code.game.combat.moves;
-using dorvino.code.game.combat.types;
 using dorvino.code.game.utils;
 
 using UnityEngine;
-using dorvino.code.game.systems.mapsystem;
 
 namespace dorvino.code.game.nodecanvas
 {

@@ -39,13 +39,13 @@ namespace dorvino.code.game.pathfinding
         protected override void OnUpdate()
         {
             Globals.Instance.Events.ProcessPersistentEvents(
-                (uint)DorvinoProtocol.Events.LevelGenerationCompleted,
+                (uint)DorvinoEvents.LevelGenerationCompleted,
                 "PathFinderSystem",
                 CreateAllGrids_cb);
 
 
             Globals.Instance.Events.ProcessPersistentEvents(
-                (uint)DorvinoProtocol.Events.ObstacleCollider2DBoundsUpdated,
+                (uint)DorvinoEvents.UpdateGridForObject,
                 "PathFinderSystem", 
                 UpdateGridForObject_cb);
         }

@@ -2,20 +2,16 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using AssetBundles;
-using dorvino.code.diagnostics;
 using dorvino.code.engine;
 using dorvino.code.game.buffs;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.content;
-using dorvino.code.game.entities.common;
 using dorvino.code.game.items;
 using dorvino.code.game.map_generation;
-using dorvino.code.game.save;
 using dorvino.code.game.scriptableobjects.crafting;
 using dorvino.code.game.scriptableobjects.datatypes;
 using dorvino.code.game.utils;
 using UnityEngine;
-using Debug = dorvino.code.diagnostics.Debug;
 
 namespace dorvino.code.game.scriptableobjects
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using dorvino.code.game.cameras;
 using dorvino.code.game.scriptableobjects.datatypes;
 using UnityEngine;
 

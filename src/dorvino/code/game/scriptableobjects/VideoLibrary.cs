@@ -1,6 +1,5 @@
 using UnityEngine;
 using dorvino.code.engine;
-using dorvino.code.game.cutscenes;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.scriptableobjects

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
-using dorvino.code.game.behaviours.modifiers;
 using dorvino.code.engine;
 using dorvino.code.game.buffs;
 using dorvino.code.game.utils;
-using dorvino.code.scenes;
 
 namespace dorvino.code.game.scriptableobjects
 {

@@ -1,10 +1,8 @@
 using UnityEngine;
-using dorvino.code.game.behaviours.modifiers;
 using dorvino.code.engine;
 using dorvino.code.game.buffs;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.utils;
-using dorvino.code.scenes;
 
 namespace dorvino.code.game.scriptableobjects 
 { 
@@ -22,7 +20,7 @@ namespace dorvino.code.game.scriptableobjects
         public override void OnPreprocessEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
 
-            if(eventId == (uint)DorvinoProtocol.Events.HitSuccess)
+            if(eventId == (uint)DorvinoEvents.EntityDamaged)
             {
                 HitResultsEventArgs hitArgs = eventArgs as HitResultsEventArgs;
                 // The cast result is used without a check, so this assumes HitSuccess always

@@ -4,8 +4,6 @@ using dorvino.code.engine;
 using dorvino.code.engine.systems;
 using dorvino.code.game;
 using dorvino.code.game.behaviours;
-using dorvino.code.game.events;
-using dorvino.code.game.systems;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.ui

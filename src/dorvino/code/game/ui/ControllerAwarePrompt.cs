@@ -23,7 +23,7 @@ namespace dorvino.code.game.ui {
 
 		public float DesiredBoxWidth = 120f;
 
-		[Strings.DorvinoProperty(typeof(Strings.UIInteractionsSet.Values))]
+		[Strings.DorvinoProperty("dorvino.code.game.Strings+UIInteractionsSet.Values")]
 		public string UIAction;
 
 		public PromptUsage Usage;
@@ -244,7 +244,7 @@ namespace dorvino.code.game.ui {
 			// Label prompts on keyboard and mouse swap the pictogram when one is mapped, else the
 			// label background; other prompts swap the asset sprite only on the idle-to-pressed
 			// edge.
-			if (UseLabelType && controller == SupportedController.KeyboardAndMouse)
+			if (UseLabelType && controller == SupportedController.Keyboard)
 			{
 				Sprite mySprite = GetPictogramIfAvailable(true);
 				if (mySprite)
@@ -276,7 +276,7 @@ namespace dorvino.code.game.ui {
 		public void SetIdleState()
 		{
 			SupportedController controller = DorvinoInput.GetCurrentDorvinoController(playerController);
-			if (UseLabelType && controller == SupportedController.KeyboardAndMouse)
+			if (UseLabelType && controller == SupportedController.Keyboard)
 			{
 				Sprite mySprite = GetPictogramIfAvailable(false);
 				if (mySprite)
@@ -428,7 +428,7 @@ namespace dorvino.code.game.ui {
 
 			// Keyboard and mouse with label type show the bound key: a pictogram if one matches
 			// the key name, else the key text on a sized background.
-			if (UseLabelType && currentController == SupportedController.KeyboardAndMouse)
+			if (UseLabelType && currentController == SupportedController.Keyboard)
 			{
 				RefreshText();
 				Image.enabled = false;
@@ -673,7 +673,7 @@ namespace dorvino.code.game.ui {
 				return;
 
 			SupportedController controller = DorvinoInput.GetCurrentDorvinoController(playerController);
-			if (controller != SupportedController.KeyboardAndMouse)
+			if (controller != SupportedController.Keyboard)
 			{
 				// On a gamepad the box grows to icon width plus text width; on keyboard and mouse
 				// it uses the fixed width.

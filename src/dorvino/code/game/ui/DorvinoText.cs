@@ -1,6 +1,5 @@
 using UnityEngine;
 using dorvino.code.engine;
-using dorvino.code.engine.components;
 using dorvino.code.game.utils;
 using TMPro;
 

@@ -205,7 +205,8 @@ namespace dorvino.code.game.ui
                 notifType == NotificationType.ItemActiveLost ||
                 notifType == NotificationType.ItemPasiveLost ||
                 notifType == NotificationType.ForgeRelatedItemLost ||
-                notifType == NotificationType.QuestLogLost;
+                notifType == NotificationType.QuestLogLost ||
+                notifType == NotificationType.MoneyLost;
         }
     }
 }

@@ -6,11 +6,8 @@ using UnityEngine.UI;
 using dorvino.code.engine;
 using dorvino.code.engine.systems;
 using dorvino.code.game;
-using dorvino.code.game.audio;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.user_data.states;
-using dorvino.code.game.user_data.states.story;
-using dorvino.code.game.user_data.utils;
 using dorvino.code.game.utils;
 namespace dorvino.code.game.ui
 {

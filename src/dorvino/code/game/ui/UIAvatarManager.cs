@@ -3,11 +3,9 @@ using UnityEngine.UI;
 using UnityEngine.Serialization;
 using dorvino.code.engine;
 using dorvino.code.engine.systems;
-using dorvino.code.game.audio;
 using dorvino.code.game.scriptableobjects;
 using dorvino.code.game.utils;
 using dorvino.code.game.user_data.states;
-using dorvino.code.game.user_data.states.utils;
 
 
 
@@ -31,7 +29,7 @@ namespace dorvino.code.game.ui
 
         void Update()
         {
-            Globals.Instance.Events.ProcessPersistentEvents((uint)EventID.ReputationChanged, UniqueName,
+            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ReputationChanged, UniqueName,
                 HandleReputationChange);
         }
 

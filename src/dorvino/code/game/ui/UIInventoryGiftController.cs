@@ -10,7 +10,6 @@ using dorvino.code.game.enums;
 using dorvino.code.game.items;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.user_data;
-using dorvino.code.game.views;
 using System.Text;
 using TMPro;
 
@@ -112,9 +111,9 @@ using TMPro;
                 // Events are polled every frame by UniqueName instead of pushed, so the screen
                 // only reacts while this component is enabled and Update runs.
                 DorvinoBusSystem events = Globals.Instance.Events;
-                events.ProcessPersistentEvents((uint) DorvinoEventType.GIFT_PROCESS_STARTED_EVENT, UniqueName,
+                events.ProcessPersistentEvents((uint) DorvinoEvents.GiftProcessStarted, UniqueName,
                     OnGiftProcessStarted_cb);
-                events.ProcessPersistentEvents((uint) DorvinoEventType.INVENTORY_CHANGED_EVENT, UniqueName,
+                events.ProcessPersistentEvents((uint) DorvinoEvents.InventoryChanged, UniqueName,
                     OnInventoryChanged_cb);
             }
             
@@ -226,7 +225,7 @@ using TMPro;
 
                 // CanceledByUser is only ever set to true here, on the close path, not when an
                 // item is given.
-                Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEventType.GIFT_PROCESS_CLOSED_EVENT,
+                Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.GiftProcessCanceled,
                     new GiftProcessClosedEventArgs
                     {
                         CanceledByUser = true,
@@ -236,7 +235,7 @@ using TMPro;
                 // OnGift instead.
                 if (screenType != TradeScreenType.InventoryScreenTypeTrade)
                 {
-                    Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEventType.UI_REFOCUS_EVENT, null);
+                    Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.HideGiftUI, null);
                 }
             }
 
@@ -266,7 +265,7 @@ using TMPro;
                 }
                 
                 ExecuteCloseScreen();
-                Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEventType.UI_REFOCUS_EVENT, null);
+                Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.HideGiftUI, null);
             }
 
             public void OnBuyBackClicked()

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.ProceduralImage;
 using dorvino.code.engine;
 using dorvino.code.engine.systems;
 using dorvino.code.game.items;
@@ -45,8 +44,8 @@ namespace dorvino.code.game.ui
                 UpdateMagicItemDisplay();
             }
 
-            Globals.Instance.Events.ProcessPersistentEvents((uint)GameEvents.OnConversationEnded, UniqueName, UpdateMagicItem_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)GameEvents.OnMagicItemsUpdated, UniqueName, UpdateMagicItem_cb);
+            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ShowZaldezoUI, UniqueName, UpdateMagicItem_cb);
+            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.UpdateItemsUIDisplay, UniqueName, UpdateMagicItem_cb);
         }
 
         private void UpdateMagicItem(DorvinoEventArgs eventArgs)

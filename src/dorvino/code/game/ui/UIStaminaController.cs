@@ -84,8 +84,8 @@ namespace dorvino.code.game.ui
             }
 
             // Persistent events are read by polling here each frame, under a fixed listener name.
-            Globals.Instance.Events.ProcessPersistentEvents(EVENT_ID_ENGINE.OnPlayerSpawned, "stamina_bar", OnNewPlayerSpawned_cb);
-            Globals.Instance.Events.ProcessPersistentEvents(EVENT_ID_UI.OnStartStaminaShake, "stamina_bar", ShakeStaminaBar_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.NewPlayerSpawned, "stamina_bar", OnNewPlayerSpawned_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ShakeStaminaBarUI, "stamina_bar", ShakeStaminaBar_cb);
         }
 
         private void OnNewPlayerSpawned(DorvinoEventArgs eventArgs)

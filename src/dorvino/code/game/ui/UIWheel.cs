@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using dorvino.code.game.enums;
-using dorvino.code.game.scriptableobjects.asset;
 using dorvino.code.game.utils;
 using DG.Tweening;
 

@@ -60,7 +60,7 @@ namespace dorvino.code.game.ui
                 UpdateTexts();
             }
 
-            Globals.Instance.Events.ProcessPersistentEvents(EVENT_ID_ENGINE.OnPlayerSpawned, "UIWillpowerController", OnNewPlayerSpawned_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.NewPlayerSpawned, "UIWillpowerController", OnNewPlayerSpawned_cb);
         }
 
         private void UpdateTexts()

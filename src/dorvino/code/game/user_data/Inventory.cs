@@ -174,8 +174,8 @@ namespace dorvino.code.game.user_data
 
             // The event is sent twice: once to the entity and once as a persistent global event,
             // so listeners on either side see the change.
-            entity.PostSelfEvent(EventId.HAMMER_CHANGED, new WeaponChangedEventArgs { NewWeapon = null });
-            Globals.Instance.Events.PostPersistentEvent(EventId.HAMMER_CHANGED,
+            entity.PostSelfEvent(DorvinoEvents.HammerChanged, new WeaponChangedEventArgs { NewWeapon = null });
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.HammerChanged,
                 new WeaponChangedEventArgs { NewWeapon = null });
         }
 
@@ -191,8 +191,8 @@ namespace dorvino.code.game.user_data
             equippedTool = null;
             inventoryData.EquippedToolId = null;
 
-            entity.PostSelfEvent(EventId.TOOL_CHANGED, new WeaponChangedEventArgs { NewWeapon = null });
-            Globals.Instance.Events.PostPersistentEvent(EventId.TOOL_CHANGED,
+            entity.PostSelfEvent(DorvinoEvents.SecondaryWeaponChanged, new WeaponChangedEventArgs { NewWeapon = null });
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.SecondaryWeaponChanged,
                 new WeaponChangedEventArgs { NewWeapon = null });
         }
 
@@ -231,7 +231,7 @@ namespace dorvino.code.game.user_data
                     isHammerInHand = true;
 
                     inventoryData.EquippedHammerId = weapon.Data.UniqueId;
-                    eventId = EventId.HAMMER_CHANGED;
+                    eventId = DorvinoEvents.HammerChanged;
                     break;
                 }
                 case WeaponType.Secondary:
@@ -244,7 +244,7 @@ namespace dorvino.code.game.user_data
                     equippedTool = weapon;
 
                     inventoryData.EquippedToolId = weapon.Data.UniqueId;
-                    eventId = EventId.TOOL_CHANGED;
+                    eventId = DorvinoEvents.SecondaryWeaponChanged;
                     break;
                 }
             }
@@ -680,13 +680,13 @@ namespace dorvino.code.game.user_data
         public void UnequipMagicItem(Entity entity)
         {
             inventoryData.EquippedMagicItemId = null;
-            entity.PostSelfEvent(EventId.MAGIC_ITEM_CHANGED, new MagicItemChangedEventArgs { MagicItemId = null });
+            entity.PostSelfEvent(DorvinoEvents.MagicItemChanged, new MagicItemChangedEventArgs { MagicItemId = null });
         }
 
         public void EquipMagicItem(Entity targetEntity, string magicItemId)
         {
             inventoryData.EquippedMagicItemId = magicItemId;
-            targetEntity.PostSelfEvent(EventId.MAGIC_ITEM_CHANGED,
+            targetEntity.PostSelfEvent(DorvinoEvents.MagicItemChanged,
                 new MagicItemChangedEventArgs { MagicItemId = magicItemId });
         }
 
@@ -708,7 +708,7 @@ namespace dorvino.code.game.user_data
 
             string randomMagicItem = magicItems[UnityEngine.Random.Range(0, magicItems.Count)].ItemId;
             inventoryData.EquippedMagicItemId = randomMagicItem;
-            targetEntity.PostSelfEvent(EventId.MAGIC_ITEM_CHANGED,
+            targetEntity.PostSelfEvent(DorvinoEvents.MagicItemChanged,
                 new MagicItemChangedEventArgs { MagicItemId = randomMagicItem });
         }
 
@@ -740,8 +740,8 @@ namespace dorvino.code.game.user_data
             {
                 if (sendInventoryChangedNotification)
                 {
-                    Globals.Instance.Events.PostPersistentEvent(EventId.INVENTORY_ITEM_ADDED);
-                    Globals.Instance.Events.PostPersistentEvent(EventId.INVENTORY_CHANGED);
+                    Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.InventoryRefreshed);
+                    Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.InventoryChanged);
                 }
             }
 
@@ -781,7 +781,7 @@ namespace dorvino.code.game.user_data
 
             if (Globals.Instance)
             {
-                Globals.Instance.Events.PostPersistentEvent(EventId.INVENTORY_CHANGED);
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.InventoryChanged);
             }
         }
 
@@ -802,7 +802,7 @@ namespace dorvino.code.game.user_data
 
             if (Globals.Instance)
             {
-                Globals.Instance.Events.PostPersistentEvent(EventId.INVENTORY_CHANGED);
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.InventoryChanged);
             }
         }
 
@@ -984,7 +984,7 @@ namespace dorvino.code.game.user_data
                 }
                 if (Globals.Instance)
                 {
-                    Globals.Instance.Events.PostPersistentEvent(EventId.INVENTORY_CHANGED);
+                    Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.InventoryChanged);
                 }
 
                 Worth -= Globals.Content.Items.GetById(itemId).MonetaryValue * amount;
@@ -1007,7 +1007,7 @@ namespace dorvino.code.game.user_data
                 AddItem(itemId, count);
             }
 
-            Globals.Instance.Events.PostPersistentEvent(EventId.INVENTORY_CHANGED);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.InventoryChanged);
         }
 
         public bool TalismanIsEquiped(string talismanID)
@@ -1025,7 +1025,7 @@ namespace dorvino.code.game.user_data
                     this.inventoryData.EquipedTalismanIds[i] = string.Empty;
                     var item = Globals.Content.Items.GetById(talismanID);
                     item.Unequip(owner);
-                    Globals.Instance.Events.PostPersistentEvent(EventId.INVENTORY_CHANGED);
+                    Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.InventoryChanged);
                     return true;
                 }
             }
@@ -1046,7 +1046,7 @@ namespace dorvino.code.game.user_data
                     this.inventoryData.EquipedTalismanIds[i] = talismanID;
                     var item = Globals.Content.Items.GetById(talismanID);
                     item.Equip(owner);
-                    Globals.Instance.Events.PostPersistentEvent(EventId.INVENTORY_CHANGED);
+                    Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.InventoryChanged);
                     return true;
                 }
             }

@@ -3,7 +3,6 @@ using UnityEngine;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.components;
 using dorvino.code.game.map_generation;
-using dorvino.code.game.behaviours.scripted_attack;
 using dorvino.code.engine;
 using dorvino.code.game.utils;
 using dorvino.code.game;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using com.ootii.Timing;
 using dorvino.code.engine;
 using dorvino.code.engine.audio;
 using dorvino.code.engine.systems;

@@ -1,6 +1,5 @@
 using DG.Tweening;
 using UnityEngine;
-using UnityEngine.Rendering.PostProcessing;
 
 namespace dorvino.code.game.utils {
     /// <summary>

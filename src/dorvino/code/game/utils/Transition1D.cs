@@ -157,7 +157,7 @@ public abstract class Transition1DBase<T> : ITransition1D<T>
 	/// </summary>
 	public void Reverse()
 	{
-		direction = direction == TransitionDirection.Forward ? TransitionDirection.Reverse : TransitionDirection.Forward;
+		direction = direction == TransitionDirection.Forward ? TransitionDirection.Backward : TransitionDirection.Forward;
 
 		T tmp = startValue;
 		startValue = endValue;
@@ -173,7 +173,7 @@ public abstract class Transition1DBase<T> : ITransition1D<T>
 	/// </summary>
 	public void ReverseInPlace()
 	{
-		direction = direction == TransitionDirection.Forward ? TransitionDirection.Reverse : TransitionDirection.Forward;
+		direction = direction == TransitionDirection.Forward ? TransitionDirection.Backward : TransitionDirection.Forward;
 
 		T tmp = startValue;
 		startValue = endValue;

@@ -3,7 +3,6 @@ using UnityEngine;
 using NodeCanvas.Framework;
 using dorvino.code.engine;
 using dorvino.code.game.behaviours;
-using dorvino.code.game.nodecanvas.utils;
 
 namespace Assets.code.game.nodecanvas.action_tasks
 {

@@ -3,7 +3,6 @@ using ParadoxNotion.Design;
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.behaviours;
-using dorvino.code.game.systems.mapsystem;
 using dorvino.code.game.utils;
 
 namespace Assets.code.game.nodecanvas.action_tasks

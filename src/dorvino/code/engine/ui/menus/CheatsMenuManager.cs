@@ -153,10 +153,10 @@ namespace dorvino.code.engine.ui.menus
         public void AddGold()
         {
             // Add the gold.
-            playerController.Entity.PostSelfEvent((int)EventIds.Inventory.AddCoins, new CoinsChangedEventArgs() { CoinsDelta = GoldToBeAdded });
+            playerController.Entity.PostSelfEvent((int)DorvinoEvents.CoinsChanged, new CoinsChangedEventArgs() { CoinsDelta = GoldToBeAdded });
 
             // add the Body Parts
-            playerController.Entity.PostSelfEvent((int)EventIds.Inventory.AddBodyParts, new BodyPartsChangedEventArgs() { BodyPartsDelta = BodyPartsToBeAdded});
+            playerController.Entity.PostSelfEvent((int)DorvinoEvents.BodyPartsChanged, new BodyPartsChangedEventArgs() { BodyPartsDelta = BodyPartsToBeAdded});
         }
 
         public void PopulateInventory()
@@ -375,7 +375,7 @@ namespace dorvino.code.engine.ui.menus
             CloseMenu();
 
             // Load the title screen.
-            Globals.Instance.Events.PostPersistentEvent((int)EventIds.UI.AddScreen, new UIRequestedEventArgs() { MenuName = "main_menu" });
+            Globals.Instance.Events.PostPersistentEvent((int)DorvinoEvents.AddMenu, new UIRequestedEventArgs() { MenuName = "main_menu" });
 
             // The main menu is taken off the screen stack right after being requested, before the
             // save reloads.
@@ -390,7 +390,7 @@ namespace dorvino.code.engine.ui.menus
             CloseMenu();
 
             // Load the title screen.
-            Globals.Instance.Events.PostPersistentEvent((int)EventIds.UI.AddScreen, new UIRequestedEventArgs() { MenuName = "main_menu" });
+            Globals.Instance.Events.PostPersistentEvent((int)DorvinoEvents.AddMenu, new UIRequestedEventArgs() { MenuName = "main_menu" });
 
             // Same title screen sequence as the demo toggle, but it ends in a data reset rather
             // than a save reload.

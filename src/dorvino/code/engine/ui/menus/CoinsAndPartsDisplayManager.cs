@@ -64,10 +64,10 @@ namespace dorvino.code.engine.ui.menus
             bool displayCanvas = this.ZaldezoUIIsOnScreen && !DorvinoGame.MetaData.Settings.IsUIHidden && DorvinoGame.CurrentGame.MapTransition.CurrentMapData && 
             DorvinoGame.CurrentGame.MapTransition.CurrentMapData.CoinsAndPartsDisplay;
 
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.InternalDorvinoTypes.HideZaldezoUI, UniqueName, OnHideZaldezoUI_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.InternalDorvinoTypes.ShowZaldezoUI, UniqueName, OnShowZaldezoUI_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.InternalDorvinoTypes.ZaldezoRepawn, UniqueName, OnResetCoinsDisplay_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.InternalDorvinoTypes.CoinsAndBodyPartsUI, UniqueName, HandleCoinsAndBodyPartsUIEvent_cb);
+            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.HideZaldezoUI, UniqueName, OnHideZaldezoUI_cb);
+            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ShowZaldezoUI, UniqueName, OnShowZaldezoUI_cb);
+            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ResetCoinsDisplay, UniqueName, OnResetCoinsDisplay_cb);
+            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.CoinsAndBodyPartsUI, UniqueName, HandleCoinsAndBodyPartsUIEvent_cb);
 
             // Either count differing from the player's totals brings the display back in.
             if (ZaldezoUIIsOnScreen && currentBodyParts != DorvinoGame.CurrentGame.Player.NrOfBodyParts || (ZaldezoUIIsOnScreen && currentCoins != DorvinoGame.CurrentGame.Player.NrOfCoins))

@@ -1,5 +1,4 @@
 using Rewired;
-using Rewired.Data;
 using UnityEngine;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.scriptableobjects.datatypes;
@@ -193,7 +192,7 @@ namespace dorvino.code.engine.ui.menus
 
         public void UpdateControlsForPC()
         {
-            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.InternalDorvinoTypes.UpdateControlsForPC);
+            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.KeyRemappingEvent);
         }
     }
 }

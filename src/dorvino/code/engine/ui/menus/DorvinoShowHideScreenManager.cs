@@ -6,7 +6,7 @@ using dorvino.code.game;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.ui;
 using dorvino.code.game.utils;
-using dorvino.code.game.Strings;
+using static dorvino.code.game.Strings;
 using dorvino.code.game.scriptableobjects.datatypes;
 
 namespace dorvino.code.engine.ui.menus

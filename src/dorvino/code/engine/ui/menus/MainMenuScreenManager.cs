@@ -1,10 +1,8 @@
 using UnityEngine;
 using TMPro;
-using URL = dorvino.code.game.urls.URL;
 using UnityEngine.UI;
 using dorvino.code.game.ui;
 using dorvino.code.game.utils;
-using Externals.Rewired.Core.Scripts.Platforms.iOS;
 using DG.Tweening;
 using Rewired;
 
@@ -272,17 +270,17 @@ namespace dorvino.code.engine.ui.menus
 
         public void OnCredits()
         {
-            DorvinoEventsHelper.PostAddMenuEvent(playerController, URL.CREDITS_MENU);
+            DorvinoEventsHelper.PostAddMenuEvent(playerController, dorvino.code.game.Strings.ScreenIds.CreditsMenu);
         }
 
         public void OnChangelog()
         {
-            DorvinoEventsHelper.PostAddMenuEvent(playerController, URL.CHANGELOG_MENU);
+            DorvinoEventsHelper.PostAddMenuEvent(playerController, dorvino.code.game.Strings.ScreenIds.ChangelogMenu);
         }
 
         public void OnOptionsPressed()
         {
-            DorvinoEventsHelper.PostAddMenuEvent(playerController, URL.OPTIONS_MENU);
+            DorvinoEventsHelper.PostAddMenuEvent(playerController, dorvino.code.game.Strings.ScreenIds.OptionsMenu);
             // Root navigation data is reset once the sub-menu is posted, so returning here does
             // not reuse the previous navigation state.
             rootNavigationController.ResetNavigationData();
@@ -290,7 +288,7 @@ namespace dorvino.code.engine.ui.menus
 
         public void OnHelpPressed()
         {
-            DorvinoEventsHelper.PostAddMenuEvent(playerController, URL.HINTS_MENU);
+            DorvinoEventsHelper.PostAddMenuEvent(playerController, dorvino.code.game.Strings.ScreenIds.HintsMenu);
             rootNavigationController.ResetNavigationData();
         }
 
@@ -303,13 +301,13 @@ namespace dorvino.code.engine.ui.menus
 
         public void OnCheatsPressed()
         {
-            DorvinoEventsHelper.PostAddMenuEvent(playerController, URL.CHEATS_MENU);
+            DorvinoEventsHelper.PostAddMenuEvent(playerController, dorvino.code.game.Strings.ScreenIds.CheatsMenu);
             rootNavigationController.ResetNavigationData();
         }
 
         public void OnControllerButtonsPressed()
         {
-            DorvinoEventsHelper.PostAddMenuEvent(playerController, URL.CONTROLLER_BUTTON_LAYOUT_MENU);
+            DorvinoEventsHelper.PostAddMenuEvent(playerController, dorvino.code.game.Strings.ScreenIds.ControllerButtonsMenu);
             rootNavigationController.ResetNavigationData();
         }
 
@@ -337,7 +335,7 @@ namespace dorvino.code.engine.ui.menus
 
         public void OnSaveSlot()
         {
-            DorvinoEventsHelper.PostAddMenuEvent(playerController, URL.SAVE_SLOTS);
+            DorvinoEventsHelper.PostAddMenuEvent(playerController, dorvino.code.game.Strings.ScreenIds.SaveSlotsMenu);
         }
 
         /// <summary>
@@ -364,13 +362,13 @@ namespace dorvino.code.engine.ui.menus
             {
 				var eventArgs = new ShowDifficultySelection
 				{
-					MenuName = URL.DIFFICULTY_MENU,
+					MenuName = dorvino.code.game.Strings.ScreenIds.DifficultySelectionMenu,
                     IsFirstMenu = false,
 					DifficultySelectionManagerDelegate = this,
 					PlayerController = playerController,
 				};
 
-                DorvinoEventsHelper.PostAddMenuEvent(playerController, URL.DIFFICULTY_MENU, eventArgs, false);
+                DorvinoEventsHelper.PostAddMenuEvent(playerController, dorvino.code.game.Strings.ScreenIds.DifficultySelectionMenu, eventArgs, false);
             }
             else
             {
@@ -400,7 +398,7 @@ namespace dorvino.code.engine.ui.menus
 
         public void OnAchievementsPressed()
         {
-            DorvinoEventsHelper.PostAddMenuEvent(playerController, URL.ACHIEVEMENTS_MENU);
+            DorvinoEventsHelper.PostAddMenuEvent(playerController, dorvino.code.game.Strings.ScreenIds.AchievementsMenu);
         }
 
         public void OnQuitToTitleScreen (Button button)

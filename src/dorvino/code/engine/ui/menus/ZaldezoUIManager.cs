@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using dorvino.code.engine.systems;
 using dorvino.code.game.behaviours;
-using dorvino.code.game.behaviours.actions;
 using dorvino.code.game.ui;
 using dorvino.code.game.utils;
 
@@ -43,11 +42,11 @@ namespace dorvino.code.engine.ui.menus {
 
         this.Canvas.gameObject.SetActive(displayCanvas);
 
-        Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.InternalDorvinoTypes.HideZaldezoUI,
+        Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.HideZaldezoUI,
         UniqueName,
         this.OnHideUI_cb);
 
-        Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.InternalDorvinoTypes.ShowZaldezoUI,
+        Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ShowZaldezoUI,
           UniqueName,
           this.OnShowUI_cb);
       }
@@ -67,8 +66,8 @@ namespace dorvino.code.engine.ui.menus {
         // The show event is expected to carry UIRequestedEventArgs with the player controller.
         this.playerController = uiArgs.PlayerController;
 
-        Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.InternalDorvinoTypes.Clear_WillpowerBar_Animation);
-        Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.InternalDorvinoTypes.ArcadeUpdateUIIndicators);
+        Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.ClearWillpowerBarAnimation);
+        Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.UpdateItemsUIDisplay);
 
         UpdateUI();
       }

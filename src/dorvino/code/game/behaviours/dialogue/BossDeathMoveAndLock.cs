@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using Spine.Unity;
 using UnityEngine;
 using dorvino.code.game.components;
-using dorvino.code.game.databases;
 using dorvino.code.game.utils;
-using dorvino.code.game.visibility;
 using Object = UnityEngine.Object;
 
 namespace dorvino.code.game.behaviours.dialogue
@@ -141,7 +139,7 @@ namespace dorvino.code.game.behaviours.dialogue
 
         private void OnBossEvents(uint eventId, dorvino.code.engine.DorvinoEventArgs eventArgs)
         {
-            if (eventId == DorvinoEventIDs.EVENT_SPINE_EVENT)
+            if (eventId == dorvino.code.engine.DorvinoEvents.AnimationEvent)
             {
                 var animationEventArgs = eventArgs as dorvino.code.engine.AnimationEventArgs;
                 // Spine events without an animation name are ignored.

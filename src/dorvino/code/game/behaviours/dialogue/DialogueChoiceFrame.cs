@@ -2,7 +2,7 @@ using System.Text;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using dorvino.code.engine;using dorvino.code.game;using dorvino.code.game.data;using dorvino.code.game.scriptableobjects.datatypes;using dorvino.code.game.utils;using Sm = dorvino.code.game.StateMachine;
+using dorvino.code.engine;using dorvino.code.game;using dorvino.code.game.scriptableobjects.datatypes;using dorvino.code.game.utils;
 
 
 namespace dorvino.code.game.behaviours.dialogue

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using UnityEngine;
-using dorvino.code.engine;using dorvino.code.game;using dorvino.code.game.data;using dorvino.code.game.user_data.data;using dorvino.code.game.utils;using Sm = dorvino.code.game.StateMachine;
+using dorvino.code.engine;using dorvino.code.game;using dorvino.code.game.data;using dorvino.code.game.user_data.data;using dorvino.code.game.utils;
 
 
 namespace dorvino.code.game.behaviours.dialogue

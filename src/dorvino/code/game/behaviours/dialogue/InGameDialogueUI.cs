@@ -1,7 +1,6 @@
 using PixelCrushers.DialogueSystem;
 using UnityEngine;
 using dorvino.code.engine;
-using dorvino.code.game.system;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.behaviours.dialogue

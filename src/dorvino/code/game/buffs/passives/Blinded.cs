@@ -1,7 +1,6 @@
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.engine.systems;
-using dorvino.code.engine.utils;
 using NodeCanvas.Framework;
 using dorvino.code.game.behaviours;
 
@@ -56,7 +55,7 @@ namespace dorvino.code.game.buffs.passives
             // Clears the current target so a new one must be found within the blinded range.
             bb.SetValue(TARGET, null);
 
-            buffTarget.PostSelfEvent(EventId.IndicateBlindness, null);
+            buffTarget.PostSelfEvent(DorvinoEvents.StartBlinded, null);
         }
 
         public override void OnRemoved(Entity buffTarget)
@@ -72,7 +71,7 @@ namespace dorvino.code.game.buffs.passives
             // Cleared again so a target picked while blinded is not kept.
             bb.SetValue(TARGET, null);
 
-            buffTarget.PostSelfEvent(EventId.HiddenBlindness, null);
+            buffTarget.PostSelfEvent(DorvinoEvents.EndBlinded, null);
         }
     }
 }

@@ -1,10 +1,7 @@
 using UnityEngine;
 using dorvino.code.engine;
-using dorvino.code.engine.utils;
 using dorvino.code.game.behaviours;
-using dorvino.code.game.events;
 using dorvino.code.game.narrative;
-using dorvino.code.game.narrative.dialogues;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.buffs.passives

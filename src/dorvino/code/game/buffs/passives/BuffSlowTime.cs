@@ -1,6 +1,5 @@
 using UnityEngine;
 using dorvino.code.engine;
-using dorvino.code.engine.utils;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.utils;
 namespace dorvino.code.game.buffs.passives
@@ -44,7 +43,7 @@ namespace dorvino.code.game.buffs.passives
 
         void OnExecutorEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if (eventId == EventId.OnDeath)
+            if (eventId == DorvinoEvents.Destroyed)
             {
                 // Death snaps the multiplier straight to 1, without a transition.
                 buffTarget.TimeScaleMultiplier = 1;

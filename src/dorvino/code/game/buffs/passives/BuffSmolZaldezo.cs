@@ -1,6 +1,5 @@
 using UnityEngine;
 using dorvino.code.engine;
-using dorvino.code.engine.utils;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.utils;
 namespace dorvino.code.game.buffs.passives

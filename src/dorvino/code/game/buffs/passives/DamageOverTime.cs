@@ -23,7 +23,7 @@ namespace dorvino.code.game.buffs.passives {
         public override void OnBuffEvent(BuffEvent eventId, Entity buffTarget, Entity other = null, HitResultsEventArgs hitResults = null) {
             base.OnBuffEvent(eventId, buffTarget, other);
 
-            if (eventId == BuffEvent.OnApply) {
+            if (eventId == BuffEvent.Update) {
                 elapsedTime += DorvinoTime.GetElapsedGameTime(buffTarget);
 
                 if(elapsedTime >= DamageInterval) {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.utils;
+using static dorvino.code.game.Strings;
 
 namespace dorvino.code.game.buffs.passives
 {
@@ -9,8 +10,8 @@ namespace dorvino.code.game.buffs.passives
     /// </summary>
     class DurabilityModifierBuff : BuffEffect
     {
-        [DorvinoProperty(Strings.Ores.ValuesArgs)]
-        public string applyOnlyForOre = Strings.Ores.ore_none;
+        [DorvinoProperty("dorvino.code.game.Strings+Ores.Values")]
+        public string applyOnlyForOre = Strings.Ores.None;
 
         public float durabilityModifier;
         Entity buffTarget;
@@ -29,7 +30,7 @@ namespace dorvino.code.game.buffs.passives
             // Globals may not exist yet while the object updates, so polling waits for it.
             if (Globals.Instance)
             {
-                Globals.Instance.Events.ProcessPersistentEvents((uint)EntityEvents.CraftWeapon, UniqueName, OnCraftWeapon);
+                Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.CraftWeapon, UniqueName, OnCraftWeapon);
             }
         }
 
@@ -40,7 +41,7 @@ namespace dorvino.code.game.buffs.passives
             bool applyDurabilityBonus = false;
 
             // ore_none means the bonus applies to every ore.
-            if (applyOnlyForOre != Strings.Ores.ore_none)
+            if (applyOnlyForOre != Strings.Ores.None)
             {
                 if (craftWeaponEventArgs.Weapon.OreId == applyOnlyForOre)
                 {

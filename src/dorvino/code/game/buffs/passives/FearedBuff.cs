@@ -4,6 +4,7 @@ using dorvino.code.game.combat;
 using dorvino.code.engine;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.utils;
+using static dorvino.code.game.Strings;
 
 namespace dorvino.code.game.buffs.passives
 {
@@ -13,7 +14,7 @@ namespace dorvino.code.game.buffs.passives
     [AddComponentMenu("Dorvino/Buffs/Buff - Afraid")]
     class FearedBuff : BuffEffect
     {
-        [DorvinoProperty(Strings.VFXNames.ValuesArgs)]
+        [DorvinoProperty("dorvino.code.game.Strings+VFXNames.Values")]
         public string EffectName;
 
         public List<GameObject> VFX;
@@ -26,10 +27,10 @@ namespace dorvino.code.game.buffs.passives
             // Characters without an Afraid state get no fear, status icon or VFX.
             if (state && state.HasAvailableState(LifecycleState.Afraid))
             {
-                buffTarget.PostSelfEvent((uint)EntityEvents.Feared, new FearedEventArgs { Enabled = true, Duration = buffDuration, Entity = buffTarget });
+                buffTarget.PostSelfEvent((uint)DorvinoEvents.FearedEvent, new FearedEventArgs { Enabled = true, Duration = buffDuration, Entity = buffTarget });
                 // The instance id is the source, so the removal later clears only this buff's
                 // status effect.
-                Globals.Instance.Events.PostPersistentEvent((uint)EntityEvents.OnVFXStatusEffect, new StatusEffectEventArgs { Duration = buffDuration, Entity = buffTarget, EffectName = EffectName, SourceID = this.GetInstanceID() });
+                Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.NewStatusEffect, new StatusEffectEventArgs { Duration = buffDuration, Entity = buffTarget, EffectName = EffectName, SourceID = this.GetInstanceID() });
 
 
                 foreach (var item in VFX)
@@ -49,8 +50,8 @@ namespace dorvino.code.game.buffs.passives
             // Checked again on removal so the disable event matches what was enabled.
             if (state && state.HasAvailableState(LifecycleState.Afraid))
             {
-                buffTarget.PostSelfEvent((uint)EntityEvents.Feared, new FearedEventArgs { Enabled = false });
-                Globals.Instance.Events.PostPersistentEvent((uint)EntityEvents.RemoveStatusEffect, new RemoveStatusEffectEventArgs { Entity = buffTarget, EffectName = EffectName, SourceID = this.GetInstanceID() });
+                buffTarget.PostSelfEvent((uint)DorvinoEvents.FearedEvent, new FearedEventArgs { Enabled = false });
+                Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.RemoveStatusEffect, new RemoveStatusEffectEventArgs { Entity = buffTarget, EffectName = EffectName, SourceID = this.GetInstanceID() });
 
             }
         }

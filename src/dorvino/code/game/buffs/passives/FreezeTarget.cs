@@ -19,7 +19,7 @@ namespace dorvino.code.game.buffs.passives
     class FreezeTarget : BuffEffect
     {
         [Header("VFX")]
-        [Strings.DorvinoProperty(Strings.VFXNames.Values)]
+        [Strings.DorvinoProperty("dorvino.code.game.Strings+VFXNames.Values")]
         public string EffectName;
         public List<GameObject> VFX;
 
@@ -38,7 +38,7 @@ namespace dorvino.code.game.buffs.passives
         {
             // Movement is stopped every tick because other systems may move the target again
             // during the freeze.
-            if (eventId == BuffEvent.OnTick)
+            if (eventId == BuffEvent.Update)
             {
                 if (isActive && movementData != null)
                 {
@@ -83,7 +83,7 @@ namespace dorvino.code.game.buffs.passives
                     // A time scale of 0 halts the entity's own animation and timing. It is reset
                     // to 1 on removal or on death.
                     buffTarget.TimeScaleMultiplier = 0;
-                    Globals.Instance.Events.PostPersistentEvent((uint) GameEventId.System_ApplyStatusEffect,
+                    Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.NewStatusEffect,
                         new StatusEffectEventArgs()
                         {
                             Duration = buffDuration,
@@ -113,7 +113,7 @@ namespace dorvino.code.game.buffs.passives
                     pathFinder.enabled = pathFinderState;
                 }
             
-                Globals.Instance.Events.PostPersistentEvent((uint) GameEventId.System_RemoveStatusEffect,
+                Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.RemoveStatusEffect,
                     new RemoveStatusEffectEventArgs() 
                     {
                         Entity = buffTarget,
@@ -130,7 +130,7 @@ namespace dorvino.code.game.buffs.passives
         /// </summary>
         private void OnExecutorEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if ((GameEventId)eventId == GameEventId.Character_Died)
+            if (eventId == DorvinoEvents.Destroyed)
             {
                 buffTarget.TimeScaleMultiplier = 1;
             }

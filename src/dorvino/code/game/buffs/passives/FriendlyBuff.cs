@@ -5,11 +5,8 @@ using dorvino.code.engine;
 using dorvino.code.engine.systems;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat;
-using dorvino.code.game.gamestate;
-using dorvino.code.game.level;
 using NodeCanvas.Framework;
 using DG.Tweening;
-using dorvino.code.engine.managers;
 
 namespace dorvino.code.game.buffs.passives
 {
@@ -25,7 +22,7 @@ namespace dorvino.code.game.buffs.passives
         public LayerMask EnemyLayer;
         public bool AffectedByZaldezoCM;
         
-        [Strings.DorvinoProperty(Strings.VFXNames.Values)]
+        [Strings.DorvinoProperty("dorvino.code.game.Strings+VFXNames.Values")]
         public string EffectName;
         
         public List<GameObject> VFX;
@@ -77,7 +74,7 @@ namespace dorvino.code.game.buffs.passives
                 buffTarget.gameObject.layer = LayerMask.NameToLayer("Player");
             }
             
-            Globals.Instance.Events.PostPersistentEvent((uint) GameEventId.System_ApplyStatusEffect,
+            Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.NewStatusEffect,
                 new StatusEffectEventArgs()
                 {
                     Duration = buffDuration,
@@ -105,7 +102,7 @@ namespace dorvino.code.game.buffs.passives
             bb.SetValue("target_layer", targetLayer);
             buffTarget.gameObject.layer = LayerMask.NameToLayer("Enemy");
             
-            Globals.Instance.Events.PostPersistentEvent((uint) GameEventId.System_RemoveStatusEffect,
+            Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.RemoveStatusEffect,
                 new RemoveStatusEffectEventArgs()
                 {
                     Entity = buffTarget,

@@ -2,7 +2,6 @@ using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.combat;
 using dorvino.code.game.behaviours;
-using dorvino.code.game.datatypes;
 
 namespace dorvino.code.game.buffs.passives
 {

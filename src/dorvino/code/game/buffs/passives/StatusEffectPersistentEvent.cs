@@ -19,7 +19,7 @@ namespace dorvino.code.game.buffs.passives
             // - Send the event with Status Effect data
             StatusEffectEventArgs arg = new StatusEffectEventArgs { Duration = buffDuration, Entity = buffTarget, EffectName = EffectName, SourceID = this.GetInstanceID() };
             // Duration is the buff's whole duration, taken at apply time.
-            Globals.Instance.Events.PostPersistentEvent(EventId.Combat.GameplayEvent.StatusEffect, arg);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.NewStatusEffect, arg);
 
             // - Temporarily while status effects are not available, add a VFX
             foreach (var vfx in VFX)
@@ -34,7 +34,7 @@ namespace dorvino.code.game.buffs.passives
             // Uses the same EffectName and SourceID as the apply event so the right entry is
             // removed.
             RemoveStatusEffectEventArgs arg = new RemoveStatusEffectEventArgs { Entity = buffTarget, EffectName = EffectName, SourceID = this.GetInstanceID()};
-            Globals.Instance.Events.PostPersistentEvent(EventId.Combat.GameplayEvent.RemoveStatusEffect, arg);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.RemoveStatusEffect, arg);
         }
 
         /// <summary>
@@ -44,7 +44,7 @@ namespace dorvino.code.game.buffs.passives
         public override void ResetEffect()
         {
             StatusEffectEventArgs arg = new StatusEffectEventArgs { Duration = buffDuration, Entity = buffTargetEntity, EffectName = EffectName, SourceID = this.GetInstanceID() };
-            Globals.Instance.Events.PostPersistentEvent(EventId.Combat.GameplayEvent.StatusEffect, arg);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.NewStatusEffect, arg);
         }
     }
 }

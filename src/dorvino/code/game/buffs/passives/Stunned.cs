@@ -10,13 +10,13 @@ namespace dorvino.code.game.buffs.passives
         {
             base.OnApply(buffTarget, buffDuration);
             // The stun length comes from the buff duration, not a field.
-            buffTarget.PostSelfEvent(EventId.Combat.BeginStun, new StunnedEventArgs() {Duration = buffDuration });
+            buffTarget.PostSelfEvent(DorvinoEvents.StunnedEvent, new StunnedEventArgs() {Duration = buffDuration });
         }
 
         public override void OnRemoved(Entity buffTarget)
         {
             base.OnRemoved(buffTarget);
-            buffTarget.PostSelfEvent(EventId.Combat.StoppedStun);
+            buffTarget.PostSelfEvent(DorvinoEvents.RemoveStunState);
         }
     }
 }

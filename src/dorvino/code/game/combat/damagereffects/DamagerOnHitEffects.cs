@@ -60,7 +60,7 @@ namespace dorvino.code.game.combat.damagereffects
 
             // The stun event is posted even without a buff holder; only the secondary buffs need
             // one.
-            target.PostSelfEvent(Dorvino_EventID.Self_Stun, new StunnedEventArgs()
+            target.PostSelfEvent(DorvinoEvents.StunnedEvent, new StunnedEventArgs()
             {
                 Duration = duration
             });

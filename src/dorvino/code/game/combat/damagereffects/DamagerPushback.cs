@@ -18,7 +18,7 @@ namespace dorvino.code.game.combat.damagereffects
                                    AttackValues damageValues,
                                    DamagerAttackScript damager)
         {
-            target.PostSelfEvent(Dorvino_EventID.Self_Pushback, new PushbackEventArgs()
+            target.PostSelfEvent(DorvinoEvents.PushbackEvent, new PushbackEventArgs()
             {
                 Distance = damageValues.PushbackDistance,
                 PusherPosition = attackData.transform.position,

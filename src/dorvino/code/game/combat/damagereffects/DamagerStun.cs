@@ -19,7 +19,7 @@ namespace dorvino.code.game.combat.damagereffects
                                    DamagerAttackScript damager)
         {
             // Posts the stun event without checking the target for null.
-            target.PostSelfEvent(Dorvino_EventID.Self_Stun, new StunnedEventArgs()
+            target.PostSelfEvent(DorvinoEvents.StunnedEvent, new StunnedEventArgs()
             {
                 Duration = damageValues.StunDuration
             });

@@ -5,7 +5,6 @@ using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.components.attackdata;
 using dorvino.code.game.user_data;
-using dorvino.code.game.ux;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.combat.damagereffects

@@ -107,7 +107,7 @@ namespace dorvino.code.game.combat.damagers
                     SourceWeapon = damageValues.SourceWeapon,
                 };
 
-                AttackData.SourceEntity.PostSelfEvent(Dorvino_EventID.Self_Hit_Results, damageResults);
+                AttackData.SourceEntity.PostSelfEvent(DorvinoEvents.HasHitOther, damageResults);
             }
 
             OnDestroy();

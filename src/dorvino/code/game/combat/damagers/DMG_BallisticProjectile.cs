@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Spine.Unity;
 using dorvino.code.engine;
-using dorvino.code.engine.consts;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.buffs;
 using dorvino.code.game.combat.datatypes;
@@ -83,7 +82,7 @@ namespace dorvino.code.game.combat.damagers
 
         private void ChangeProjectileAnimation(string newAnimation, bool loop)
         {
-            entity.PostSelfEvent((uint)DORVINOEventsIDs.ANIMATION_CHANGING_EVENT,
+            entity.PostSelfEvent((uint)DorvinoEvents.AnimationChanging,
                 new AnimationChangingEventArgs { AnimationName = newAnimation, Loop = loop });
         }
 
@@ -321,7 +320,7 @@ namespace dorvino.code.game.combat.damagers
             
             if (HasSplash)
             {
-                entity.PostSelfEvent((uint) DORVINOEventsIDs.ANIMATION_CHANGING_EVENT,
+                entity.PostSelfEvent((uint) DorvinoEvents.AnimationChanging,
                     new AnimationChangingEventArgs { AnimationName = SplashAnimation, Loop = false });
             }
             else

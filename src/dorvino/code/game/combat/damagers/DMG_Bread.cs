@@ -1,7 +1,6 @@
 using UnityEngine;
 using NodeCanvas.Framework;
 using dorvino.code.engine;
-using dorvino.code.engine.consts;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.combat.damagers
@@ -148,7 +147,7 @@ namespace dorvino.code.game.combat.damagers
             // taken before it moves.
             if (distance < PickupDistance)
             {
-                Globals.Instance.Events.PostPersistentEvent((uint)DORVINOEventsIDs.ON_BREAD_DROPED, new BreadDropedEventArgs()
+                Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.BreadDroped, new BreadDropedEventArgs()
                 {
                     BreadEntity = entity
                 });

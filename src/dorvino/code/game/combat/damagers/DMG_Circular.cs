@@ -113,7 +113,7 @@ namespace dorvino.code.game.combat.damagers {
       base.OnHitShield(owner);
 
       if (AttackData != null && AttackData.SourceEntity != null) {
-        AttackData.SourceEntity.PostSelfEvent((int)DorvinoEventId.CombatHitResolve, new HitResultsEventArgs {
+        AttackData.SourceEntity.PostSelfEvent((int)DorvinoEvents.HasHitOther, new HitResultsEventArgs {
           Attacker = AttackData.SourceEntity,
           Defender = owner,
           DamageTaken = 0f,

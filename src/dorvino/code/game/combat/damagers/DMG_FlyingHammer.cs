@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using DG.Tweening;
 using dorvino.code.engine;
 using dorvino.code.engine.systems;
-using dorvino.code.experimental;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.datatypes;
-using dorvino.code.game.combat.targeting.processing;
 using dorvino.code.game.components;
 using dorvino.code.game.map_generation;
 using dorvino.code.game.scriptableobjects.crafting;
@@ -163,11 +161,11 @@ namespace dorvino.code.game.combat.damagers {
       // Room entry into an isolated room, combat start and dialogue start all force a catch, so no
       // hammer stays in flight across those transitions.
       Globals.Instance.Events
-        .ProcessPersistentEvents((int)DorvinoEventId.StartPlayerRoomDelay, UniqueName, OnPlayerEnteredRoom);
+        .ProcessPersistentEvents((int)DorvinoEvents.PlayerEnteredRoom, UniqueName, OnPlayerEnteredRoom);
       Globals.Instance.Events
-        .ProcessPersistentEvents((int)DorvinoEventId.CombatStarted, UniqueName, OnCombatStarted);
+        .ProcessPersistentEvents((int)DorvinoEvents.CombatEncounterStarted, UniqueName, OnCombatStarted);
       Globals.Instance.Events
-        .ProcessPersistentEvents((int)DorvinoEventId.DialogueStarted, UniqueName, OnDialogueStarted);
+        .ProcessPersistentEvents((int)DorvinoEvents.StartDialogueConversation, UniqueName, OnDialogueStarted);
     }
 
     /// <summary>
@@ -214,7 +212,7 @@ namespace dorvino.code.game.combat.damagers {
     protected void CatchHammer() {
       ExtensionHammerReturned();
       DecoupleTrail();
-      AttackData.SourceEntity.PostSelfEvent((int)DorvinoEventId.PlayerHammerCaught, null);
+      AttackData.SourceEntity.PostSelfEvent((int)DorvinoEvents.HammerReturned, null);
       OnFinished(true);
     }
 
@@ -381,7 +379,7 @@ namespace dorvino.code.game.combat.damagers {
     protected override void OnHitShield(Entity shieldOwner) {
       base.OnHitShield(shieldOwner);
       HammerStopped();
-      AttackData.SourceEntity.PostSelfEvent((int)DorvinoEventId.CombatHitResolve, new HitResultsEventArgs {
+      AttackData.SourceEntity.PostSelfEvent((int)DorvinoEvents.HasHitOther, new HitResultsEventArgs {
         Attacker = AttackData.SourceEntity,
         Defender = shieldOwner,
         DamageTaken = 0f,

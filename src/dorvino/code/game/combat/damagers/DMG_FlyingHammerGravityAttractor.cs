@@ -1,11 +1,9 @@
 using DG.Tweening;
 using System;
 using UnityEngine;
-using UnityEngine.AI;
 using dorvino.code.engine;
 using dorvino.code.game.utils;
 using dorvino.code.game.combat.datatypes;
-using dorvino.code.game.combat.targeting.processing;
 namespace dorvino.code.game.combat.damagers
 {
     /// <summary>

@@ -1,10 +1,8 @@
 using Spine;
 using UnityEngine;
-using UnityEngine.AI;
 using dorvino.code.engine;
 using dorvino.code.game.utils;
 using dorvino.code.game.combat.datatypes;
-using dorvino.code.game.combat.targeting.processing;
 
 namespace dorvino.code.game.combat.damagers
 {

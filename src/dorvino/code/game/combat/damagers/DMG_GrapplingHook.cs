@@ -217,7 +217,7 @@ namespace dorvino.code.game.combat.damagers
             }
 
             var zaldezoStats = AttackData.SourceEntity.GetComponent<CharacterStats>();
-            AttackData.SourceEntity.PostSelfEvent(EventID.HookHit, new HookHitEventArgs { Source = AttackData.SourceEntity, Target = other });
+            AttackData.SourceEntity.PostSelfEvent(DorvinoEvents.HookHit, new HookHitEventArgs { Source = AttackData.SourceEntity, Target = other });
             var detachable = other.GetComponent<DetachableBehaviour>();
             if (detachable && detachable.enabled)
             {
@@ -410,8 +410,8 @@ namespace dorvino.code.game.combat.damagers
             transform.position = testPos;
 
             PullZaldezoToEntity(other);
-            AttackData.SourceEntity.PostSelfEvent(EventID.HookHit, new HookHitEventArgs { Source = AttackData.SourceEntity, Target = other });
-            Globals.Instance.Events.PostPersistentEvent(EventID.ShakeCamera, new CameraShakeEventArgs { Type = ShakeType.Tiny });
+            AttackData.SourceEntity.PostSelfEvent(DorvinoEvents.HookHit, new HookHitEventArgs { Source = AttackData.SourceEntity, Target = other });
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ShakeCameraCustom, new CameraShakeEventArgs { Type = ShakeType.Tiny });
         }
 
         public void CombatMoveCanceled()
@@ -528,8 +528,8 @@ namespace dorvino.code.game.combat.damagers
            {
                return;
            }
-            targetEntity.PostSelfEvent(EventID.Stunned, new StunnedEventArgs { Duration = stunDurationEnemy });
-            Globals.Instance.Events.PostPersistentEvent(EventID.HookStunedTarget, new HookStunedTargetEventArgs() { HookTarget = targetEntity });
+            targetEntity.PostSelfEvent(DorvinoEvents.StunnedEvent, new StunnedEventArgs { Duration = stunDurationEnemy });
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.HookStunedTarget, new HookStunedTargetEventArgs() { HookTarget = targetEntity });
         }
 
         private void TryPushbackPulledEntity()
@@ -543,7 +543,7 @@ namespace dorvino.code.game.combat.damagers
             {
                 return;
             }
-            targetEntity.PostSelfEvent(EventID.Pushback, new PushbackEventArgs { Distance = PushbackDistance, PusherPosition = transform.position, PushbackCurve = Globals.Instance.GameFeelTweakables.PushbackCurve, PusherWeight = AttackData.SourceEntity.GetComponent<CharacterStats>()[Stat.Weight] });
+            targetEntity.PostSelfEvent(DorvinoEvents.PushbackEvent, new PushbackEventArgs { Distance = PushbackDistance, PusherPosition = transform.position, PushbackCurve = Globals.Instance.GameFeelTweakables.PushbackCurve, PusherWeight = AttackData.SourceEntity.GetComponent<CharacterStats>()[Stat.Weight] });
         }
 
         /// <summary>

@@ -47,7 +47,7 @@ namespace dorvino.code.game.combat.damagers
             {
                 projectileCollider.enabled = false;
             }
-            entity.PostSelfEvent(EventID.AnimationChanging, new AnimationChangingEventArgs { AnimationName = "death", Loop = false });
+            entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = "death", Loop = false });
         }
     }
 }

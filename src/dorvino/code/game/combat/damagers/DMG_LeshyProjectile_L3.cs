@@ -74,7 +74,7 @@ namespace dorvino.code.game.combat.damagers
 
             if (HasSplash)
             {
-                entity.PostSelfEvent(EventID.AnimationChanging, new AnimationChangingEventArgs { AnimationName = SplashAnimation, Loop = false });
+                entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = SplashAnimation, Loop = false });
             }
             else
             {

@@ -3,7 +3,6 @@ using dorvino.code.engine;
 using dorvino.code.game.buffs;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.components;
-using dorvino.code.game.mechanics;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.combat.damagers

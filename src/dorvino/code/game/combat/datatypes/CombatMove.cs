@@ -9,7 +9,7 @@ using dorvino.code.game.user_data;
 using dorvino.code.game.scriptableobjects;
 using dorvino.code.game.scriptableobjects.datatypes;
 using dorvino.code.game.components.attackdata;
-using Strings;
+using static dorvino.code.game.Strings;
 using FMODUnity;
 using System.Collections.Generic;
 
@@ -125,10 +125,10 @@ namespace dorvino.code.game.combat.datatypes
                 script.Setup(sourceEntity, State, Settings, movementData, instanceData, targetMask, attackSpeed);
             }
 
-            sourceEntity.PostSelfEvent(CombatMoveEventNames.CombatMoveStarted,
+            sourceEntity.PostSelfEvent(DorvinoEvents.CombatMoveStarted,
                 new CombatMoveEventArgs { Settings = Settings });
 
-            Globals.Instance.Events.PostPersistentEvent(CombatMoveEventNames.CombatMoveStarted,
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.CombatMoveStarted,
                 new CombatMoveEventArgs { Settings = Settings });
 
             // The animation is fired last, so every script is set up and both started events are
@@ -283,19 +283,19 @@ namespace dorvino.code.game.combat.datatypes
                 case AnimationEvents.RecoveryStart:
                     {
                         State.PassedRecoveryStart = true;
-                        sourceEntity.PostSelfEvent(EventType.CombatMoveRecoveryStart);
+                        sourceEntity.PostSelfEvent(DorvinoEvents.AnimationReachedRecoveryStart);
                         break;
                     }
                 case AnimationEvents.Hurtbox:
                     // Only an int parameter of exactly 1 enables the hurtbox; the posted event
                     // uses Convert.ToBoolean, which counts any non-zero value as enabled.
                     State.HurtboxEnabled = intParam == 1;
-                    sourceEntity.PostSelfEvent(CombatMoveEventNames.CombatMoveHurboxChanged,
+                    sourceEntity.PostSelfEvent(DorvinoEvents.HurtboxChanged,
                         new CollidersChangedEventArgs { Enabled = System.Convert.ToBoolean(intParam) });
                     break;
                 case AnimationEvents.Colliders:
                     State.CollidersEnabled = intParam == 1;
-                    sourceEntity.PostSelfEvent(CombatMoveEventNames.CombatMoveCollidersChanged,
+                    sourceEntity.PostSelfEvent(DorvinoEvents.CollidersChanged,
                         new CollidersChangedEventArgs { Enabled = intParam == 1 });
                     break;
                 case AnimationEvents.Translation:
@@ -319,7 +319,7 @@ namespace dorvino.code.game.combat.datatypes
                     EnableHammer(intParam == 1);
                     break;
                 case AnimationEvents.Parryable:
-                    sourceEntity.PostSelfEvent(EventType.Parryable,
+                    sourceEntity.PostSelfEvent(DorvinoEvents.ParryableEvent,
                     new ParryableEventArgs { Enabled = intParam == 1 });
                     break;
                 case AnimationEvents.IsTargetting:
@@ -385,7 +385,7 @@ namespace dorvino.code.game.combat.datatypes
                 script.OnCanceled();
             }
             // Parryable is turned off even if the animation never sent the matching disable event.
-            sourceEntity.PostSelfEvent(EventType.Parryable,
+            sourceEntity.PostSelfEvent(DorvinoEvents.ParryableEvent,
             new ParryableEventArgs { Enabled = false });
         }
 
@@ -406,7 +406,7 @@ namespace dorvino.code.game.combat.datatypes
                 }
             }
 
-            sourceEntity.PostSelfEvent(CombatMoveEventNames.CombatMoveEnded,
+            sourceEntity.PostSelfEvent(DorvinoEvents.CombatMoveEnded,
                 new CombatMoveEndedEventArgs { Name = Settings.Name });
 
             // Recycle must come last: after it, this object may be reused by another Setup.
@@ -447,7 +447,7 @@ namespace dorvino.code.game.combat.datatypes
         {
             base.OnSelfEvent(eventId, eventArgs);
 
-            if (eventId == DorvinoBehaviour.EventType.SpawnDamager)
+            if (eventId == DorvinoEvents.SpawnDamager)
             {
                 var targetParryable = GetTargetParryableState(State.CurrentTarget); //Is target is in a parriable state
                 var tryingToParry = false;
@@ -523,7 +523,7 @@ namespace dorvino.code.game.combat.datatypes
 
             // The parrier is pushed 0.5 away from the target, weighted by the target's weight
             // stat; the target is then pushed 2 and stunned for 2 seconds.
-            sourceEntity.PostSelfEvent(EventType.Pushback, 
+            sourceEntity.PostSelfEvent(DorvinoEvents.PushbackEvent, 
                 new PushbackEventArgs
                 {
                     Distance = 0.5f,
@@ -535,7 +535,7 @@ namespace dorvino.code.game.combat.datatypes
             CharacterStats characterStats = source.GetComponent<CharacterStats>();
 
             Entity targetEntity = target.GetComponent<Entity>();
-            targetEntity.PostSelfEvent(EventType.Pushback,
+            targetEntity.PostSelfEvent(DorvinoEvents.PushbackEvent,
                 new PushbackEventArgs
                 {
                     Distance = 2f,
@@ -544,13 +544,13 @@ namespace dorvino.code.game.combat.datatypes
                     PusherWeight = characterStats[Stat.Weight]
                 });
 
-            targetEntity.PostSelfEvent(EventType.Stunned,
+            targetEntity.PostSelfEvent(DorvinoEvents.StunnedEvent,
                 new StunnedEventArgs
                 {
                     Duration = 2f
                 });
 
-            Globals.Instance.Events.PostPersistentEvent(CombatMoveEventNames.ParrySuccess, //Create Parry success VFX
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ParryEffect, //Create Parry success VFX
                 new ParryEffectArgs
                 {
                     Source = source.transform,
@@ -632,7 +632,7 @@ namespace dorvino.code.game.combat.datatypes
                 }
 
                 var collider = State.CurrentTarget.GetComponent<Entity>();
-                collider.PostSelfEvent(EventType.Highlight);
+                collider.PostSelfEvent(DorvinoEvents.Targeted);
             }
         }
 
@@ -710,7 +710,7 @@ namespace dorvino.code.game.combat.datatypes
             Entity spawnEntity = spawn.GetComponent<Entity>();
             if (spawnEntity)
             {
-                spawnEntity.PostSelfEvent(EventType.AnimationChanging,
+                spawnEntity.PostSelfEvent(DorvinoEvents.AnimationChanging,
                     new AnimationChangingEventArgs { TimeScale = Settings.animationTimeScale * attackSpeed });
             }
         }

@@ -1,10 +1,9 @@
 using UnityEngine;
-using Strings;
+using static dorvino.code.game.Strings;
 using dorvino.code.game.user_data;
 using dorvino.code.game.utils;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.engine;
-using dorvino.code.game.stats;
 using dorvino.code.game.scriptableobjects.crafting;
 
 
@@ -15,10 +14,10 @@ namespace dorvino.code.game.combat.datatypes
     {
         public bool StartAnimLoop = false;
 
-        [DorvinoProperty(typeof(Strings.ZaldezoActionSet.Values))]
+        [DorvinoProperty("dorvino.code.game.Strings+ZaldezoActionSet.Values")]
         public string ZaldezoAction;
 
-        [DorvinoProperty(typeof(Strings.CombatMoveNames.Values))]
+        [DorvinoProperty("dorvino.code.game.Strings+CombatMoveNames.Values")]
         public string PreviousCombatMove;
 
         public LayerMask TargetMask;
@@ -30,7 +29,7 @@ namespace dorvino.code.game.combat.datatypes
     public class MinionCombatMoveDeclaration
     {
         // Animation vars
-        [DorvinoProperty(typeof(Strings.CombatMoveNames.Values))]
+        [DorvinoProperty("dorvino.code.game.Strings+CombatMoveNames.Values")]
         public string MoveName;
 
         public string StartingAnimation;
@@ -111,7 +110,7 @@ namespace dorvino.code.game.combat.datatypes
     {
         public string Animation;
 
-        [DorvinoProperty(typeof(Strings.AnimationEvents.Values))]
+        [DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string AnimationEvent;
 
         public GameObject Effect;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Strings;
+using static dorvino.code.game.Strings;
 using dorvino.code.game.scriptableobjects.crafting;
 using dorvino.code.game.utils;
 
@@ -13,7 +13,7 @@ namespace dorvino.code.game.combat.datatypes
     [System.Serializable]
     public class CombatMoveData
     {
-        [DorvinoProperty(typeof(Strings.CombatMoveNames.Values))]
+        [DorvinoProperty("dorvino.code.game.Strings+CombatMoveNames.Values")]
         public string Name;
 
         public bool FriendlyFireOn;

@@ -68,7 +68,7 @@ namespace dorvino.code.game.combat.datatypes
             this.OnHitBuffs = data.OnHitBuffs;
             this.FilterHitWithTags = data.FilterHitWithTags;
             this.FilterTagList = data.FilterTagList;
-            this.collisionHitMemory.SetProperties(CollisionListTimeToForget);
+            this.collisionHitMemory.SetProperties(CollisionListTimeToForget, 1f);
         }
 
         public void ClearCollisionMemory()
@@ -200,7 +200,7 @@ namespace dorvino.code.game.combat.datatypes
             }
         }
 
-        public virtual void Configure(Entity source, CombatMoveData combatMoveSettings, Vector2 direction, LayerMask targetMask, Transform moveTarget)
+        public virtual void Configure(Entity source, CombatMoveData combatMoveSettings, Vector2 direction, LayerMask targetMask, Transform moveTarget = null)
         {
             AttackData.Configure(source, combatMoveSettings, direction, targetMask, moveTarget);
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Serialization;
-using dorvino.code.engine.resources;
 using dorvino.code.game.combat.damagers;
 using dorvino.code.game.utils;
 

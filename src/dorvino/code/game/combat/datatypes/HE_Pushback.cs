@@ -1,6 +1,5 @@
 using UnityEngine;
 using dorvino.code.engine;
-using dorvino.code.engine.resources;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.damagers;
 using dorvino.code.game.utils;

@@ -4,7 +4,6 @@ using dorvino.code.game.buffs;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.combat.damagers;
 using dorvino.code.game.utils;
-using dorvino.code.game.utils.triggers;
 using dorvino.code.game.combat;
 
 namespace dorvino.code.game.combat.datatypes

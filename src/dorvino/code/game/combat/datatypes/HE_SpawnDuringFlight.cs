@@ -1,7 +1,6 @@
 using UnityEngine;
 using dorvino.code.game.combat.damagers;
 using UnityEngine.Rendering;
-using dorvino.code.game.utils.triggers;
 using dorvino.code.game.buffs;
 using dorvino.code.game.utils;
 

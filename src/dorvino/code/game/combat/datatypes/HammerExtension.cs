@@ -3,7 +3,6 @@ using dorvino.code.engine;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.damagers;
 using dorvino.code.game.user_data.data;
-using dorvino.code.game.user_data.managers;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.combat.datatypes
@@ -31,7 +30,7 @@ namespace dorvino.code.game.combat.datatypes
                 return;
             }
             
-            DorvinoEventsHelper.IncreaseBadLuck(entity, perSecond ? PlayerBadLuckController.BadLuckIncreaseType.PerSecond : PlayerBadLuckController.BadLuckIncreaseType.Fixed);
+            DorvinoEventsHelper.IncreaseBadLuck(entity, perSecond ? PlayerBadLuckController.BadLuckIncreaseType.HammerCallPerSecond : PlayerBadLuckController.BadLuckIncreaseType.HammerCall);
         }
 
         public virtual void OnInit(DMG_FlyingHammer hammer) { }

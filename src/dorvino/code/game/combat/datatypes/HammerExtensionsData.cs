@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using dorvino.code.engine;
-using dorvino.code.engine.resources;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.buffs;
 using dorvino.code.game.combat.damagers;

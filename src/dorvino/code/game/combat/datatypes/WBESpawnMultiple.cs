@@ -6,7 +6,6 @@ using dorvino.code.engine;
 using dorvino.code.game.buffs;
 using dorvino.code.game.components;
 using dorvino.code.game.user_data.data;
-using dorvino.code.game.user_data.setup;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.combat.datatypes

@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.user_data.data;
-using dorvino.code.game.user_data.setup;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.combat.datatypes

@@ -2,7 +2,6 @@ using UnityEngine;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.utils;
-using dorvino.code.game.utils.triggers;
 
 
 namespace dorvino.code.game.combat.moves

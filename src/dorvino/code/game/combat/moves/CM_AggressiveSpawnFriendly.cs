@@ -4,7 +4,7 @@ using dorvino.code.game.buffs;
 using dorvino.code.game.buffs.passives;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.map_generation;
-using dorvino.code.game.Strings;
+using static dorvino.code.game.Strings;
 using dorvino.code.game.user_data.data;
 using dorvino.code.game.utils;
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 using dorvino.code.game.combat.datatypes;
-using dorvino.code.game.Strings;
+using static dorvino.code.game.Strings;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.combat.moves

@@ -2,7 +2,7 @@ using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.engine.systems;
 using dorvino.code.game.combat.datatypes;
-using dorvino.code.game.Strings;
+using static dorvino.code.game.Strings;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.combat.moves

@@ -111,7 +111,7 @@ namespace dorvino.code.game.combat.moves
                         // With mouse input the aim starts toward the target. With a gamepad it
                         // starts along the stick or the facing, and targeting mode is entered only
                         // when self-targeting.
-                        if (DorvinoInput.GetCurrentDorvinoController(playerController) == DorvinoPersistence.PlayerControl.KeyboardMouse)
+                        if (DorvinoInput.GetCurrentDorvinoController(playerController) == dorvino.code.game.scriptableobjects.datatypes.SupportedController.Keyboard)
                         {
                             initialDirection = (targetEntity.transform.position - sourceEntity.transform.position).normalized;
                             playerController.GoToTargetingMode();
@@ -228,7 +228,7 @@ namespace dorvino.code.game.combat.moves
 
             if (isInTargetingMode && targetEntity != null)
             {
-                if (movementData.InputDirection != Vector2.zero || (DorvinoInput.GetCurrentDorvinoController(playerController) == DorvinoPersistence.PlayerControl.KeyboardMouse))
+                if (movementData.InputDirection != Vector2.zero || (DorvinoInput.GetCurrentDorvinoController(playerController) == dorvino.code.game.scriptableobjects.datatypes.SupportedController.Keyboard))
                 {
                     // Event 508 is posted to the target each frame the aim is updated.
                     targetEntity.PostSelfEvent(508u);
@@ -312,7 +312,7 @@ namespace dorvino.code.game.combat.moves
             float currentAngle;
             Vector2 currentDirection;
 
-            if (DorvinoInput.GetCurrentDorvinoController(playerController) != DorvinoPersistence.PlayerControl.KeyboardMouse)
+            if (DorvinoInput.GetCurrentDorvinoController(playerController) != dorvino.code.game.scriptableobjects.datatypes.SupportedController.Keyboard)
             {
                 currentAngle = Vector2.Angle(movementData.InputDirection, initialDirection);
                 currentDirection = movementData.InputDirection;

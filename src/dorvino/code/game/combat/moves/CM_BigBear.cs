@@ -5,9 +5,7 @@ using dorvino.code.engine;
 using dorvino.code.game.utils;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.map_generation;
-using dorvino.code.game.Characters;
 using System.Collections.Generic;
-using dorvino.code.game.combat.actions;
 using dorvino.code.game.combat.datatypes;
 using System.Linq;
 
@@ -20,7 +18,7 @@ namespace dorvino.code.game.combat.moves {
     public class CM_BigBearSpawnEnemies : CombatMoveScript {
         public GameObject Vfx;
 
-        [Strings.DorvinoProperty(typeof(Strings.AnimationEvents))]
+        [Strings.DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string AnimationEvent; 
 
         public buffs.Buff FriendlyBuff;
@@ -121,7 +119,7 @@ namespace dorvino.code.game.combat.moves {
     /// animation event fires; an empty slot is skipped.
     /// </summary>
     public class CM_BreakWeapons : CombatMoveScript {
-        [Strings.DorvinoProperty(typeof(Strings.AnimationEvents))]
+        [Strings.DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string AnimantionEvent;
 
         public override void OnAnimationEvent(string animationName, string eventName, float floatParam, int intParam, string stringParam) {

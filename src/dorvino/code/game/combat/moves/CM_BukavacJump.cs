@@ -27,7 +27,7 @@ namespace dorvino.code.game.combat.moves {
                     case "Jump":
                         // Colliders stay off from "Jump" to "Land", so the entity can neither hit
                         // nor be hit while airborne.
-                        sourceEntity.PostSelfEvent(EntityEvents.EntityCollidersChangedId, new CollidersChangedEventArgs() {
+                        sourceEntity.PostSelfEvent(DorvinoEvents.CollidersChanged, new CollidersChangedEventArgs() {
                             Enabled = false
                         });
                         break;
@@ -43,10 +43,10 @@ namespace dorvino.code.game.combat.moves {
                         if (!PositionIsInRoom(randomOffsetPos) || !PositionIsFree(randomOffsetPos)) {
                             randomOffsetPos = state.CurrentTarget != null ? (Vector2)state.CurrentTarget.transform.position : (Vector2)sourceEntity.transform.position;
                         }
-                        sourceEntity.PostSelfEvent(EntityEvents.EntityMovedId, new MovementChangedEventArgs() { Position = randomOffsetPos });
+                        sourceEntity.PostSelfEvent(DorvinoEvents.PositionChanged, new MovementChangedEventArgs() { Position = randomOffsetPos });
                         break;
                     case "Land":
-                        sourceEntity.PostSelfEvent(EntityEvents.EntityCollidersChangedId, new CollidersChangedEventArgs() {
+                        sourceEntity.PostSelfEvent(DorvinoEvents.CollidersChanged, new CollidersChangedEventArgs() {
                             Enabled = true
                         });
                         break;

@@ -1,4 +1,3 @@
-using Rewired.Utils;
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.behaviours;
@@ -17,11 +16,11 @@ namespace dorvino.code.game.combat.moves {
         
         public GameObject DirectLink;
 
-        [Strings.DorvinoProperty(typeof(Strings.AnimationEvents))]
+        [Strings.DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string AnimationEvent;
 
         [Header("Savior Combat Move")]
-        [Strings.DorvinoProperty(typeof(Strings.CombatMoveNames))]
+        [Strings.DorvinoProperty("dorvino.code.game.Strings+CombatMoveNames.Values")]
         public string CombatMoveName;
         public string CMAnimationName;
 

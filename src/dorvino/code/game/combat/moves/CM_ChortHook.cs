@@ -99,7 +99,7 @@ namespace dorvino.code.game.combat.moves {
             damager.OnTargetReached += OnTargetReached;
             damager.OnHookReturned += OnHookReturned;
             var attackValues = CombatRules.ComputeAttackValues(entity, instancingDamager, null);
-            damager.SetProperties(instancingDamager.DamagerData, attackValues, new CombatMoveInstanceData());
+            damager.SetProperties(instancingDamager.DamagerData, attackValues, new CombatMoveInstanceData(), 1f);
             // The aim direction is worked out once, at spawn time; CurrentTarget must not be null
             // here.
             damager.Configure(sourceEntity, new CombatMoveData(),

@@ -4,7 +4,7 @@ using dorvino.code.game.combat.datatypes;
 
 namespace dorvino.code.game.combat.moves {
     class CM_Digg : CombatMoveScript {
-        [Strings.DorvinoProperty(typeof(Strings.AnimationEvents))]
+        [Strings.DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string TrackedAnimationEvent;
         
         [HideInInspector]
@@ -19,7 +19,7 @@ namespace dorvino.code.game.combat.moves {
             if (TargetEntity) {
                 // Only the entity given in TargetEntity is teleported; if it is unset, the event
                 // does nothing.
-                TargetEntity.PostSelfEvent(EntityEvents.TeleportId);
+                TargetEntity.PostSelfEvent(DorvinoEvents.TresureDigged);
             }
         }
     }

@@ -3,7 +3,7 @@ using dorvino.code.game.combat.datatypes;
 
 namespace dorvino.code.game.combat.moves {
     public class CM_DrainUserStamina : CombatMoveScript {
-        [Strings.DorvinoProperty(typeof(Strings.AnimationEvents))]
+        [Strings.DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string AnimationEvent;
 
         public override void OnAnimationEvent(string animationName, string eventName, float floatParam, int intParam, string stringParam) {

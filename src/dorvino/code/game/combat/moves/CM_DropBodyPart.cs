@@ -5,7 +5,7 @@ using dorvino.code.game.utils;
 
 namespace dorvino.code.game.combat.moves {
     public class CM_DropBodyPart : CombatMoveScript {
-        [Strings.DorvinoProperty(typeof(Strings.AnimationEvents))]
+        [Strings.DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string AnimationEvent;
 
         public override void OnAnimationEvent(string animationName, string eventName, float floatParam, int intParam, string stringParam) {
@@ -15,7 +15,7 @@ namespace dorvino.code.game.combat.moves {
                 Globals.Instance.GameActions.SpawnItem("item_body_part_pickup", sourceEntity.transform.position, movementData.Facing, "drop");
 
                 // The delta is always -1 per event, with no check that any body parts are left.
-                sourceEntity.PostSelfEvent(EntityEvents.BodyPartsChangedId, new BodyPartsChangedEventArgs() {
+                sourceEntity.PostSelfEvent(DorvinoEvents.BodyPartsChanged, new BodyPartsChangedEventArgs() {
                     BodyPartsDelta = -1
                 });
             }

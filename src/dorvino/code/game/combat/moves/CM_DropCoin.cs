@@ -5,7 +5,7 @@ using dorvino.code.game.utils;
 
 namespace dorvino.code.game.combat.moves {
     public class CM_DropCoin : CombatMoveScript {
-        [Strings.DorvinoProperty(typeof(Strings.AnimationEvents))]
+        [Strings.DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string AnimationEvent;
 
         public override void OnAnimationEvent(string animationName, string eventName, float floatParam, int intParam, string stringParam) {
@@ -16,7 +16,7 @@ namespace dorvino.code.game.combat.moves {
 
                 // The delta is always -1 per event, with no check that the source has any coins
                 // left.
-                sourceEntity.PostSelfEvent(EntityEvents.CoinsChangedId, new CoinsChangedEventArgs() {
+                sourceEntity.PostSelfEvent(DorvinoEvents.CoinsChanged, new CoinsChangedEventArgs() {
                     CoinsDelta = -1
                 });
             }

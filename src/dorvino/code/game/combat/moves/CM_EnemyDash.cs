@@ -196,7 +196,7 @@ namespace dorvino.code.game.combat.moves
                                 {
                                     EndDash(SelfDamageMultiplier * stats.GetComputedStat(Stat.Damage), AnimationInterrupt);
 
-                                    hitEntity.PostSelfEvent(CombatEvents.IllPushYaBack, new PushbackEventArgs()
+                                    hitEntity.PostSelfEvent(DorvinoEvents.PushbackEvent, new PushbackEventArgs()
                                     {
                                         Distance = ShieldBlockPushbackDistance,
                                         PusherPosition = sourceEntity.transform.position,

@@ -21,7 +21,7 @@ namespace dorvino.code.game.combat.moves
 
             if (eventName == AnimationEvent)
             {
-                sourceEntity.PostSelfEvent(CombatEvents.MakeInvisibleCombatMove, new InvisibilityEventArgs()
+                sourceEntity.PostSelfEvent(DorvinoEvents.InvisibilityEnabled, new InvisibilityEventArgs()
                 {
                     Duration = Duration
                 });

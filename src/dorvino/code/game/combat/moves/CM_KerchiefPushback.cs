@@ -51,7 +51,7 @@ namespace dorvino.code.game.combat.moves
 				// animation.
 				if (currentSneeze <= Sneeze)
 				{
-					entity.PostSelfEvent((uint)Events.COMBAT_MOVE_SPAWN_DAMAGER);
+					entity.PostSelfEvent((uint)DorvinoEvents.SpawnDamager);
 				}
 				else
 				{

@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using dorvino.code.engine;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.components;

@@ -22,7 +22,7 @@ namespace dorvino.code.game.combat.moves
 
 		private void OnSpearLaunchEvent(uint eventId, DorvinoEventArgs eventArgs)
 		{
-			if (eventId != (uint)Events.ANIMATION_TIMELINE_EVENT)
+			if (eventId != (uint)DorvinoEvents.AnimationEvent)
 			{
 				return;
 			}

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using Rewired;
-using Strings;
+using static dorvino.code.game.Strings;
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.engine.systems;
@@ -22,7 +22,7 @@ namespace dorvino.code.game.combat.moves
         public string LoopAnimation;
         public string EndAnimation;
 
-        [DorvinoProperty(typeof(Strings.AnimationEvents.Values))]
+        [DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string AnimationEvent;
 
         public GameObject VFXPuff;

@@ -1,6 +1,6 @@
 using Rewired;
 using Spine.Unity;
-using Strings;
+using static dorvino.code.game.Strings;
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.engine.systems;
@@ -18,7 +18,7 @@ namespace dorvino.code.game.combat.moves
     {
         public GameObject FireDamagers;
         public float SpawnDistanceInterval;
-        [DorvinoProperty(typeof(Strings.AnimationEvents.Values))]
+        [DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string AnimationEvent;
         private Vector2 startingPostion;
         private bool startSpawningDamagers;

@@ -1,5 +1,5 @@
 using Spine.Unity;
-using Strings;
+using static dorvino.code.game.Strings;
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.behaviours;
@@ -16,10 +16,10 @@ namespace dorvino.code.game.combat.moves
     {
         public GameObject BigPuffVFX;
 
-        [DorvinoProperty(typeof(Strings.AnimationEvents.Values))]
+        [DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string DamagerAnimationEvent;
 
-        [DorvinoProperty(typeof(Strings.AnimationEvents.Values))]
+        [DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string VFXAnimationEvent;
 
         Vector2 targetPos;
@@ -57,7 +57,7 @@ namespace dorvino.code.game.combat.moves
                         // stored at move start; without a target the previous offset is reused.
                         damager.DamagerData.Offset = state.CurrentTarget.transform.position - sourceEntity.transform.position;
                     }
-                    entity.PostSelfEvent((uint)EngineEvents.Fire, null);
+                    entity.PostSelfEvent((uint)DorvinoEvents.SpawnDamager, null);
                 }
                 
             }

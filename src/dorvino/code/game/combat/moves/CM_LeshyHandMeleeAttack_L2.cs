@@ -1,5 +1,5 @@
 using Spine.Unity;
-using Strings;
+using static dorvino.code.game.Strings;
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.behaviours;
@@ -16,10 +16,10 @@ namespace dorvino.code.game.combat.moves
     {
         public GameObject BigPuffVFX;
 
-        [DorvinoProperty(typeof(Strings.AnimationEvents.Values))]
+        [DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string DamagerAnimationEvent;
 
-        [DorvinoProperty(typeof(Strings.AnimationEvents.Values))]
+        [DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string VFXAnimationEvent;
 
         private LeshyHand_L2_Behaviour leshy;
@@ -62,7 +62,7 @@ namespace dorvino.code.game.combat.moves
                     Damager damager = GetComponent<Damager>();
                     // Damage lands at the locked hit target, not at the player's current position.
                     damager.DamagerData.Offset = leshy.HitTarget.transform.position - sourceEntity.transform.position;
-                    entity.PostSelfEvent((uint)EngineEvents.Fire, null);
+                    entity.PostSelfEvent((uint)DorvinoEvents.SpawnDamager, null);
                 }
                 
             }

@@ -4,7 +4,6 @@ using Spine.Unity;
 using dorvino.code.engine;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.datatypes;
-using dorvino.code.game.combat.services;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.combat.moves
@@ -72,7 +71,7 @@ namespace dorvino.code.game.combat.moves
 
                 // Assumes a current target exists; this has no fallback when there is none.
                 Vector2 TargetPos = (Vector2)state.CurrentTarget.transform.position + new Vector2(randomXOffset, randomYOffset);
-                sourceEntity.PostSelfEvent(EventIds.MoveRequest, new MovementChangedEventArgs()
+                sourceEntity.PostSelfEvent(DorvinoEvents.PositionChanged, new MovementChangedEventArgs()
                 {
                     Position = TargetPos,
                 });
@@ -91,7 +90,7 @@ namespace dorvino.code.game.combat.moves
                 float randomYOffset = UnityEngine.Random.Range(-2.5f, 3.0f);
 
                 Vector2 TargetPos = (Vector2)state.CurrentTarget.transform.position + new Vector2(randomXOffset, randomYOffset);
-                sourceEntity.PostSelfEvent(EventIds.MoveRequest, new MovementChangedEventArgs()
+                sourceEntity.PostSelfEvent(DorvinoEvents.PositionChanged, new MovementChangedEventArgs()
                 {
                     Position = TargetPos,
                 });

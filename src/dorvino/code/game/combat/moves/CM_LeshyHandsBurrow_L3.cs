@@ -4,7 +4,6 @@ using dorvino.code.engine;
 using dorvino.code.engine.systems;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.datatypes;
-using dorvino.code.game.combat.services;
 using dorvino.code.game.utils;
 using dorvino.code.game.components;
 
@@ -71,8 +70,8 @@ namespace dorvino.code.game.combat.moves
 
             // Kill and disappear events are drained every frame, before the timeout check, so a
             // hand lost on the same frame is still counted.
-            Globals.Instance.Events.ProcessPersistentEvents(EventIds.EntityKilled, this.UniqueName, this.OnLeshyArmKilled_cb);
-            Globals.Instance.Events.ProcessPersistentEvents(EventIds.ArmDissapeared, this.UniqueName, this.OnLeshyArmDissapeared_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.EntityKilled, this.UniqueName, this.OnLeshyArmKilled_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.LeshyArmDissapeared, this.UniqueName, this.OnLeshyArmDissapeared_cb);
             // hideHands makes the timeout fire only once; after that, time stops building up.
             if (sourceEntity && hideHands == false)
             {

@@ -3,7 +3,6 @@ using Spine.Unity;
 using dorvino.code.engine;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.datatypes;
-using dorvino.code.game.combat.services;
 using dorvino.code.game.components;
 
 namespace dorvino.code.game.combat.moves
@@ -29,7 +28,7 @@ namespace dorvino.code.game.combat.moves
                 // Example: with RandomOffsetInsideCircle 2, the landing point is up to 2 units
                 // from the predicted spot.
                 Vector2 randomTeleportPos = teleportPos + UnityEngine.Random.insideUnitCircle * RandomOffsetInsideCircle;
-                this.sourceEntity.PostSelfEvent(EventIds.MoveRequest, new MovementChangedEventArgs()
+                this.sourceEntity.PostSelfEvent(DorvinoEvents.PositionChanged, new MovementChangedEventArgs()
                 {
                     Position = randomTeleportPos
                 });

@@ -3,9 +3,7 @@ using Spine.Unity;
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.combat.datatypes;
-using dorvino.code.game.combat.services;
 using dorvino.code.game.utils;
-using dorvino.code.libs.pattern.statemachine;
 
 namespace dorvino.code.game.combat.moves
 {

@@ -5,9 +5,7 @@ using dorvino.code.engine;
 using dorvino.code.engine.systems;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.datatypes;
-using dorvino.code.game.entity;
 using dorvino.code.game.utils;
-using Store = dorvino.code.game.services.Store;
 
 namespace dorvino.code.game.combat.moves
 {
@@ -53,7 +51,7 @@ namespace dorvino.code.game.combat.moves
             if (sourceEntity)
                 timelapse += DorvinoTime.GetElapsedGameTime(sourceEntity);
             if (timelapse >= timeUntilListeningToKillings)
-                Globals.Instance.Events.ProcessPersistentEvents(EventIds.EntityKilled, CM_LeshySmallSpawnEnemies.UniqueName, this.OnEntityKilled_cb);
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.EntityKilled, CM_LeshySmallSpawnEnemies.UniqueName, this.OnEntityKilled_cb);
         }
 
         public override void OnAnimationEvent(string animationName, string eventName, float floatParam, int intParam, string stringParam)
@@ -72,7 +70,7 @@ namespace dorvino.code.game.combat.moves
 
             if (animationName == "raise_shield_start" && eventName == "Peak")
             {
-                Globals.Instance.Events.PostPersistentEvent(dorvino.code.engine.EventIds.CameraShake, new CameraShakeEventArgs()
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ShakeCameraCustom, new CameraShakeEventArgs()
                 {
                     Type = ShakeType.Large
                 });

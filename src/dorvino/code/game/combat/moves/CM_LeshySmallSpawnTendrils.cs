@@ -4,7 +4,6 @@ using Spine.Unity;
 using dorvino.code.engine;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.datatypes;
-using dorvino.code.game.combat.services;
 using dorvino.code.game.utils;
 using Random = System.Random;
 

@@ -3,9 +3,7 @@ using Spine.Unity;
 using dorvino.code.engine;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.datatypes;
-using dorvino.code.game.entity;
 using dorvino.code.game.utils;
-using Store = dorvino.code.game.services.Store;
 using Random = System.Random;
 
 namespace dorvino.code.game.combat.moves
@@ -22,7 +20,7 @@ namespace dorvino.code.game.combat.moves
         public int NoOfSpawns = 1;
         public float HathingPodSearchRadius = 5.0f;
 
-        [global::Strings.DorvinoProperty(typeof(Strings.AnimationEvents.Values))]
+        [Strings.DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string AnimationEvent;
 
         private CorruptedLeshyBehaviour corruptedLeshyBehaviour;
@@ -42,7 +40,7 @@ namespace dorvino.code.game.combat.moves
             if (eventName == this.AnimationEvent)
             {
                 if (this.AllowScreenshake)
-                    Globals.Instance.Events.PostPersistentEvent(dorvino.code.engine.EventIds.CameraShake, new CameraShakeEventArgs()
+                    Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ShakeCameraCustom, new CameraShakeEventArgs()
                     {
                         Type = ShakeType.Large
                     });

@@ -4,7 +4,6 @@ using Spine.Unity;
 using dorvino.code.engine;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.datatypes;
-using dorvino.code.game.combat.services;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.combat.moves
@@ -67,7 +66,7 @@ namespace dorvino.code.game.combat.moves
         private IEnumerator TeleportRoutine()
         {
             yield return new WaitForSeconds(1f);
-            this.sourceEntity.PostSelfEvent(EventIds.MoveRequest, new MovementChangedEventArgs()
+            this.sourceEntity.PostSelfEvent(DorvinoEvents.PositionChanged, new MovementChangedEventArgs()
             {
                 Position = this.GetTeleportPos()
             });

@@ -22,7 +22,7 @@ namespace dorvino.code.game.combat.moves
                 leshyBehaviour.UpdatepathfindingGridForLeshy();
 
                 // Move to the teleport position
-                sourceEntity.PostSelfEvent(ECustomEvents.Movement.ForceMoveTo, new MovementChangedEventArgs
+                sourceEntity.PostSelfEvent(DorvinoEvents.PositionChanged, new MovementChangedEventArgs
                 {
                     Position = GetTeleportPos()
                 });

@@ -3,7 +3,6 @@ using Spine.Unity;
 using dorvino.code.engine;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.datatypes;
-using dorvino.code.game.combat.services;
 using dorvino.code.game.map_generation;
 using dorvino.code.game.utils;
 
@@ -26,7 +25,7 @@ namespace dorvino.code.game.combat.moves
                     CorruptedLeshyBehaviour corruptedLeshyBehaviour = this.sourceEntity.GetComponent<CorruptedLeshyBehaviour>();
                     corruptedLeshyBehaviour.PathfinderCollider.enabled = false;
                     corruptedLeshyBehaviour.UpdatepathfindingGridForLeshy();
-                    this.sourceEntity.PostSelfEvent(EventIds.MoveRequest, new MovementChangedEventArgs()
+                    this.sourceEntity.PostSelfEvent(DorvinoEvents.PositionChanged, new MovementChangedEventArgs()
                     {
                         Position = this.GetTeleportPos()
                     });

@@ -1,5 +1,5 @@
 using Rewired;
-using Strings;
+using static dorvino.code.game.Strings;
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.engine.systems;
@@ -15,7 +15,7 @@ namespace dorvino.code.game.combat.moves
     /// </summary>
     public class CM_Leshy_L1_to_L2 : CombatMoveScript
     {
-        [DorvinoProperty(typeof(Strings.AnimationEvents.Values))]
+        [DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string AnimationEvent;
         public LayerMask EnemyCollisionLayer;
         protected Collider2D[] hits;
@@ -35,7 +35,7 @@ namespace dorvino.code.game.combat.moves
         {
             if(eventName == AnimationEvent)
             {
-                Globals.Instance.Events.PostPersistentEvent((uint)EngineEvents.CameraShake, new CameraShakeEventArgs { Type = ShakeType.Large });
+                Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.ShakeCameraCustom, new CameraShakeEventArgs { Type = ShakeType.Large });
 
                 // The count is ignored; the loop scans the whole buffer and skips nulls, but slots
                 // from earlier casts are not cleared, so stale colliders can appear.

@@ -3,6 +3,7 @@ using dorvino.code.game.buffs;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game;
+using static dorvino.code.game.Strings;
 
 namespace dorvino.code.game.combat.moves
 {
@@ -14,7 +15,7 @@ namespace dorvino.code.game.combat.moves
     {
         
         public Buff Buff;
-        [DorvinoProperty(Strings.AnimationEvents.Values)]
+        [DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string AnimationEvent = string.Empty;
 
         public override void OnAnimationEvent(string animationName, string eventName, float floatParam, int intParam, string stringParam)

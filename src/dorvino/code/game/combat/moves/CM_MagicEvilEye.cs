@@ -4,6 +4,7 @@ using dorvino.code.game.buffs;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.scriptableobjects.datatypes;
 using dorvino.code.game.utils;
+using static dorvino.code.game.Strings;
 
 namespace dorvino.code.game.combat.moves
 {
@@ -15,7 +16,7 @@ namespace dorvino.code.game.combat.moves
     {
         
         public List<Buff> BuffsToAdd;
-        [DorvinoProperty(Strings.AnimationEvents.Values)]
+        [DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string EventName;
         public LayerMask EnemyLayer;
 

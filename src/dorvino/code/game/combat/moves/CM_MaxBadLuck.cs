@@ -1,6 +1,7 @@
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.scriptableobjects.datatypes;
+using static dorvino.code.game.Strings;
 
 namespace dorvino.code.game.combat.moves
 {
@@ -9,7 +10,7 @@ namespace dorvino.code.game.combat.moves
     /// </summary>
     public class CM_MaxBadLuck : CombatMoveScript
     {
-        [DorvinoProperty(Strings.AnimationEvents.Values)]
+        [DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string AnimantionEvent;
 
         public override void OnAnimationEvent(string animationName, string eventName, float floatParam, int intParam, string stringParam)

@@ -1,8 +1,8 @@
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.combat.datatypes;
-using dorvino.code.game.combat.states;
 using dorvino.code.game.scriptableobjects.datatypes;
+using static dorvino.code.game.Strings;
 
 namespace dorvino.code.game.combat.moves
 {
@@ -12,7 +12,7 @@ namespace dorvino.code.game.combat.moves
     /// </summary>
     internal class CM_MineOre : CombatMoveScript
     {
-        [DorvinoProperty(Strings.AnimationEvents.Values)]
+        [DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string TrackedAnimationEvent;
 
         [HideInInspector] public Entity TargetEntity;
@@ -28,7 +28,7 @@ namespace dorvino.code.game.combat.moves
             
             // TargetEntity is set from outside; if it is unset, the end of the move does nothing
             // extra.
-            if (TargetEntity) TargetEntity.PostSelfEvent(ECustomEvents.Attack.Handle, null);
+            if (TargetEntity) TargetEntity.PostSelfEvent(DorvinoEvents.OreMined, null);
         }
     }
 }

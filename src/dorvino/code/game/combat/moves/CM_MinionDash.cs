@@ -49,7 +49,7 @@ namespace dorvino.code.game.combat.moves
         {
             base.OnSourceEntityEvent(eventId, eventArgs);
             
-            if (eventId != ECustomEvents.Collision.Enter) return;
+            if (eventId != DorvinoEvents.CollisionEvent) return;
             
             OnCollision(eventArgs);
         }
@@ -58,7 +58,7 @@ namespace dorvino.code.game.combat.moves
         {
             var args = eventArgs as CollisionEventArgs;
 
-            if (!args.CollidedWith.HasTag(Strings.Gameplay.ZaldezoTag)) return;
+            if (!args.CollidedWith.HasTag("zaldezo")) return;
             
             // Contact during wind-up is ignored so only the actual dash is stopped.
             if (anticipationFinished)

@@ -56,7 +56,7 @@ namespace dorvino.code.game.combat.moves
                 
                 // The return count is not used; the loop skips nulls instead, so the buffer must
                 // not keep old colliders.
-                Physics2D.OverlapCircleNonAlloc(sourceEntity.transform.position, ParryDistance, hits, 1 << LayerMask.NameToLayer(Strings.Layers.Damager));
+                Physics2D.OverlapCircleNonAlloc(sourceEntity.transform.position, ParryDistance, hits, 1 << LayerMask.NameToLayer(Strings.LayerMasks.Damager));
 
                 bool possibleDamagerWasSeen = false;
                 Transform possibleDamagerTransform = null;
@@ -69,7 +69,7 @@ namespace dorvino.code.game.combat.moves
                     if (possibleDamager == null) continue;
 
                     // Only attacks whose source is tagged as the player keep the parry alive.
-                    var ivaniaTarget = possibleDamager.SourceEntity.HasTag(Strings.Gameplay.ZaldezoTag);
+                    var ivaniaTarget = possibleDamager.SourceEntity.HasTag("zaldezo");
                     if (!ivaniaTarget) continue;
                     
                     possibleDamagerWasSeen = true;

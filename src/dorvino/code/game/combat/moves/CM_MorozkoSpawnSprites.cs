@@ -6,6 +6,7 @@ using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.scriptableobjects.datatypes;
 using dorvino.code.game.utils;
 using dorvino.code.game.map_generation;
+using static dorvino.code.game.Strings;
 
 namespace dorvino.code.game.combat.moves
 {
@@ -15,7 +16,7 @@ namespace dorvino.code.game.combat.moves
     /// </summary>
     public class CM_MorozkoSpawnSprites : CombatMoveScript
     {
-        [DorvinoProperty(Strings.AnimationEvents.Values)]
+        [DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string AnimationEvent;
         public GameObject VFXPuff;
         public GameObject FrostSprite;

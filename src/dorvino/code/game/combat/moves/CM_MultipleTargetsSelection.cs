@@ -1,7 +1,6 @@
 using dorvino.code.engine;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.datatypes;
-using dorvino.code.game.combat.events;
 using dorvino.code.game.components;
 using dorvino.code.game.scriptableobjects.datatypes;
 using dorvino.code.game.utils;
@@ -45,8 +44,8 @@ namespace dorvino.code.game.combat.moves
                 if (targetEntity != null) {
                     var targetIsBreakable = targetEntity.GetComponent<ObstacleBreakable>();
                     // Non-damageable breakables are never highlighted or snapped to.
-                    if (targetIsBreakable == null || targetIsBreakable.WeaponVulnerability != WeaponVulnerability.NonDamageable) {
-                        targetEntity.PostSelfEvent(ECustomEvents.Player.TargetSelected, null);
+                    if (targetIsBreakable == null || targetIsBreakable.WeaponVulnerability != WeaponUsed.Unspecified) {
+                        targetEntity.PostSelfEvent(DorvinoEvents.Targeted, null);
                     }
                 }
             }
@@ -54,8 +53,8 @@ namespace dorvino.code.game.combat.moves
 
         private int GetEnemyLayer()
         {
-            var enemyLayer = 1 << LayerMask.NameToLayer(Strings.Layers.Enemy);
-            var hitableEnvird = 1 << LayerMask.NameToLayer(Strings.Layers.HitableEnvironment);
+            var enemyLayer = 1 << LayerMask.NameToLayer(Strings.LayerMasks.Enemy);
+            var hitableEnvird = 1 << LayerMask.NameToLayer(Strings.LayerMasks.HitableEnvironment);
 
             return enemyLayer | hitableEnvird;
         }
@@ -69,7 +68,7 @@ namespace dorvino.code.game.combat.moves
             var controller = DorvinoInput.GetCurrentDorvinoController(playerController);
             // Mouse aim and the auto-aim setting "No" skip snapping; the target list is still
             // refreshed first.
-            if (controller == SupportedController.Mouse || DorvinoGame.MetaData.Settings.AutoAim == Strings.YesNo.No) return;
+            if (controller == SupportedController.Keyboard || DorvinoGame.MetaData.Settings.AutoAim == 0) return;
             
             if(inputData.UserInputDetected)
             {
@@ -83,14 +82,14 @@ namespace dorvino.code.game.combat.moves
                     if (target == null) continue;
 
                     var targetIsBreakable = target.GetComponent<ObstacleBreakable>();
-                    if (targetIsBreakable != null && targetIsBreakable.WeaponVulnerability == WeaponVulnerability.NonDamageable) continue;
+                    if (targetIsBreakable != null && targetIsBreakable.WeaponVulnerability == WeaponUsed.Unspecified) continue;
                     
                     var currentFacingDir = movementData.InputDirection.normalized;
                     var targetDir = (target.transform.position - sourceEntity.transform.position).normalized;
                     var tmpAngle = Vector2.Angle(currentFacingDir, targetDir);
 
                     var globals = Globals.Instance.GameFeelTweakables;
-                    var highMultiplier = DorvinoGame.MetaData.Settings.AutoAim == Strings.AutoAim.High ? globals.AutoAimHighMultiplier : 1; 
+                    var highMultiplier = DorvinoGame.MetaData.Settings.AutoAim == 2 ? globals.AutoAimHighMultiplier : 1; 
                     // Snap cone in degrees; the High setting multiplies it by
                     // AutoAimHighMultiplier.
                     var targetEnemyPolarSnap = globals.ZaldezoRangedPolarSnap  * highMultiplier;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using dorvino.code.game.components;
 using dorvino.code.game.combat.datatypes;
-using dorvino.code.game.scriptableobjects.loot;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.utils;
 using dorvino.code.engine;
@@ -17,7 +16,7 @@ namespace dorvino.code.game.combat.moves
             // never seen jumping; this requires a current target at that moment.
             if (animationName == "disappear" && eventName == "Complete")
             {
-                sourceEntity.PostSelfEvent((uint)EntityEvents.Location, new MovementChangedEventArgs{ Position = state.CurrentTarget.transform.position });                
+                sourceEntity.PostSelfEvent((uint)DorvinoEvents.PositionChanged, new MovementChangedEventArgs{ Position = state.CurrentTarget.transform.position });                
                 ChangeEntityAnimation("ambush");
             }
         }

@@ -2,8 +2,7 @@ using UnityEngine;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.components;
-using dorvino.code.game.scriptableobjects.loot;
-using dorvino.code.game.Strings;
+using static dorvino.code.game.Strings;
 using dorvino.code.game.utils;
 using dorvino.code.engine;
 

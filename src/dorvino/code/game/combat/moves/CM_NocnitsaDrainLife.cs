@@ -2,6 +2,7 @@ using UnityEngine;
 using dorvino.code.game.buffs;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.engine;
+using dorvino.code.game.enums;
 
 namespace dorvino.code.game.combat.moves
 {
@@ -15,7 +16,7 @@ namespace dorvino.code.game.combat.moves
             base.OnSourceEntityEvent(eventId, eventArgs);
             
             // Only hits the spirit receives matter; other entity events are ignored.
-            if ((EntityEvents)eventId != EntityEvents.HitReceived) return;
+            if (eventId != DorvinoEvents.AttackResult) return;
             
             AttackResultEventArgs attackResult = eventArgs as AttackResultEventArgs;
             // Each successful hit on the spirit adds HealBuff to the spirit itself; misses and

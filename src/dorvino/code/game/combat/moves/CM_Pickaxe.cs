@@ -3,9 +3,8 @@ using UnityEngine;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.components;
-using dorvino.code.game.level;
 using dorvino.code.game.scriptableobjects.crafting;
-using dorvino.code.game.Strings;
+using static dorvino.code.game.Strings;
 using dorvino.code.game.user_data;
 using dorvino.code.game.utils;
 using dorvino.code.engine;
@@ -230,7 +229,7 @@ namespace dorvino.code.game.combat.moves
             // Destroyed events are handled every frame under this move's unique name, so the
             // target's death can end the grab.
             Globals.Instance.Events.ProcessPersistentEvents(
-            (uint)EntityEvents.Destroyed, UniqueName, OnEntityKilled_cb);
+            (uint)DorvinoEvents.EntityKilled, UniqueName, OnEntityKilled_cb);
         }
 
         private void DrainStamina()

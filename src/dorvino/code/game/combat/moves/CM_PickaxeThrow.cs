@@ -4,14 +4,11 @@ using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.engine.systems;
 using dorvino.code.game;
-using dorvino.code.game.audio;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.datatypes;
-using dorvino.code.game.commands;
 using dorvino.code.game.components;
 using dorvino.code.game.scriptableobjects.crafting;
 using dorvino.code.game.user_data;
-using dorvino.code.game.user_data.enhancements;
 using dorvino.code.game.utils;
 using Damager = dorvino.code.game.combat.datatypes.Damager;
 
@@ -193,7 +190,7 @@ namespace dorvino.code.game.combat.moves
 
             // Kill events are processed every frame the move is active, so the gold perk only
             // applies to kills during the move.
-            Globals.Instance.Events.ProcessPersistentEvents(EntityKilledEventArgs.EventId, UniqueName,
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.EntityKilled, UniqueName,
                 OnEntityKilled_cb);
         }
 
@@ -209,7 +206,7 @@ namespace dorvino.code.game.combat.moves
                 var damager = GetComponent<Damager>();
                 damager.DamagerData.CircleLifetime = DashInAirTime;
 
-                entity.PostSelfEvent(SpawnDamagerEventArgs.EventId);
+                entity.PostSelfEvent(DorvinoEvents.SpawnDamager);
             }
 
             // Targeting only starts once the wind-up animation completes, so the time slowdown and
@@ -332,7 +329,7 @@ namespace dorvino.code.game.combat.moves
                     if (Mathf.Abs(angleToZALDEZO) <= 30f)
                     {
                         var targetEntity = t.GetComponent<Entity>();
-                        targetEntity.PostSelfEvent(HighlightCombatTargetEventArgs.EventId);
+                        targetEntity.PostSelfEvent(DorvinoEvents.Targeted);
                     }
                 }
             }

@@ -106,11 +106,11 @@ namespace dorvino.code.game.combat.moves
                 var evnt = LightRayShadowInstance.GetComponent<Entity>();
                 // Both ray objects play "idle" at the move's time scale so their animations end
                 // with the sweep.
-                evnt.PostSelfEvent(EntityEvents.AnimationChanging, new AnimationChangingEventArgs() {AnimationName = "idle", Loop = false, TimeScale = currentCMTimescale});
+                evnt.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs() {AnimationName = "idle", Loop = false, TimeScale = currentCMTimescale});
                 
                 LightRayInstance = LighRay.Spawn();
                 var evnt2 = LightRayInstance.GetComponent<Entity>();
-                evnt2.PostSelfEvent(EntityEvents.AnimationChanging, new AnimationChangingEventArgs() {AnimationName = "idle", Loop = false, TimeScale = currentCMTimescale});
+                evnt2.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs() {AnimationName = "idle", Loop = false, TimeScale = currentCMTimescale});
                 // The ray follows the mirror root as it moves.
                 LightRayInstance.transform.parent = poludnicaBehaviour.MirrorBeamRoot.transform;
                 LightRayInstance.transform.localPosition = Vector2.zero;
@@ -126,7 +126,7 @@ namespace dorvino.code.game.combat.moves
                 // degree spread starts 30 degrees off.
                 initialAttackAngle += (dmg.DamagerData.ArcSpreadAngle / 2f) * sweepSide;
                 
-                entity.PostSelfEvent(SpawnDamagerEventArgs.EventId, new SpawnDamagerEventArgs() {AttackDirection = centerToTarget});
+                entity.PostSelfEvent(DorvinoEvents.SpawnDamager, new SpawnDamagerEventArgs() {AttackDirection = centerToTarget});
             }
         }
         

@@ -4,7 +4,6 @@ using dorvino.code.game.combat.damagers;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.components;
 using dorvino.code.game.utils;
-using dorvino.code.utils;
 
 namespace dorvino.code.game.combat.moves
 {
@@ -154,16 +153,17 @@ namespace dorvino.code.game.combat.moves
             var attackValues = CombatRules.ComputeAttackValues(sourceEntity, damager);
 
             damagerScript.SetProperties(
-                damagerData: damager.DamagerData,
-                attackValues: attackValues,
-                combatMoveData: default
+                data: damager.DamagerData,
+                damageValues: attackValues,
+                instanceData: default,
+                entityNrAttacks: 1f
                 );
 
             damagerScript.Configure(
-                instigator: sourceEntity,
-                combatMoveData: new CombatMoveData(),
-                attackDirection: GetFinalAttackDirection().normalized,
-                targetLayers: DamagerTargetLayer
+                source: sourceEntity,
+                combatMoveSettings: new CombatMoveData(),
+                direction: GetFinalAttackDirection().normalized,
+                targetMask: DamagerTargetLayer
             );
         }
 

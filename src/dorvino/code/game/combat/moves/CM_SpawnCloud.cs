@@ -1,7 +1,6 @@
 using UnityEngine;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.utils;
-using dorvino.code.utils;
 
 namespace dorvino.code.game.combat.moves
 {

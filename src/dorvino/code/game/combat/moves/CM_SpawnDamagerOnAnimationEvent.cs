@@ -1,7 +1,6 @@
-using dorvino.code.game.Strings;
+using static dorvino.code.game.Strings;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.utils;
-using dorvino.code.utils;
 using dorvino.code.engine;
 
 namespace dorvino.code.game.combat.moves
@@ -11,7 +10,7 @@ namespace dorvino.code.game.combat.moves
     /// </summary>
     class CM_SpawnDamagerOnAnimationEvent : CombatMoveScript
     {
-        [DorvinoProperty(typeof(AnimationEvents.Values))]
+        [DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string AnimationEvent;
 
         public override void OnAnimationEvent(string animationName, string eventName, float floatParam, int intParam, string stringParam)
@@ -27,7 +26,7 @@ namespace dorvino.code.game.combat.moves
     /// </summary>
     class CM_SpawnDamagerOnEventForAnimation : CombatMoveScript
     {
-        [DorvinoProperty(typeof(AnimationEvents.Values))]
+        [DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string AnimationEvent;
         public string Animation;
 

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using dorvino.code.game.Strings;
+using static dorvino.code.game.Strings;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.utils;
@@ -11,7 +11,7 @@ namespace dorvino.code.game.combat.moves
     public class CM_SpawnMinionOnAnimationEvent : CombatMoveScript
     {
         public GameObject VFXPuff;
-        [DorvinoProperty(typeof(AnimationEvents.Values))]
+        [DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string AnimationEvent;
         public List<GameObject> Minion;
 

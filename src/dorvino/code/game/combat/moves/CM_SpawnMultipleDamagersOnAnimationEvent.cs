@@ -1,7 +1,6 @@
-using dorvino.code.game.Strings;
+using static dorvino.code.game.Strings;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.utils;
-using dorvino.code.utils;
 using dorvino.code.engine;
 
 namespace dorvino.code.game.combat.moves
@@ -12,7 +11,7 @@ namespace dorvino.code.game.combat.moves
     /// </summary>
     class CM_SpawnMultipleDamagersOnAnimationEvent : CombatMoveScript
     {
-        [DorvinoProperty(typeof(AnimationEvents.Values))]
+        [DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string AnimationEvent = string.Empty;
 
         public int ProjectileCount = 3;

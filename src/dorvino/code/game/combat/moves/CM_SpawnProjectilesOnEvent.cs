@@ -1,15 +1,14 @@
 using UnityEngine;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.utils;
-using dorvino.code.utils;
 using dorvino.code.engine;
-using dorvino.code.game.Strings;
+using static dorvino.code.game.Strings;
 
 namespace dorvino.code.game.combat.moves
 {
     public class CM_SpawnProjectilesOnEvent : CombatMoveScript
     {
-        [DorvinoProperty(typeof(AnimationEvents.Values))]
+        [DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string AnimationEvent = string.Empty;
 
         /// <summary>

@@ -1,5 +1,5 @@
 using UnityEngine;
-using dorvino.code.game.Strings;
+using static dorvino.code.game.Strings;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.utils;
 
@@ -8,7 +8,7 @@ namespace dorvino.code.game.combat.moves
     class CM_SpawnVFXOnAnimationEvent : CombatMoveScript
     {
         public GameObject VFXPrefab;
-        [DorvinoProperty(typeof(AnimationEvents.Values))]
+        [DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string EventName;
 
         public override void OnAnimationEvent(string animationName, string eventName, float floatParam, int intParam, string stringParam)

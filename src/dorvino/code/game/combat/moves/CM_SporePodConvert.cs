@@ -40,7 +40,7 @@ namespace dorvino.code.game.combat.moves
             damager.DamagerData.BallisticProjectileMaxDistance = Vector2.Distance(TargetCreature.transform.position, sourceEntity.transform.position);
 
             var attack = CombatRules.ComputeAttackValues(entity, damager);
-            damagerScript.SetProperties(damager.DamagerData, attack);
+            damagerScript.SetProperties(damager.DamagerData, attack, default(CombatMoveInstanceData), 1f);
             damagerScript.Configure(sourceEntity, settings, attackDirection, TargetLayer, TargetCreature.transform);
         }
     }

@@ -66,7 +66,7 @@ namespace dorvino.code.game.combat.moves
             parent.DamagerData.BallisticProjectileMaxDistance = Vector2.Distance(TargetCreature.transform.position + offsetLocation, sourceEntity.transform.position);
 
             var attack = CombatRules.ComputeAttackValues(entity, parent);
-            damager.SetProperties(parent.DamagerData, attack);
+            damager.SetProperties(parent.DamagerData, attack, default(CombatMoveInstanceData), 1f);
             // This uses a new CombatMoveData instead of this move's settings.
             damager.Configure(sourceEntity, new CombatMoveData(), attackDirection, TargetLayer, TargetCreature.transform);
         }

@@ -20,13 +20,13 @@ namespace dorvino.code.game.combat.moves
             switch (eventName)
             {
                 case "Jump":
-                    sourceEntity.PostSelfEvent((int)EntityEvents.CollidersChangedEvent, new CollidersChangedEventArgs() { Enabled = false });
+                    sourceEntity.PostSelfEvent((int)DorvinoEvents.CollidersChanged, new CollidersChangedEventArgs() { Enabled = false });
                     break;
                 case "Land":
                     var damager = DamagerTemplate.Spawn(sourceEntity.transform.position, sourceEntity.transform.rotation);
                     // Only the Player layer is hit, and colliders come back on landing.
                     damager.Configure(sourceEntity, settings, Vector2.zero, 1 << LayerMask.NameToLayer("Player"), null);
-                    sourceEntity.PostSelfEvent((int)EntityEvents.CollidersChangedEvent, new CollidersChangedEventArgs() { Enabled = true });
+                    sourceEntity.PostSelfEvent((int)DorvinoEvents.CollidersChanged, new CollidersChangedEventArgs() { Enabled = true });
                     break;
                 case "IsInAir":
                     if (state.CurrentTarget != null)
@@ -38,12 +38,12 @@ namespace dorvino.code.game.combat.moves
                         // Leads the target by speed times AnticipationTime; e.g. speed 4 and 0.5 s
                         // gives 2 units ahead.
                         var destination = state.CurrentTarget.position + targetDirection.normalized * targetMovement.DesiredSpeed.magnitude * AnticipationTime;
-                        sourceEntity.PostSelfEvent((int)EntityEvents.EntityMovementChanged, new MovementChangedEventArgs() { Position = destination });
+                        sourceEntity.PostSelfEvent((int)DorvinoEvents.PositionChanged, new MovementChangedEventArgs() { Position = destination });
                     }
                     else
                     {
                         // With no target, the move lands where it already is.
-                        sourceEntity.PostSelfEvent((int)EntityEvents.EntityMovementChanged, new MovementChangedEventArgs() { Position = gameObject.transform.position });
+                        sourceEntity.PostSelfEvent((int)DorvinoEvents.PositionChanged, new MovementChangedEventArgs() { Position = gameObject.transform.position });
                     }
                     break;
                 default:

@@ -12,7 +12,7 @@ namespace dorvino.code.game.combat.moves
     /// </summary>
     public class CM_StuhacPummelerStomp : CombatMoveScript
     {
-        [Strings.DorvinoPropertyAttribute(typeof(Strings.AnimationEvents.Values))]
+        [Strings.DorvinoPropertyAttribute("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string AnimationEvent;
         public GameObject StuhaWaveDMG;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.behaviours;
-using dorvino.code.game.unity;
 using dorvino.code.game.scriptableobjects;
 using dorvino.code.game.utils;
 

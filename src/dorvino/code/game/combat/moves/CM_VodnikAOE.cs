@@ -1,7 +1,5 @@
 using UnityEngine;
 using dorvino.code.game.combat.datatypes;
-using dorvino.code.game.combat.moves.interfaces;
-using dorvino.code.game.combat.move_activations;
 using dorvino.code.engine;
 using dorvino.code.game.utils;
 
@@ -37,7 +35,7 @@ namespace dorvino.code.game.combat.moves
         {
             if (eventName == AnimationEvent)
             {
-                entity.PostSelfEvent(ECombatMoveEvents.ACTIVATE_COMBAT_MOVE, null);
+                entity.PostSelfEvent(DorvinoEvents.SpawnDamager, null);
             }
         }
         /// <summary>

@@ -1,7 +1,5 @@
 using UnityEngine;
 using dorvino.code.game.combat.datatypes;
-using dorvino.code.game.combat.moves.interfaces;
-using dorvino.code.game.combat.move_activations;
 using dorvino.code.game.buffs;
 using dorvino.code.game.utils;
 using dorvino.code.game.buffs.passives;

@@ -7,8 +7,6 @@ using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.engine.systems;
 using dorvino.code.game.buffs;
-using dorvino.code.game.stats;
-using dorvino.code.game.buffs.attributes;
 using dorvino.code.game.map_generation;
 using dorvino.code.game.user_data.data;
 using dorvino.code.game.buffs.passives;
@@ -35,7 +33,7 @@ namespace dorvino.code.game.combat.moves
         {
             // Polled every frame against the persistent GamePlay_Start event under this script's
             // unique name.
-            Globals.Instance.Events.ProcessPersistentEvents(MessageTypes.GamePlay_Start, UniqueName, HandleGameplayStart_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.GameplayStart, UniqueName, HandleGameplayStart_cb);
         }
 
         private void HandleGameplayStart(DorvinoEventArgs args)

@@ -1,9 +1,6 @@
 using UnityEngine;
 using dorvino.code.game.combat.datatypes;
-using dorvino.code.game.combat.moves.interfaces;
-using dorvino.code.game.combat.move_activations;
 using System.Collections;
-using dorvino.code.game.stats;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.utils;
 using dorvino.code.game.map_generation;

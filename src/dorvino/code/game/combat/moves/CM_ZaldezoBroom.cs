@@ -3,7 +3,6 @@ using dorvino.code.game.combat.damagers;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.user_data;
 using dorvino.code.game.utils;
-using static dorvino.code.game.components.TargetFilter;
 
 namespace dorvino.code.game.combat.moves
 {

@@ -14,13 +14,13 @@ namespace dorvino.code.game.combat.moves
             base.OnCombatMoveStart();
             trackInput = true;
             // Start and end events are paired so listeners can track the dodge window.
-            sourceEntity.PostSelfEvent(CombatEvents.ZaldezoDodgeStarted);
+            sourceEntity.PostSelfEvent(dorvino.code.engine.DorvinoEvents.StartDodge);
         }
 
         public override void OnCombatMoveEnd()
         {           
             base.OnCombatMoveEnd();
-            sourceEntity.PostSelfEvent(CombatEvents.ZaldezoDodgeEnded);
+            sourceEntity.PostSelfEvent(dorvino.code.engine.DorvinoEvents.EndDodge);
         }
 
         public override void OnAnimationEvent(string animationName, string eventName, float floatParam, int intParam, string stringParam)

@@ -12,7 +12,7 @@ namespace dorvino.code.game.combat.moves
 	/// </summary>
 	public class CM_ZaldezoDrink : CombatMoveScript
 	{
-		[Strings.DorvinoProperty(typeof(Strings.AnimationEvents.Values))]
+		[Strings.DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
 		public string AnimationEvent;
 		[Header("Percent from max health")]
 		[Range(0, 1)]
@@ -26,12 +26,12 @@ namespace dorvino.code.game.combat.moves
 
 			if ( eventName == AnimationEvent )
 			{
-				sourceEntity.PostSelfEvent( DorvinoEvents.SoftParticleSystemsSwitchOn );
+				sourceEntity.PostSelfEvent( DorvinoEvents.DrinkUsed );
 				CharacterStats stats = sourceEntity.GetComponent<CharacterStats>();
 				// Fraction times the max stat, e.g. 0.25 with 200 max gives 50 restored.
 				float healthRegenerated = HealthRegenerated * stats[ Stat.MaxWillpower ];
 
-				sourceEntity.PostSelfEvent( DorvinoEvents.HealthRegeneration, new HealthRegenerationEventArgs { HealthRegenerated = healthRegenerated, Duration = RegenerationDuration } );
+				sourceEntity.PostSelfEvent( DorvinoEvents.EntityHealthRegeneration, new HealthRegenerationEventArgs { HealthRegenerated = healthRegenerated, Duration = RegenerationDuration } );
 			}
 		}
 	}

@@ -11,9 +11,9 @@ namespace dorvino.code.game.combat.moves
 	/// </summary>
 	internal class CM_ZaldezoMeleeChargedTracker : CombatMoveScript
 	{
-		[Strings.DorvinoProperty(typeof(Strings.AnimationEvents.Values))]
+		[Strings.DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
 		public string          TrackedAnimationEvent;
-		[Strings.DorvinoProperty(typeof(Strings.CombatMoveNames.Values))]
+		[Strings.DorvinoProperty("dorvino.code.game.Strings+CombatMoveNames.Values")]
 		public string          ChargedCombatMove;
 
 		private InputData inputData;
@@ -38,7 +38,7 @@ namespace dorvino.code.game.combat.moves
 			if( isPressed && buttonId == inputData.LastButtonPressedId )
 			{
 				// The current move is force-cancelled so the charged move can start at once.
-				sourceEntity.PostSelfEvent( DorvinoEvents.Zaldezo_CombatMoveChanging,
+				sourceEntity.PostSelfEvent( DorvinoEvents.CombatMoveRequested,
 											new ZaldezoCombatMoveChangingEventArgs()
 											{
 												CombatMoveAction = "Melee",

@@ -29,7 +29,7 @@ namespace dorvino.code.game.combat.moves
 				// Only the press that began this move counts; another button's press does not.
 				if( isPressed && buttonId == inputData.LastButtonPressedId )
 					sourceEntity.PostSelfEvent(
-							DorvinoEvents.Zaldezo_CombatMoveChanging,
+							DorvinoEvents.CombatMoveRequested,
 							new ZaldezoCombatMoveChangingEventArgs()
 							{
 								CombatMoveAction = "Melee",

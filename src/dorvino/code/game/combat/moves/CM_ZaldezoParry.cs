@@ -25,7 +25,7 @@ namespace dorvino.code.game.combat.moves
 
 		// Shield Dash
 		[Header("Shield Dash")]
-		[Strings.DorvinoProperty(typeof(Strings.CombatMoveNames.Values))]
+		[Strings.DorvinoProperty("dorvino.code.game.Strings+CombatMoveNames.Values")]
 		public string             TargetCombatMove;
 
 		public DashInputType DashInputType;
@@ -120,7 +120,7 @@ namespace dorvino.code.game.combat.moves
 		public override void OnUpdate()
 		{
 			base.OnUpdate();
-			sourceEntity.PostSelfEvent( DorvinoEvents.TimeScaleChanged );
+			sourceEntity.PostSelfEvent( DorvinoEvents.PlayCurrentAnimation );
 			HandleEndCMConditions();
 			HandleBronzeOreCartwheel();
 			HandleShieldDashRequests();
@@ -130,7 +130,7 @@ namespace dorvino.code.game.combat.moves
 			{
 				// Only while the target dash move is active; a deflect hit then turns into a
 				// shield dash.
-				Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.Deflect_Hit, "CM_ZaldezoParry", HandleParryEvent);
+				Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.IvansShieldWasHit, "CM_ZaldezoParry", HandleParryEvent);
 			}
 		}
 
@@ -205,7 +205,7 @@ namespace dorvino.code.game.combat.moves
 		{
 			// Set first so later frames neither end the loop nor ask for another dash.
 			isDuringDash = true;
-			sourceEntity.PostSelfEvent(DorvinoEvents.Zaldezo_CombatMoveChanging, new ZaldezoCombatMoveChangingEventArgs() { CombatMoveAction = "SecondaryAttack", CombatMoveName = "Zaldezo Shield Dash", ForceCancelCurrentMove = true });
+			sourceEntity.PostSelfEvent(DorvinoEvents.CombatMoveRequested, new ZaldezoCombatMoveChangingEventArgs() { CombatMoveAction = "SecondaryAttack", CombatMoveName = "Zaldezo Shield Dash", ForceCancelCurrentMove = true });
 		}
 
 		private void HandleEndCMConditions()

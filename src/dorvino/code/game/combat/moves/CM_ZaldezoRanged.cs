@@ -9,7 +9,6 @@ using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.damagers;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.components;
-using dorvino.code.game.scriptableobjects.game;
 using dorvino.code.game.user_data;
 using dorvino.code.game.utils;
 
@@ -175,18 +174,18 @@ namespace dorvino.code.game.combat.moves
 
 			if( vfxStart )
 			{
-				sourceEntity.PostSelfEvent( DorvinoEvents.TimeScaleChanged );
-				vfxStartEntity.PostSelfEvent( DorvinoEvents.TimeScaleChanged );
-				vfxStartOverZaldezoEntity.PostSelfEvent( DorvinoEvents.TimeScaleChanged );
+				sourceEntity.PostSelfEvent( DorvinoEvents.PlayCurrentAnimation );
+				vfxStartEntity.PostSelfEvent( DorvinoEvents.PlayCurrentAnimation );
+				vfxStartOverZaldezoEntity.PostSelfEvent( DorvinoEvents.PlayCurrentAnimation );
 				vfxStart.transform.position = sourceEntity.transform.position;
 				vfxStartOverZaldezo.transform.position = sourceEntity.transform.position;
 			}
 
 			if( vfxLoop )
 			{
-				sourceEntity.PostSelfEvent( DorvinoEvents.TimeScaleChanged );
-				vfxLoopEntity.PostSelfEvent( DorvinoEvents.TimeScaleChanged );
-				vfxLoopOverZaldezoEntity.PostSelfEvent( DorvinoEvents.TimeScaleChanged );
+				sourceEntity.PostSelfEvent( DorvinoEvents.PlayCurrentAnimation );
+				vfxLoopEntity.PostSelfEvent( DorvinoEvents.PlayCurrentAnimation );
+				vfxLoopOverZaldezoEntity.PostSelfEvent( DorvinoEvents.PlayCurrentAnimation );
 				vfxLoop.transform.position = sourceEntity.transform.position;
 				vfxLoopOverZaldezo.transform.position = sourceEntity.transform.position;
 			}
@@ -265,7 +264,7 @@ namespace dorvino.code.game.combat.moves
 						Entity newTargetEntity = newTarget.GetComponent<Entity>();
 						if (newTargetEntity)
 						{
-							newTargetEntity.PostSelfEvent(DorvinoEvents.TargetSelected);
+							newTargetEntity.PostSelfEvent(DorvinoEvents.Targeted);
 						}
 					}
 				}
@@ -309,7 +308,7 @@ namespace dorvino.code.game.combat.moves
 		public override void OnDamagerPostConfig( DamagerAttackScript damager )
 		{
 			base.OnDamagerPostConfig( damager );
-			sourceEntity.PostSelfEvent(DorvinoEvents.ZaldezoRanged);
+			sourceEntity.PostSelfEvent(DorvinoEvents.HammerReleased);
 		}
 
 		private Weapon GetEquippedHammer()

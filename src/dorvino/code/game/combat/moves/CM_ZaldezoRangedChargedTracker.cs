@@ -70,7 +70,7 @@ namespace dorvino.code.game.combat.moves
 				ForceCancelCurrentMove = true,
 			};
 
-			sourceEntity.PostSelfEvent((uint)Events.COMBAT_MOVE_STARTING_REQUEST, moveEvtData);
+			sourceEntity.PostSelfEvent((uint)DorvinoEvents.CombatMoveRequested, moveEvtData);
 		}
 	}
 }

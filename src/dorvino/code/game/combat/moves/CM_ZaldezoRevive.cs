@@ -2,7 +2,7 @@ using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.datatypes;
-using dorvino.code.game.Strings;
+using static dorvino.code.game.Strings;
 
 namespace dorvino.code.game.combat.moves
 {

@@ -4,7 +4,7 @@ using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.components;
 using dorvino.code.game.scriptableobjects.crafting;
-using dorvino.code.game.Strings;
+using static dorvino.code.game.Strings;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.combat.moves
@@ -97,7 +97,7 @@ namespace dorvino.code.game.combat.moves
 				Enabled = shouldEnter,
 			};
 
-			sourceEntity.PostSelfEvent((uint)Events.UNDERGROUND_EVENT, evtData);
+			sourceEntity.PostSelfEvent((uint)DorvinoEvents.Underground, evtData);
 
 			if (shouldEnter)
 			{

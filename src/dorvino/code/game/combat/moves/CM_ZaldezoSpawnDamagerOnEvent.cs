@@ -4,7 +4,7 @@ using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.components;
 using dorvino.code.game.scriptableobjects;
-using dorvino.code.game.Strings;
+using static dorvino.code.game.Strings;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.combat.moves
@@ -25,7 +25,7 @@ namespace dorvino.code.game.combat.moves
 
 				if (numObjects == 1)
 				{
-					entity.PostSelfEvent((uint)Events.COMBAT_MOVE_SPAWN_DAMAGER);
+					entity.PostSelfEvent((uint)DorvinoEvents.SpawnDamager);
 					return;
 				}
 
@@ -47,7 +47,7 @@ namespace dorvino.code.game.combat.moves
 				for (int i = 0; i < numObjects; i++)
 				{
 					var ve = new SpawnDamagerEventArgs() { AttackDirection = shootDirection };
-					entity.PostSelfEvent((uint)Events.COMBAT_MOVE_SPAWN_DAMAGER, ve);
+					entity.PostSelfEvent((uint)DorvinoEvents.SpawnDamager, ve);
 
 					shootDirection = shootDirection.Rotate(AngleBetweenShots);
 				}

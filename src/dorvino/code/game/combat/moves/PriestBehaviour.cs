@@ -5,13 +5,10 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using dorvino.code.engine;
-using dorvino.code.engine.narrative;
 using dorvino.code.game.behaviours.dialogue;
 using dorvino.code.game.behaviours.dialogue.actors;
 using dorvino.code.game.combat;
 using dorvino.code.game.combat.datatypes;
-using dorvino.code.game.ECS;
-using dorvino.code.game.quests;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.combat.moves
@@ -98,7 +95,7 @@ namespace dorvino.code.game.combat.moves
 
 				entity.MovementEnable(true);
 
-				Globals.Instance.Events.PostPersistentEvent((uint)DORVINOEventIndex.UI_MONSTER_LIFEBAR_ENTERED, new ShowBossHealthBarEventArgs { Entity = this.entity, CharStats = this.GetComponent<behaviours.CharacterStats>() });
+				Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.ShowBossHealthBar, new ShowBossHealthBarEventArgs { Entity = this.entity, CharStats = this.GetComponent<behaviours.CharacterStats>() });
 
 				// Movement is enabled both before and after the health-bar event; both calls run.
 				entity.MovementEnable(true);
@@ -164,7 +161,7 @@ namespace dorvino.code.game.combat.moves
 
 			// On death: close the chapter, set the quest flag, kill remaining frost minions, then
 			// award achievements.
-			if (eventId == (uint)DORVINOEventIndex.CHAR_KILLED)
+			if (eventId == (uint)DorvinoEvents.Destroyed)
 			{
 				ActiveChapterEnd();
 

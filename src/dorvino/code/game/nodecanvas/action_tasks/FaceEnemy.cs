@@ -3,7 +3,6 @@ using NodeCanvas.Framework;
 using UnityEngine;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.components;
-using dorvino.code.utils;
 
 namespace dorvino.code.game.nodecanvas.action_tasks
 {

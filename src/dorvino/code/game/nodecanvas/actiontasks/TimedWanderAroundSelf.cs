@@ -4,7 +4,6 @@ using dorvino.code.game.behaviours;
 using UnityEngine;
 using dorvino.code.game.utils;
 using dorvino.code.engine;
-using dorvino.code.game.systems.mapsystem;
 
 
 namespace dorvino.code.game.nodecanvas.actiontasks {

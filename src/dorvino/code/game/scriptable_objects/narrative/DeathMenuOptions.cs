@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using NodeCanvas.DialogueTrees;
 using dorvino.code.game.scriptable_objects.narrative;
 
 namespace dorvino.code.game.scriptable_objects.narrative

@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using dorvino.code.game.behaviours.modifiers;
 using dorvino.code.engine;
 using dorvino.code.game.buffs;
-using dorvino.code.game.collectables;
-using dorvino.code.game.collectables.crafting;
 using dorvino.code.game.combat.datatypes;
-using dorvino.code.game.pickup;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.scriptableobjects.crafting

@@ -7,32 +7,6 @@ using dorvino.code.game.utils;
 
 namespace dorvino.code.game.ui.utils
 {
-    public enum SettingsType
-    {
-        Windowed,
-        Details,
-        SFX,
-        Music,
-        GameBlood,
-        GameReligion,
-        HideUI,
-        HideDialogueAvatars,
-        AutoAim,
-        GameSpiders,
-    }
-
-    public enum SettingsValue
-    {
-        On,
-        Off,
-        Low,
-        Medium,
-        High,
-        SEPooky,
-        SEMedieval,
-        SEElectronic
-    }
-
     /// <summary>
     /// Settings toggle whose options are child widgets tagged with a SettingsValue; it loads its
     /// value from saved settings on Start and writes back and saves on every change.

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using dorvino.code.engine.input;
-using dorvino.code.game.localization;
 
 namespace dorvino.code.game.user_data.data
 {

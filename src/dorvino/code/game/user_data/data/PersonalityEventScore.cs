@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using dorvino.code.game.localization;
 
 namespace dorvino.code.game.user_data.data
 {

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using dorvino.code.game.localization;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.user_data.data

@@ -1,11 +1,8 @@
 using System;
 using I2.Loc;
-using dorvino.code.game.audio;
 using UnityEngine.UI;
-using dorvino.code.engine.settings;
 using dorvino.code.game.gameplay;
 using dorvino.code.game.utils;
-using dorvino.code.game.scriptableobjects.localisation;
 
 namespace dorvino.code.game.user_data.data
 {

@@ -3,9 +3,6 @@ using JetBrains.Annotations;
 using System.Collections.Generic;
 using System.Text;
 using dorvino.code.game.enums;
-using dorvino.code.game.keys;
-using dorvino.code.game.localization;
-using dorvino.code.game.modules.forge.misc;
 using dorvino.code.game.scriptableobjects.crafting;
 using dorvino.code.game.utils;
 

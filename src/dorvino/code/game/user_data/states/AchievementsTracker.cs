@@ -2,7 +2,6 @@ using System.Linq;
 using dorvino.code.engine;
 using dorvino.code.game.enums;
 using dorvino.code.game.gameplay;
-using dorvino.code.game.modules.blacksmith;
 using dorvino.code.game.user_data.data;
 using dorvino.code.game.utils;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using dorvino.code.game.combat;
 using dorvino.code.game.utils;
-using dorvino.code.game.visual;
 using dorvino.code.game.narrative;
 using dorvino.code.engine;
 

@@ -2,7 +2,6 @@ using PixelCrushers.DialogueSystem;
 using System;
 using UnityEngine;
 using dorvino.code.engine;
-using dorvino.code.game.data;
 using dorvino.code.game.gameplay;
 using dorvino.code.game.items;
 using dorvino.code.game.narrative;

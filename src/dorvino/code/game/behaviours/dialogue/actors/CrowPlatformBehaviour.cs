@@ -1,7 +1,6 @@
 using PixelCrushers.DialogueSystem;
 using UnityEngine;
 using dorvino.code.game.components;
-using dorvino.code.game.engine;
 using dorvino.code.game.narrative;
 using dorvino.code.game.utils;
 

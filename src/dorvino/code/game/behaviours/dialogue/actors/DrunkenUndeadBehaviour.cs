@@ -3,9 +3,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using dorvino.code.engine;
 using dorvino.code.game.combat;
-using dorvino.code.game.data;
 using dorvino.code.game.gameplay;
-using dorvino.code.game.progress;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.behaviours.dialogue.actors

@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using dorvino.code.engine;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.behaviours.dialogue.actors

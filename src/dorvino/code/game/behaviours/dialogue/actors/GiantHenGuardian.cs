@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using dorvino.code.engine;
 using dorvino.code.game.utils;
 using PixelCrushers.DialogueSystem;
 

@@ -1,6 +1,6 @@
 using System.Collections;
 using UnityEngine;
-using dorvino.code.game.engine;
+using dorvino.code.engine;
 using dorvino.code.game.narrative;
 using dorvino.code.game.utils;
 

@@ -2,8 +2,7 @@ using UnityEngine;
 using System.Collections;
 using dorvino.code.game.combat;
 using dorvino.code.game.utils;
-using dorvino.code.game.engine;
-using dorvino.code.game.visual;
+using dorvino.code.engine;
 using PixelCrushers.DialogueSystem;
 using System.Collections.Generic;
 

@@ -47,9 +47,9 @@ namespace dorvino.code.game.behaviours.dialogue.actors
 
         void OnMerchantEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
-            switch((EventTypeId)eventId)
+            switch(eventId)
             {
-                case EventTypeId.ItemReceived:
+                case DorvinoEvents.ItemReceived:
                     OnItemReceived(eventArgs);
                     break;
             }
@@ -151,8 +151,8 @@ namespace dorvino.code.game.behaviours.dialogue.actors
             Globals.Instance.TradeAnimationsStackController.GiftItem(sellableId, offsetPosition, EntityId, playerEntity.Id, false);
             // A null SellableId marks the slot as sold; UpdateItemPreviews then hides its sprite.
             itemsForSale[index].SellableId = null;
-            Globals.Instance.Events.PostPersistentEvent((uint)EventTypeId.HintsListChanged, null);
-            Globals.Instance.Events.PostPersistentEvent((uint)EventTypeId.ItemPreviewChanged, null);
+            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.PricesChanged, null);
+            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.StartTradeStackAnimation, null);
         }
 
         public void UpdateItemPreviews()

@@ -35,9 +35,9 @@ namespace dorvino.code.game.behaviours.dialogue.actors
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            switch ((EventTypeId)eventId)
+            switch (eventId)
             {
-                case EventTypeId.CombatStarted:
+                case DorvinoEvents.FightActor:
                     StartCombat();
                     break;
             }

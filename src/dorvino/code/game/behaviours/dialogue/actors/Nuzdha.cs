@@ -107,9 +107,9 @@ namespace dorvino.code.game.behaviours.dialogue.actors
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            switch ((EventTypeId)eventId)
+            switch (eventId)
             {
-                case EventTypeId.AnimationEvent:
+                case DorvinoEvents.AnimationEvent:
                     AnimationEventArgs args = eventArgs as AnimationEventArgs;
                     
                     

@@ -60,9 +60,9 @@ namespace dorvino.code.game.behaviours.dialogue.actors
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            switch((EventTypeId)eventId)
+            switch(eventId)
             {
-                case EventTypeId.CoinsChanged:
+                case DorvinoEvents.CoinsChanged:
                     var eventData = eventArgs as CoinsChangedEventArgs;
 
 

@@ -91,7 +91,7 @@ namespace dorvino.code.game.behaviours.dialogue.actors
             {
            
                 Globals.Instance.Events.ProcessPersistentEvents(
-                        (uint)DorvinoProtocol.Events.LastEnemyKilled,
+                        (uint)DorvinoEvents.CombatEncounterCleared,
                         "rebel_bandits",
                         LastEnemyKilled_cb);
 

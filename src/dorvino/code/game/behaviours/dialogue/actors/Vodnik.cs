@@ -1,6 +1,5 @@
 using UnityEngine;
 using dorvino.code.engine;
-using dorvino.code.engine.extensions;
 using dorvino.code.game.combat;
 using dorvino.code.game.utils;
 using System.Collections;

@@ -53,7 +53,7 @@ namespace dorvino.code.game.behaviours.dialogue.actors
             // The animation changes behind the fade.
             yield return new WaitForSeconds(0.5f);
             
-            DorvinoEventsHelper.ChangeAnimation(entity, Strings.Animations.IDLE_PLAYING_WITH_CHILDREN_AFTER_EATING_BANDITS, true);
+            DorvinoEventsHelper.ChangeAnimation(entity, Strings.Animations.VodyanoyMamaIdleChildrenAfterBandits, true);
 
             if (happyKidsGO != null)
             {
@@ -63,7 +63,7 @@ namespace dorvino.code.game.behaviours.dialogue.actors
         
         private void RecoverKids()
         {
-            DorvinoEventsHelper.ChangeAnimation(entity, Strings.Animations.IDLE_PLAYING_WITH_CHILDREN, true);
+            DorvinoEventsHelper.ChangeAnimation(entity, Strings.Animations.VodyanoyMamaIdleChildren, true);
 
             if (happyKidsGO != null)
             {

@@ -21,7 +21,7 @@ namespace dorvino.code.game.behaviours.dialogue.actors
         {
             // Polls every frame under a fixed key, so every instance of this class shares one
             // consumption key.
-            Globals.Instance.Events.ProcessPersistentEvents(MapTransitionManager.CombatClearedEventID, VodyanoyKidsCage.UniqueId, this.OnCombatCleared);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.CombatEncounterCleared, VodyanoyKidsCage.UniqueId, this.OnCombatCleared);
         }
 
         private void OnCombatCleared(DorvinoEventArgs eventArgs)

@@ -29,7 +29,7 @@ namespace dorvino.code.game.behaviours.dialogue.actors
                     GetComponent<NodeCanvas.BehaviourTrees.BehaviourTreeOwner>().enabled = true;
                     break;
                 case "die":
-                    DorvinoEventsHelper.ChangeAnimation(entity, Strings.Animations.NPC_DEATH_VIOLENT, false);
+                    DorvinoEventsHelper.ChangeAnimation(entity, "npc_death_violent", false);
                     // Moving to the Default layer takes the body out of whatever the entity's own
                     // layer collided with.
                     entity.gameObject.layer = LayerMask.NameToLayer("Default");

@@ -1,8 +1,8 @@
 using UnityEngine;
 using System.Collections;
+using dorvino.code.engine;
 using dorvino.code.game.combat;
 using dorvino.code.game.utils;
-using dorvino.code.game.visual;
 using dorvino.code.game.narrative;
 
 

@@ -162,7 +162,7 @@ namespace dorvino.code.game.behaviours.dialogue.triggers
         {
             switch (eventId)
             {
-                case AnimationEventArgs.EventId:
+                case DorvinoEvents.AnimationEvent:
                     AnimationEventArgs e = (eventArgs as AnimationEventArgs);
                     // Reacts only when the animation named in the saved parameters completes.
                     // Other animations finishing are ignored.

@@ -1,0 +1,9 @@
+namespace dorvino.code.game.behaviours
+{
+    public enum BukavacState
+    {
+        BukavacStateLand,
+        BukavacStateAttack,
+        BukavacStateJump
+    }
+}

@@ -1,0 +1,10 @@
+namespace dorvino.code.game.behaviours
+{
+    public enum KoscheiWeaponType
+    {
+        KoscheiWeaponTypeAxe,
+        KoscheiWeaponTypeMace,
+        KoscheiWeaponTypeLongsword,
+        KoscheiWeaponTypeShortsword
+    }
+}

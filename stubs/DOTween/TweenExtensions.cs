@@ -1,0 +1,408 @@
+// Stand-in for DOTween (DG.Tweening): the settings and control extension methods on Tween and Sequence.
+using System;
+using UnityEngine;
+
+namespace DG.Tweening
+{
+    public static class TweenSettingsExtensions
+    {
+        public static T SetEase<T>(this T t, Ease ease) where T : Tween
+        {
+            t.easeType = ease;
+            t.customEase = null;
+            return t;
+        }
+
+        public static T SetEase<T>(this T t, Ease ease, float overshoot) where T : Tween
+        {
+            t.easeOvershootOrAmplitude = overshoot;
+            return t.SetEase(ease);
+        }
+
+        public static T SetEase<T>(this T t, Ease ease, float amplitude, float period) where T : Tween
+        {
+            t.easeOvershootOrAmplitude = amplitude;
+            t.easePeriod = period;
+            return t.SetEase(ease);
+        }
+
+        public static T SetEase<T>(this T t, AnimationCurve animCurve) where T : Tween
+        {
+            t.customEase = animCurve;
+            return t;
+        }
+
+        public static T SetDelay<T>(this T t, float delay) where T : Tween
+        {
+            if (!t.started)
+            {
+                t.delay = Math.Max(0f, delay);
+            }
+            return t;
+        }
+
+        public static T SetLoops<T>(this T t, int loops) where T : Tween
+        {
+            if (!t.started)
+            {
+                t.loops = loops == 0 ? 1 : (loops < 0 ? -1 : loops);
+            }
+            return t;
+        }
+
+        public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
+        {
+            t.loopType = loopType;
+            return t.SetLoops(loops);
+        }
+
+        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
+        {
+            t.isIndependentUpdate = isIndependentUpdate;
+            return t;
+        }
+
+        public static T SetId<T>(this T t, object id) where T : Tween
+        {
+            t.id = id;
+            return t;
+        }
+
+        public static T SetTarget<T>(this T t, object target) where T : Tween
+        {
+            t.target = target;
+            return t;
+        }
+
+        public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween
+        {
+            t.autoKill = autoKillOnCompletion;
+            return t;
+        }
+
+        public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween
+        {
+            if (!t.started)
+            {
+                t.isRelative = isRelative;
+            }
+            return t;
+        }
+
+        public static T SetSpeedBased<T>(this T t, bool isSpeedBased = true) where T : Tween
+        {
+            if (!t.started)
+            {
+                t.isSpeedBased = isSpeedBased;
+            }
+            return t;
+        }
+
+        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween
+        {
+            t.onStart = action;
+            return t;
+        }
+
+        public static T OnPlay<T>(this T t, TweenCallback action) where T : Tween
+        {
+            t.onPlay = action;
+            return t;
+        }
+
+        public static T OnPause<T>(this T t, TweenCallback action) where T : Tween
+        {
+            t.onPause = action;
+            return t;
+        }
+
+        public static T OnRewind<T>(this T t, TweenCallback action) where T : Tween
+        {
+            t.onRewind = action;
+            return t;
+        }
+
+        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
+        {
+            t.onUpdate = action;
+            return t;
+        }
+
+        public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween
+        {
+            t.onStepComplete = action;
+            return t;
+        }
+
+        public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
+        {
+            t.onComplete = action;
+            return t;
+        }
+
+        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween
+        {
+            t.onKill = action;
+            return t;
+        }
+
+        public static Sequence Append(this Sequence s, Tween t)
+        {
+            return s.Insert(s.duration, t);
+        }
+
+        public static Sequence Join(this Sequence s, Tween t)
+        {
+            return s.Insert(s.lastTweenInsertTime, t);
+        }
+
+        public static Sequence Prepend(this Sequence s, Tween t)
+        {
+            if (s.Accepts(t))
+            {
+                s.Shift(t.FullDuration);
+                s.AddItem(new Sequence.Item { at = 0f, tween = t });
+                s.lastTweenInsertTime = 0f;
+            }
+            return s;
+        }
+
+        public static Sequence Insert(this Sequence s, float atPosition, Tween t)
+        {
+            if (s.Accepts(t))
+            {
+                s.lastTweenInsertTime = atPosition;
+                s.AddItem(new Sequence.Item { at = atPosition, tween = t });
+            }
+            return s;
+        }
+
+        public static Sequence AppendInterval(this Sequence s, float interval)
+        {
+            if (!s.started)
+            {
+                s.duration += interval;
+            }
+            return s;
+        }
+
+        public static Sequence PrependInterval(this Sequence s, float interval)
+        {
+            if (!s.started)
+            {
+                s.Shift(interval);
+            }
+            return s;
+        }
+
+        public static Sequence AppendCallback(this Sequence s, TweenCallback callback)
+        {
+            return s.InsertCallback(s.duration, callback);
+        }
+
+        public static Sequence PrependCallback(this Sequence s, TweenCallback callback)
+        {
+            return s.InsertCallback(0f, callback);
+        }
+
+        public static Sequence InsertCallback(this Sequence s, float atPosition, TweenCallback callback)
+        {
+            if (!s.started && callback != null)
+            {
+                s.AddItem(new Sequence.Item { at = atPosition, callback = callback });
+            }
+            return s;
+        }
+    }
+
+    public static class TweenExtensions
+    {
+        public static T Play<T>(this T t) where T : Tween
+        {
+            if (t.active && t.sequenceParent == null && !t.isPlaying)
+            {
+                t.isPlaying = true;
+                if (t.started)
+                {
+                    t.onPlay?.Invoke();
+                }
+            }
+            return t;
+        }
+
+        public static T Pause<T>(this T t) where T : Tween
+        {
+            if (t.active && t.sequenceParent == null && t.isPlaying)
+            {
+                t.isPlaying = false;
+                t.onPause?.Invoke();
+            }
+            return t;
+        }
+
+        public static void TogglePause(this Tween t)
+        {
+            if (t.isPlaying)
+            {
+                t.Pause();
+            }
+            else
+            {
+                t.Play();
+            }
+        }
+
+        public static void Kill(this Tween t, bool complete = false)
+        {
+            if (!t.active || t.sequenceParent != null)
+            {
+                return;
+            }
+            if (complete)
+            {
+                t.DoComplete();
+            }
+            t.DoKill();
+        }
+
+        public static void Complete(this Tween t)
+        {
+            t.DoComplete();
+        }
+
+        public static void Complete(this Tween t, bool withCallbacks)
+        {
+            t.DoComplete();
+        }
+
+        public static void Goto(this Tween t, float to, bool andPlay = false)
+        {
+            if (!t.active || t.sequenceParent != null)
+            {
+                return;
+            }
+            t.MoveTo(Math.Max(0f, to) + t.delay, true);
+            t.isPlaying = andPlay;
+        }
+
+        public static void Restart(this Tween t, bool includeDelay = true)
+        {
+            if (!t.active || t.sequenceParent != null)
+            {
+                return;
+            }
+            t.ResetToStart();
+            if (!includeDelay)
+            {
+                t.position = t.delay;
+            }
+            t.onRewind?.Invoke();
+            t.isPlaying = true;
+        }
+
+        public static void Rewind(this Tween t, bool includeDelay = true)
+        {
+            if (!t.active || t.sequenceParent != null)
+            {
+                return;
+            }
+            t.ResetToStart();
+            if (!includeDelay)
+            {
+                t.position = t.delay;
+            }
+            t.isPlaying = false;
+            t.onRewind?.Invoke();
+        }
+
+        public static bool IsActive(this Tween t)
+        {
+            return t != null && t.active;
+        }
+
+        public static bool IsPlaying(this Tween t)
+        {
+            return t.active && t.isPlaying;
+        }
+
+        public static bool IsComplete(this Tween t)
+        {
+            return t.isComplete;
+        }
+
+        public static bool IsInitialized(this Tween t)
+        {
+            return t.started;
+        }
+
+        public static float Duration(this Tween t, bool includeLoops = true)
+        {
+            if (!includeLoops)
+            {
+                return t.duration;
+            }
+            return t.loops < 0 ? float.PositiveInfinity : t.duration * t.loops;
+        }
+
+        public static float Elapsed(this Tween t, bool includeLoops = true)
+        {
+            float e = Math.Max(0f, t.position - t.delay);
+            if (!includeLoops && t.duration > 0f)
+            {
+                return t.isComplete ? t.duration : e - t.duration * t.completedLoops;
+            }
+            return e;
+        }
+
+        public static float ElapsedPercentage(this Tween t, bool includeLoops = true)
+        {
+            float d = t.Duration(includeLoops);
+            return d > 0f && !float.IsInfinity(d) ? Math.Min(1f, t.Elapsed(includeLoops) / d) : (t.isComplete ? 1f : 0f);
+        }
+
+        public static float Delay(this Tween t)
+        {
+            return t.delay;
+        }
+
+        public static int Loops(this Tween t)
+        {
+            return t.loops;
+        }
+
+        public static int CompletedLoops(this Tween t)
+        {
+            return t.completedLoops;
+        }
+
+        public static CustomYieldInstruction WaitForCompletion(this Tween t)
+        {
+            return new WaitForTween(() => t.active && !t.isComplete);
+        }
+
+        public static CustomYieldInstruction WaitForKill(this Tween t)
+        {
+            return new WaitForTween(() => t.active);
+        }
+
+        public static CustomYieldInstruction WaitForStart(this Tween t)
+        {
+            return new WaitForTween(() => t.active && !t.started);
+        }
+    }
+
+    internal sealed class WaitForTween : CustomYieldInstruction
+    {
+        readonly Func<bool> wait;
+
+        internal WaitForTween(Func<bool> wait)
+        {
+            this.wait = wait;
+        }
+
+        public override bool keepWaiting
+        {
+            get { return wait(); }
+        }
+    }
+}

@@ -1,0 +1,107 @@
+// Stand-in for UnityEngine (core module): Time (advanced by EngineLoop) and Debug (writes to the console).
+using System;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        private static float scale = 1f;
+
+        // Kept in double so that many small frames add up without drift.
+        internal static double timeD;
+        internal static double unscaledTimeD;
+        internal static double levelLoadTimeD;
+
+        public static float time => (float)timeD;
+        public static float unscaledTime => (float)unscaledTimeD;
+        public static float realtimeSinceStartup => (float)unscaledTimeD;
+        public static float timeSinceLevelLoad => (float)(timeD - levelLoadTimeD);
+        public static float deltaTime { get; internal set; }
+        public static float unscaledDeltaTime { get; internal set; }
+        public static int frameCount { get; internal set; }
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float maximumDeltaTime { get; set; } = 0.3333333f;
+
+        public static float timeScale
+        {
+            get => scale;
+            set
+            {
+                if (value < 0f)
+                {
+                    Debug.LogError("Time.timeScale can not be negative");
+                    return;
+                }
+                scale = value;
+            }
+        }
+
+        // Called by the SceneManager stand-in when a scene is loaded.
+        internal static void MarkLevelLoad() => levelLoadTimeD = timeD;
+
+        internal static void ResetAll()
+        {
+            scale = 1f;
+            timeD = 0;
+            unscaledTimeD = 0;
+            levelLoadTimeD = 0;
+            deltaTime = 0f;
+            unscaledDeltaTime = 0f;
+            frameCount = 0;
+            fixedDeltaTime = 0.02f;
+            maximumDeltaTime = 0.3333333f;
+        }
+    }
+
+    public static class Debug
+    {
+        public static bool isDebugBuild => true;
+
+        public static void Log(object message) => Write(null, message);
+        public static void Log(object message, Object context) => Write(null, message);
+        public static void LogFormat(string format, params object[] args) => Write(null, string.Format(format, args));
+        public static void LogFormat(Object context, string format, params object[] args) => Write(null, string.Format(format, args));
+        public static void LogWarning(object message) => Write("Warning: ", message);
+        public static void LogWarning(object message, Object context) => Write("Warning: ", message);
+        public static void LogWarningFormat(string format, params object[] args) => Write("Warning: ", string.Format(format, args));
+        public static void LogWarningFormat(Object context, string format, params object[] args) => Write("Warning: ", string.Format(format, args));
+        public static void LogError(object message) => Write("Error: ", message);
+        public static void LogError(object message, Object context) => Write("Error: ", message);
+        public static void LogErrorFormat(string format, params object[] args) => Write("Error: ", string.Format(format, args));
+        public static void LogErrorFormat(Object context, string format, params object[] args) => Write("Error: ", string.Format(format, args));
+        public static void LogException(Exception exception) => Write("Exception: ", exception);
+        public static void LogException(Exception exception, Object context) => Write("Exception: ", exception);
+
+        public static void Assert(bool condition)
+        {
+            if (!condition)
+            {
+                Write(null, "Assertion failed");
+            }
+        }
+
+        public static void Assert(bool condition, object message)
+        {
+            if (!condition)
+            {
+                Write("Assertion failed: ", message);
+            }
+        }
+
+        public static void DrawLine(Vector3 start, Vector3 end) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest) { }
+        public static void DrawRay(Vector3 start, Vector3 dir) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest) { }
+        public static void Break() { }
+
+        private static void Write(string prefix, object message)
+        {
+            string text = message == null ? "Null" : message.ToString();
+            Console.Out.WriteLine(prefix == null ? text : prefix + text);
+        }
+    }
+}
