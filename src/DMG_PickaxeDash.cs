@@ -190,13 +190,13 @@ public class DMG_PickaxeDash : DamagerAttackScript
 
                 if (selfHarmMinion)
                 {
-                    CombatRules.DealPureDamage(AttackData.SourceEntity, entity, cm.EnemyExtraDamage, debugSource: name);
+                    CombatRules.DealPureDamage(AttackData.SourceEntity, entity, cm.EnemyExtraDamage, debugInfo: name);
 
                     // The self-harm roll happens once per damaged target, so several targets mean
                     // several chances.
                     if (MathHelpers.Chance01(cm.ChanceForSelfHarm))
                         CombatRules.DealPureDamage(AttackData.SourceEntity, AttackData.SourceEntity, cm.SelfHarmDamage,
-                            debugSource: "Foolish Pickaxe Perk");
+                            debugInfo: "Foolish Pickaxe Perk");
                 }
 
                 if (extraDamageMinion)
@@ -204,19 +204,19 @@ public class DMG_PickaxeDash : DamagerAttackScript
                     // The bonus grows with every hit across the dash, e.g. 2 per hit gives 2, then
                     // 4, then 6.
                     currentExtraDamage += cm.AggressiveExtraDamage;
-                    CombatRules.DealPureDamage(AttackData.SourceEntity, entity, currentExtraDamage, debugSource: "Agressive Pickaxe Perk");
+                    CombatRules.DealPureDamage(AttackData.SourceEntity, entity, currentExtraDamage, debugInfo: "Agressive Pickaxe Perk");
                 }
 
                 if (extraDamageUncleanMinion)
                 {
                     if (entity.HasTag("unclean"))
-                        CombatRules.DealPureDamage(AttackData.SourceEntity, entity, cm.DamageToUncleanBonus, debugSource: "Pickaxe Damage Unclean");
+                        CombatRules.DealPureDamage(AttackData.SourceEntity, entity, cm.DamageToUncleanBonus, debugInfo: "Pickaxe Damage Unclean");
                 }
 
                 if (extraDamageMagicMinion)
                 {
                     if (entity.HasTag("magical"))
-                        CombatRules.DealPureDamage(AttackData.SourceEntity, entity, cm.DamageToMagicBonus, debugSource: "Pickaxe Damage Magic");
+                        CombatRules.DealPureDamage(AttackData.SourceEntity, entity, cm.DamageToMagicBonus, debugInfo: "Pickaxe Damage Magic");
                 }
 
                 OnHit(entity, bounceLocation);

@@ -189,7 +189,7 @@ public class LootDropConfig : ScriptableObject
         if (CanDropCriticalFood && Globals.Instance != null
             && !DorvinoGame.CurrentGame.Player.Inventory.HasItem("magic_bread"))
         {
-            var playerReference = Globals.Instance.CurentGameState.GetPlayer();
+            var playerReference = Globals.Instance.CurentGameState.GetPlayer(0);
             var stats = playerReference.Entity.GetComponent<CharacterStats>();
 
             if (stats.CurrentWillpower <= CriticalFoodThreshold

@@ -757,7 +757,7 @@ public class StoryManager : MonoBehaviour
                     // The bit mask targets only the "Enemy" layer. For example, layer 9 gives 1 <<
                     // 9 = 512.
                     moves.ExecuteCombatMove(deathChoice.Choice.SaviorCombatMoveName, deathChoice.Choice.AnimationName, 1 << LayerMask.NameToLayer("Enemy"), transform, 
-                                            makeSureSceneIsNotNull:true);
+                                            force: true);
                 }
                 else if (deathChoice.Choice.HelpersCount > 0 && deathChoice.Choice.Helpers != null && deathChoice.Choice.Helpers.Count > 0)
                 {

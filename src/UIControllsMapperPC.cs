@@ -319,7 +319,7 @@ public class UIControllsMapperPC : DorvinoShowHideScreenManager
         if (data.conflicts == null || data.conflicts.Count == 0) return;
         for (int i = 0; i < data.conflicts.Count; i++)
         {
-            foreach (var cell in ActionsNavigationsController.UIElements)
+            foreach (UINavigationElementLayoutMap cell in ActionsNavigationsController.UIElements)
             {
                 if (cell.ActionElementMapId == data.conflicts[i].elementMapId)
                 {

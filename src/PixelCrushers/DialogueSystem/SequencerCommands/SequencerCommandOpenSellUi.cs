@@ -25,7 +25,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 		
 		protected override void OnStart()
 		{
-			SetContinueBehaviour(continueImmediately: true, hitSpaceToContinue: true);
+			SetContinueBehaviour(true, true);
 			source = GetSubject(0).GetComponent<Entity>();
 			receiver = GetSubject(1).GetComponent<Entity>();
 			if (source == null || receiver == null)

@@ -30,13 +30,13 @@ namespace  PixelCrushers.DialogueSystem.SequencerCommands
 		protected void TryPlaySoundEvent(string eventId)
 		{
 			var subject = GetSubject("speaker");
-			currentAudioEvent = DorvinoAudioHelper.TryPlaySoundWithID(eventId, subject, recursiveSearch: true);
+			currentAudioEvent = DorvinoAudioHelper.TryPlaySoundWithID(eventId, subject);
 			// Sets the default behaviour first; a valid event then overrides it to wait, so an
 			// invalid one ends with defaults.
-			SetContinueBehaviour();
+			SetContinueBehaviour(false, false, false);
 			if (currentAudioEvent.isValid())
 			{
-				SetContinueBehaviour(continueImmediately: false, hitSpaceToContinue: true);
+				SetContinueBehaviour(false, true);
 			}
 			else
 			{
@@ -52,7 +52,7 @@ namespace  PixelCrushers.DialogueSystem.SequencerCommands
 			{
 				if (DorvinoDialogueUIDSU.IsContinueDisabled())
 				{
-					EndCommand(shouldReset:false);
+					EndCommand(false);
 				}
 				else
 				{

@@ -28,7 +28,7 @@ namespace  PixelCrushers.DialogueSystem.SequencerCommands
 		{
 			var subject = GetSubject("speaker");
 			// An empty or unknown id is passed to the helper unchecked.
-			DorvinoAudioHelper.TryPlaySoundWithID(eventId, subject, recursiveSearch: true);
+			DorvinoAudioHelper.TryPlaySoundWithID(eventId, subject);
 		}
 
 	}

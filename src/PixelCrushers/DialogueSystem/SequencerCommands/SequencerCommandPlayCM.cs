@@ -25,7 +25,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 		/// </summary>
 		protected override void OnStart()
 		{
-			SetContinueBehaviour(continueImmediately: true, hitSpaceToContinue: true);
+			SetContinueBehaviour(true, true);
 			subjectEntity = GetSubject(0).GetComponent<Entity>();
 			if (subjectEntity == null)
 			{

@@ -24,8 +24,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 		/// </summary>
 		protected override void OnStart()
 		{
-			SetContinueBehaviour(continueImmediately: true, hitSpaceToContinue: true,
-				disableUnusedOptions: true);
+			SetContinueBehaviour(true, true, true);
 			var cutsceneName = GetParameter(0);
 			var nextSceneId = GetParameter(1);
 			var cutsceneOptions = new RaltenexEndCutsceneOptions()

@@ -47,7 +47,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 			var waitComplete = GetParameterAsBool(3, true);
 			// When waitComplete is false the sequence does not continue on its own; the command
 			// ends only when the animation completes.
-			SetContinueBehaviour(continueImmediately: waitComplete, hitSpaceToContinue: waitComplete);
+			SetContinueBehaviour(waitComplete, waitComplete);
 			
 			skeletonEntity.RegisterForEvents(OnSubjectEvent);
 			DorvinoEventsHelper.ChangeAnimation(skeletonEntity, animationId);

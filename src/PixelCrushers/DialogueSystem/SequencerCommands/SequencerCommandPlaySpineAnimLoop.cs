@@ -31,7 +31,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 			}
 			animationId = GetParameter(1);
 			// Resets to the default continue behaviour, since nothing here waits for completion.
-			SetContinueBehaviour();
+			SetContinueBehaviour(false, false, false);
 			DorvinoEventsHelper.ChangeAnimation(subjectEntity, animationId, true);
 			EndCommand();
 		}

@@ -33,7 +33,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 			var questionId = choiceSet.QuestionId;
 			var subject = GetSubject("speaker");
 			var eventId = DorvinoAudioHelper.GetDialogueEventId(questionId);
-			DorvinoAudioHelper.TryPlaySoundWithID(eventId, subject, recursiveSearch: true);
+			DorvinoAudioHelper.TryPlaySoundWithID(eventId, subject);
 		}
 	}
 }

@@ -17,7 +17,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 		/// </summary>
 		protected override void OnStart()
 		{
-			SetContinueBehaviour(continueImmediately: false, hitSpaceToContinue: true);
+			SetContinueBehaviour(false, true);
 			Transform source = GetSubject(0);
 
 			if (source == null)

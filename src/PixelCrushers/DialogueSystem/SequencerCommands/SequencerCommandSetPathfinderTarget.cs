@@ -22,7 +22,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 		/// </summary>
 		protected override void OnStart()
 		{
-			SetContinueBehaviour(continueImmediately: true, hitSpaceToContinue: true);
+			SetContinueBehaviour(true, true);
 			subjectEntity = GetSubject(0).GetComponent<Entity>();	
 			if (subjectEntity == null)
 			{

@@ -20,7 +20,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 		/// </summary>
 		protected override void OnStart()
 		{
-			SetContinueBehaviour(continueImmediately: false, hitSpaceToContinue: true);
+			SetContinueBehaviour(false, true);
 			Transform subject = GetSubject(0);
 			DorvinoRoom room = subject.GetComponentInParent<DorvinoRoom>();
 			if (room)

@@ -471,7 +471,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             Transform speaker = GetSubject("speaker");
             string key = DorvinoAudioHelper.GetDialogueEventId(entrytag);
 
-            currentAudioEvent = DorvinoAudioHelper.TryPlaySoundWithID(key, speaker, allowOverlaps: true);
+            currentAudioEvent = DorvinoAudioHelper.TryPlaySoundWithID(key, speaker);
             // Continue is held back while the line plays. A missing sound event ends the command
             // at once.
             SetContinueBehaviour(false, false, false);
@@ -519,7 +519,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 
         protected override void OnStart()
         {
-            SetContinueBehaviour(false);
+            SetContinueBehaviour(false, false);
             Transform actor = GetSubject(0);
             DialogueEncounter trigger = actor.parent.GetComponentInChildren<DialogueEncounter>(true);
             if (trigger)

@@ -41,7 +41,7 @@ namespace dorvino.code.engine.audio
         /// <summary>
         /// Ids are unique; adding an existing id replaces its multiplier.
         /// </summary>
-        public static void MusicOverrideAdd(string id, float multiplier)
+        public static void MusicOverrideAdd(string id, float multiplier = 0f)
         {
             if (MusicVolumeOverrides == null)
             {

@@ -330,7 +330,7 @@ namespace dorvino.code.game.behaviours {
             }
 
             entity.PostSelfEvent(DorvinoEvents.AnimationEvent, new AnimationEventArgs() {
-                AnimationName = trackEntry.Animation.Name.TrimModifiedAnimationName(),
+                AnimationName = DorvinoAnimsHelper.TrimModifiedAnimationName(trackEntry.Animation.Name),
                 AnimationRawName = trackEntry.Animation.Name,
                 AnimationEvent = e.Data.name,
                 FloatParam = e.Float,
@@ -340,18 +340,18 @@ namespace dorvino.code.game.behaviours {
         }
 
         private void animation_Start(TrackEntry trackEntry) {
-            onAnimationStartArgs.AnimationName = trackEntry.Animation.Name.TrimModifiedAnimationName();
+            onAnimationStartArgs.AnimationName = DorvinoAnimsHelper.TrimModifiedAnimationName(trackEntry.Animation.Name);
             onAnimationStartArgs.AnimationRawName = trackEntry.Animation.Name;
             entity.PostSelfEvent(DorvinoEvents.AnimationEvent, onAnimationStartArgs);
         }
 
         private void animation_Complete(TrackEntry trackEntry) {
-            onAnimationCompleteArgs.AnimationName = trackEntry.Animation.Name.TrimModifiedAnimationName();
+            onAnimationCompleteArgs.AnimationName = DorvinoAnimsHelper.TrimModifiedAnimationName(trackEntry.Animation.Name);
             entity.PostSelfEvent(DorvinoEvents.AnimationEvent, onAnimationCompleteArgs);
         }
 
         private void animation_EndOrInterrupted(TrackEntry trackEntry) {
-            onAnimationInterruptedArgs.AnimationName = trackEntry.Animation.Name.TrimModifiedAnimationName();
+            onAnimationInterruptedArgs.AnimationName = DorvinoAnimsHelper.TrimModifiedAnimationName(trackEntry.Animation.Name);
             entity.PostSelfEvent(DorvinoEvents.AnimationEvent, onAnimationInterruptedArgs);
         }
 

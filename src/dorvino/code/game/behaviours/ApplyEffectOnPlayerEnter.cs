@@ -26,7 +26,7 @@ namespace dorvino.code.game.behaviours {
 		public override void GetReferences() {
 			base.GetReferences();
 			hits = new Collider2D[10];
-			playerTransform = Globals.Instance.CurentGameState.GetPlayer().transform;
+			playerTransform = Globals.Instance.CurentGameState.GetPlayer(0).transform;
 			if (playerTransform) {
 				playerBuffHolder = playerTransform.GetComponent<BuffHolder>();
 			}

@@ -101,15 +101,15 @@ namespace dorvino.code.game.behaviours
             }
             if (Input.GetKeyUp(KeyCode.Alpha4))
             {
-                Globals.Instance.GameActions.ShowNotification(pref.transform.position, NotificationType.WeaponReceived, value: "test");
+                Globals.Instance.GameActions.ShowNotification(pref.transform.position, NotificationType.WeaponReceived, 0f, "test");
             }
             if (Input.GetKeyUp(KeyCode.Alpha5))
             {
-                Globals.Instance.GameActions.ShowNotification(pref.transform.position, NotificationType.BadLuckGained);
+                Globals.Instance.GameActions.ShowNotification(pref.transform.position, NotificationType.BadLuckGained, 0f, null);
             }
             if (Input.GetKeyUp(KeyCode.Alpha6))
             {
-                Globals.Instance.GameActions.ChangeReputation(Globals.Instance.CurentGameState.GetPlayer(0).Entity, ReputationToChange);
+                Globals.Instance.GameActions.ChangeReputation(Globals.Instance.CurentGameState.GetPlayer(0).Entity, ReputationToChange, 1);
             }
             // create some weapons
             if(Input.GetKeyUp(KeyCode.R))

@@ -57,7 +57,7 @@ namespace dorvino.code.game.behaviours
             OnCombatEncounterStarted_cb = OnCombatEncounterStarted;
             OnPlayerEnteredRoom_cb = OnPlayerEnteredRoom;
             playerController = GetComponent<PlayerController>();
-            toolAction = InputAction.BButton;
+            toolAction = Strings.UIInteractionsSet.BButton;
             // Tool id to the quest tag that marks a treasure room usable by that tool. The
             // cartwheel has no entry, so it never gets treasure-room hints.
             offhandTreasureRoomTags = new Dictionary<string, string>()

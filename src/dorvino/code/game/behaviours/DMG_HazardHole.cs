@@ -57,7 +57,7 @@ namespace dorvino.code.game.behaviours
                     }
                     GetPointOfContactAndDirection(other, out Vector2 pointOfContact, out Vector2 direction, AttackData.TargetMask);
                     AttackValues processedDamageValues = CombatRules.ComputeDamageValues(Damage, DamagerEffects);
-                    CombatRules.ResolveAttackDamage(entity, other, processedDamageValues, pointOfContact, direction);
+                    CombatRules.ResolveAttackDamage(entity, other, processedDamageValues, pointOfContact, direction, false, false);
                 }
             }
         }

@@ -5,7 +5,6 @@ namespace dorvino.code.game.behaviours
     using engine;
     using utils;
     using Rewired;
-    using Phases = game.Strings.UIInteractionsSet.Values;
     using scriptableobjects.datatypes;
 
     public class HintTrigger : DorvinoBehaviour

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Spine.Unity;
-using Spine.Unity.Playables;
 using dorvino.code.engine.systems;
 using dorvino.code.game.utils;
 using dorvino.code.engine;

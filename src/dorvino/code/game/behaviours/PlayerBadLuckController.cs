@@ -114,7 +114,7 @@ namespace dorvino.code.game.behaviours {
             if (playerStats.IsLucky) {
                 return;
             }
-            Globals.Instance.GameActions.ShowNotification(transform.position, NotificationType.BadLuckGained);
+            Globals.Instance.GameActions.ShowNotification(transform.position, NotificationType.BadLuckGained, 0f, null);
         }
 
         void UpdateBadLuckFromBlessings() {

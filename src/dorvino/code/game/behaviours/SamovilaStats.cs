@@ -40,8 +40,8 @@ namespace dorvino.code.game.behaviours
                     IsHurtboxDisabled = true;
                     CombatMoves combatMove_cm = entity.GetComponent<CombatMoves>();
                     combatMove_cm.ExecuteCombatMove(
-                        moveID: "SamovilaEscape",
-                        animation: "escape",
+                        combatMoveName: "SamovilaEscape",
+                        startingAnimation: "escape",
                         1 << LayerMask.NameToLayer("Enemy"));
                 }
                 // Returns the change actually applied after clamping. In the example above that is

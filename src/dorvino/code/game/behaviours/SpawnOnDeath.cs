@@ -46,8 +46,8 @@ namespace dorvino.code.game.behaviours
                     {
                         CombatMoves combatMove_cm = clone.GetComponent<CombatMoves>();
                         combatMove_cm.ExecuteCombatMove(
-                            moveID: "StandardAppear",
-                            animation: "rise",
+                            combatMoveName: "StandardAppear",
+                            startingAnimation: "rise",
                             0);
                     }
                 }

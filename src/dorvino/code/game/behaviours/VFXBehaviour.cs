@@ -35,7 +35,7 @@ namespace dorvino.code.game.behaviours
             this.facing = playerMovementData.Facing;
             UpdateVFXFacing();
             // Forces the animation direction to refresh immediately without restarting the clip.
-            this.animationPlayback.UpdateFacing(force: true, replay: false);
+            this.animationPlayback.UpdateFacing(true);
         }
 
         public override void GetReferences()

@@ -2,7 +2,6 @@ using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.engine.systems;
 using Spine.Unity;
-using Spine.Unity.Playables;
 
 namespace dorvino.code.game.behaviours
 {

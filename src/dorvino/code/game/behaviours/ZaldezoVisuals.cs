@@ -7,7 +7,6 @@ using dorvino.code.game.scriptableobjects;
 using dorvino.code.game.user_data;
 using dorvino.code.game.items;
 using Spine.Unity;
-using Spine.Unity.Playables;
 namespace dorvino.code.game.behaviours {
     class ZaldezoVisuals : DorvinoBehaviour {
         [Header("Hammer VFX")]

@@ -40,8 +40,8 @@ namespace dorvino.code.game.buffs
                         // Marks that damage has occurred so that a later touch outside pushback
                         // ends the buff, while touches before any pushback do not.
                         startedDamaging = true;
-                        other.DealPureDamage(Damage, sourceId: Id);
-                        buffTarget.DealPureDamage(Damage, sourceId: Id);
+                        CombatRules.DealPureDamage(other, Damage, debugInfo: Id);
+                        CombatRules.DealPureDamage(buffTarget, Damage, debugInfo: Id);
                     }
                     else if (startedDamaging)
                     {

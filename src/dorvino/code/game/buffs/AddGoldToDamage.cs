@@ -38,7 +38,7 @@ namespace dorvino.code.game.buffs
                     // zero or below counts as an assassination.
                     var lowHealth = st.CurrentWillpower <= damageToApply;
                     
-                    other.DealPureDamage(damageToApply, constrained: true, sourceId: Id);
+                    CombatRules.DealPureDamage(other, damageToApply, debugInfo: Id);
                     if (lowHealth)
                     {
                         buffTarget.PostSelfEvent(DorvinoEvents.HasKilledEnemy, hitResult);

@@ -47,7 +47,7 @@ namespace dorvino.code.game.buffs {
             }
 
             if (eventId == BuffEvent.Update) {
-                timeTillDeath -= DorvinoTime.GetElapsedGameTime();
+                timeTillDeath -= DorvinoTime.GetElapsedGameTime(buffTarget);
                 // Expiry from time is recomputed on each update, so a reset or reapply can revive
                 // the buff.
                 expired = Lifetime != 0 && timeTillDeath < 0;

@@ -31,7 +31,7 @@ namespace dorvino.code.game.buffs
                         // With the defaults the extra damage runs 3, 6, 9 and then resets, so the
                         // fourth hit deals 3 again.
                         var extraDamage = comboHitCounts * ExtraDamagePerHit;
-                        CombatRules.DealPureDamage(buffTarget, other, extraDamage, default, default, false, name: gameObject.name);
+                        CombatRules.DealPureDamage(buffTarget, other, extraDamage, default, default, false, debugInfo: gameObject.name);
 
                         if (comboHitCounts >= MaxComboCounts)
                         {

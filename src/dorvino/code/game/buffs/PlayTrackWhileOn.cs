@@ -40,7 +40,7 @@ namespace dorvino.code.game.buffs
             // never outlives the buff.
             if (myTrackInstance.isValid())
             {
-                myTrackInstance.stop();
+                myTrackInstance.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
             }
             DorvinoAudioManager.MusicOverrideRemove(RuntimeUniqueId);
 

@@ -15,7 +15,7 @@ namespace dorvino.code.game.buffs {
             if(Amount == 0 || stats == null || stats.CurrentWillpower + stats.CurrentStamina == 0) {
                 spawnedVFX.Recycle();
             }
-            base.OnBuffEvent(eventId, buffTarget, other);
+            base.OnBuffEvent(eventId, buffTarget, other, hitResults);
         }
 
         /// <summary>

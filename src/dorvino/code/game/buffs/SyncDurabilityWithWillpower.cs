@@ -20,7 +20,7 @@ namespace dorvino.code.game.buffs
             base.OnApply(buffTarget, buffDuration);
             charStats = buffTarget.GetComponent<CharacterStats>();
 
-            DorvinoGame gameState = DorvinoGame.CurrentGame;
+            user_data.DorvinoGameState gameState = DorvinoGame.CurrentGame;
 
 
 
@@ -46,7 +46,7 @@ namespace dorvino.code.game.buffs
             switch(eventId)
             {
                 case BuffEvent.Update:
-                    DorvinoGame gameState = DorvinoGame.CurrentGame;
+                    user_data.DorvinoGameState gameState = DorvinoGame.CurrentGame;
 #pragma warning disable CS0618 // Type or member is obsolete
                     Weapon hammer = gameState.Player.Inventory.EquippedHammer;
 #pragma warning restore CS0618 // Type or member is obsolete
@@ -65,7 +65,7 @@ namespace dorvino.code.game.buffs
                     if (other == null || hitResults == null || hitResults.WeaponType != WeaponType.Primary)
                         break;
 
-                    DorvinoGame game = DorvinoGame.CurrentGame;
+                    user_data.DorvinoGameState game = DorvinoGame.CurrentGame;
 
 #pragma warning disable CS0618 // Type or member is obsolete
                     var eqHammer = game.Player.Inventory.EquippedHammer;

@@ -124,7 +124,7 @@ namespace dorvino.code.game.combat
         {
         }
 
-        public void ExecuteCombatMove(string combatMoveName, string startingAnimation, LayerMask targetMask, Transform targetTransform, bool force = false, bool animationOverridesDeathAnim = false)
+        public void ExecuteCombatMove(string combatMoveName, string startingAnimation, LayerMask targetMask = default, Transform targetTransform = null, bool force = false, bool animationOverridesDeathAnim = false)
         {
             // With force, the running move is ended and replaced; without it, a request during a
             // move is ignored.

@@ -110,7 +110,7 @@ namespace dorvino.code.game.entitysystems
                     break;
             }
 
-            DorvinoAudioHelper.TryPlaySoundWithID(soundValue, null, true, true);
+            DorvinoAudioHelper.TryPlaySoundWithID(soundValue, (GameObject)null, true, true);
         }
 
         #endregion

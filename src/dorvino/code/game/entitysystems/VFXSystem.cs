@@ -381,7 +381,7 @@ namespace dorvino.code.game.entitysystems {
 
 
         public void Update() {
-            elapsed += DorvinoTime.GetElapsedGameTime();
+            elapsed += DorvinoTime.GetElapsedGameTime(entity);
 
             if ( duration != 0.0f && elapsed >= duration )
                 expired = true;

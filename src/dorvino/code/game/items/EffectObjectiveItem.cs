@@ -1,5 +1,4 @@
 using UnityEngine;
-using dorvino.code.quests;
 using dorvino.code.game.utils;
 using dorvino.code.engine;
 

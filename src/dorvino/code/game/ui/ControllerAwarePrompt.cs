@@ -378,7 +378,7 @@ namespace dorvino.code.game.ui {
 			};
 		}
 
-		public void SetPlayerController(PlayerController controller, float inputDelay) {
+		public void SetPlayerController(PlayerController controller, float inputDelay = 0f) {
 			canListenToButtonUpEvent = false;
 			playerController = controller;
 

@@ -401,6 +401,16 @@ using TMPro;
                 OnGift(null);
             }
 
+            public override void RuneCellSelected(UINavigationElementInventoryItem cell)
+            {
+                //nothing
+            }
+
+            public override void RuneCellClicked(UINavigationElementInventoryItem cell, string runeID)
+            {
+                //nothing
+            }
+
             public override bool OreIsEquipedInCrafting(string oreID)
             {
                 return false;

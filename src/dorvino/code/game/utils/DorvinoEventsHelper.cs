@@ -64,7 +64,7 @@ namespace dorvino.code.game.utils
             }
         }
 
-        public static void ChangeAnimation(Entity entity,
+        public static void ChangeAnimation(this Entity entity,
             string animation,
             bool loop = false,
             float timeScale = 1f,

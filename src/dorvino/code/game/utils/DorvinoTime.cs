@@ -48,7 +48,7 @@ namespace dorvino.code.game.utils
             return multiplier;
         }
         
-        public static float GetElapsedGameTime(Entity entity)
+        public static float GetElapsedGameTime(this Entity entity)
         {
             var time = GetElapsedTime() * GameTimeScale * MasterGameTimeScale;
             

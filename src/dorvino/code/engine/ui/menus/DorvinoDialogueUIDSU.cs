@@ -328,7 +328,7 @@ namespace dorvino.code.engine.UI.menus
             {
                 if (choiceInteractable)
                 {
-                    currentDialogueChoices.Hide();
+                    currentDialogueChoices.Hide(0);
                 }
             }
             

@@ -286,7 +286,7 @@ namespace dorvino.code.engine.ui.menus
                 UsedSaveSlot = summary != null,
                 StoryThumbnail = storySprite,
                 AvatarThumbnail = avatarSprite,
-                SaveGameSlotText = LocalizedStrings.GetString("Ui.Save.SaveSlotIndex", false, MenuRootName) + " " + (slotIndex + 1),
+                SaveGameSlotText = LocalizedStrings.GetString("Ui.Save.SaveSlotIndex", false, 0) + " " + (slotIndex + 1),
                 IsActiveGame = isActiveSlot
             };
 
@@ -294,18 +294,18 @@ namespace dorvino.code.engine.ui.menus
             {
                 // The story name set here is replaced by the difficulty title for any of the three
                 // listed modes; only an unlisted mode keeps the story name.
-                data.StoryText = LocalizedStrings.GetString(summary.StoryId + ".name", false, MenuRootName);
+                data.StoryText = LocalizedStrings.GetString(summary.StoryId + ".name", false, 0);
                 
                 switch (summary.difficultyMode)
                 {
                     case DifficultyMode.Default:
-                        data.StoryText = LocalizedStrings.GetString("UI.SelectDifficulty.NormalMode.title", false, MenuRootName);
+                        data.StoryText = LocalizedStrings.GetString("UI.SelectDifficulty.NormalMode.title", false, 0);
                         break;
                     case DifficultyMode.StoryMode:
-                        data.StoryText = LocalizedStrings.GetString("UI.SelectDifficulty.StoryMode.title", false, MenuRootName);
+                        data.StoryText = LocalizedStrings.GetString("UI.SelectDifficulty.StoryMode.title", false, 0);
                         break;
                     case DifficultyMode.HardcoreMode:
-                        data.StoryText = LocalizedStrings.GetString("UI.SelectDifficulty.HardcoreMode.title", false, MenuRootName);
+                        data.StoryText = LocalizedStrings.GetString("UI.SelectDifficulty.HardcoreMode.title", false, 0);
                         break;
                     default:
                         break;
@@ -313,7 +313,7 @@ namespace dorvino.code.engine.ui.menus
 
                 string shortDateFormat = DateTimeFormatInfo.CurrentInfo.ShortDatePattern;
                 string lastPlayedDate = summary.GameTimeInfo.LastPlayedDate.ToString(shortDateFormat);
-                data.LastPlayedText = string.Format(LocalizedStrings.GetString("Ui.Save.LastPlayed", false, MenuRootName), lastPlayedDate);
+                data.LastPlayedText = string.Format(LocalizedStrings.GetString("Ui.Save.LastPlayed", false, 0), lastPlayedDate);
 
                 TimeSpan totalGameTime = summary.GameTimeInfo.TotalGameTime;
                 // For the running game, the live play time replaces the stored total and "now
@@ -321,12 +321,12 @@ namespace dorvino.code.engine.ui.menus
                 if (isActiveSlot)
                 {
                     totalGameTime = DorvinoGame.CurrentGame.GetPlayTime;
-                    data.LastPlayedText = LocalizedStrings.GetString("Ui.Save.NowPlaying", false, MenuRootName);
+                    data.LastPlayedText = LocalizedStrings.GetString("Ui.Save.NowPlaying", false, 0);
                 }
 
                 // TotalHours is fractional, e.g. 90 minutes passes 1.5 to the localized format
                 // string.
-                data.TimePlayedText = string.Format(LocalizedStrings.GetString("Ui.Save.TotalTimePlayed", false, MenuRootName), totalGameTime.TotalHours);
+                data.TimePlayedText = string.Format(LocalizedStrings.GetString("Ui.Save.TotalTimePlayed", false, 0), totalGameTime.TotalHours);
             }
 
             return data;

@@ -150,7 +150,7 @@ namespace dorvino.code.game.behaviours.dialogue
 
 			choices[i] = choice;
 			SetInteractable(i, choiceInteractable);
-			choiceFrames[i].SetText(choice, playerController, avatarId);
+			choiceFrames[i].SetText(choice, playerController, avatarId, string.Empty);
 			choiceFrames[i].EntryLocId = entryLocId;
 			// Cost icon state is cleared first so that a slot reused from an earlier line never
 			// keeps a stale icon when this choice has none.

@@ -217,7 +217,7 @@ namespace dorvino.code.game.behaviours.dialogue
             // The player ends facing left or right toward the scene center. Mathf.Sign returns 1
             // for a difference of 0, so a player standing level with the center faces right.
             Vector2 newFacing = new Vector2(1, 0)*Mathf.Sign(sceneCenter.transform.position.x - targetPos.x);
-            movementData.ForceFacing(newFacing, force: true);
+            movementData.ForceFacing(newFacing, true);
 
             collider.isTrigger = false;
             zaldezoFinishedIntro = true;

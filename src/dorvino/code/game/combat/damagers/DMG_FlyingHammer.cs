@@ -231,7 +231,7 @@ namespace dorvino.code.game.combat.damagers {
       // Hitting a target during the return leaves the return objective in place; only an outgoing
       // hammer continues on its curve.
       if (!State.IsReturningToOwner) {
-        state.TryCarryOn(hammerConfig.OutgoingSpeedCurve);
+        state.TryCarryOn(hammerConfig.OutgoingSpeedCurve, 0);
       }
     }
 

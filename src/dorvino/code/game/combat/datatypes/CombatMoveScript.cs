@@ -78,7 +78,7 @@ namespace dorvino.code.game.combat.datatypes
         {
         }
 
-        public void ChangeEntityAnimation(string animationName, bool loop)
+        public void ChangeEntityAnimation(string animationName, bool loop = false)
         {
             state.CurrentAnimationName = animationName;
             // Playback speed is the move's time scale times attack speed, e.g. 1.2 × 1.5 plays at

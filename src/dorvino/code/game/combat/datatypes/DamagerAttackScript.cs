@@ -306,7 +306,7 @@ namespace dorvino.code.game.combat.datatypes
 
                 if (!otherCombatMoves.HasActiveMove("Dodge"))
                 {
-                    otherCombatMoves.ExecuteCombatMove("Dodge", otherCombatMoves.DodgeAnimantion, targetMask, null, forceExecute:true);
+                    otherCombatMoves.ExecuteCombatMove("Dodge", otherCombatMoves.DodgeAnimantion, targetMask, null, force: true);
                 }
 
                 return false;

@@ -72,7 +72,7 @@ namespace dorvino.code.game.combat.moves
             // targeting.
             if (animationName == "bearclaw_start" && eventName == "IsTargetting" && !invalidateFocusedPushback)
             {
-                Transform preferedTarget = Globals.Instance.TargetSelection.GetThrowableTarget(sourceEntity, CM.Settings.SearchTargetRange);
+                Transform preferedTarget = Globals.Instance.TargetSelection.GetThrowableTarget(sourceEntity, CM.Settings.SearchTargetRange, CM.Settings.MeleeAttack);
 
                 // With no throwable target in range, the caster itself becomes the target, which
                 // lets the player aim freely.
@@ -98,7 +98,7 @@ namespace dorvino.code.game.combat.moves
                         if(preferedTarget != sourceEntity.transform)
                         {
                             movementData.InputDirection = preferedTarget.position - sourceEntity.transform.position;
-                            movementData.ComputeFacing(sourceEntity);
+                            movementData.ComputeFacing(true);
                         }
                         else
                         {

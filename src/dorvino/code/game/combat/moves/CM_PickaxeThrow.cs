@@ -176,7 +176,7 @@ namespace dorvino.code.game.combat.moves
 
             if (isInTargetingMode)
             {
-                if (movementData.InputDirection != Vector2.zero || DorvinoInput.GetCurrentDorvinoController(playerController) == ControllerType.Mouse)
+                if (movementData.InputDirection != Vector2.zero || DorvinoInput.GetCurrentDorvinoController(playerController) == scriptableobjects.datatypes.SupportedController.Keyboard)
                 {
                     RotateDirectionIndicator();
                     HighlightTargets();
@@ -234,7 +234,7 @@ namespace dorvino.code.game.combat.moves
         {
             Vector2 desiredDirection;
             
-            if (DorvinoInput.GetCurrentDorvinoController(playerController) != ControllerType.Mouse)
+            if (DorvinoInput.GetCurrentDorvinoController(playerController) != scriptableobjects.datatypes.SupportedController.Keyboard)
             {
                 desiredDirection = movementData.InputDirection == Vector2.zero ? movementData.Facing : movementData.InputDirection;
             }

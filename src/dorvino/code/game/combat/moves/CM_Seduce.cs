@@ -52,7 +52,7 @@ namespace dorvino.code.game.combat.moves
             weight /= 100;
 
             var combatMoves = enemy.GetComponent<CombatMoves>();
-            combatMoves.ForceCancelActiveMove(postMoveLock: false);
+            combatMoves.ForceCancelActiveMove(false);
             enemy.PostSelfEvent(404, new PushbackEventArgs
             {
                 Distance = Mathf.Max(distance - 2, 0.1f),

@@ -252,7 +252,7 @@ namespace dorvino.code.game.combat.moves
 			// obstacles the weapon can hurt.
 			if (!state.IsInTargetMode)
 			{
-				Transform newTarget = Globals.Instance.TargetSelection.GetTarget(sourceEntity, settings.SearchTargetRange);
+				Transform newTarget = Globals.Instance.TargetSelection.GetTarget(sourceEntity, settings.SearchTargetRange, settings.MeleeAttack);
 				if (newTarget != null)
 				{
 					ObstacleBreakable obstacle = newTarget.GetComponent<ObstacleBreakable>();

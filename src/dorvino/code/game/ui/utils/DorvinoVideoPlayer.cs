@@ -73,7 +73,7 @@ namespace dorvino.code.game.ui.utils {
         private void StartAudioPlayback(string videoId) {
             // Stop previous one
             if (videoAudioEvent.isValid()) {
-                videoAudioEvent.stop();
+                videoAudioEvent.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
             }
             
             // Start new one
@@ -83,7 +83,7 @@ namespace dorvino.code.game.ui.utils {
 
         void StopAudioPlayback() {
             if (videoAudioEvent.isValid()) {
-                videoAudioEvent.stop();
+                videoAudioEvent.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
             }
         }
         

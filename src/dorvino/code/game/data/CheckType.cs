@@ -1,0 +1,16 @@
+namespace dorvino.code.game.data
+{
+    /// <summary>
+    /// What a dialogue Check compares against.
+    /// </summary>
+    public enum CheckType
+    {
+        Quest,
+        Chapter,
+        QuestFlag,
+        WorldFlag,
+        GlobalFlag,
+        DLCBought,
+        Fallback
+    }
+}
