@@ -99,6 +99,12 @@ namespace UnityEngine
     {
         private static string s_PersistentDataPath;
 
+        static Application()
+        {
+            // A reset reads DORVINO_DATA again, so each test can point the data at its own folder.
+            EngineLoop.ResetHandlers += () => s_PersistentDataPath = null;
+        }
+
         public static int targetFrameRate = -1;
         public static bool runInBackground;
         public static ThreadPriority backgroundLoadingPriority = ThreadPriority.BelowNormal;

@@ -212,6 +212,8 @@ namespace dorvino.code.game.gameplay
             // Behaviour trees and state machines are enabled only after the hero is placed, so AI
             // never runs against an unplaced player.
             EnableAllBehaviourTrees();
+
+            Globals.NewLevelLoaded = true;
         }
 
         void RestorePlayerData(GameObject playerGO, DorvinoEventArgs eventArgs)

@@ -8,7 +8,6 @@ using dorvino.code.game.scriptableobjects;
 using dorvino.code.game.user_data.data;
 using dorvino.code.game.utils;
 using UnityEngine;
-#pragma warning disable SYSLIB0011
 
 namespace dorvino.code.game.user_data
 {
