@@ -287,14 +287,9 @@ namespace DG.Tweening
 
         public static void Restart(this Tween t, bool includeDelay = true)
         {
-            if (!t.active || t.sequenceParent != null)
+            if (!ResetForReplay(t, includeDelay))
             {
                 return;
-            }
-            t.ResetToStart();
-            if (!includeDelay)
-            {
-                t.position = t.delay;
             }
             t.onRewind?.Invoke();
             t.isPlaying = true;
@@ -302,17 +297,27 @@ namespace DG.Tweening
 
         public static void Rewind(this Tween t, bool includeDelay = true)
         {
-            if (!t.active || t.sequenceParent != null)
+            if (!ResetForReplay(t, includeDelay))
             {
                 return;
+            }
+            t.isPlaying = false;
+            t.onRewind?.Invoke();
+        }
+
+        // Shared by Restart and Rewind: back to the start (past the delay unless includeDelay); false if t is not controllable.
+        private static bool ResetForReplay(Tween t, bool includeDelay)
+        {
+            if (!t.active || t.sequenceParent != null)
+            {
+                return false;
             }
             t.ResetToStart();
             if (!includeDelay)
             {
                 t.position = t.delay;
             }
-            t.isPlaying = false;
-            t.onRewind?.Invoke();
+            return true;
         }
 
         public static bool IsActive(this Tween t)

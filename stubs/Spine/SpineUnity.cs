@@ -472,12 +472,9 @@ namespace Spine.Unity
         public string startsWith = "";
         public bool includeNone = true;
         public bool fallbackToTextField;
-    }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public class SpineAnimation : SpineAttributeBase
-    {
-        public SpineAnimation(string startsWith = "", string dataField = "", bool includeNone = true, bool fallbackToTextField = false)
+        // Sets the fields every Spine attribute constructor takes.
+        private protected void SetCommon(string startsWith, string dataField, bool includeNone, bool fallbackToTextField)
         {
             this.startsWith = startsWith;
             this.dataField = dataField;
@@ -487,14 +484,20 @@ namespace Spine.Unity
     }
 
     [AttributeUsage(AttributeTargets.Field)]
+    public class SpineAnimation : SpineAttributeBase
+    {
+        public SpineAnimation(string startsWith = "", string dataField = "", bool includeNone = true, bool fallbackToTextField = false)
+        {
+            SetCommon(startsWith, dataField, includeNone, fallbackToTextField);
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
     public class SpineEvent : SpineAttributeBase
     {
         public SpineEvent(string startsWith = "", string dataField = "", bool includeNone = true, bool fallbackToTextField = false)
         {
-            this.startsWith = startsWith;
-            this.dataField = dataField;
-            this.includeNone = includeNone;
-            this.fallbackToTextField = fallbackToTextField;
+            SetCommon(startsWith, dataField, includeNone, fallbackToTextField);
         }
     }
 
@@ -505,10 +508,7 @@ namespace Spine.Unity
 
         public SpineSkin(string startsWith = "", string dataField = "", bool includeNone = true, bool fallbackToTextField = false, bool defaultAsEmptyString = false)
         {
-            this.startsWith = startsWith;
-            this.dataField = dataField;
-            this.includeNone = includeNone;
-            this.fallbackToTextField = fallbackToTextField;
+            SetCommon(startsWith, dataField, includeNone, fallbackToTextField);
             this.defaultAsEmptyString = defaultAsEmptyString;
         }
     }
@@ -518,10 +518,7 @@ namespace Spine.Unity
     {
         public SpineBone(string startsWith = "", string dataField = "", bool includeNone = true, bool fallbackToTextField = false)
         {
-            this.startsWith = startsWith;
-            this.dataField = dataField;
-            this.includeNone = includeNone;
-            this.fallbackToTextField = fallbackToTextField;
+            SetCommon(startsWith, dataField, includeNone, fallbackToTextField);
         }
     }
 
@@ -532,11 +529,8 @@ namespace Spine.Unity
 
         public SpineSlot(string startsWith = "", string dataField = "", bool containsBoundingBox = false, bool includeNone = true, bool fallbackToTextField = false)
         {
-            this.startsWith = startsWith;
-            this.dataField = dataField;
+            SetCommon(startsWith, dataField, includeNone, fallbackToTextField);
             this.containsBoundingBox = containsBoundingBox;
-            this.includeNone = includeNone;
-            this.fallbackToTextField = fallbackToTextField;
         }
     }
 }

@@ -228,67 +228,55 @@ namespace UnityEngine
 
         private Color EvaluateColor(float t)
         {
-            GradientColorKey[] k = m_ColorKeys;
-            if (k.Length == 0)
-            {
-                return Color.white;
-            }
-            if (t <= k[0].time)
-            {
-                return k[0].color;
-            }
-            for (int i = 1; i < k.Length; i++)
-            {
-                if (t <= k[i].time)
-                {
-                    if (mode == GradientMode.Fixed)
-                    {
-                        return k[i].color;
-                    }
-                    float span = k[i].time - k[i - 1].time;
-                    return Color.Lerp(k[i - 1].color, k[i].color, span > 0f ? (t - k[i - 1].time) / span : 1f);
-                }
-            }
-            return k[k.Length - 1].color;
+            return EvaluateKeys(m_ColorKeys, t, Color.white, k => k.time, k => k.color, Color.Lerp);
         }
 
         private float EvaluateAlpha(float t)
         {
-            GradientAlphaKey[] k = m_AlphaKeys;
+            return EvaluateKeys(m_AlphaKeys, t, 1f, k => k.time, k => k.alpha, Mathf.Lerp);
+        }
+
+        // Shared by EvaluateColor and EvaluateAlpha: the value at t from keys sorted by time (empty when there are none).
+        private TValue EvaluateKeys<TKey, TValue>(TKey[] k, float t, TValue empty, Func<TKey, float> time, Func<TKey, TValue> value, Func<TValue, TValue, float, TValue> lerp)
+        {
             if (k.Length == 0)
             {
-                return 1f;
+                return empty;
             }
-            if (t <= k[0].time)
+            if (t <= time(k[0]))
             {
-                return k[0].alpha;
+                return value(k[0]);
             }
             for (int i = 1; i < k.Length; i++)
             {
-                if (t <= k[i].time)
+                if (t <= time(k[i]))
                 {
                     if (mode == GradientMode.Fixed)
                     {
-                        return k[i].alpha;
+                        return value(k[i]);
                     }
-                    float span = k[i].time - k[i - 1].time;
-                    return Mathf.Lerp(k[i - 1].alpha, k[i].alpha, span > 0f ? (t - k[i - 1].time) / span : 1f);
+                    float span = time(k[i]) - time(k[i - 1]);
+                    return lerp(value(k[i - 1]), value(k[i]), span > 0f ? (t - time(k[i - 1])) / span : 1f);
                 }
             }
-            return k[k.Length - 1].alpha;
+            return value(k[k.Length - 1]);
         }
 
         private static GradientColorKey[] Sorted(GradientColorKey[] keys)
         {
-            GradientColorKey[] copy = keys == null ? new GradientColorKey[0] : (GradientColorKey[])keys.Clone();
-            Array.Sort(copy, (x, y) => x.time.CompareTo(y.time));
-            return copy;
+            return Sorted(keys, k => k.time);
         }
 
         private static GradientAlphaKey[] Sorted(GradientAlphaKey[] keys)
         {
-            GradientAlphaKey[] copy = keys == null ? new GradientAlphaKey[0] : (GradientAlphaKey[])keys.Clone();
-            Array.Sort(copy, (x, y) => x.time.CompareTo(y.time));
+            return Sorted(keys, k => k.time);
+        }
+
+        // A time-sorted copy of keys (empty for null).
+        private static TKey[] Sorted<TKey>(TKey[] keys, Func<TKey, float> time)
+        {
+            TKey[] copy = keys == null ? new TKey[0] : (TKey[])keys.Clone();
+            Array.Sort(copy, (x, y) => time(x).CompareTo(time(y)));
             return copy;
         }
     }

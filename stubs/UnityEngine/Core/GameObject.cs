@@ -309,15 +309,12 @@ namespace UnityEngine
 
         public T GetComponentInParent<T>(bool includeInactive)
         {
-            for (Transform p = m_Transform; p != null; p = p.m_Parent)
+            foreach (GameObject g in Ancestors(includeInactive))
             {
-                if (includeInactive || p.go.activeInHierarchy)
+                T t = g.GetComponent<T>();
+                if (t != null)
                 {
-                    T t = p.go.GetComponent<T>();
-                    if (t != null)
-                    {
-                        return t;
-                    }
+                    return t;
                 }
             }
             return default(T);
@@ -325,15 +322,12 @@ namespace UnityEngine
 
         public Component GetComponentInParent(Type type)
         {
-            for (Transform p = m_Transform; p != null; p = p.m_Parent)
+            foreach (GameObject g in Ancestors(false))
             {
-                if (p.go.activeInHierarchy)
+                Component c = g.GetComponent(type);
+                if (c != null)
                 {
-                    Component c = p.go.GetComponent(type);
-                    if (c != null)
-                    {
-                        return c;
-                    }
+                    return c;
                 }
             }
             return null;
@@ -344,20 +338,29 @@ namespace UnityEngine
         public T[] GetComponentsInParent<T>(bool includeInactive)
         {
             List<T> list = new List<T>();
-            for (Transform p = m_Transform; p != null; p = p.m_Parent)
+            foreach (GameObject g in Ancestors(includeInactive))
             {
-                if (includeInactive || p.go.activeInHierarchy)
+                foreach (Component c in g.components)
                 {
-                    foreach (Component c in p.go.components)
+                    if (c is T t)
                     {
-                        if (c is T t)
-                        {
-                            list.Add(t);
-                        }
+                        list.Add(t);
                     }
                 }
             }
             return list.ToArray();
+        }
+
+        // Self first, then each parent up to the root; inactive ones are skipped unless includeInactive.
+        private IEnumerable<GameObject> Ancestors(bool includeInactive)
+        {
+            for (Transform p = m_Transform; p != null; p = p.m_Parent)
+            {
+                if (includeInactive || p.go.activeInHierarchy)
+                {
+                    yield return p.go;
+                }
+            }
         }
 
         // Depth-first, self first; inactive subtrees are skipped unless includeInactive.

@@ -371,46 +371,32 @@ namespace UnityEngine
 
         public static bool anyKey
         {
-            get
-            {
-                foreach (State s in keys.Values)
-                {
-                    if (s.held)
-                    {
-                        return true;
-                    }
-                }
-                foreach (State s in buttons.Values)
-                {
-                    if (s.held)
-                    {
-                        return true;
-                    }
-                }
-                return false;
-            }
+            get { return AnyState(s => s.held); }
         }
 
         public static bool anyKeyDown
         {
-            get
+            get { return AnyState(s => s.Down); }
+        }
+
+        // True if any key or button state passes the test.
+        private static bool AnyState(Func<State, bool> test)
+        {
+            foreach (State s in keys.Values)
             {
-                foreach (State s in keys.Values)
+                if (test(s))
                 {
-                    if (s.Down)
-                    {
-                        return true;
-                    }
+                    return true;
                 }
-                foreach (State s in buttons.Values)
-                {
-                    if (s.Down)
-                    {
-                        return true;
-                    }
-                }
-                return false;
             }
+            foreach (State s in buttons.Values)
+            {
+                if (test(s))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         public static Vector3 mousePosition => s_MousePosition;

@@ -289,12 +289,7 @@ namespace UnityEngine.Video
 
         public void Stop()
         {
-            m_Playing = false;
-            m_Paused = false;
-            m_StartPending = false;
-            m_Prepared = false;
-            m_Preparing = false;
-            m_Time = 0.0;
+            Unprepare();
         }
 
         public void StepForward()
