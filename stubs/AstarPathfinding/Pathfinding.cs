@@ -246,8 +246,10 @@ namespace Pathfinding
             {
                 return;
             }
-            Vector3 min = ob.bounds.min;
-            Vector3 max = ob.bounds.max;
+            // The area is widened by the collision radius: nodes beside the bounds were blocked too.
+            float r = collision.diameter * nodeSize * 0.5f + nodeSize;
+            Vector3 min = ob.bounds.min - new Vector3(r, r, 0);
+            Vector3 max = ob.bounds.max + new Vector3(r, r, 0);
             foreach (GridNode node in nodes)
             {
                 Vector3 p = node.position;

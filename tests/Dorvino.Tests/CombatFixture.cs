@@ -1,21 +1,25 @@
 // Builds what the combat code looks up: the global systems (Globals with its DorvinoBusSystem and
 // EntityStore, the game session DorvinoGame) and fighters (Entity + CharacterStats), built inactive
-// and woken together as a scene load does, with the values Unity's serializer would leave.
+// and woken together as a scene load does, with the values Unity's serializer would leave (the start
+// example's Serialized.Defaults).
 using System;
-using System.Collections.Generic;
 using System.Reflection;
 using dorvino.code.engine;
-using dorvino.code.engine.audio;
 using dorvino.code.engine.systems;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.buffs;
-using dorvino.code.game.entitysystems;
+using dorvino.code.game.combat;
+using dorvino.code.game.combat.datatypes;
+using dorvino.code.game.components;
 using dorvino.code.game.gameplay;
 using dorvino.code.game.scriptable_objects.narrative;
 using dorvino.code.game.scriptableobjects;
 using dorvino.code.game.user_data;
 using dorvino.code.game.user_data.data;
 using dorvino.code.game.utils;
+using Spine;
+using Spine.Unity;
+using Start;
 using UnityEngine;
 
 namespace Dorvino.Tests
@@ -23,7 +27,9 @@ namespace Dorvino.Tests
     public static class CombatFixture
     {
         // The global systems and the game session; tweak edits the GameFeelTweakables asset before Globals copies it.
-        public static Globals World(Action<GameFeelTweakables> tweak = null)
+        // With content packs, the content library loads them from their bundles (MandatoryPrefabsHandler starts the
+        // bundle system) over the first frames.
+        public static Globals World(Action<GameFeelTweakables> tweak = null, params string[] contentPacks)
         {
             GameObject globals = new GameObject("globals");
             globals.SetActive(false);
@@ -31,7 +37,9 @@ namespace Dorvino.Tests
             Globals g = Add<Globals>(globals);
             GameFeelTweakables feel = Asset<GameFeelTweakables>();
             tweak?.Invoke(feel);
-            Set(g, "contentLibraryPrefab", Asset<ContentLibrary>());
+            ContentLibrary content = Asset<ContentLibrary>();
+            content.AssetPacks.AddRange(contentPacks);
+            Set(g, "contentLibraryPrefab", content);
             Set(g, "gameFeelTweakablesPrefab", feel);
             Set(g, "promptAssetsLibraryPrefab", Asset<PromptAssetsLibrary>());
             Set(g, "uiPrefabsLibraryPrefab", Asset<UIPrefabsLibrary>());
@@ -55,6 +63,10 @@ namespace Dorvino.Tests
             Add<DorvinoData>(game).ActiveSaveSlotData = new GameSaveData();
             Add<DorvinoGame>(game);
 
+            if (contentPacks.Length > 0)
+            {
+                Add<MandatoryPrefabsHandler>(globals);
+            }
             globals.SetActive(true);
             game.SetActive(true);
             return g;
@@ -96,12 +108,62 @@ namespace Dorvino.Tests
             return buff;
         }
 
+        // A content pack (the bundle "combat") holding one melee move: "Slash" plays the attack animation, whose
+        // "hit" event spawns the circular damager "slash_circle" (radius 1.5, for 0.2 s) at its fighter.
+        public static ContentLibraryPack CombatPack()
+        {
+            GameObject damager = EngineLoop.Prefab(new GameObject("slash_circle"));
+            Add<DamagerID>(damager).DamagerName = "slash_circle";
+            Add(damager, typeof(Damager).Assembly.GetType("dorvino.code.game.combat.damagers.DMG_Circular", true));
+            GameObject move = EngineLoop.Prefab(new GameObject("slash"));
+            Damager data = Add<Damager>(move);
+            data.DamagerName = "slash_circle";
+            data.DamagerData.CircleRadius = 1.5f;
+            data.DamagerData.CircleLifetime = 0.2f;
+            data.DamagerData.DestroyAfterGrowth = false;
+            Set(Add(move, typeof(Damager).Assembly.GetType("dorvino.code.game.combat.moves.CM_ZaldezoSpawnDamagerOnEvent", true)), "AnimationEvent", "hit");
+            CombatMove slash = Add<CombatMove>(move);
+            slash.Settings.Name = "Slash";
+            slash.Settings.MeleeAttack = true;
+            slash.Settings.NeedsTarget = false;
+            Resources.Register("combat/slash", slash);
+            Resources.Register("combat/slash_circle", damager.GetComponent<DamagerID>());
+
+            ContentLibraryPack pack = Asset<ContentLibraryPack>();
+            pack.CombatMoves.Items.Add(new LibraryItem { Id = "Slash", AssetPath = "Assets/Combat/slash.prefab" });
+            pack.Damagers.Items.Add(new LibraryItem { Id = "slash_circle", AssetPath = "Assets/Combat/slash_circle.prefab" });
+            Resources.Register("combat/combat", pack);
+            return pack;
+        }
+
+        // A fighter (Body 2, Mind 1) with combat moves played through its Spine animations: idle, and attack
+        // (0.5 s) with its "hit" event at 0.2 s.
+        public static CharacterStats Swordsman(string name)
+        {
+            SkeletonData skeleton = new SkeletonData { name = name };
+            skeleton.AddAnimation("idle", 1f);
+            skeleton.AddAnimation("attack", 0.5f, new Spine.Event(0.2f, skeleton.AddEvent("hit")));
+            GameObject go = new GameObject(name);
+            go.SetActive(false);
+            Add<Entity>(go);
+            CharacterStats stats = Add<CharacterStats>(go);
+            stats.Body = 2;
+            stats.Mind = 1;
+            Add<SkeletonAnimation>(go).skeletonDataAsset = SkeletonDataAsset.CreateRuntimeInstance(skeleton);
+            Add<MovementData>(go);
+            Add<CharacterState>(go);
+            Add<AnimationPlayback>(go);
+            Add<CombatMoves>(go);
+            go.SetActive(true);
+            return stats;
+        }
+
         public static T Add<T>(GameObject go) where T : Component => (T)Add(go, typeof(T));
 
         public static Component Add(GameObject go, Type type)
         {
             Component c = go.GetComponent(type) ?? go.AddComponent(type);
-            Defaults(c, 0);
+            Serialized.Defaults(c);
             return c;
         }
 
@@ -122,64 +184,8 @@ namespace Dorvino.Tests
         private static T Asset<T>() where T : ScriptableObject
         {
             T asset = ScriptableObject.CreateInstance<T>();
-            Defaults(asset, 0);
+            Serialized.Defaults(asset);
             return asset;
-        }
-
-        // Unity's serializer never leaves a serialized string, list, array or [Serializable] game class null.
-        private static void Defaults(object target, int depth)
-        {
-            if (target == null || depth > 7)
-            {
-                return;
-            }
-            for (Type t = target.GetType(); t != null && t.Assembly == typeof(Globals).Assembly; t = t.BaseType)
-            {
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (f.IsInitOnly || f.IsNotSerialized || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)))
-                    {
-                        continue;
-                    }
-                    object value = f.GetValue(target) ?? Empty(f.FieldType);
-                    if (value == null)
-                    {
-                        continue;
-                    }
-                    f.SetValue(target, value);
-                    if (IsGameClass(f.FieldType))
-                    {
-                        Defaults(value, depth + 1);
-                    }
-                }
-            }
-        }
-
-        private static object Empty(Type type)
-        {
-            if (type == typeof(string))
-            {
-                return string.Empty;
-            }
-            if (type.IsArray && type.GetArrayRank() == 1)
-            {
-                return Array.CreateInstance(type.GetElementType(), 0);
-            }
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
-            {
-                return Activator.CreateInstance(type);
-            }
-            if (IsGameClass(type) && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
-            {
-                return Activator.CreateInstance(type, true);
-            }
-            return null;
-        }
-
-        private static bool IsGameClass(Type type)
-        {
-            return type.IsClass && !type.IsAbstract && type.Assembly == typeof(Globals).Assembly
-                && !typeof(UnityEngine.Object).IsAssignableFrom(type) && type.IsDefined(typeof(SerializableAttribute), false);
         }
     }
 }

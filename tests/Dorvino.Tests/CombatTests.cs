@@ -201,6 +201,40 @@ namespace Dorvino.Tests
             Assert.Empty(wolfHeard);
         }
 
+        // A combat move as an AI or the player starts it: the animation's hit event spawns the move's damager,
+        // which hits the enemy in reach; the move ends with its animation and cools down.
+        [Fact]
+        public void CombatMoveSpawnsItsDamagerOnTheHitEventAndTheDamagerWoundsTheEnemyInReach()
+        {
+            CombatFixture.CombatPack();
+            CombatFixture.World(null, "combat");
+            Assert.True(EngineLoop.RunUntil(() => Globals.Content.IsContentLoaded(), 60));
+            LayerMask.SetLayerName(9, "Enemy");
+            CharacterStats bandit = CombatFixture.Swordsman("bandit");
+            CharacterStats wolf = CombatFixture.Fighter("wolf", 1, 1, 0, "enemy", typeof(CircleCollider2D));
+            wolf.gameObject.layer = 9;
+            wolf.transform.position = new Vector3(1f, 0f, 0f);
+            EngineLoop.RunFrame();
+            CombatMoves moves = bandit.GetComponent<CombatMoves>();
+            var banditHeard = Listen(bandit);
+            var wolfHeard = Listen(wolf);
+
+            moves.ExecuteCombatMove("Slash", "attack", 1 << 9);
+            Assert.True(moves.HasActiveMove("Slash"));
+            EngineLoop.RunUntil(() => !moves.HasActiveMove(), 120);
+
+            Assert.False(moves.HasActiveMove());
+            Assert.Equal(45f, wolf.CurrentWillpower);
+            var hit = (HitResultsEventArgs)Assert.Single(wolfHeard, e => e.id == DorvinoEvents.Hit).args;
+            Assert.Same(bandit.Entity, hit.Attacker);
+            Assert.True(hit.IsMelee);
+            Assert.Contains(banditHeard, e => e.id == DorvinoEvents.HasHitOther);
+            Assert.Contains(banditHeard, e => e.id == DorvinoEvents.CombatMoveEnded);
+            Assert.True(moves.IsCombatMoveInCooldown("Slash"));
+            moves.ExecuteCombatMove("Slash", "attack", 1 << 9);
+            Assert.False(moves.HasActiveMove());
+        }
+
         // ---- (2) CharacterStats ----
 
         [Fact]
@@ -273,6 +307,39 @@ namespace Dorvino.Tests
             Assert.Equal(left == 0f, heard.Exists(e => e.id == DorvinoEvents.Destroyed));
         }
 
+        // The player's bad luck (kept in the save, 5 at start) costs more in hardcore and less in story mode, stays
+        // between 1 and 25 + 25 * Fate, and takes 5 per full bar off the critical chance (1.5 * Fate); turning
+        // unlucky shows a hint.
+        [Theory]
+        [InlineData(DifficultyMode.Default, 32.5f, 37.5f, 0.5f, false)]
+        [InlineData(DifficultyMode.StoryMode, 32.5f, 29.375f, 1.0417f, false)]
+        [InlineData(DifficultyMode.HardcoreMode, 32.5f, 45.625f, 0f, false)]
+        [InlineData(DifficultyMode.Default, 100f, 75f, 0f, true)]
+        [InlineData(DifficultyMode.Default, -100f, 1f, 2.9333f, false)]
+        public void BadLuckCostsByDifficultyAndLowersTheCriticalChance(DifficultyMode mode, float change, float badLuck, float crit, bool hint)
+        {
+            CombatFixture.World();
+            DorvinoGame.CurrentGame.Difficulty = mode;
+            CharacterStats zaldezo = CombatFixture.Fighter("zaldezo", 1, 1, 2, "", typeof(PlayerReference));
+            EngineLoop.RunFrame();
+            var heard = Listen(zaldezo);
+
+            if (change > 0f)
+            {
+                zaldezo.IncreaseBadLuck(change);
+            }
+            else
+            {
+                zaldezo.DecreaseBadLuck(-change);
+            }
+
+            Assert.Equal(badLuck, DorvinoGame.CurrentGame.Player.BadLuck, 3);
+            Assert.Contains(heard, e => e.id == DorvinoEvents.BadLuckChanged);
+            Assert.Equal(hint, FromBus(DorvinoEvents.ShowGameTip).Count == 1);
+            EngineLoop.RunFrames(61); // bad luck lives outside the stats, which pick it up within a second
+            Assert.Equal(crit, zaldezo[Stat.CriticalChance], 3);
+        }
+
         // Regeneration heals willpower; what overflows goes to stamina; the dead are not healed.
         [Theory]
         [InlineData(60f, 20f, 10f, 70f, 20f)]
@@ -291,16 +358,19 @@ namespace Dorvino.Tests
             Assert.Equal((willpowerAfter, staminaAfter), (bandit.CurrentWillpower, bandit.CurrentStamina));
         }
 
-        // Stamina is spent only when there is enough, or at least 1 with residual use (which drains what is left).
+        // Stamina is spent only when there is enough, or at least 1 with residual use (which drains what is left);
+        // the cost multiplier counts once, for the check and the charge alike.
         [Theory]
-        [InlineData(30f, 10f, false, true, 20f)]
-        [InlineData(5f, 10f, false, false, 5f)]
-        [InlineData(5f, 10f, true, true, 0f)]
-        [InlineData(0.5f, 10f, true, false, 0.5f)]
-        public void StaminaIsSpentOnlyWhenThereIsEnough(float stamina, float cost, bool residual, bool spent, float left)
+        [InlineData(30f, 10f, false, true, 20f, 1f)]
+        [InlineData(5f, 10f, false, false, 5f, 1f)]
+        [InlineData(5f, 10f, true, true, 0f, 1f)]
+        [InlineData(0.5f, 10f, true, false, 0.5f, 1f)]
+        [InlineData(30f, 10f, false, true, 10f, 2f)]
+        public void StaminaIsSpentOnlyWhenThereIsEnough(float stamina, float cost, bool residual, bool spent, float left, float multiplier)
         {
             CombatFixture.World();
             CharacterStats bandit = CombatFixture.Fighter("bandit", 2, 1, 0);
+            bandit.AddStatMod("heavy_armour", Stat.StaminaCostMultiplier, multiplier, 0f);
             EngineLoop.RunFrame();
             bandit.CurrentStamina = stamina;
             var heard = Listen(bandit);

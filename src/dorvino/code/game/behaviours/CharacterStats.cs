@@ -671,9 +671,8 @@ namespace dorvino.code.game.behaviours
 
             if (amount > 0)
             {
-                // UseStamina applies StaminaCostMultiplier again, so the stat is applied twice on
-                // this path.
-                UseStamina(amount);
+                // The cost already holds StaminaCostMultiplier, so it is charged as checked.
+                ChangeStamina(-amount);
                 this.entity.PostSelfEvent(DorvinoEvents.StaminaUsed, new QuantityEventArgs() { Amount = amount });
             }
             return true;
