@@ -272,7 +272,10 @@ namespace UnityEngine
             if (info.CreateObject == null && !info.Type.IsValueType)
             {
                 Type type = info.Type;
-                info.CreateObject = () => Activator.CreateInstance(type, true);
+                // Unity's serializer also builds classes that have no parameterless constructor.
+                info.CreateObject = () => type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                    ? Activator.CreateInstance(type, true)
+                    : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
             }
         }
 

@@ -579,6 +579,7 @@ namespace dorvino.code.game.gameplay
 
         public void SetQuestFlag(Transform zaldezo, string questId, string questState)
         {
+            DorvinoGame.CurrentGame.Narrative.SetQuestFlag(questId, questState);
         }
 
         public void AddWorldFlag(string id, string state, Transform zaldezo)

@@ -1,0 +1,201 @@
+// Plays the start example (examples/Start) up to the main menu for the progress tests (saves,
+// inventory, trade, reputation), with the parts of the real scenes and assets that those jobs use
+// and the example leaves out: the items, weapons and personalities of the content library, the world
+// item prefab, the notifications system, and the player prefab's PlayerCharacter, BuffHolder and tag.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using dorvino.code.engine;
+using dorvino.code.game;
+using dorvino.code.game.behaviours;
+using dorvino.code.game.buffs;
+using dorvino.code.game.entitysystems;
+using dorvino.code.game.enums;
+using dorvino.code.game.gameplay;
+using dorvino.code.game.items;
+using dorvino.code.game.scriptableobjects;
+using dorvino.code.game.scriptableobjects.crafting;
+using dorvino.code.game.utils;
+using Start;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Dorvino.Tests
+{
+    internal sealed class ProgressScene
+    {
+        public Entity Player;
+        public readonly List<(uint id, DorvinoEventArgs args)> Posted = new List<(uint, DorvinoEventArgs)>();
+
+        public int CountPosted(uint id) => Posted.FindAll(p => p.id == id).Count;
+    }
+
+    internal static class ProgressFixture
+    {
+        // A fresh engine and an empty save folder. The engine stand-in keeps the first
+        // persistentDataPath it was asked for, so the folder in use is emptied as well.
+        public static string CleanStart()
+        {
+            EngineLoop.Reset();
+            Environment.SetEnvironmentVariable("DORVINO_DATA", Path.Combine(Path.GetTempPath(), "dorvino-progress-" + Guid.NewGuid().ToString("N")));
+            string saves = Path.Combine(Application.persistentDataPath, "save_data");
+            if (Directory.Exists(saves))
+            {
+                Directory.Delete(saves, true);
+            }
+            return Application.persistentDataPath;
+        }
+
+        // Runs the start: title pages, user data loaded (or made) in the save folder, the camp with
+        // the player spawned and restored from the save, the main menu shown. Events are recorded
+        // from then on.
+        public static ProgressScene Play(Func<Item[]> items = null)
+        {
+            StartScenes.Register();
+            SceneManager.Register("start", () =>
+            {
+                StartScenes.BuildStart();
+                AddContent(items == null ? new Item[0] : items());
+            });
+            SceneManager.Register(Strings.ScreenIds.CrossroadScene, () =>
+            {
+                StartScenes.BuildCrossroadsCamp();
+                var zaldezo = Get<GameObject>(UnityEngine.Object.FindObjectOfType(Game("dorvino.code.game.gameplay.LevelRuntime")), "ZaldezoPrefab");
+                zaldezo.GetComponent<Entity>().Tags.AddTag("zaldezo");
+                Add(zaldezo, typeof(BuffHolder));
+                Add(zaldezo, Game("dorvino.code.game.behaviours.PlayerCharacter"));
+            });
+            if (!StartScenes.Play(line => { }))
+            {
+                throw new InvalidOperationException(StartScenes.WhereItGot());
+            }
+            var scene = new ProgressScene { Player = Globals.Instance.CurentGameState.GetPlayer(0).Entity };
+            Globals.Instance.Events.OnPreprocessEvent += (id, args) => scene.Posted.Add((id, args));
+            return scene;
+        }
+
+        // The game quits and starts again over the same save folder.
+        public static ProgressScene Restart(Func<Item[]> items = null)
+        {
+            EngineLoop.Reset();
+            return Play(items);
+        }
+
+        private static void AddContent(Item[] items)
+        {
+            ContentLibrary content = Globals.Content;
+            content.Items.Items.AddRange(new[] { Item("ore_iron", 3, dorvino.code.game.items.Item.ItemType.Ore), Item("ore_bronze", 4, dorvino.code.game.items.Item.ItemType.Ore) });
+            content.Items.Items.AddRange(items);
+            content.Items.WorldItemTemplate = WorldItemTemplate();
+            content.Weapons.Items.AddRange(new[] { Weapon("hammer", WeaponType.Primary), Weapon("axe", WeaponType.Secondary) });
+            foreach (var id in new[] { "aggressive", "selfish", "foolish", "righteous" })
+            {
+                var personality = ScriptableObject.CreateInstance<PersonalityData>();
+                personality.name = personality.id = id;
+                content.PersonalityLibrary.Items.Add(personality);
+            }
+            // The notices panel: not drawn here, its system only queues what it is asked to show.
+            var panel = new GameObject("notifications");
+            panel.SetActive(false);
+            Globals.Instance.GameActions.NotificationsSystem = (NotificationsSystem)Add(panel, typeof(NotificationsSystem));
+        }
+
+        // An item asset: a prefab with an Item component, named by its id.
+        public static Item Item(string id, int value, Item.ItemType type = dorvino.code.game.items.Item.ItemType.Talisman, params string[] tags)
+        {
+            var go = EngineLoop.Prefab(new GameObject(id));
+            var item = (Item)Add(go, typeof(Item));
+            item.MonetaryValue = value;
+            item.Type = type;
+            item.Tags = new TagList(tags);
+            return item;
+        }
+
+        private static WeaponDefinition Weapon(string id, WeaponType type)
+        {
+            var def = ScriptableObject.CreateInstance<WeaponDefinition>();
+            Serialized.Defaults(def);
+            def.name = id;
+            def.WeaponType = type;
+            return def;
+        }
+
+        // The prefab that drops and gifts are spawned from: an entity whose skeleton has "give".
+        private static GameObject WorldItemTemplate()
+        {
+            var go = EngineLoop.Prefab(new GameObject("world_item"));
+            Add(go, typeof(Entity));
+            Add(go, typeof(BoxCollider2D));
+            var data = new Spine.SkeletonData { name = "world_item" };
+            data.AddAnimation(Strings.Animations.WorldItemGive, 0.25f);
+            ((Spine.Unity.SkeletonAnimation)Add(go, typeof(Spine.Unity.SkeletonAnimation))).skeletonDataAsset = Spine.Unity.SkeletonDataAsset.CreateRuntimeInstance(data);
+            Add(go, typeof(WorldItem));
+            return go;
+        }
+
+        // A merchant (ItemsVendor) named name that offers the items tagged tag.
+        public static Entity Vendor(string name, string tag)
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            Add(go, typeof(Entity));
+            var vendorData = Add(go, Game("dorvino.code.game.components.VendorData"));
+            Set(vendorData, "ItemTags", new TagList(tag));
+            Set(vendorData, "NrItems", 1);
+            var vendor = Add(go, Game("dorvino.code.game.behaviours.dialogue.actors.ItemsVendor"));
+            Set(vendor, "categories", new[] { new TagList() });
+            Set(vendor, "hasItemPreviews", false);
+            go.SetActive(true);
+            EngineLoop.RunFrames(2);
+            return go.GetComponent<Entity>();
+        }
+
+        // Plays a Dialogue System sequence (such as a vendor's commands) to its end, as a
+        // conversation between speaker and listener does.
+        public static void PlaySequence(string sequence, Component speaker, Component listener)
+        {
+            var sequencer = new GameObject("sequencer").AddComponent<PixelCrushers.DialogueSystem.Sequencer>();
+            sequencer.PlaySequence(sequence, speaker.transform, listener.transform);
+            EngineLoop.RunUntil(() => !sequencer.isPlaying, 10);
+        }
+
+        // What the notifications system was asked to show: (type, text, amount).
+        public static List<(NotificationType type, string values, int amount)> Notifications()
+        {
+            var list = new List<(NotificationType, string, int)>();
+            foreach (var c in Get<System.Collections.IList>(Globals.Instance.GameActions.NotificationsSystem, "notificationCommands"))
+            {
+                list.Add((Get<NotificationType>(c, "Type"), Get<string>(c, "Values"), Get<int>(c, "Kopeks")));
+            }
+            return list;
+        }
+
+        // Scripts the game keeps internal are named by type, as a scene file does.
+        public static Type Game(string typeName) => typeof(Globals).Assembly.GetType(typeName, true);
+
+        public static Component Add(GameObject go, Type type)
+        {
+            Component c = go.AddComponent(type);
+            Serialized.Defaults(c);
+            return c;
+        }
+
+        public static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
+
+        public static T Get<T>(object target, string field) => (T)Field(target, field).GetValue(target);
+
+        private static FieldInfo Field(object target, string field)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (f != null)
+                {
+                    return f;
+                }
+            }
+            throw new MissingFieldException(target.GetType().Name, field);
+        }
+    }
+}
