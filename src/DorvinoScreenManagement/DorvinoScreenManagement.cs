@@ -280,7 +280,10 @@ namespace DorvinoScreenManagement
             var maybeEntry = RemoveFromStack(screenId);
             if (!maybeEntry.HasValue)
             {
-                return null; //already hidden
+                // A covered menu is already hidden: it is forgotten, so it does not come back when
+                // the menu over it closes.
+                foreach (var c in _cachedScreens.Where(p => p.Value.Equals(screenId)).Select(p => p.Key).ToList()) _cachedScreens.Remove(c);
+                return null;
             }
             TryShowHiddenScreen(screenId);
             ScreenRemoved?.Invoke(maybeEntry.Value.Id.Name);
