@@ -40,8 +40,6 @@ namespace DG.Tweening
             return new DOTweenInit();
         }
 
-        public static void SetTweensCapacity(int tweenersCapacity, int sequencesCapacity) { }
-
         public static Sequence Sequence()
         {
             return TweenManager.Register(new Sequence());
@@ -106,19 +104,9 @@ namespace DG.Tweening
             return TweenManager.ForEach(targetOrId, false, t => t.Kill(complete));
         }
 
-        public static int KillAll(bool complete = false)
-        {
-            return TweenManager.ForEach(null, true, t => t.Kill(complete));
-        }
-
         public static int Complete(object targetOrId, bool withCallbacks = false)
         {
             return TweenManager.ForEach(targetOrId, false, t => t.DoComplete());
-        }
-
-        public static int CompleteAll(bool withCallbacks = false)
-        {
-            return TweenManager.ForEach(null, true, t => t.DoComplete());
         }
 
         public static int Pause(object targetOrId)
@@ -126,19 +114,9 @@ namespace DG.Tweening
             return TweenManager.ForEach(targetOrId, false, t => t.Pause());
         }
 
-        public static int PauseAll()
-        {
-            return TweenManager.ForEach(null, true, t => t.Pause());
-        }
-
         public static int Play(object targetOrId)
         {
             return TweenManager.ForEach(targetOrId, false, t => t.Play());
-        }
-
-        public static int PlayAll()
-        {
-            return TweenManager.ForEach(null, true, t => t.Play());
         }
 
         public static int Restart(object targetOrId, bool includeDelay = true)
@@ -146,43 +124,6 @@ namespace DG.Tweening
             return TweenManager.ForEach(targetOrId, false, t => t.Restart(includeDelay));
         }
 
-        public static bool IsTweening(object targetOrId, bool alsoCheckIfIsPlaying = false)
-        {
-            foreach (var t in TweenManager.tweens)
-            {
-                if (t.active && t.sequenceParent == null && TweenManager.Matches(t, targetOrId) && (!alsoCheckIfIsPlaying || t.isPlaying))
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
-        public static int TotalPlayingTweens()
-        {
-            int n = 0;
-            foreach (var t in TweenManager.tweens)
-            {
-                if (t.active && t.sequenceParent == null && t.isPlaying)
-                {
-                    n++;
-                }
-            }
-            return n;
-        }
-
-        public static List<Tween> TweensByTarget(object target, bool playingOnly = false)
-        {
-            var list = new List<Tween>();
-            foreach (var t in TweenManager.tweens)
-            {
-                if (t.active && t.sequenceParent == null && Equals(t.target, target) && (!playingOnly || t.isPlaying))
-                {
-                    list.Add(t);
-                }
-            }
-            return list.Count > 0 ? list : null;
-        }
     }
 
     internal static class TweenManager

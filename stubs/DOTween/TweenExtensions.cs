@@ -62,21 +62,9 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T SetId<T>(this T t, object id) where T : Tween
-        {
-            t.id = id;
-            return t;
-        }
-
         public static T SetTarget<T>(this T t, object target) where T : Tween
         {
             t.target = target;
-            return t;
-        }
-
-        public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween
-        {
-            t.autoKill = autoKillOnCompletion;
             return t;
         }
 
@@ -89,48 +77,15 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T SetSpeedBased<T>(this T t, bool isSpeedBased = true) where T : Tween
-        {
-            if (!t.started)
-            {
-                t.isSpeedBased = isSpeedBased;
-            }
-            return t;
-        }
-
         public static T OnStart<T>(this T t, TweenCallback action) where T : Tween
         {
             t.onStart = action;
             return t;
         }
 
-        public static T OnPlay<T>(this T t, TweenCallback action) where T : Tween
-        {
-            t.onPlay = action;
-            return t;
-        }
-
-        public static T OnPause<T>(this T t, TweenCallback action) where T : Tween
-        {
-            t.onPause = action;
-            return t;
-        }
-
-        public static T OnRewind<T>(this T t, TweenCallback action) where T : Tween
-        {
-            t.onRewind = action;
-            return t;
-        }
-
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
         {
             t.onUpdate = action;
-            return t;
-        }
-
-        public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween
-        {
-            t.onStepComplete = action;
             return t;
         }
 
@@ -156,17 +111,6 @@ namespace DG.Tweening
             return s.Insert(s.lastTweenInsertTime, t);
         }
 
-        public static Sequence Prepend(this Sequence s, Tween t)
-        {
-            if (s.Accepts(t))
-            {
-                s.Shift(t.FullDuration);
-                s.AddItem(new Sequence.Item { at = 0f, tween = t });
-                s.lastTweenInsertTime = 0f;
-            }
-            return s;
-        }
-
         public static Sequence Insert(this Sequence s, float atPosition, Tween t)
         {
             if (s.Accepts(t))
@@ -186,23 +130,9 @@ namespace DG.Tweening
             return s;
         }
 
-        public static Sequence PrependInterval(this Sequence s, float interval)
-        {
-            if (!s.started)
-            {
-                s.Shift(interval);
-            }
-            return s;
-        }
-
         public static Sequence AppendCallback(this Sequence s, TweenCallback callback)
         {
             return s.InsertCallback(s.duration, callback);
-        }
-
-        public static Sequence PrependCallback(this Sequence s, TweenCallback callback)
-        {
-            return s.InsertCallback(0f, callback);
         }
 
         public static Sequence InsertCallback(this Sequence s, float atPosition, TweenCallback callback)
@@ -240,18 +170,6 @@ namespace DG.Tweening
             return t;
         }
 
-        public static void TogglePause(this Tween t)
-        {
-            if (t.isPlaying)
-            {
-                t.Pause();
-            }
-            else
-            {
-                t.Play();
-            }
-        }
-
         public static void Kill(this Tween t, bool complete = false)
         {
             if (!t.active || t.sequenceParent != null)
@@ -275,16 +193,6 @@ namespace DG.Tweening
             t.DoComplete();
         }
 
-        public static void Goto(this Tween t, float to, bool andPlay = false)
-        {
-            if (!t.active || t.sequenceParent != null)
-            {
-                return;
-            }
-            t.MoveTo(Math.Max(0f, to) + t.delay, true);
-            t.isPlaying = andPlay;
-        }
-
         public static void Restart(this Tween t, bool includeDelay = true)
         {
             if (!ResetForReplay(t, includeDelay))
@@ -293,16 +201,6 @@ namespace DG.Tweening
             }
             t.onRewind?.Invoke();
             t.isPlaying = true;
-        }
-
-        public static void Rewind(this Tween t, bool includeDelay = true)
-        {
-            if (!ResetForReplay(t, includeDelay))
-            {
-                return;
-            }
-            t.isPlaying = false;
-            t.onRewind?.Invoke();
         }
 
         // Shared by Restart and Rewind: back to the start (past the delay unless includeDelay); false if t is not controllable.
@@ -320,24 +218,9 @@ namespace DG.Tweening
             return true;
         }
 
-        public static bool IsActive(this Tween t)
-        {
-            return t != null && t.active;
-        }
-
         public static bool IsPlaying(this Tween t)
         {
             return t.active && t.isPlaying;
-        }
-
-        public static bool IsComplete(this Tween t)
-        {
-            return t.isComplete;
-        }
-
-        public static bool IsInitialized(this Tween t)
-        {
-            return t.started;
         }
 
         public static float Duration(this Tween t, bool includeLoops = true)
@@ -359,12 +242,6 @@ namespace DG.Tweening
             return e;
         }
 
-        public static float ElapsedPercentage(this Tween t, bool includeLoops = true)
-        {
-            float d = t.Duration(includeLoops);
-            return d > 0f && !float.IsInfinity(d) ? Math.Min(1f, t.Elapsed(includeLoops) / d) : (t.isComplete ? 1f : 0f);
-        }
-
         public static float Delay(this Tween t)
         {
             return t.delay;
@@ -375,25 +252,11 @@ namespace DG.Tweening
             return t.loops;
         }
 
-        public static int CompletedLoops(this Tween t)
-        {
-            return t.completedLoops;
-        }
-
         public static CustomYieldInstruction WaitForCompletion(this Tween t)
         {
             return new WaitForTween(() => t.active && !t.isComplete);
         }
 
-        public static CustomYieldInstruction WaitForKill(this Tween t)
-        {
-            return new WaitForTween(() => t.active);
-        }
-
-        public static CustomYieldInstruction WaitForStart(this Tween t)
-        {
-            return new WaitForTween(() => t.active && !t.started);
-        }
     }
 
     internal sealed class WaitForTween : CustomYieldInstruction
