@@ -20,6 +20,7 @@ using dorvino.code.game.utils;
 using Spine;
 using Spine.Unity;
 using Start;
+using static Start.StartScenes;
 using UnityEngine;
 
 namespace Dorvino.Tests
@@ -165,20 +166,6 @@ namespace Dorvino.Tests
             Component c = go.GetComponent(type) ?? go.AddComponent(type);
             Serialized.Defaults(c);
             return c;
-        }
-
-        public static void Set(object target, string field, object value)
-        {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null)
-                {
-                    f.SetValue(target, value);
-                    return;
-                }
-            }
-            throw new MissingFieldException(target.GetType().Name, field);
         }
 
         private static T Asset<T>() where T : ScriptableObject

@@ -18,6 +18,7 @@ using dorvino.code.game.scriptableobjects;
 using dorvino.code.game.scriptableobjects.crafting;
 using dorvino.code.game.utils;
 using Start;
+using static Start.StartScenes;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -181,21 +182,5 @@ namespace Dorvino.Tests
             return c;
         }
 
-        public static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
-
-        public static T Get<T>(object target, string field) => (T)Field(target, field).GetValue(target);
-
-        private static FieldInfo Field(object target, string field)
-        {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null)
-                {
-                    return f;
-                }
-            }
-            throw new MissingFieldException(target.GetType().Name, field);
-        }
     }
 }

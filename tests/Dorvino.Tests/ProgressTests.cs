@@ -18,6 +18,7 @@ using dorvino.code.game.user_data.data;
 using dorvino.code.game.utils;
 using NodeCanvas.Framework;
 using PixelCrushers.DialogueSystem;
+using Start;
 using UnityEngine;
 using Xunit;
 using F = Dorvino.Tests.ProgressFixture;
@@ -420,7 +421,7 @@ namespace Dorvino.Tests
             Func<Item[]> letter = () =>
             {
                 var item = F.Item("letter", 0, Item.ItemType.Objective);
-                F.Set(F.Add(item.gameObject, F.Game("dorvino.code.game.items.EffectObjectiveItem")), "QuestId", "q_wolf");
+                StartScenes.Set(F.Add(item.gameObject, F.Game("dorvino.code.game.items.EffectObjectiveItem")), "QuestId", "q_wolf");
                 return new[] { item };
             };
             F.Play(letter);

@@ -30,6 +30,8 @@ using dorvino.code.game.user_data.data;
 using dorvino.code.game.utils;
 using PixelCrushers.DialogueSystem;
 using Start;
+using static Dorvino.Tests.CombatFixture;
+using static Start.StartScenes;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -455,50 +457,6 @@ namespace Dorvino.Tests
             go.transform.SetParent(parent.transform, false);
             go.transform.localPosition = position;
             return go;
-        }
-
-        public static T Add<T>(GameObject go) where T : Component
-        {
-            return (T)Add(go, typeof(T));
-        }
-
-        public static Component Add(GameObject go, Type type)
-        {
-            Component c = go.GetComponent(type) ?? go.AddComponent(type);
-            Serialized.Defaults(c);
-            return c;
-        }
-
-        public static T Asset<T>(string name) where T : ScriptableObject
-        {
-            T asset = ScriptableObject.CreateInstance<T>();
-            asset.name = name;
-            Serialized.Defaults(asset);
-            return asset;
-        }
-
-        // A serialized field that the game keeps private, set as the scene file sets it.
-        public static void Set(object target, string field, object value)
-        {
-            Field(target, field).SetValue(target, value);
-        }
-
-        public static T Get<T>(object target, string field)
-        {
-            return (T)Field(target, field).GetValue(target);
-        }
-
-        private static FieldInfo Field(object target, string field)
-        {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(field, AnyInstance | BindingFlags.DeclaredOnly);
-                if (f != null)
-                {
-                    return f;
-                }
-            }
-            throw new MissingFieldException(target.GetType().Name, field);
         }
     }
 }

@@ -22,6 +22,7 @@ using FMODUnity;
 using I2.Loc;
 using PixelCrushers.DialogueSystem;
 using TMPro;
+using Start;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -54,7 +55,7 @@ namespace Dorvino.Tests
             DorvinoShowHideScreenManager options = StoryFixture.Menu("options_menu");
             DorvinoShowHideScreenManager quit = StoryFixture.Menu("confirm_quit_menu", "dorvino.code.engine.ui.menus.QuitMenuManager");
             Button yes = StoryFixture.Child(quit.gameObject, "yes").AddComponent<Button>();
-            StoryFixture.Set(quit, "Yes", yes);
+            StartScenes.Set(quit, "Yes", yes);
             EngineLoop.RunFrames(2);
             ScreenStack stack = ScreenManagementGlobals.ScreenStack;
             var seen = new List<string>();
@@ -196,7 +197,7 @@ namespace Dorvino.Tests
         {
             DorvinoDialogueUIDSU ui = StoryFixture.ChapterScene(out PlayerController pc, "swamp", "farms");
             GameObject exit = StoryFixture.Root("exit");
-            var gate = StoryFixture.Add<OpenCrossroadUIBehaviour>(exit);
+            var gate = CombatFixture.Add<OpenCrossroadUIBehaviour>(exit);
             gate.CrossroadsAction = ChapterEndOptions.ShowChapterSelection;
             gate.EndsCurrentChapter = true;
             gate.IgnoreBadLuckAmbush = true;
@@ -351,7 +352,7 @@ namespace Dorvino.Tests
             inventory.AddItem("ore_silver", 2);
             inventory.AddItem("enhancement_spikes");
             inventory.AddItem("rune_perun");
-            WeaponDefinition hammer = StoryFixture.Asset<WeaponDefinition>("hammer_war");
+            WeaponDefinition hammer = StartScenes.Asset<WeaponDefinition>("hammer_war");
             CraftingManager crafting = StoryFixture.BuildCrafting();
             var posted = new List<(uint id, DorvinoEventArgs args)>();
             Globals.Instance.Events.OnPreprocessEvent += (id, args) => posted.Add((id, args));
@@ -428,8 +429,8 @@ namespace Dorvino.Tests
             StoryFixture.Term(texts, "UI.Options.Title", "Options", "Réglages");
             StoryFixture.Term(texts, "UI.Quit.Question", "Quit ?", "Quitter ?");
             GameObject title = StoryFixture.Root("title");
-            TextMeshProUGUI shown = StoryFixture.Add<TextMeshProUGUI>(title);
-            StoryFixture.Set(title.AddComponent<Localize>(), "mTerm", "UI.Options.Title");
+            TextMeshProUGUI shown = CombatFixture.Add<TextMeshProUGUI>(title);
+            StartScenes.Set(title.AddComponent<Localize>(), "mTerm", "UI.Options.Title");
             LanguageSelectionWidget widget = StoryFixture.LanguageWidget();
             title.SetActive(true);
             EngineLoop.RunFrames(2);
@@ -534,7 +535,7 @@ namespace Dorvino.Tests
         {
             StoryFixture.BuildStart();
             GameObject audio = StoryFixture.Root("audio");
-            StoryFixture.Add<DorvinoAudioManager>(audio);
+            CombatFixture.Add<DorvinoAudioManager>(audio);
             audio.SetActive(true);
             float Volume(string bus)
             {

@@ -24,6 +24,7 @@ using dorvino.code.game.combat;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.scriptableobjects;
 using dorvino.code.game.utils;
+using Start;
 using UnityEngine;
 using Xunit;
 
@@ -374,7 +375,7 @@ namespace Dorvino.Tests
             CombatFixture.Add<SpriteRenderer>(circle);
             GameObject trail = EngineLoop.Prefab(new GameObject("cursor_trail"));
             CombatFixture.Add<Entity>(trail);
-            CombatFixture.Set(Add(trail, "dorvino.code.game.behaviours.CursorTrail"), "CursorTrailCircle", circle);
+            StartScenes.Set(Add(trail, "dorvino.code.game.behaviours.CursorTrail"), "CursorTrailCircle", circle);
             GameObject prefab = EngineLoop.Prefab(new GameObject("zaldezo"));
             CombatFixture.Add<Entity>(prefab);
             CombatFixture.Add<PlayerReference>(prefab);
@@ -385,7 +386,7 @@ namespace Dorvino.Tests
             PlayerController controller = CombatFixture.Add<PlayerController>(prefab);
             controller.CursorPrefab = cursor;
             controller.CursorTrailPrefab = trail;
-            CombatFixture.Set(prefab.GetComponent<CombatMoves>(), "CombatMovesMap", ScriptableObject.CreateInstance<ZaldezoCombatMovesMap>());
+            StartScenes.Set(prefab.GetComponent<CombatMoves>(), "CombatMovesMap", ScriptableObject.CreateInstance<ZaldezoCombatMovesMap>());
             CombatFixture.Add<CharacterStats>(prefab);
             CombatFixture.Add<PlayerSprint>(prefab);
 
@@ -393,13 +394,13 @@ namespace Dorvino.Tests
             level.SetActive(false);
             CombatFixture.Add<GameState>(level);
             Component runtime = Add(level, "dorvino.code.game.gameplay.LevelRuntime");
-            CombatFixture.Set(runtime, "ZaldezoPrefab", prefab);
+            StartScenes.Set(runtime, "ZaldezoPrefab", prefab);
             GameObject spawn = new GameObject("spawn_point");
             spawn.SetActive(false);
             spawn.tag = "SpawnPoint";
             spawn.transform.position = new Vector3(3, 2, 0);
             CombatFixture.Add<Entity>(spawn);
-            CombatFixture.Set(Add(spawn, "dorvino.code.game.components.SpawnPoint"), "Name", "LevelStart");
+            StartScenes.Set(Add(spawn, "dorvino.code.game.components.SpawnPoint"), "Name", "LevelStart");
             level.SetActive(true);
             spawn.SetActive(true);
 
