@@ -633,13 +633,6 @@ namespace UnityEngine.UI
             Clamped
         }
 
-        public enum ScrollbarVisibility
-        {
-            Permanent,
-            AutoHide,
-            AutoHideAndExpandViewport
-        }
-
         [Serializable]
         public class ScrollRectEvent : UnityEvent<Vector2>
         {
@@ -654,10 +647,6 @@ namespace UnityEngine.UI
         public bool inertia = true;
         public float decelerationRate = 0.135f;
         public float scrollSensitivity = 1f;
-        public Scrollbar horizontalScrollbar;
-        public Scrollbar verticalScrollbar;
-        public ScrollbarVisibility horizontalScrollbarVisibility;
-        public ScrollbarVisibility verticalScrollbarVisibility;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
         public Vector2 velocity;
 
