@@ -16,7 +16,6 @@ namespace DG.Tweening
         public static float defaultEasePeriod;
         public static bool defaultAutoKill = true;
         public static LoopType defaultLoopType = LoopType.Restart;
-        public static LogBehaviour logBehaviour = LogBehaviour.ErrorsOnly;
 
         sealed class DOTweenInit : IDOTweenInit
         {
@@ -24,20 +23,6 @@ namespace DG.Tweening
             {
                 return this;
             }
-        }
-
-        public static IDOTweenInit Init(bool? recycleAllByDefault = null, bool? useSafeMode = null, LogBehaviour? logBehaviour = null)
-        {
-            if (useSafeMode.HasValue)
-            {
-                DOTween.useSafeMode = useSafeMode.Value;
-            }
-            if (logBehaviour.HasValue)
-            {
-                DOTween.logBehaviour = logBehaviour.Value;
-            }
-            TweenManager.EnsureTicker();
-            return new DOTweenInit();
         }
 
         public static Sequence Sequence()
@@ -50,11 +35,6 @@ namespace DG.Tweening
             return TweenManager.Register(new TweenerCore<float, float, FloatOptions>(getter, setter, endValue, duration, TweenOpsTable.Float));
         }
 
-        public static TweenerCore<int, int, NoOptions> To(DOGetter<int> getter, DOSetter<int> setter, int endValue, float duration)
-        {
-            return TweenManager.Register(new TweenerCore<int, int, NoOptions>(getter, setter, endValue, duration, TweenOpsTable.Int));
-        }
-
         public static TweenerCore<Vector2, Vector2, VectorOptions> To(DOGetter<Vector2> getter, DOSetter<Vector2> setter, Vector2 endValue, float duration)
         {
             return TweenManager.Register(new TweenerCore<Vector2, Vector2, VectorOptions>(getter, setter, endValue, duration, TweenOpsTable.Vector2));
@@ -65,65 +45,10 @@ namespace DG.Tweening
             return TweenManager.Register(new TweenerCore<Vector3, Vector3, VectorOptions>(getter, setter, endValue, duration, TweenOpsTable.Vector3));
         }
 
-        public static TweenerCore<Vector4, Vector4, VectorOptions> To(DOGetter<Vector4> getter, DOSetter<Vector4> setter, Vector4 endValue, float duration)
-        {
-            return TweenManager.Register(new TweenerCore<Vector4, Vector4, VectorOptions>(getter, setter, endValue, duration, TweenOpsTable.Vector4));
-        }
-
-        public static TweenerCore<Color, Color, ColorOptions> To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration)
-        {
-            return TweenManager.Register(new TweenerCore<Color, Color, ColorOptions>(getter, setter, endValue, duration, TweenOpsTable.Color));
-        }
-
-        public static TweenerCore<string, string, StringOptions> To(DOGetter<string> getter, DOSetter<string> setter, string endValue, float duration)
-        {
-            return TweenManager.Register(new TweenerCore<string, string, StringOptions>(getter, setter, endValue, duration, TweenOpsTable.String));
-        }
-
-        // A virtual tween: calls setter with values from startValue to endValue.
-        public static Tweener To(DOSetter<float> setter, float startValue, float endValue, float duration)
-        {
-            float v = startValue;
-            return To(() => v, x => { v = x; setter(x); }, endValue, duration);
-        }
-
-        public static TweenerCore<Color, Color, ColorOptions> ToAlpha(DOGetter<Color> getter, DOSetter<Color> setter, float endValue, float duration)
-        {
-            var t = To(getter, c =>
-            {
-                Color cur = getter();
-                cur.a = c.a;
-                setter(cur);
-            }, new Color(0f, 0f, 0f, endValue), duration);
-            t.plugOptions.alphaOnly = true;
-            return t;
-        }
-
         public static int Kill(object targetOrId, bool complete = false)
         {
             return TweenManager.ForEach(targetOrId, false, t => t.Kill(complete));
         }
-
-        public static int Complete(object targetOrId, bool withCallbacks = false)
-        {
-            return TweenManager.ForEach(targetOrId, false, t => t.DoComplete());
-        }
-
-        public static int Pause(object targetOrId)
-        {
-            return TweenManager.ForEach(targetOrId, false, t => t.Pause());
-        }
-
-        public static int Play(object targetOrId)
-        {
-            return TweenManager.ForEach(targetOrId, false, t => t.Play());
-        }
-
-        public static int Restart(object targetOrId, bool includeDelay = true)
-        {
-            return TweenManager.ForEach(targetOrId, false, t => t.Restart(includeDelay));
-        }
-
     }
 
     internal static class TweenManager
@@ -217,13 +142,6 @@ namespace DG.Tweening
             Distance = (a, b) => Math.Abs(b - a)
         };
 
-        internal static readonly TweenOps<int> Int = new TweenOps<int>
-        {
-            Lerp = (a, b, t) => (int)Math.Round(a + (b - a) * (double)t),
-            Add = (a, b) => a + b,
-            Distance = (a, b) => Math.Abs(b - a)
-        };
-
         internal static readonly TweenOps<Vector2> Vector2 = new TweenOps<Vector2>
         {
             Lerp = (a, b, t) => a + (b - a) * t,
@@ -236,34 +154,6 @@ namespace DG.Tweening
             Lerp = (a, b, t) => a + (b - a) * t,
             Add = (a, b) => a + b,
             Distance = (a, b) => (b - a).magnitude
-        };
-
-        internal static readonly TweenOps<Vector4> Vector4 = new TweenOps<Vector4>
-        {
-            Lerp = (a, b, t) => a + (b - a) * t,
-            Add = (a, b) => a + b,
-            Distance = (a, b) => (b - a).magnitude
-        };
-
-        internal static readonly TweenOps<Color> Color = new TweenOps<Color>
-        {
-            Lerp = (a, b, t) => new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t),
-            Add = (a, b) => new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a),
-            Distance = (a, b) => Math.Max(Math.Max(Math.Abs(b.r - a.r), Math.Abs(b.g - a.g)), Math.Max(Math.Abs(b.b - a.b), Math.Abs(b.a - a.a)))
-        };
-
-        // Text is revealed left to right, replacing the starting text.
-        internal static readonly TweenOps<string> String = new TweenOps<string>
-        {
-            Lerp = (a, b, t) =>
-            {
-                a = a ?? "";
-                b = b ?? "";
-                int n = Math.Max(0, Math.Min(b.Length, (int)Math.Round(b.Length * t)));
-                return b.Substring(0, n) + (a.Length > n ? a.Substring(n) : "");
-            },
-            Add = (a, b) => a + b,
-            Distance = (a, b) => (b ?? "").Length
         };
     }
 

@@ -74,13 +74,6 @@ namespace DG.Tweening
             return t;
         }
 
-        internal static TweenerCore<Color, Color, ColorOptions> Alpha(object target, DOGetter<Color> get, DOSetter<Color> set, float end, float duration)
-        {
-            var t = DOTween.ToAlpha(get, set, end, duration);
-            t.target = target;
-            return t;
-        }
-
         internal static Tweener Func(object target, float duration, Action startup, Action<float> apply, Ease ease)
         {
             var t = TweenManager.Register(new FuncTweener { startup = startup, apply = apply });
@@ -126,7 +119,6 @@ namespace DG.Tweening
                 set(start + new Vector3(dir.x * strength.x, dir.y * strength.y, dir.z * strength.z) * amount);
             }, Ease.Linear);
         }
-
     }
 
     public static class ShortcutExtensions
@@ -178,21 +170,10 @@ namespace DG.Tweening
             return Shortcut.Shake(target, duration, strength, vibrato, randomness, fadeOut, () => target.localPosition, v => target.localPosition = v);
         }
 
-        public static TweenerCore<Color, Color, ColorOptions> DOFade(this Material target, float endValue, float duration)
-        {
-            return Shortcut.Alpha(target, () => target.color, c => target.color = c, endValue, duration);
-        }
-
-        public static int DOKill(this Material target, bool complete = false)
-        {
-            return DOTween.Kill(target, complete);
-        }
-
         public static int DOKill(this Component target, bool complete = false)
         {
             return DOTween.Kill(target, complete);
         }
-
     }
 
     public static class DOTweenModuleUI
@@ -200,11 +181,6 @@ namespace DG.Tweening
         public static TweenerCore<float, float, FloatOptions> DOFade(this CanvasGroup target, float endValue, float duration)
         {
             return Shortcut.F(target, () => target.alpha, v => target.alpha = v, endValue, duration);
-        }
-
-        public static TweenerCore<Color, Color, ColorOptions> DOFade(this Graphic target, float endValue, float duration)
-        {
-            return Shortcut.Alpha(target, () => target.color, c => target.color = c, endValue, duration);
         }
 
         public static TweenerCore<Vector2, Vector2, VectorOptions> DOAnchorPos(this RectTransform target, Vector2 endValue, float duration, bool snapping = false)
@@ -240,20 +216,10 @@ namespace DG.Tweening
 
     public static class DOTweenModuleAudio
     {
-        public static TweenerCore<float, float, FloatOptions> DOFade(this AudioSource target, float endValue, float duration)
-        {
-            return Shortcut.F(target, () => target.volume, v => target.volume = Mathf.Clamp01(v), endValue, duration);
-        }
-
     }
 
     public static class DOTweenModuleSprite
     {
-        public static TweenerCore<Color, Color, ColorOptions> DOFade(this SpriteRenderer target, float endValue, float duration)
-        {
-            return Shortcut.Alpha(target, () => target.color, c => target.color = c, endValue, duration);
-        }
-
     }
 
     public static class ShortcutExtensionsTMPText

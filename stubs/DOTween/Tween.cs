@@ -244,16 +244,6 @@ namespace DG.Tweening
             }
         }
 
-        internal void Shift(float by)
-        {
-            foreach (var item in items)
-            {
-                item.at += by;
-            }
-            lastTweenInsertTime += by;
-            duration += by;
-        }
-
         internal bool Accepts(Tween t)
         {
             if (t == null || !t.active || t.sequenceParent != null || t == this || started)

@@ -19,19 +19,6 @@ namespace DG.Tweening
             return t.SetEase(ease);
         }
 
-        public static T SetEase<T>(this T t, Ease ease, float amplitude, float period) where T : Tween
-        {
-            t.easeOvershootOrAmplitude = amplitude;
-            t.easePeriod = period;
-            return t.SetEase(ease);
-        }
-
-        public static T SetEase<T>(this T t, AnimationCurve animCurve) where T : Tween
-        {
-            t.customEase = animCurve;
-            return t;
-        }
-
         public static T SetDelay<T>(this T t, float delay) where T : Tween
         {
             if (!t.started)
@@ -50,21 +37,9 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
-        {
-            t.loopType = loopType;
-            return t.SetLoops(loops);
-        }
-
         public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
         {
             t.isIndependentUpdate = isIndependentUpdate;
-            return t;
-        }
-
-        public static T SetTarget<T>(this T t, object target) where T : Tween
-        {
-            t.target = target;
             return t;
         }
 
@@ -104,11 +79,6 @@ namespace DG.Tweening
         public static Sequence Append(this Sequence s, Tween t)
         {
             return s.Insert(s.duration, t);
-        }
-
-        public static Sequence Join(this Sequence s, Tween t)
-        {
-            return s.Insert(s.lastTweenInsertTime, t);
         }
 
         public static Sequence Insert(this Sequence s, float atPosition, Tween t)
@@ -160,16 +130,6 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T Pause<T>(this T t) where T : Tween
-        {
-            if (t.active && t.sequenceParent == null && t.isPlaying)
-            {
-                t.isPlaying = false;
-                t.onPause?.Invoke();
-            }
-            return t;
-        }
-
         public static void Kill(this Tween t, bool complete = false)
         {
             if (!t.active || t.sequenceParent != null)
@@ -183,80 +143,10 @@ namespace DG.Tweening
             t.DoKill();
         }
 
-        public static void Complete(this Tween t)
-        {
-            t.DoComplete();
-        }
-
-        public static void Complete(this Tween t, bool withCallbacks)
-        {
-            t.DoComplete();
-        }
-
-        public static void Restart(this Tween t, bool includeDelay = true)
-        {
-            if (!ResetForReplay(t, includeDelay))
-            {
-                return;
-            }
-            t.onRewind?.Invoke();
-            t.isPlaying = true;
-        }
-
-        // Shared by Restart and Rewind: back to the start (past the delay unless includeDelay); false if t is not controllable.
-        private static bool ResetForReplay(Tween t, bool includeDelay)
-        {
-            if (!t.active || t.sequenceParent != null)
-            {
-                return false;
-            }
-            t.ResetToStart();
-            if (!includeDelay)
-            {
-                t.position = t.delay;
-            }
-            return true;
-        }
-
-        public static bool IsPlaying(this Tween t)
-        {
-            return t.active && t.isPlaying;
-        }
-
-        public static float Duration(this Tween t, bool includeLoops = true)
-        {
-            if (!includeLoops)
-            {
-                return t.duration;
-            }
-            return t.loops < 0 ? float.PositiveInfinity : t.duration * t.loops;
-        }
-
-        public static float Elapsed(this Tween t, bool includeLoops = true)
-        {
-            float e = Math.Max(0f, t.position - t.delay);
-            if (!includeLoops && t.duration > 0f)
-            {
-                return t.isComplete ? t.duration : e - t.duration * t.completedLoops;
-            }
-            return e;
-        }
-
-        public static float Delay(this Tween t)
-        {
-            return t.delay;
-        }
-
-        public static int Loops(this Tween t)
-        {
-            return t.loops;
-        }
-
         public static CustomYieldInstruction WaitForCompletion(this Tween t)
         {
             return new WaitForTween(() => t.active && !t.isComplete);
         }
-
     }
 
     internal sealed class WaitForTween : CustomYieldInstruction

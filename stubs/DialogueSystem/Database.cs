@@ -230,11 +230,6 @@ namespace PixelCrushers.DialogueSystem
             return actors.Find(a => a.id == id);
         }
 
-        public Actor GetActor(string actorName)
-        {
-            return actors.Find(a => a.Name == actorName);
-        }
-
         public Conversation GetConversation(string conversationTitle)
         {
             return conversations.Find(c => c.Title == conversationTitle);

@@ -9,7 +9,6 @@ namespace PixelCrushers.DialogueSystem
     public static class DialogueDebug
     {
         public static bool logInfo;
-        public static bool logWarnings = true;
     }
 
     public static class DialogueTime
@@ -99,16 +98,6 @@ namespace PixelCrushers.DialogueSystem
             }
         }
 
-        public void AddDatabase(DialogueDatabase database)
-        {
-            MasterDatabase.Add(database);
-        }
-
-        public void SetLanguage(string languageCode)
-        {
-            DialogueManager.language = languageCode ?? string.Empty;
-        }
-
         public void StartConversation(string title, Transform actor, Transform conversant, int initialDialogueEntryID)
         {
             if (isConversationActive)
@@ -158,14 +147,6 @@ namespace PixelCrushers.DialogueSystem
             }
         }
 
-        public Sequencer PlaySequence(string sequence, Transform speaker, Transform listener)
-        {
-            var sequencer = gameObject.AddComponent<Sequencer>();
-            sequencer.FinishedSequenceHandler += () => Destroy(sequencer);
-            sequencer.PlaySequence(sequence, speaker, listener);
-            return sequencer;
-        }
-
         // The state stays readable by conversationEnded handlers; the controller goes after them.
         internal void OnConversationClosed(ConversationController controller)
         {
@@ -190,8 +171,6 @@ namespace PixelCrushers.DialogueSystem
         public static DialogueDatabase MasterDatabase => hasInstance ? instance.MasterDatabase : null;
 
         public static bool isConversationActive => hasInstance && instance.isConversationActive;
-
-        public static ConversationState currentConversationState => hasInstance ? instance.CurrentConversationState : null;
 
         // The language code whose fields ("fr", "Menu Text fr") give the entries' text.
         public static string language { get; internal set; } = string.Empty;
@@ -227,19 +206,6 @@ namespace PixelCrushers.DialogueSystem
         public static void SetLanguage(string languageCode)
         {
             language = languageCode ?? string.Empty;
-        }
-
-        public static void AddDatabase(DialogueDatabase database)
-        {
-            if (hasInstance)
-            {
-                instance.AddDatabase(database);
-            }
-        }
-
-        public static Sequencer PlaySequence(string sequence, Transform speaker = null, Transform listener = null)
-        {
-            return hasInstance ? instance.PlaySequence(sequence, speaker, listener) : null;
         }
     }
 }

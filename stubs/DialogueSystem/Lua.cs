@@ -39,11 +39,6 @@ namespace PixelCrushers.DialogueSystem
             }
             return new Lua.Result(value);
         }
-
-        public static bool DoesVariableExist(string variable)
-        {
-            return variable != null && variables.ContainsKey(variable);
-        }
     }
 
     public static class Lua
@@ -56,9 +51,6 @@ namespace PixelCrushers.DialogueSystem
             {
                 _value = value;
             }
-
-            public bool isNil => _value == null;
-            public bool hasReturnValue => _value != null;
             public object value => _value;
 
             public string asString

@@ -266,8 +266,6 @@ namespace PixelCrushers.DialogueSystem
 
         public string text { get; private set; } = string.Empty;
 
-        public int visibleCharacterCount => Mathf.Min(text.Length, (int)_visible);
-
         public override bool isPlaying => _isPlaying;
 
         public override void StartTyping(string text, int fromIndex = 0)

@@ -140,20 +140,6 @@ namespace FMOD.Studio
             i.paused = paused;
             return RESULT.OK;
         }
-
-        public RESULT getPaused(out bool paused)
-        {
-            StudioState.Instance i = Obj;
-            paused = i != null && i.paused;
-            return i != null ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-        }
-
-        public RESULT get3DAttributes(out FMOD.ATTRIBUTES_3D attributes)
-        {
-            StudioState.Instance i = Obj;
-            attributes = i != null ? i.attributes : default;
-            return i != null ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-        }
     }
 
     public struct Bus

@@ -6,6 +6,5 @@ namespace Rewired.ComponentControls
     public class TouchButton : MonoBehaviour
     {
         public bool visible { get; set; } = true;
-        public bool interactable { get; set; } = true;
     }
 }

@@ -234,15 +234,6 @@ namespace Rewired
             motorEnds[motorIndex] = duration > 0f ? Time.unscaledTime + duration : float.MaxValue;
         }
 
-        public float GetVibration(int motorIndex)
-        {
-            if (motorIndex < 0 || motorIndex >= motorValues.Length || Time.unscaledTime >= motorEnds[motorIndex])
-            {
-                return 0f;
-            }
-            return motorValues[motorIndex];
-        }
-
         protected override bool RawAnyButton()
         {
             return owner != null && owner.virtualSource == this && owner.AnyVirtualInput();

@@ -1,6 +1,6 @@
 // Stand-in for Rewired: ReInput (players, controllers, mapping data, user data store, connection events).
-// Stand-in-only entries for the host: SetButton, SetAxis, ConnectJoystick, DisconnectJoystick, and
-// mapping.DefineAction / AddDefaultKey / AddDefaultJoystickElement. EngineLoop.Reset clears it all.
+// Stand-in-only entries for the host: SetButton, SetAxis, ConnectJoystick and mapping.DefineAction.
+// EngineLoop.Reset clears it all.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -61,27 +61,6 @@ namespace Rewired
             return joystick;
         }
 
-        // Host entry: unplugs a joystick.
-        public static void DisconnectJoystick(int joystickId)
-        {
-            Joystick joystick = joysticks.Find(j => j.id == joystickId);
-            if (joystick == null)
-            {
-                return;
-            }
-            var args = new ControllerStatusChangedEventArgs(joystick.name, joystick.id, ControllerType.Joystick);
-            foreach (Player p in PlayerList)
-            {
-                p.controllers.RemoveController(joystick);
-            }
-            joysticks.Remove(joystick);
-            if (lastActive == joystick)
-            {
-                lastActive = null;
-            }
-            ControllerDisconnectedEvent?.Invoke(args);
-        }
-
         // Run by EngineLoop.Reset: forgets players, joysticks, actions, maps and saved data.
         private static void Reset()
         {
@@ -100,7 +79,6 @@ namespace Rewired
 
         internal static List<Player> PlayerList => playerList;
         internal static Keyboard KeyboardDevice => keyboard;
-        internal static Mouse MouseDevice => mouse;
 
         internal static void NoteActive(Controller c)
         {
@@ -274,21 +252,6 @@ namespace Rewired
                 return id;
             }
 
-            // Host entry: binds a key (KeyCode.Mouse0..6 go to the mouse) to an action in a map category.
-            // A null layout applies to every layout of that controller type.
-            public void AddDefaultKey(string mapCategory, string action, KeyCode key, Pole pole = Pole.Positive, string layout = null)
-            {
-                int mouseButton = key - KeyCode.Mouse0;
-                ControllerType type = mouseButton >= 0 && mouseButton <= 6 ? ControllerType.Mouse : ControllerType.Keyboard;
-                AddDefault(new DefaultElement(type, CategoryId(mapCategory), layout == null ? -1 : LayoutId(type, layout), ActionId(action), pole, key, null));
-            }
-
-            // Host entry: binds a named joystick element (e.g. "Button 0", "Left Stick X") to an action in a map category.
-            public void AddDefaultJoystickElement(string mapCategory, string action, string elementName, Pole pole = Pole.Positive, string layout = null)
-            {
-                AddDefault(new DefaultElement(ControllerType.Joystick, CategoryId(mapCategory), layout == null ? -1 : LayoutId(ControllerType.Joystick, layout), ActionId(action), pole, KeyCode.None, elementName));
-            }
-
             internal int ActionId(string name) => string.IsNullOrEmpty(name) ? -1 : DefineAction(name);
 
             internal int CategoryId(string name) => IdOf(categories, name);
@@ -318,21 +281,6 @@ namespace Rewired
                     names.Add(name);
                 }
                 return id;
-            }
-
-            private void AddDefault(DefaultElement d)
-            {
-                defaults.Add(d);
-                foreach (Player p in PlayerList)
-                {
-                    foreach (ControllerMap map in p.controllers.maps.GetAllMaps())
-                    {
-                        if (d.Matches(map))
-                        {
-                            map.Add(d.Create());
-                        }
-                    }
-                }
             }
         }
 

@@ -21,15 +21,6 @@ namespace Spine
         public SkeletonData SkeletonData { get { return skeletonData; } }
         public float DefaultMix { get { return defaultMix; } set { defaultMix = value; } }
 
-        public void SetMix(string fromName, string toName, float duration)
-        {
-            Animation from = skeletonData.FindAnimation(fromName);
-            if (from == null) throw new ArgumentException("Animation not found: " + fromName, nameof(fromName));
-            Animation to = skeletonData.FindAnimation(toName);
-            if (to == null) throw new ArgumentException("Animation not found: " + toName, nameof(toName));
-            SetMix(from, to, duration);
-        }
-
         public void SetMix(Animation from, Animation to, float duration)
         {
             if (from == null) throw new ArgumentNullException(nameof(from));
@@ -53,18 +44,13 @@ namespace Spine
         public float delay, trackTime, trackEnd = float.MaxValue, timeScale = 1f;
         public float animationStart, animationEnd;
         public float alpha = 1f, mixTime, mixDuration;
-        public float eventThreshold, attachmentThreshold, drawOrderThreshold;
         // Track time up to which events and completes were raised; -1 before the first Apply.
         public float trackLast = -1f;
         internal bool timeSet;
 
         public event AnimationState.TrackEntryDelegate Start, Interrupt, End, Dispose, Complete;
         public event AnimationState.TrackEntryEventDelegate Event;
-
-        public int TrackIndex { get { return trackIndex; } }
         public Animation Animation { get { return animation; } }
-        public bool Loop { get { return loop; } set { loop = value; } }
-        public float Delay { get { return delay; } set { delay = value; } }
         public float TrackTime
         {
             get { return trackTime; }
@@ -77,31 +63,6 @@ namespace Spine
                 trackTime = value;
                 timeSet = true;
             }
-        }
-        public float TrackEnd { get { return trackEnd; } set { trackEnd = value; } }
-        public float AnimationStart { get { return animationStart; } set { animationStart = value; } }
-        public float AnimationEnd { get { return animationEnd; } set { animationEnd = value; } }
-        public float AnimationLast { get { return trackLast < 0f ? -1f : TimeAt(trackLast); } }
-        public float AnimationTime { get { return TimeAt(trackTime); } }
-        public float TimeScale { get { return timeScale; } set { timeScale = value; } }
-        public float Alpha { get { return alpha; } set { alpha = value; } }
-        public float EventThreshold { get { return eventThreshold; } set { eventThreshold = value; } }
-        public float AttachmentThreshold { get { return attachmentThreshold; } set { attachmentThreshold = value; } }
-        public float DrawOrderThreshold { get { return drawOrderThreshold; } set { drawOrderThreshold = value; } }
-        public TrackEntry Next { get { return next; } }
-        public TrackEntry MixingFrom { get { return mixingFrom; } }
-        public float MixTime { get { return mixTime; } set { mixTime = value; } }
-        public float MixDuration { get { return mixDuration; } set { mixDuration = value; } }
-        public bool IsComplete { get { return trackTime >= animationEnd - animationStart; } }
-
-        float TimeAt(float t)
-        {
-            float length = animationEnd - animationStart;
-            if (loop)
-            {
-                return length <= 0f ? animationStart : animationStart + t % length;
-            }
-            return Math.Min(t + animationStart, animationEnd);
         }
 
         internal void OnStart() => Start?.Invoke(this);
@@ -130,8 +91,6 @@ namespace Spine
             public TrackEntry entry;
             public Event e;
         }
-
-        static readonly Animation EmptyAnimation = new Animation("<empty>", 0f);
         const int MaxLoopsPerStep = 1000;
 
         readonly AnimationStateData data;
@@ -149,10 +108,6 @@ namespace Spine
             if (data == null) throw new ArgumentNullException(nameof(data));
             this.data = data;
         }
-
-        public AnimationStateData Data { get { return data; } }
-        public ExposedList<TrackEntry> Tracks { get { return tracks; } }
-        public float TimeScale { get { return timeScale; } set { timeScale = value; } }
 
         public void Update(float delta)
         {
@@ -286,37 +241,6 @@ namespace Spine
             }
             entry.delay = Math.Max(0f, delay);
             return entry;
-        }
-
-        public TrackEntry SetEmptyAnimation(int trackIndex, float mixDuration)
-        {
-            TrackEntry entry = SetAnimation(trackIndex, EmptyAnimation, false);
-            entry.mixDuration = mixDuration;
-            entry.trackEnd = mixDuration;
-            return entry;
-        }
-
-        public TrackEntry AddEmptyAnimation(int trackIndex, float mixDuration, float delay)
-        {
-            if (delay <= 0f)
-            {
-                delay -= mixDuration;
-            }
-            TrackEntry entry = AddAnimation(trackIndex, EmptyAnimation, false, delay);
-            entry.mixDuration = mixDuration;
-            entry.trackEnd = mixDuration;
-            return entry;
-        }
-
-        public void SetEmptyAnimations(float mixDuration)
-        {
-            for (int i = 0; i < tracks.Count; i++)
-            {
-                if (tracks.Items[i] != null)
-                {
-                    SetEmptyAnimation(i, mixDuration);
-                }
-            }
         }
 
         public void ClearTracks()

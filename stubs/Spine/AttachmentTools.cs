@@ -46,13 +46,6 @@ namespace Spine.Unity.Modules.AttachmentTools
             }
             return region;
         }
-
-        public static AtlasRegion ToAtlasRegion(this Sprite s, Material material)
-        {
-            AtlasRegion region = s.ToAtlasRegion(false);
-            region.page = material.ToSpineAtlasPage();
-            return region;
-        }
     }
 
     public static class AttachmentCloneExtensions

@@ -44,22 +44,7 @@ namespace Spine
         }
 
         public SkeletonData Data { get { return data; } }
-        public ExposedList<Bone> Bones { get { return bones; } }
-        public ExposedList<Slot> Slots { get { return slots; } }
-        public ExposedList<Slot> DrawOrder { get { return drawOrder; } }
-        public Skin Skin { get { return skin; } set { skin = value; } }
-        public Bone RootBone { get { return bones.Count == 0 ? null : bones.Items[0]; } }
-        public float R { get { return r; } set { r = value; } }
-        public float G { get { return g; } set { g = value; } }
-        public float B { get { return b; } set { b = value; } }
-        public float A { get { return a; } set { a = value; } }
-        public float Time { get { return time; } set { time = value; } }
-        public float X { get { return x; } set { x = value; } }
-        public float Y { get { return y; } set { y = value; } }
         public bool FlipX { get { return flipX; } set { flipX = value; } }
-        public bool FlipY { get { return flipY; } set { flipY = value; } }
-        public float ScaleX { get { return scaleX; } set { scaleX = value; } }
-        public float ScaleY { get { return scaleY; } set { scaleY = value; } }
 
         public void Update(float delta)
         {
@@ -118,18 +103,6 @@ namespace Spine
             return bones.Find(bone => bone.data.name == boneName);
         }
 
-        public int FindBoneIndex(string boneName)
-        {
-            if (boneName == null) throw new ArgumentNullException(nameof(boneName));
-            return bones.FindIndex(bone => bone.data.name == boneName);
-        }
-
-        public Slot FindSlot(string slotName)
-        {
-            if (slotName == null) throw new ArgumentNullException(nameof(slotName));
-            return slots.Find(slot => slot.data.name == slotName);
-        }
-
         public int FindSlotIndex(string slotName)
         {
             if (slotName == null) throw new ArgumentNullException(nameof(slotName));
@@ -171,11 +144,6 @@ namespace Spine
                 }
             }
             skin = newSkin;
-        }
-
-        public Attachment GetAttachment(string slotName, string attachmentName)
-        {
-            return GetAttachment(data.FindSlotIndex(slotName), attachmentName);
         }
 
         public Attachment GetAttachment(int slotIndex, string attachmentName)
@@ -231,28 +199,7 @@ namespace Spine
             this.parent = parent;
             SetToSetupPose();
         }
-
-        public BoneData Data { get { return data; } }
-        public Skeleton Skeleton { get { return skeleton; } }
-        public Bone Parent { get { return parent; } }
-        public ExposedList<Bone> Children { get { return children; } }
-        public float X { get { return x; } set { x = value; } }
-        public float Y { get { return y; } set { y = value; } }
-        public float Rotation { get { return rotation; } set { rotation = value; } }
         public float ScaleX { get { return scaleX; } set { scaleX = value; } }
-        public float ScaleY { get { return scaleY; } set { scaleY = value; } }
-        public float ShearX { get { return shearX; } set { shearX = value; } }
-        public float ShearY { get { return shearY; } set { shearY = value; } }
-        public float A { get { return a; } }
-        public float B { get { return b; } }
-        public float C { get { return c; } }
-        public float D { get { return d; } }
-        public float WorldX { get { return worldX; } }
-        public float WorldY { get { return worldY; } }
-        public float WorldRotationX { get { return (float)(Math.Atan2(c, a) * 180.0 / Math.PI); } }
-        public float WorldRotationY { get { return (float)(Math.Atan2(d, b) * 180.0 / Math.PI); } }
-        public float WorldScaleX { get { return (float)Math.Sqrt(a * a + c * c); } }
-        public float WorldScaleY { get { return (float)Math.Sqrt(b * b + d * d); } }
 
         public void SetToSetupPose()
         {
@@ -292,26 +239,6 @@ namespace Spine
             d = pc * lb + pd * ld;
         }
 
-        public void WorldToLocal(float worldX, float worldY, out float localX, out float localY)
-        {
-            float det = a * d - b * c;
-            float px = worldX - this.worldX, py = worldY - this.worldY;
-            if (det == 0f)
-            {
-                localX = 0f;
-                localY = 0f;
-                return;
-            }
-            localX = (px * d - py * b) / det;
-            localY = (py * a - px * c) / det;
-        }
-
-        public void LocalToWorld(float localX, float localY, out float worldX, out float worldY)
-        {
-            worldX = localX * a + localY * b + this.worldX;
-            worldY = localX * c + localY * d + this.worldY;
-        }
-
         public override string ToString()
         {
             return data.name;
@@ -335,14 +262,6 @@ namespace Spine
             SetToSetupPose();
         }
 
-        public SlotData Data { get { return data; } }
-        public Bone Bone { get { return bone; } }
-        public Skeleton Skeleton { get { return bone.skeleton; } }
-        public float R { get { return r; } set { r = value; } }
-        public float G { get { return g; } set { g = value; } }
-        public float B { get { return b; } set { b = value; } }
-        public float A { get { return a; } set { a = value; } }
-
         public Attachment Attachment
         {
             get { return attachment; }
@@ -355,12 +274,6 @@ namespace Spine
                 attachment = value;
                 attachmentTime = bone.skeleton.time;
             }
-        }
-
-        public float AttachmentTime
-        {
-            get { return bone.skeleton.time - attachmentTime; }
-            set { attachmentTime = bone.skeleton.time - value; }
         }
 
         public void SetToSetupPose()

@@ -2,11 +2,7 @@
 // attachments and atlas regions. Nothing is read from Spine files: a SkeletonData is built in code.
 //
 // Stand-in-only way to make one:
-//   var data = new SkeletonData { Name = "hero" };
-//   var root = data.AddBone("root");
-//   data.AddSlot("weapon", "root", "sword");               // setup attachment name "sword"
-//   var skin = data.AddSkin("default");                    // "default" becomes DefaultSkin
-//   skin.SetAttachment(data.FindSlotIndex("weapon"), "sword", new RegionAttachment("sword"));
+//   var data = new SkeletonData();
 //   var hit = data.AddEvent("hit");
 //   data.AddAnimation("attack", 0.8f, new Event(0.3f, hit) { Int = 2 });
 //   var asset = SkeletonDataAsset.CreateRuntimeInstance(data); // Spine.Unity
@@ -34,12 +30,6 @@ namespace Spine
 
         public int Count { get; private set; }
 
-        public T this[int index]
-        {
-            get { return Items[index]; }
-            set { Items[index] = value; }
-        }
-
         public void Add(T item)
         {
             if (Count == Items.Length)
@@ -64,34 +54,6 @@ namespace Spine
                 Array.Clear(Items, 0, Count);
             }
             Count = 0;
-        }
-
-        public bool Contains(T item)
-        {
-            return IndexOf(item) >= 0;
-        }
-
-        public int IndexOf(T item)
-        {
-            return Array.IndexOf(Items, item, 0, Count);
-        }
-
-        public bool Remove(T item)
-        {
-            int i = IndexOf(item);
-            if (i < 0)
-            {
-                return false;
-            }
-            RemoveAt(i);
-            return true;
-        }
-
-        public void RemoveAt(int index)
-        {
-            Count--;
-            Array.Copy(Items, index + 1, Items, index, Count - index);
-            Items[Count] = default(T);
         }
 
         public T Find(Predicate<T> match)
@@ -125,13 +87,6 @@ namespace Spine
             return found;
         }
 
-        public T[] ToArray()
-        {
-            var copy = new T[Count];
-            Array.Copy(Items, copy, Count);
-            return copy;
-        }
-
         public IEnumerator<T> GetEnumerator()
         {
             for (int i = 0; i < Count; i++)
@@ -161,16 +116,6 @@ namespace Spine
             this.parent = parent;
         }
 
-        public int Index { get { return index; } }
-        public string Name { get { return name; } }
-        public BoneData Parent { get { return parent; } }
-        public float Length { get { return length; } set { length = value; } }
-        public float X { get { return x; } set { x = value; } }
-        public float Y { get { return y; } set { y = value; } }
-        public float Rotation { get { return rotation; } set { rotation = value; } }
-        public float ScaleX { get { return scaleX; } set { scaleX = value; } }
-        public float ScaleY { get { return scaleY; } set { scaleY = value; } }
-
         public override string ToString()
         {
             return name;
@@ -193,15 +138,6 @@ namespace Spine
             this.boneData = boneData;
         }
 
-        public int Index { get { return index; } }
-        public string Name { get { return name; } }
-        public BoneData BoneData { get { return boneData; } }
-        public float R { get { return r; } set { r = value; } }
-        public float G { get { return g; } set { g = value; } }
-        public float B { get { return b; } set { b = value; } }
-        public float A { get { return a; } set { a = value; } }
-        public string AttachmentName { get { return attachmentName; } set { attachmentName = value; } }
-
         public override string ToString()
         {
             return name;
@@ -214,7 +150,6 @@ namespace Spine
         public int Int;
         public float Float;
         public string String;
-        public string AudioPath;
         public float Volume = 1f;
         public float Balance;
 
@@ -256,7 +191,6 @@ namespace Spine
         }
 
         public EventData Data { get { return data; } }
-        public float Time { get { return time; } }
 
         public override string ToString()
         {
@@ -286,7 +220,6 @@ namespace Spine
 
         public string Name { get { return name; } }
         public float Duration { get { return duration; } set { duration = value; } }
-        public ExposedList<Event> Events { get { return events; } }
 
         public override string ToString()
         {
@@ -307,8 +240,6 @@ namespace Spine
 
         public string Name { get { return name; } }
 
-        public Dictionary<(int slotIndex, string name), Attachment> Attachments { get { return attachments; } }
-
         public void AddAttachment(int slotIndex, string name, Attachment attachment)
         {
             if (attachment == null) throw new ArgumentNullException(nameof(attachment));
@@ -325,37 +256,10 @@ namespace Spine
             attachments[(slotIndex, name)] = attachment;
         }
 
-        public void RemoveAttachment(int slotIndex, string name)
-        {
-            attachments.Remove((slotIndex, name));
-        }
-
         public Attachment GetAttachment(int slotIndex, string name)
         {
             Attachment a;
             return name != null && attachments.TryGetValue((slotIndex, name), out a) ? a : null;
-        }
-
-        public void FindNamesForSlot(int slotIndex, List<string> names)
-        {
-            foreach (var key in attachments.Keys)
-            {
-                if (key.slotIndex == slotIndex)
-                {
-                    names.Add(key.name);
-                }
-            }
-        }
-
-        public void FindAttachmentsForSlot(int slotIndex, List<Attachment> found)
-        {
-            foreach (var pair in attachments)
-            {
-                if (pair.Key.slotIndex == slotIndex)
-                {
-                    found.Add(pair.Value);
-                }
-            }
         }
 
         // Copies every entry of source into this skin, replacing entries with the same key.
@@ -425,7 +329,6 @@ namespace Spine
     {
         public string Path;
         public float X, Y, Rotation, ScaleX = 1f, ScaleY = 1f, Width, Height;
-        public float R = 1f, G = 1f, B = 1f, A = 1f;
         public object RendererObject;
         public AtlasRegion Region;
 
@@ -440,11 +343,6 @@ namespace Spine
         public string name;
         public int width, height;
         public object rendererObject;
-
-        public AtlasPage Clone()
-        {
-            return (AtlasPage)MemberwiseClone();
-        }
     }
 
     public class AtlasRegion
@@ -453,15 +351,7 @@ namespace Spine
         public string name;
         public int x, y, width, height;
         public float u, v, u2, v2;
-        public float offsetX, offsetY;
         public int originalWidth, originalHeight;
-        public int index = -1;
-        public bool rotate;
-
-        public AtlasRegion Clone()
-        {
-            return (AtlasRegion)MemberwiseClone();
-        }
     }
 
     public class SkeletonData
@@ -473,84 +363,18 @@ namespace Spine
         public Skin defaultSkin;
         public ExposedList<EventData> events = new ExposedList<EventData>();
         public ExposedList<Animation> animations = new ExposedList<Animation>();
-        public float width, height;
-        public string version, hash;
-
-        public string Name { get { return name; } set { name = value; } }
-        public ExposedList<BoneData> Bones { get { return bones; } }
-        public ExposedList<SlotData> Slots { get { return slots; } }
         public ExposedList<Skin> Skins { get { return skins; } set { skins = value; } }
         public Skin DefaultSkin { get { return defaultSkin; } set { defaultSkin = value; } }
-        public ExposedList<EventData> Events { get { return events; } set { events = value; } }
         public ExposedList<Animation> Animations { get { return animations; } set { animations = value; } }
-        public float Width { get { return width; } set { width = value; } }
-        public float Height { get { return height; } set { height = value; } }
-        public string Version { get { return version; } set { version = value; } }
-        public string Hash { get { return hash; } set { hash = value; } }
-
-        public BoneData FindBone(string boneName)
-        {
-            return bones.Find(b => b.name == boneName);
-        }
-
-        public int FindBoneIndex(string boneName)
-        {
-            return bones.FindIndex(b => b.name == boneName);
-        }
-
-        public SlotData FindSlot(string slotName)
-        {
-            return slots.Find(s => s.name == slotName);
-        }
-
-        public int FindSlotIndex(string slotName)
-        {
-            return slots.FindIndex(s => s.name == slotName);
-        }
 
         public Skin FindSkin(string skinName)
         {
             return skins.Find(s => s.name == skinName);
         }
 
-        public EventData FindEvent(string eventDataName)
-        {
-            return events.Find(e => e.name == eventDataName);
-        }
-
         public Animation FindAnimation(string animationName)
         {
             return animations.Find(a => a.name == animationName);
-        }
-
-        // Stand-in-only builders (bones must be added parents first).
-        public BoneData AddBone(string boneName, string parentName = null)
-        {
-            BoneData parent = parentName == null ? null : FindBone(parentName);
-            if (parentName != null && parent == null) throw new ArgumentException("Parent bone not found: " + parentName, nameof(parentName));
-            var bone = new BoneData(bones.Count, boneName, parent);
-            bones.Add(bone);
-            return bone;
-        }
-
-        public SlotData AddSlot(string slotName, string boneName, string attachmentName = null)
-        {
-            BoneData bone = FindBone(boneName);
-            if (bone == null) throw new ArgumentException("Bone not found: " + boneName, nameof(boneName));
-            var slot = new SlotData(slots.Count, slotName, bone) { attachmentName = attachmentName };
-            slots.Add(slot);
-            return slot;
-        }
-
-        public Skin AddSkin(string skinName)
-        {
-            var skin = new Skin(skinName);
-            skins.Add(skin);
-            if (skinName == "default")
-            {
-                defaultSkin = skin;
-            }
-            return skin;
         }
 
         public EventData AddEvent(string eventName)

@@ -31,7 +31,6 @@ namespace Spine.Unity
     // Holds a SkeletonData made in code (see SkeletonData); fromAnimation/toAnimation/duration give mixes.
     public class SkeletonDataAsset : ScriptableObject
     {
-        public float scale = 0.01f;
         public float defaultMix;
         public string[] fromAnimation = new string[0];
         public string[] toAnimation = new string[0];
@@ -57,16 +56,6 @@ namespace Spine.Unity
         public void SetSkeletonData(SkeletonData data)
         {
             skeletonData = data;
-            stateData = null;
-        }
-
-        public bool IsLoaded
-        {
-            get { return skeletonData != null; }
-        }
-
-        public void Clear()
-        {
             stateData = null;
         }
 
@@ -352,11 +341,6 @@ namespace Spine.Unity
             Initialize(false);
         }
 
-        public void Clear()
-        {
-            skeleton = null;
-        }
-
         public void Initialize(bool overwrite)
         {
             if (IsValid && !overwrite)
@@ -430,33 +414,9 @@ namespace Spine.Unity
 
     public static class SkeletonExtensions
     {
-        public static Color GetColor(this Slot s)
-        {
-            return new Color(s.r, s.g, s.b, s.a);
-        }
-
-        public static void SetColor(this Slot slot, Color color)
-        {
-            slot.r = color.r;
-            slot.g = color.g;
-            slot.b = color.b;
-            slot.a = color.a;
-        }
-
         public static Vector2 GetLocalPosition(this Bone bone)
         {
             return new Vector2(bone.x, bone.y);
-        }
-
-        public static void SetLocalPosition(this Bone bone, Vector2 position)
-        {
-            bone.x = position.x;
-            bone.y = position.y;
-        }
-
-        public static Vector2 GetSkeletonSpacePosition(this Bone bone)
-        {
-            return new Vector2(bone.worldX, bone.worldY);
         }
 
         // The bone's world position (from the last UpdateWorldTransform) through the skeleton object's transform.

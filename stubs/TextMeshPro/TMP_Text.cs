@@ -40,11 +40,6 @@ namespace TMPro
     public class TMP_TextInfo
     {
         public TMP_Text textComponent;
-        public int characterCount;
-        public int spaceCount;
-        public int wordCount;
-        public int lineCount;
-        public int pageCount;
 
         public TMP_TextInfo() { }
 
@@ -59,12 +54,9 @@ namespace TMPro
         const float CharWidth = 0.5f;
         const float LineHeight = 1.15f;
         static readonly Regex Tag = new Regex("<[^<>]*>");
-        static readonly Regex Placeholder = new Regex(@"\{(\d)(?::(\d))?\}");
 
         [SerializeField]
         protected string m_text = string.Empty;
-        [SerializeField]
-        protected TMP_FontAsset m_fontAsset;
         [SerializeField]
         protected float m_fontSize = 36f;
 
@@ -75,16 +67,9 @@ namespace TMPro
         public TextAlignmentOptions alignment = TextAlignmentOptions.TopLeft;
         public bool richText = true;
         public bool enableWordWrapping = true;
-        public TextOverflowModes overflowMode = TextOverflowModes.Overflow;
         public Vector4 margin;
         public float characterSpacing;
-        public float lineSpacing;
-        public int maxVisibleCharacters = 99999;
-        public int maxVisibleLines = 99999;
-        public bool isRightToLeftText;
         public bool havePropertiesChanged;
-
-        TMP_TextInfo info;
 
         public virtual string text
         {
@@ -99,58 +84,6 @@ namespace TMPro
                     SetVerticesDirty();
                     SetLayoutDirty();
                 }
-            }
-        }
-
-        public TMP_FontAsset font
-        {
-            get { return m_fontAsset; }
-            set { m_fontAsset = value; havePropertiesChanged = true; }
-        }
-
-        public float fontSize
-        {
-            get { return m_fontSize; }
-            set { m_fontSize = value; havePropertiesChanged = true; }
-        }
-
-        public float alpha
-        {
-            get { return color.a; }
-            set
-            {
-                Color c = color;
-                c.a = value;
-                color = c;
-            }
-        }
-
-        public TMP_TextInfo textInfo
-        {
-            get
-            {
-                string parsed = GetParsedText();
-                if (info == null || info.textComponent != this)
-                {
-                    info = new TMP_TextInfo(this);
-                }
-                info.characterCount = 0;
-                info.spaceCount = 0;
-                foreach (char ch in parsed)
-                {
-                    if (ch != '\r')
-                    {
-                        info.characterCount++;
-                    }
-                    if (ch == ' ')
-                    {
-                        info.spaceCount++;
-                    }
-                }
-                info.wordCount = parsed.Split(new[] { ' ', '\n', '\t', '\r' }, StringSplitOptions.RemoveEmptyEntries).Length;
-                info.lineCount = parsed.Length == 0 ? 0 : WrapLines(parsed, RectWidth()).Count;
-                info.pageCount = info.lineCount > 0 ? 1 : 0;
-                return info;
             }
         }
 
@@ -198,69 +131,9 @@ namespace TMPro
             text = sourceText;
         }
 
-        public void SetText(string sourceText, bool syncTextInputBox)
-        {
-            text = sourceText;
-        }
-
-        public void SetText(StringBuilder sourceText)
-        {
-            text = sourceText == null ? string.Empty : sourceText.ToString();
-        }
-
-        public void SetText(char[] sourceText)
-        {
-            text = sourceText == null ? string.Empty : new string(sourceText);
-        }
-
-        // "{0}" takes an argument as is, "{0:2}" with two decimals.
-        public void SetText(string sourceText, float arg0)
-        {
-            SetFormatted(sourceText, arg0, 0f, 0f);
-        }
-
-        public void SetText(string sourceText, float arg0, float arg1)
-        {
-            SetFormatted(sourceText, arg0, arg1, 0f);
-        }
-
-        public void SetText(string sourceText, float arg0, float arg1, float arg2)
-        {
-            SetFormatted(sourceText, arg0, arg1, arg2);
-        }
-
-        void SetFormatted(string format, float a0, float a1, float a2)
-        {
-            float[] args = { a0, a1, a2 };
-            text = Placeholder.Replace(format ?? string.Empty, m =>
-            {
-                int i = m.Groups[1].Value[0] - '0';
-                float v = i < args.Length ? args[i] : 0f;
-                return m.Groups[2].Success
-                    ? v.ToString("F" + m.Groups[2].Value, CultureInfo.InvariantCulture)
-                    : v.ToString(CultureInfo.InvariantCulture);
-            });
-        }
-
-        public string GetParsedText()
-        {
-            string s = m_text ?? string.Empty;
-            return richText ? Tag.Replace(s, string.Empty) : s;
-        }
-
         public Vector2 GetPreferredValues()
         {
             return new Vector2(preferredWidth, preferredHeight);
-        }
-
-        public Vector2 GetPreferredValues(float width, float height)
-        {
-            return GetPreferredValues(m_text, width, height);
-        }
-
-        public Vector2 GetPreferredValues(string text)
-        {
-            return GetPreferredValues(text, 0f, 0f);
         }
 
         // width <= 0 means unconstrained; lines wrap at the width less the horizontal margins.
@@ -281,11 +154,6 @@ namespace TMPro
             float w = longest * (CurrentFontSize * CharWidth + characterSpacing) + margin.x + margin.z;
             float h = (s.Length == 0 ? 0 : lines.Count) * CurrentFontSize * LineHeight + margin.y + margin.w;
             return new Vector2(w, h);
-        }
-
-        public void ForceMeshUpdate(bool ignoreActiveState = false, bool forceTextReparsing = false)
-        {
-            havePropertiesChanged = false;
         }
 
         float CurrentFontSize

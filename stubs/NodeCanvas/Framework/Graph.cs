@@ -61,15 +61,6 @@ namespace NodeCanvas.Framework
             callback?.Invoke(success);
         }
 
-        public void Pause()
-        {
-            if (isRunning && !isPaused)
-            {
-                isPaused = true;
-                OnGraphPaused();
-            }
-        }
-
         // A copy with its own nodes and tasks, not running.
         public Graph Clone()
         {
@@ -132,10 +123,6 @@ namespace NodeCanvas.Framework
             set { _blackboard = value; }
         }
 
-        public bool isRunning => graph != null && graph.isRunning;
-
-        public bool isPaused => graph != null && graph.isPaused;
-
         public void StartBehaviour()
         {
             if (graph == null)
@@ -156,14 +143,6 @@ namespace NodeCanvas.Framework
             if (graph != null)
             {
                 graph.Stop(success);
-            }
-        }
-
-        public void PauseBehaviour()
-        {
-            if (graph != null)
-            {
-                graph.Pause();
             }
         }
 

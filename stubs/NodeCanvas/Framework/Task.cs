@@ -140,8 +140,6 @@ namespace NodeCanvas.Framework
         private bool _started;
         private float _startTime;
 
-        public Status status => _status;
-
         public bool isRunning => _status == Status.Running;
 
         public bool isPaused { get; private set; }
@@ -211,15 +209,6 @@ namespace NodeCanvas.Framework
             if (wasRunning)
             {
                 OnStop();
-            }
-        }
-
-        public void Pause()
-        {
-            if (isRunning && !isPaused)
-            {
-                isPaused = true;
-                OnPause();
             }
         }
 

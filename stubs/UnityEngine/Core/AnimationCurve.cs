@@ -53,34 +53,6 @@ namespace UnityEngine
 
         public int length => m_Keys.Count;
 
-        public Keyframe this[int index] => m_Keys[index];
-
-        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-
-        public int AddKey(Keyframe key)
-        {
-            for (int i = 0; i < m_Keys.Count; i++)
-            {
-                if (m_Keys[i].time == key.time)
-                {
-                    return -1;
-                }
-            }
-            m_Keys.Add(key);
-            Sort();
-            return m_Keys.IndexOf(key);
-        }
-
-        public int MoveKey(int index, Keyframe key)
-        {
-            m_Keys.RemoveAt(index);
-            m_Keys.Add(key);
-            Sort();
-            return m_Keys.IndexOf(key);
-        }
-
-        public void RemoveKey(int index) => m_Keys.RemoveAt(index);
-
         public float Evaluate(float time)
         {
             int n = m_Keys.Count;
@@ -122,30 +94,6 @@ namespace UnityEngine
             float h01 = -2f * s3 + 3f * s2;
             float h11 = s3 - s2;
             return h00 * k0.value + h10 * dt * m0 + h01 * k1.value + h11 * dt * m1;
-        }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd)
-            {
-                return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            }
-            float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd)
-            {
-                return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            }
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, value, 0f, 0f), new Keyframe(timeEnd, value, 0f, 0f));
         }
 
         private void Sort() => m_Keys.Sort((a, b) => a.time.CompareTo(b.time));

@@ -27,9 +27,6 @@ namespace UnityEngine
         public static Color grey => new Color(0.5f, 0.5f, 0.5f, 1f);
         public static Color clear => new Color(0f, 0f, 0f, 0f);
 
-        public float grayscale => 0.299f * r + 0.587f * g + 0.114f * b;
-        public float maxColorComponent => Math.Max(r, Math.Max(g, b));
-
         public static Color Lerp(Color a, Color b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
 
         public static Color LerpUnclamped(Color a, Color b, float t)
@@ -75,12 +72,6 @@ namespace UnityEngine
         }
 
         public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
-
-        public static Color32 Lerp(Color32 a, Color32 b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return new Color32((byte)(a.r + (b.r - a.r) * t), (byte)(a.g + (b.g - a.g) * t), (byte)(a.b + (b.b - a.b) * t), (byte)(a.a + (b.a - a.a) * t));
-        }
 
         private static byte ToByte(float f) => (byte)Math.Round(Mathf.Clamp01(f) * 255f);
 
@@ -175,24 +166,6 @@ namespace UnityEngine
 
         public GradientMode mode { get; set; }
 
-        public GradientColorKey[] colorKeys
-        {
-            get => (GradientColorKey[])m_ColorKeys.Clone();
-            set => m_ColorKeys = Sorted(value);
-        }
-
-        public GradientAlphaKey[] alphaKeys
-        {
-            get => (GradientAlphaKey[])m_AlphaKeys.Clone();
-            set => m_AlphaKeys = Sorted(value);
-        }
-
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-        {
-            this.colorKeys = colorKeys;
-            this.alphaKeys = alphaKeys;
-        }
-
         public Color Evaluate(float time)
         {
             Color c = EvaluateColor(time);
@@ -234,24 +207,6 @@ namespace UnityEngine
                 }
             }
             return value(k[k.Length - 1]);
-        }
-
-        private static GradientColorKey[] Sorted(GradientColorKey[] keys)
-        {
-            return Sorted(keys, k => k.time);
-        }
-
-        private static GradientAlphaKey[] Sorted(GradientAlphaKey[] keys)
-        {
-            return Sorted(keys, k => k.time);
-        }
-
-        // A time-sorted copy of keys (empty for null).
-        private static TKey[] Sorted<TKey>(TKey[] keys, Func<TKey, float> time)
-        {
-            TKey[] copy = keys == null ? new TKey[0] : (TKey[])keys.Clone();
-            Array.Sort(copy, (x, y) => time(x).CompareTo(time(y)));
-            return copy;
         }
     }
 }

@@ -100,24 +100,7 @@ namespace UnityEngine
 
         public bool isDone { get; private set; }
         public float progress { get; internal set; }
-        public int priority { get; set; }
         public bool allowSceneActivation { get; set; } = true;
-
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (isDone)
-                {
-                    value(this);
-                }
-                else
-                {
-                    completedHandlers += value;
-                }
-            }
-            remove => completedHandlers -= value;
-        }
 
         // Called by the stand-in that runs the operation (e.g. SceneManager) when the work is done.
         internal void Finish()

@@ -173,8 +173,6 @@ namespace UnityEngine
         // Called every frame after Update and the coroutines (the tween and animation stand-ins use it).
         public static void AddTicker(Action tick) => tickers.Add(tick);
 
-        public static void RemoveTicker(Action tick) => tickers.Remove(tick);
-
         // Marks go and its hierarchy as an asset outside the scene: no messages, not found by searches;
         // Instantiate of it makes a live object. Call it before adding components to keep their Awake for the clones.
         public static GameObject Prefab(GameObject go)
@@ -658,18 +656,6 @@ namespace UnityEngine
                     e.cancelled = true;
                 }
             }
-        }
-
-        internal static bool IsInvoking(MonoBehaviour mb, string method)
-        {
-            foreach (InvokeEntry e in invokes)
-            {
-                if (!e.cancelled && e.owner == (object)mb && (method == null || e.method == method))
-                {
-                    return true;
-                }
-            }
-            return false;
         }
 
         private static void RunInvokes()

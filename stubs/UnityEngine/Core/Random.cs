@@ -16,14 +16,6 @@ namespace UnityEngine
 
         private static State current = Seeded(Environment.TickCount);
 
-        public static State state
-        {
-            get => current;
-            set => current = value;
-        }
-
-        public static void InitState(int seed) => current = Seeded(seed);
-
         private static State Seeded(int seed)
         {
             State s;
@@ -81,32 +73,6 @@ namespace UnityEngine
                 float angle = value * 2f * Mathf.PI;
                 float r = Mathf.Sqrt(value);
                 return new Vector2(r * Mathf.Cos(angle), r * Mathf.Sin(angle));
-            }
-        }
-
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                float z = Range(-1f, 1f);
-                float angle = value * 2f * Mathf.PI;
-                float r = Mathf.Sqrt(1f - z * z);
-                return new Vector3(r * Mathf.Cos(angle), r * Mathf.Sin(angle), z);
-            }
-        }
-
-        public static Vector3 insideUnitSphere => onUnitSphere * Mathf.Pow(value, 1f / 3f);
-
-        public static Quaternion rotation
-        {
-            get
-            {
-                float u1 = value;
-                float u2 = value * 2f * Mathf.PI;
-                float u3 = value * 2f * Mathf.PI;
-                float a = Mathf.Sqrt(1f - u1);
-                float b = Mathf.Sqrt(u1);
-                return new Quaternion(a * Mathf.Sin(u2), a * Mathf.Cos(u2), b * Mathf.Sin(u3), b * Mathf.Cos(u3));
             }
         }
     }

@@ -60,12 +60,6 @@ namespace UnityEngine
             set => m_LocalScale = value;
         }
 
-        public Vector3 localEulerAngles
-        {
-            get => m_LocalRotation.eulerAngles;
-            set => m_LocalRotation = Quaternion.Euler(value);
-        }
-
         public Vector3 position
         {
             get => m_Parent == null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition);
@@ -86,17 +80,9 @@ namespace UnityEngine
 
         public Vector3 lossyScale => m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale);
 
-        public Vector3 right => rotation * Vector3.right;
-
         public Vector3 up => rotation * Vector3.up;
 
         public Vector3 forward => rotation * Vector3.forward;
-
-        public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
-        {
-            this.position = position;
-            this.rotation = rotation;
-        }
 
         // Local space of this transform to world space.
         public Vector3 TransformPoint(Vector3 point)
@@ -105,8 +91,6 @@ namespace UnityEngine
             return m_Parent == null ? p : m_Parent.TransformPoint(p);
         }
 
-        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
-
         public Vector3 InverseTransformPoint(Vector3 point)
         {
             Vector3 p = m_Parent == null ? point : m_Parent.InverseTransformPoint(point);
@@ -114,30 +98,7 @@ namespace UnityEngine
             return new Vector3(Div(p.x, m_LocalScale.x), Div(p.y, m_LocalScale.y), Div(p.z, m_LocalScale.z));
         }
 
-        public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
-
-        public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-        public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
-
         private static float Div(float a, float b) => b == 0f ? 0f : a / b;
-
-        public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
-
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self)
-            {
-                localRotation = m_LocalRotation * q;
-            }
-            else
-            {
-                rotation = q * rotation;
-            }
-        }
-
-        public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
-        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo) => Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
         public void Rotate(Vector3 axis, float angle) => Rotate(axis, angle, Space.Self);
 
         public void Rotate(Vector3 axis, float angle, Space relativeTo)
@@ -261,38 +222,7 @@ namespace UnityEngine
 
         public Transform FindChild(string n) => Find(n);
 
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; t != null; t = t.m_Parent)
-            {
-                if (t == parent)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
         private List<Transform> Siblings => m_Parent != null ? m_Parent.m_Children : null;
-
-        public int GetSiblingIndex()
-        {
-            List<Transform> s = Siblings;
-            if (s != null)
-            {
-                return s.IndexOf(this);
-            }
-            int i = 0;
-            foreach (GameObject r in EngineLoop.Roots)
-            {
-                if (r == go)
-                {
-                    return i;
-                }
-                i++;
-            }
-            return 0;
-        }
 
         public void SetSiblingIndex(int index)
         {
@@ -306,7 +236,6 @@ namespace UnityEngine
         }
 
         public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         public IEnumerator GetEnumerator() => new List<Transform>(m_Children).GetEnumerator();
     }

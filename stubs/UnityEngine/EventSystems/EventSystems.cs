@@ -30,11 +30,6 @@ namespace UnityEngine.EventSystems
         {
             return isActiveAndEnabled;
         }
-
-        public bool IsDestroyed()
-        {
-            return this == null;
-        }
     }
 
     public enum MoveDirection
@@ -72,8 +67,6 @@ namespace UnityEngine.EventSystems
             m_EventSystem = eventSystem;
         }
 
-        public BaseInputModule currentInputModule => m_EventSystem != null ? m_EventSystem.currentInputModule : null;
-
         public GameObject selectedObject
         {
             get => m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null;
@@ -89,21 +82,6 @@ namespace UnityEngine.EventSystems
 
     public struct RaycastResult
     {
-        public GameObject gameObject;
-        public float distance;
-        public int depth;
-        public int sortingLayer;
-        public int sortingOrder;
-        public Vector3 worldPosition;
-        public Vector3 worldNormal;
-        public Vector2 screenPosition;
-
-        public bool isValid => gameObject != null;
-
-        public void Clear()
-        {
-            this = default(RaycastResult);
-        }
     }
 
     public class PointerEventData : BaseEventData
@@ -137,15 +115,6 @@ namespace UnityEngine.EventSystems
             dragging = false;
             button = InputButton.Left;
         }
-
-        public GameObject pointerEnter { get; set; }
-        public GameObject lastPress { get; private set; }
-        public GameObject rawPointerPress { get; set; }
-        public GameObject pointerDrag { get; set; }
-        public GameObject pointerClick { get; set; }
-        public RaycastResult pointerCurrentRaycast { get; set; }
-        public RaycastResult pointerPressRaycast { get; set; }
-        public List<GameObject> hovered = new List<GameObject>();
         public bool eligibleForClick { get; set; }
         public int pointerId { get; set; }
         public Vector2 position { get; set; }
@@ -157,35 +126,6 @@ namespace UnityEngine.EventSystems
         public bool useDragThreshold { get; set; }
         public bool dragging { get; set; }
         public InputButton button { get; set; }
-
-        private GameObject m_PointerPress;
-
-        public GameObject pointerPress
-        {
-            get => m_PointerPress;
-            set
-            {
-                if (m_PointerPress != value)
-                {
-                    lastPress = m_PointerPress;
-                    m_PointerPress = value;
-                }
-            }
-        }
-
-        public Camera enterEventCamera => null;
-
-        public Camera pressEventCamera => null;
-
-        public bool IsPointerMoving()
-        {
-            return delta.sqrMagnitude > 0f;
-        }
-
-        public bool IsScrolling()
-        {
-            return scrollDelta.sqrMagnitude > 0f;
-        }
     }
 
     public class AxisEventData : BaseEventData
@@ -292,34 +232,10 @@ namespace UnityEngine.EventSystems
     public static class ExecuteEvents
     {
         public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
-
-        public static readonly EventFunction<IPointerEnterHandler> pointerEnterHandler = (h, e) => h.OnPointerEnter(ValidateEventData<PointerEventData>(e));
-        public static readonly EventFunction<IPointerExitHandler> pointerExitHandler = (h, e) => h.OnPointerExit(ValidateEventData<PointerEventData>(e));
-        public static readonly EventFunction<IPointerDownHandler> pointerDownHandler = (h, e) => h.OnPointerDown(ValidateEventData<PointerEventData>(e));
-        public static readonly EventFunction<IPointerUpHandler> pointerUpHandler = (h, e) => h.OnPointerUp(ValidateEventData<PointerEventData>(e));
-        public static readonly EventFunction<IPointerClickHandler> pointerClickHandler = (h, e) => h.OnPointerClick(ValidateEventData<PointerEventData>(e));
-        public static readonly EventFunction<IInitializePotentialDragHandler> initializePotentialDrag = (h, e) => h.OnInitializePotentialDrag(ValidateEventData<PointerEventData>(e));
-        public static readonly EventFunction<IBeginDragHandler> beginDragHandler = (h, e) => h.OnBeginDrag(ValidateEventData<PointerEventData>(e));
-        public static readonly EventFunction<IDragHandler> dragHandler = (h, e) => h.OnDrag(ValidateEventData<PointerEventData>(e));
-        public static readonly EventFunction<IEndDragHandler> endDragHandler = (h, e) => h.OnEndDrag(ValidateEventData<PointerEventData>(e));
-        public static readonly EventFunction<IDropHandler> dropHandler = (h, e) => h.OnDrop(ValidateEventData<PointerEventData>(e));
-        public static readonly EventFunction<IScrollHandler> scrollHandler = (h, e) => h.OnScroll(ValidateEventData<PointerEventData>(e));
         public static readonly EventFunction<IUpdateSelectedHandler> updateSelectedHandler = (h, e) => h.OnUpdateSelected(e);
         public static readonly EventFunction<ISelectHandler> selectHandler = (h, e) => h.OnSelect(e);
         public static readonly EventFunction<IDeselectHandler> deselectHandler = (h, e) => h.OnDeselect(e);
-        public static readonly EventFunction<IMoveHandler> moveHandler = (h, e) => h.OnMove(ValidateEventData<AxisEventData>(e));
         public static readonly EventFunction<ISubmitHandler> submitHandler = (h, e) => h.OnSubmit(e);
-        public static readonly EventFunction<ICancelHandler> cancelHandler = (h, e) => h.OnCancel(e);
-
-        public static T ValidateEventData<T>(BaseEventData data) where T : class
-        {
-            T result = data as T;
-            if (result == null)
-            {
-                throw new ArgumentException("Invalid type: " + data?.GetType() + " passed to event expecting " + typeof(T));
-            }
-            return result;
-        }
 
         private static List<T> GetHandlers<T>(GameObject target) where T : IEventSystemHandler
         {
@@ -358,35 +274,6 @@ namespace UnityEngine.EventSystems
             }
             return handlers.Count > 0;
         }
-
-        public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler
-        {
-            return GetHandlers<T>(go).Count > 0;
-        }
-
-        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
-        {
-            Transform t = root != null ? root.transform : null;
-            while (t != null)
-            {
-                if (CanHandleEvent<T>(t.gameObject))
-                {
-                    return t.gameObject;
-                }
-                t = t.parent;
-            }
-            return null;
-        }
-
-        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
-        {
-            GameObject handler = GetEventHandler<T>(root);
-            if (handler != null)
-            {
-                Execute(handler, eventData, callbackFunction);
-            }
-            return handler;
-        }
     }
 
     public abstract class BaseInputModule : UIBehaviour
@@ -402,10 +289,6 @@ namespace UnityEngine.EventSystems
 
         [SerializeField]
         private GameObject m_FirstSelected;
-        [SerializeField]
-        private bool m_sendNavigationEvents = true;
-        [SerializeField]
-        private int m_DragThreshold = 10;
 
         private GameObject m_CurrentSelected;
         private bool m_SelectionGuard;
@@ -428,33 +311,11 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public bool sendNavigationEvents
-        {
-            get => m_sendNavigationEvents;
-            set => m_sendNavigationEvents = value;
-        }
-
-        public int pixelDragThreshold
-        {
-            get => m_DragThreshold;
-            set => m_DragThreshold = value;
-        }
-
-        public GameObject firstSelectedGameObject
-        {
-            get => m_FirstSelected;
-            set => m_FirstSelected = value;
-        }
-
         public GameObject currentSelectedGameObject => m_CurrentSelected;
 
         public GameObject lastSelectedGameObject { get; private set; }
 
-        public BaseInputModule currentInputModule => GetComponent<BaseInputModule>();
-
         public bool alreadySelecting => m_SelectionGuard;
-
-        public bool isFocused => true;
 
         public void SetSelectedGameObject(GameObject selected)
         {
@@ -484,21 +345,6 @@ namespace UnityEngine.EventSystems
             {
                 m_SelectionGuard = false;
             }
-        }
-
-        public bool IsPointerOverGameObject()
-        {
-            return false;
-        }
-
-        public bool IsPointerOverGameObject(int pointerId)
-        {
-            return false;
-        }
-
-        public void RaycastAll(PointerEventData eventDataCurrentPosition, List<RaycastResult> raycastResults)
-        {
-            raycastResults.Clear();
         }
 
         protected override void OnEnable()

@@ -31,15 +31,6 @@ namespace UnityEngine.Events
                 listeners.Add(d);
             }
         }
-
-        internal void RemoveDelegate(Delegate d)
-        {
-            int i = listeners.LastIndexOf(d);
-            if (i >= 0)
-            {
-                listeners.RemoveAt(i);
-            }
-        }
     }
 
     [Serializable]
@@ -48,11 +39,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call)
         {
             AddDelegate(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            RemoveDelegate(call);
         }
 
         public void Invoke()
@@ -74,16 +60,6 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0> call)
-        {
-            AddDelegate(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            RemoveDelegate(call);
-        }
-
         public void Invoke(T0 arg0)
         {
             foreach (Delegate d in listeners.ToArray())
@@ -103,58 +79,10 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent<T0, T1> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0, T1> call)
-        {
-            AddDelegate(call);
-        }
-
-        public void RemoveListener(UnityAction<T0, T1> call)
-        {
-            RemoveDelegate(call);
-        }
-
-        public void Invoke(T0 arg0, T1 arg1)
-        {
-            foreach (Delegate d in listeners.ToArray())
-            {
-                try
-                {
-                    ((UnityAction<T0, T1>)d)(arg0, arg1);
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                }
-            }
-        }
     }
 
     [Serializable]
     public class UnityEvent<T0, T1, T2> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0, T1, T2> call)
-        {
-            AddDelegate(call);
-        }
-
-        public void RemoveListener(UnityAction<T0, T1, T2> call)
-        {
-            RemoveDelegate(call);
-        }
-
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2)
-        {
-            foreach (Delegate d in listeners.ToArray())
-            {
-                try
-                {
-                    ((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2);
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                }
-            }
-        }
     }
 }

@@ -43,8 +43,6 @@ namespace UnityEngine
 
     public class PhysicsMaterial2D : Object
     {
-        public float friction = 0.4f;
-        public float bounciness;
     }
 
     public sealed class Rigidbody2D : Component
@@ -54,27 +52,14 @@ namespace UnityEngine
         public bool simulated = true;
         public RigidbodyType2D bodyType = RigidbodyType2D.Dynamic;
         public RigidbodyConstraints2D constraints;
-        public RigidbodyInterpolation2D interpolation;
-        public CollisionDetectionMode2D collisionDetectionMode;
-        public float gravityScale = 1f;
-        public float mass = 1f;
         public float drag;
-        public float angularDrag = 0.05f;
         public bool freezeRotation;
-        public bool useFullKinematicContacts;
-        public PhysicsMaterial2D sharedMaterial;
 
         private bool m_Sleeping;
 
         public Rigidbody2D()
         {
             Physics2D.EnsureTicker();
-        }
-
-        public bool isKinematic
-        {
-            get => bodyType == RigidbodyType2D.Kinematic;
-            set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic;
         }
 
         public Vector2 position
@@ -92,46 +77,6 @@ namespace UnityEngine
         public void MovePosition(Vector2 position)
         {
             this.position = position;
-        }
-
-        public void MoveRotation(float angle)
-        {
-            rotation = angle;
-        }
-
-        public void AddForce(Vector2 force)
-        {
-            AddForce(force, ForceMode2D.Force);
-        }
-
-        public void AddForce(Vector2 force, ForceMode2D mode)
-        {
-            if (bodyType != RigidbodyType2D.Dynamic || mass <= 0f)
-            {
-                return;
-            }
-            velocity += mode == ForceMode2D.Impulse ? force / mass : force * Time.fixedDeltaTime / mass;
-            m_Sleeping = false;
-        }
-
-        public bool IsSleeping()
-        {
-            return m_Sleeping;
-        }
-
-        public bool IsAwake()
-        {
-            return !m_Sleeping;
-        }
-
-        public void Sleep()
-        {
-            m_Sleeping = true;
-        }
-
-        public void WakeUp()
-        {
-            m_Sleeping = false;
         }
 
         internal void Step(float dt)
@@ -168,10 +113,6 @@ namespace UnityEngine
     {
         public bool isTrigger;
         public Vector2 offset;
-        public bool usedByEffector;
-        public bool usedByComposite;
-        public float density = 1f;
-        public PhysicsMaterial2D sharedMaterial;
 
         protected Collider2D()
         {
@@ -192,8 +133,6 @@ namespace UnityEngine
             }
         }
 
-        public int shapeCount => 1;
-
         internal abstract Shape2D GetShape();
 
         public bool OverlapPoint(Vector2 point)
@@ -204,34 +143,6 @@ namespace UnityEngine
         public Vector2 ClosestPoint(Vector2 position)
         {
             return GetShape().ClosestPoint(position);
-        }
-
-        public bool IsTouching(Collider2D collider)
-        {
-            return collider != null && collider != this && GetShape().Overlaps(collider.GetShape());
-        }
-
-        public bool IsTouchingLayers()
-        {
-            return IsTouchingLayers(Physics2D.AllLayers);
-        }
-
-        public bool IsTouchingLayers(int layerMask)
-        {
-            foreach (Collider2D c in Physics2D.LiveColliders())
-            {
-                if (c != this && (layerMask & (1 << c.gameObject.layer)) != 0 && IsTouching(c))
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
-        public int OverlapCollider(ContactFilter2D contactFilter, Collider2D[] results)
-        {
-            Shape2D shape = GetShape();
-            return Physics2D.Fill(Physics2D.Query(c => c != this && contactFilter.Accepts(c) && shape.Overlaps(c.GetShape()), Physics2D.AllLayers), results);
         }
 
         internal Vector2 WorldPoint(Vector2 local)
@@ -254,7 +165,6 @@ namespace UnityEngine
     {
         public Vector2 size = Vector2.one;
         public float edgeRadius;
-        public bool autoTiling;
 
         internal override Shape2D GetShape()
         {
@@ -286,8 +196,6 @@ namespace UnityEngine
             new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) }
         };
 
-        public bool autoTiling;
-
         public Vector2[] points
         {
             get => (Vector2[])m_Paths[0].Clone();
@@ -295,56 +203,6 @@ namespace UnityEngine
             {
                 m_Paths[0] = value != null ? (Vector2[])value.Clone() : new Vector2[0];
             }
-        }
-
-        public int pathCount
-        {
-            get => m_Paths.Count;
-            set
-            {
-                while (m_Paths.Count < Mathf.Max(1, value))
-                {
-                    m_Paths.Add(new Vector2[0]);
-                }
-                while (m_Paths.Count > Mathf.Max(1, value))
-                {
-                    m_Paths.RemoveAt(m_Paths.Count - 1);
-                }
-            }
-        }
-
-        public int GetTotalPointCount()
-        {
-            int n = 0;
-            foreach (Vector2[] p in m_Paths)
-            {
-                n += p.Length;
-            }
-            return n;
-        }
-
-        public Vector2[] GetPath(int index)
-        {
-            return (Vector2[])m_Paths[index].Clone();
-        }
-
-        public void SetPath(int index, Vector2[] points)
-        {
-            if (index >= m_Paths.Count)
-            {
-                pathCount = index + 1;
-            }
-            m_Paths[index] = (Vector2[])points.Clone();
-        }
-
-        public void CreatePrimitive(int sides)
-        {
-            CreatePrimitive(sides, Vector2.one, Vector2.zero);
-        }
-
-        public void CreatePrimitive(int sides, Vector2 scale)
-        {
-            CreatePrimitive(sides, scale, Vector2.zero);
         }
 
         public void CreatePrimitive(int sides, Vector2 scale, Vector2 offset)
@@ -403,11 +261,6 @@ namespace UnityEngine
             set => m_Direction = value.normalized;
         }
 
-        public Vector2 GetPoint(float distance)
-        {
-            return m_Origin + m_Direction * distance;
-        }
-
         public override string ToString()
         {
             return "Origin: " + m_Origin + ", Dir: " + m_Direction;
@@ -461,7 +314,6 @@ namespace UnityEngine
     {
         public Vector2 point;
         public Vector2 normal;
-        public float separation;
         public Collider2D collider;
         public Collider2D otherCollider;
         public Rigidbody2D rigidbody;
@@ -477,13 +329,7 @@ namespace UnityEngine
         internal Vector2 m_RelativeVelocity;
         internal ContactPoint2D[] m_Contacts;
 
-        public Collider2D collider => m_Collider;
-
-        public Collider2D otherCollider => m_OtherCollider;
-
         public Rigidbody2D rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
-
-        public Rigidbody2D otherRigidbody => m_OtherCollider != null ? m_OtherCollider.attachedRigidbody : null;
 
         public Transform transform
         {
@@ -493,109 +339,9 @@ namespace UnityEngine
                 return rb != null ? rb.transform : (m_Collider != null ? m_Collider.transform : null);
             }
         }
-
-        public GameObject gameObject
-        {
-            get
-            {
-                Transform t = transform;
-                return t != null ? t.gameObject : null;
-            }
-        }
-
-        public Vector2 relativeVelocity => m_RelativeVelocity;
-
-        public bool enabled => true;
-
-        public ContactPoint2D[] contacts => m_Contacts ?? new ContactPoint2D[0];
-
-        public int contactCount => contacts.Length;
-
-        public ContactPoint2D GetContact(int index)
-        {
-            return contacts[index];
-        }
-
-        public int GetContacts(ContactPoint2D[] contacts)
-        {
-            ContactPoint2D[] c = this.contacts;
-            int n = Mathf.Min(c.Length, contacts.Length);
-            Array.Copy(c, contacts, n);
-            return n;
-        }
     }
 
     public struct ContactFilter2D
     {
-        public bool useTriggers;
-        public bool useLayerMask;
-        public bool useDepth;
-        public bool useOutsideDepth;
-        public bool useNormalAngle;
-        public bool useOutsideNormalAngle;
-        public LayerMask layerMask;
-        public float minDepth;
-        public float maxDepth;
-        public float minNormalAngle;
-        public float maxNormalAngle;
-
-        public ContactFilter2D NoFilter()
-        {
-            useTriggers = true;
-            useLayerMask = false;
-            layerMask = Physics2D.AllLayers;
-            useDepth = false;
-            minDepth = float.NegativeInfinity;
-            maxDepth = float.PositiveInfinity;
-            return this;
-        }
-
-        public void SetLayerMask(LayerMask layerMask)
-        {
-            this.layerMask = layerMask;
-            useLayerMask = true;
-        }
-
-        public void ClearLayerMask()
-        {
-            useLayerMask = false;
-        }
-
-        public void SetDepth(float minDepth, float maxDepth)
-        {
-            this.minDepth = minDepth;
-            this.maxDepth = maxDepth;
-            useDepth = true;
-        }
-
-        public void ClearDepth()
-        {
-            useDepth = false;
-        }
-
-        public bool IsFilteringTrigger(Collider2D collider)
-        {
-            return !useTriggers && collider.isTrigger;
-        }
-
-        public bool IsFilteringLayerMask(GameObject obj)
-        {
-            return useLayerMask && (layerMask.value & (1 << obj.layer)) == 0;
-        }
-
-        internal bool Accepts(Collider2D c)
-        {
-            if (IsFilteringTrigger(c) || IsFilteringLayerMask(c.gameObject))
-            {
-                return false;
-            }
-            if (useDepth)
-            {
-                float z = c.transform.position.z;
-                bool inside = z >= minDepth && z <= maxDepth;
-                return useOutsideDepth ? !inside : inside;
-            }
-            return true;
-        }
     }
 }

@@ -8,13 +8,9 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
 
         public static bool queriesHitTriggers = true;
         public static bool queriesStartInColliders = true;
-        public static bool callbacksOnDisable = true;
-        public static bool autoSyncTransforms;
-        public static Vector2 gravity = new Vector2(0f, -9.81f);
 
         private static readonly int[] ignoredLayers = new int[32];
         private static readonly HashSet<long> ignoredPairs = new HashSet<long>();
@@ -102,16 +98,6 @@ namespace UnityEngine
             return all.Count > 0 ? all[0] : null;
         }
 
-        public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-        {
-            return Query(c => InDepth(c, minDepth, maxDepth) && c.OverlapPoint(point), layerMask).ToArray();
-        }
-
-        public static int OverlapPointNonAlloc(Vector2 point, Collider2D[] results, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-        {
-            return Fill(Query(c => InDepth(c, minDepth, maxDepth) && c.OverlapPoint(point), layerMask), results);
-        }
-
         public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
         {
             List<Collider2D> all = Query(c => InDepth(c, minDepth, maxDepth) && c.GetShape().OverlapsCircle(point, radius), layerMask);
@@ -126,66 +112,6 @@ namespace UnityEngine
         public static int OverlapCircleNonAlloc(Vector2 point, float radius, Collider2D[] results, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
         {
             return Fill(Query(c => InDepth(c, minDepth, maxDepth) && c.GetShape().OverlapsCircle(point, radius), layerMask), results);
-        }
-
-        public static int OverlapCircle(Vector2 point, float radius, ContactFilter2D contactFilter, Collider2D[] results)
-        {
-            return Fill(Query(c => contactFilter.Accepts(c) && c.GetShape().OverlapsCircle(point, radius), AllLayers), results);
-        }
-
-        private static Shape2D Box(Vector2 point, Vector2 size, float angle)
-        {
-            Quaternion q = Quaternion.Euler(0f, 0f, angle);
-            Vector2 h = size * 0.5f;
-            Vector2[] pts =
-            {
-                new Vector2(-h.x, -h.y), new Vector2(h.x, -h.y), new Vector2(h.x, h.y), new Vector2(-h.x, h.y)
-            };
-            for (int i = 0; i < 4; i++)
-            {
-                Vector3 r = q * new Vector3(pts[i].x, pts[i].y, 0f);
-                pts[i] = point + new Vector2(r.x, r.y);
-            }
-            return Shape2D.Polygon(pts, 0f);
-        }
-
-        public static Collider2D OverlapBox(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-        {
-            Shape2D box = Box(point, size, angle);
-            List<Collider2D> all = Query(c => InDepth(c, minDepth, maxDepth) && box.Overlaps(c.GetShape()), layerMask);
-            return all.Count > 0 ? all[0] : null;
-        }
-
-        public static Collider2D[] OverlapBoxAll(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-        {
-            Shape2D box = Box(point, size, angle);
-            return Query(c => InDepth(c, minDepth, maxDepth) && box.Overlaps(c.GetShape()), layerMask).ToArray();
-        }
-
-        public static int OverlapBoxNonAlloc(Vector2 point, Vector2 size, float angle, Collider2D[] results, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-        {
-            Shape2D box = Box(point, size, angle);
-            return Fill(Query(c => InDepth(c, minDepth, maxDepth) && box.Overlaps(c.GetShape()), layerMask), results);
-        }
-
-        private static Shape2D Area(Vector2 pointA, Vector2 pointB)
-        {
-            Vector2 min = Vector2.Min(pointA, pointB);
-            Vector2 max = Vector2.Max(pointA, pointB);
-            return Shape2D.Polygon(new[] { min, new Vector2(max.x, min.y), max, new Vector2(min.x, max.y) }, 0f);
-        }
-
-        public static Collider2D OverlapArea(Vector2 pointA, Vector2 pointB, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-        {
-            Shape2D area = Area(pointA, pointB);
-            List<Collider2D> all = Query(c => InDepth(c, minDepth, maxDepth) && area.Overlaps(c.GetShape()), layerMask);
-            return all.Count > 0 ? all[0] : null;
-        }
-
-        public static Collider2D[] OverlapAreaAll(Vector2 pointA, Vector2 pointB, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-        {
-            Shape2D area = Area(pointA, pointB);
-            return Query(c => InDepth(c, minDepth, maxDepth) && area.Overlaps(c.GetShape()), layerMask).ToArray();
         }
 
         // ---- casts ----
@@ -222,41 +148,9 @@ namespace UnityEngine
             return hits.Count > 0 ? hits[0] : default(RaycastHit2D);
         }
 
-        public static int Raycast(Vector2 origin, Vector2 direction, ContactFilter2D contactFilter, RaycastHit2D[] results, float distance = float.PositiveInfinity)
-        {
-            List<RaycastHit2D> hits = Cast(origin, 0f, direction, distance, AllLayers, float.NegativeInfinity, float.PositiveInfinity);
-            return Fill(hits.FindAll(h => contactFilter.Accepts(h.collider)), results);
-        }
-
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-        {
-            return Cast(origin, 0f, direction, distance, layerMask, minDepth, maxDepth).ToArray();
-        }
-
         public static int RaycastNonAlloc(Vector2 origin, Vector2 direction, RaycastHit2D[] results, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
         {
             return Fill(Cast(origin, 0f, direction, distance, layerMask, minDepth, maxDepth), results);
-        }
-
-        public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-        {
-            return Raycast(start, end - start, Vector2.Distance(start, end), layerMask, minDepth, maxDepth);
-        }
-
-        public static RaycastHit2D[] LinecastAll(Vector2 start, Vector2 end, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-        {
-            return RaycastAll(start, end - start, Vector2.Distance(start, end), layerMask, minDepth, maxDepth);
-        }
-
-        public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-        {
-            List<RaycastHit2D> hits = Cast(origin, radius, direction, distance, layerMask, minDepth, maxDepth);
-            return hits.Count > 0 ? hits[0] : default(RaycastHit2D);
-        }
-
-        public static RaycastHit2D[] CircleCastAll(Vector2 origin, float radius, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-        {
-            return Cast(origin, radius, direction, distance, layerMask, minDepth, maxDepth).ToArray();
         }
 
         public static int CircleCastNonAlloc(Vector2 origin, float radius, Vector2 direction, RaycastHit2D[] results, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
@@ -285,11 +179,6 @@ namespace UnityEngine
             return (ignoredLayers[layer1] & (1 << layer2)) != 0;
         }
 
-        public static int GetLayerCollisionMask(int layer)
-        {
-            return ~ignoredLayers[layer];
-        }
-
         private static long PairKey(Collider2D a, Collider2D b)
         {
             int x = a.GetInstanceID();
@@ -297,26 +186,9 @@ namespace UnityEngine
             return x < y ? ((long)x << 32) ^ (uint)y : ((long)y << 32) ^ (uint)x;
         }
 
-        public static void IgnoreCollision(Collider2D collider1, Collider2D collider2, bool ignore = true)
-        {
-            long key = PairKey(collider1, collider2);
-            if (ignore)
-            {
-                ignoredPairs.Add(key);
-            }
-            else
-            {
-                ignoredPairs.Remove(key);
-            }
-        }
-
         public static bool GetIgnoreCollision(Collider2D collider1, Collider2D collider2)
         {
             return ignoredPairs.Contains(PairKey(collider1, collider2));
-        }
-
-        public static void SyncTransforms()
-        {
         }
 
         // ---- the frame step: move bodies, then report contacts ----

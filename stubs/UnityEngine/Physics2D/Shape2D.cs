@@ -115,8 +115,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector2 Center => (Min + Max) * 0.5f;
-
         private bool InsideArea(Vector2 p)
         {
             bool inside = false;

@@ -104,8 +104,6 @@ namespace UnityEngine
             // A reset reads DORVINO_DATA again, so each test can point the data at its own folder.
             EngineLoop.ResetHandlers += () => s_PersistentDataPath = null;
         }
-
-        public static int targetFrameRate = -1;
         public static bool runInBackground;
         public static ThreadPriority backgroundLoadingPriority = ThreadPriority.BelowNormal;
 
@@ -114,23 +112,7 @@ namespace UnityEngine
 
         public static bool isPlaying => true;
 
-        public static bool isEditor => false;
-
-        public static bool isFocused => true;
-
-        public static bool isMobilePlatform => false;
-
-        public static bool isConsolePlatform => false;
-
-        public static bool isBatchMode => false;
-
         public static string version => "1.0";
-
-        public static string productName => "Dorvino";
-
-        public static string companyName => "DefaultCompany";
-
-        public static string identifier => "com.DefaultCompany.Dorvino";
 
         public static RuntimePlatform platform
         {
@@ -162,80 +144,7 @@ namespace UnityEngine
             }
         }
 
-        public static string temporaryCachePath
-        {
-            get
-            {
-                string path = Path.Combine(Path.GetTempPath(), "dorvino-cache");
-                Directory.CreateDirectory(path);
-                return path;
-            }
-        }
-
         public static string dataPath => Path.Combine(AppContext.BaseDirectory, "Data").Replace('\\', '/');
-
-        public static string streamingAssetsPath => dataPath + "/StreamingAssets";
-
-        public static SystemLanguage systemLanguage
-        {
-            get
-            {
-                CultureInfo c = CultureInfo.CurrentUICulture;
-                if (c.Name == "zh-TW" || c.Name == "zh-HK" || c.Name.StartsWith("zh-Hant", StringComparison.Ordinal))
-                {
-                    return SystemLanguage.ChineseTraditional;
-                }
-                switch (c.TwoLetterISOLanguageName)
-                {
-                    case "af": return SystemLanguage.Afrikaans;
-                    case "ar": return SystemLanguage.Arabic;
-                    case "eu": return SystemLanguage.Basque;
-                    case "be": return SystemLanguage.Belarusian;
-                    case "bg": return SystemLanguage.Bulgarian;
-                    case "ca": return SystemLanguage.Catalan;
-                    case "zh": return SystemLanguage.ChineseSimplified;
-                    case "cs": return SystemLanguage.Czech;
-                    case "da": return SystemLanguage.Danish;
-                    case "nl": return SystemLanguage.Dutch;
-                    case "en": return SystemLanguage.English;
-                    case "et": return SystemLanguage.Estonian;
-                    case "fo": return SystemLanguage.Faroese;
-                    case "fi": return SystemLanguage.Finnish;
-                    case "fr": return SystemLanguage.French;
-                    case "de": return SystemLanguage.German;
-                    case "el": return SystemLanguage.Greek;
-                    case "he": return SystemLanguage.Hebrew;
-                    case "hu": return SystemLanguage.Hungarian;
-                    case "is": return SystemLanguage.Icelandic;
-                    case "id": return SystemLanguage.Indonesian;
-                    case "it": return SystemLanguage.Italian;
-                    case "ja": return SystemLanguage.Japanese;
-                    case "ko": return SystemLanguage.Korean;
-                    case "lv": return SystemLanguage.Latvian;
-                    case "lt": return SystemLanguage.Lithuanian;
-                    case "nb":
-                    case "nn":
-                    case "no": return SystemLanguage.Norwegian;
-                    case "pl": return SystemLanguage.Polish;
-                    case "pt": return SystemLanguage.Portuguese;
-                    case "ro": return SystemLanguage.Romanian;
-                    case "ru": return SystemLanguage.Russian;
-                    case "hr":
-                    case "sr": return SystemLanguage.SerboCroatian;
-                    case "sk": return SystemLanguage.Slovak;
-                    case "sl": return SystemLanguage.Slovenian;
-                    case "es": return SystemLanguage.Spanish;
-                    case "sv": return SystemLanguage.Swedish;
-                    case "th": return SystemLanguage.Thai;
-                    case "tr": return SystemLanguage.Turkish;
-                    case "uk": return SystemLanguage.Ukrainian;
-                    case "vi": return SystemLanguage.Vietnamese;
-                    default: return SystemLanguage.Unknown;
-                }
-            }
-        }
-
-        public static NetworkReachability internetReachability => NetworkReachability.NotReachable;
 
         public static void Quit()
         {
@@ -257,48 +166,11 @@ namespace UnityEngine
             Debug.Log("Application.Quit(" + exitCode + ") called; the stand-in keeps running.");
             quitting?.Invoke();
         }
-
-        public static void OpenURL(string url)
-        {
-            Debug.Log("Application.OpenURL: " + url);
-        }
     }
 
     public static class SystemInfo
     {
         public static bool supportsImageEffects => true;
-
-        public static string operatingSystem => RuntimeInformation.OSDescription;
-
-        public static string deviceName => Environment.MachineName;
-
-        public static string deviceModel => RuntimeInformation.OSArchitecture.ToString();
-
-        public static DeviceType deviceType => DeviceType.Desktop;
-
-        public static string deviceUniqueIdentifier
-        {
-            get
-            {
-                unchecked
-                {
-                    uint h = 2166136261;
-                    foreach (char c in Environment.MachineName)
-                    {
-                        h = (h ^ c) * 16777619;
-                    }
-                    return h.ToString("x8");
-                }
-            }
-        }
-
-        public static int processorCount => Environment.ProcessorCount;
-
-        public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024));
-
-        public static string graphicsDeviceName => "Null Device";
-
-        public static int graphicsMemorySize => 0;
     }
 
     public static class PlayerPrefs
@@ -310,49 +182,9 @@ namespace UnityEngine
             EngineLoop.ResetHandlers += DeleteAll;
         }
 
-        public static void SetInt(string key, int value) => values[key] = value;
-        public static void SetFloat(string key, float value) => values[key] = value;
-        public static void SetString(string key, string value) => values[key] = value ?? string.Empty;
-
-        public static int GetInt(string key) => GetInt(key, 0);
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-        public static string GetString(string key) => GetString(key, string.Empty);
-
-        public static int GetInt(string key, int defaultValue)
-        {
-            object v;
-            return values.TryGetValue(key, out v) && v is int i ? i : defaultValue;
-        }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            object v;
-            return values.TryGetValue(key, out v) && v is float f ? f : defaultValue;
-        }
-
-        public static string GetString(string key, string defaultValue)
-        {
-            object v;
-            return values.TryGetValue(key, out v) && v is string s ? s : defaultValue;
-        }
-
-        public static bool HasKey(string key)
-        {
-            return values.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            values.Remove(key);
-        }
-
         public static void DeleteAll()
         {
             values.Clear();
-        }
-
-        public static void Save()
-        {
         }
     }
 }

@@ -192,17 +192,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
-        public Vector2 position { get; set; }
-        public Vector2 rawPosition { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
-        public TouchPhase phase { get; set; }
-        public float pressure { get; set; }
-        public float maximumPossiblePressure { get; set; }
-        public TouchType type { get; set; }
-        public float radius { get; set; }
     }
 
     public static class Input
@@ -238,9 +227,6 @@ namespace UnityEngine
         private static Touch[] s_Touches = new Touch[0];
         private static Vector3 s_MousePosition;
         private static Vector2 s_MouseScrollDelta;
-
-        public static bool multiTouchEnabled = true;
-        public static bool simulateMouseWithTouches = true;
         public static string inputString = string.Empty;
 
         static Input()
@@ -259,51 +245,10 @@ namespace UnityEngine
             return s;
         }
 
-        private static State Button(string name)
-        {
-            State s;
-            if (!buttons.TryGetValue(name ?? string.Empty, out s))
-            {
-                s = new State();
-                buttons[name ?? string.Empty] = s;
-            }
-            return s;
-        }
-
         // Stand-in only: the host or a test presses and releases keys, buttons and mouse buttons, and sets axes, the mouse and touches.
         public static void SetKey(KeyCode key, bool pressed)
         {
             Key(key).Set(pressed);
-        }
-
-        public static void SetButton(string buttonName, bool pressed)
-        {
-            Button(buttonName).Set(pressed);
-        }
-
-        public static void SetMouseButton(int button, bool pressed)
-        {
-            SetKey(KeyCode.Mouse0 + button, pressed);
-        }
-
-        public static void SetAxis(string axisName, float value)
-        {
-            axes[axisName ?? string.Empty] = value;
-        }
-
-        public static void SetMousePosition(Vector3 position)
-        {
-            s_MousePosition = position;
-        }
-
-        public static void SetMouseScrollDelta(Vector2 delta)
-        {
-            s_MouseScrollDelta = delta;
-        }
-
-        public static void SetTouches(params Touch[] touches)
-        {
-            s_Touches = touches != null ? (Touch[])touches.Clone() : new Touch[0];
         }
 
         public static bool GetKey(KeyCode key)
@@ -324,34 +269,10 @@ namespace UnityEngine
             return keys.TryGetValue(key, out s) && s.Up;
         }
 
-        public static bool GetButton(string buttonName)
-        {
-            State s;
-            return buttons.TryGetValue(buttonName ?? string.Empty, out s) && s.held;
-        }
-
-        public static bool GetButtonDown(string buttonName)
-        {
-            State s;
-            return buttons.TryGetValue(buttonName ?? string.Empty, out s) && s.Down;
-        }
-
-        public static bool GetButtonUp(string buttonName)
-        {
-            State s;
-            return buttons.TryGetValue(buttonName ?? string.Empty, out s) && s.Up;
-        }
-
         public static float GetAxis(string axisName)
         {
             float v;
             return axes.TryGetValue(axisName ?? string.Empty, out v) ? v : 0f;
-        }
-
-        public static float GetAxisRaw(string axisName)
-        {
-            float v = GetAxis(axisName);
-            return v > 0f ? 1f : v < 0f ? -1f : 0f;
         }
 
         public static bool GetMouseButton(int button)
@@ -364,57 +285,9 @@ namespace UnityEngine
             return GetKeyDown(KeyCode.Mouse0 + button);
         }
 
-        public static bool GetMouseButtonUp(int button)
-        {
-            return GetKeyUp(KeyCode.Mouse0 + button);
-        }
-
-        public static bool anyKey
-        {
-            get { return AnyState(s => s.held); }
-        }
-
-        public static bool anyKeyDown
-        {
-            get { return AnyState(s => s.Down); }
-        }
-
-        // True if any key or button state passes the test.
-        private static bool AnyState(Func<State, bool> test)
-        {
-            foreach (State s in keys.Values)
-            {
-                if (test(s))
-                {
-                    return true;
-                }
-            }
-            foreach (State s in buttons.Values)
-            {
-                if (test(s))
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
         public static Vector3 mousePosition => s_MousePosition;
 
-        public static Vector2 mouseScrollDelta => s_MouseScrollDelta;
-
-        public static bool mousePresent => true;
-
         public static Touch[] touches => (Touch[])s_Touches.Clone();
-
-        public static int touchCount => s_Touches.Length;
-
-        public static bool touchSupported => false;
-
-        public static Touch GetTouch(int index)
-        {
-            return s_Touches[index];
-        }
 
         public static void ResetInputAxes()
         {
@@ -444,9 +317,5 @@ namespace UnityEngine
     {
         public static bool visible = true;
         public static CursorLockMode lockState = CursorLockMode.None;
-
-        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode)
-        {
-        }
     }
 }

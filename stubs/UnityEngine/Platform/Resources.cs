@@ -11,9 +11,6 @@ namespace UnityEngine
 {
     public class ResourceRequest : AsyncOperation
     {
-        internal Object m_Asset;
-
-        public Object asset => m_Asset;
     }
 
     public static class Resources
@@ -50,11 +47,6 @@ namespace UnityEngine
             list.Add(asset);
         }
 
-        public static Object Load(string path)
-        {
-            return Load(path, typeof(Object));
-        }
-
         public static T Load<T>(string path) where T : Object
         {
             return (T)Load(path, typeof(T));
@@ -77,70 +69,8 @@ namespace UnityEngine
             return null;
         }
 
-        public static Object[] LoadAll(string path)
-        {
-            return LoadAll(path, typeof(Object));
-        }
-
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            Object[] all = LoadAll(path, typeof(T));
-            T[] result = new T[all.Length];
-            Array.Copy(all, result, all.Length);
-            return result;
-        }
-
-        public static Object[] LoadAll(string path, Type systemTypeInstance)
-        {
-            string folder = Normalize(path);
-            List<Object> result = new List<Object>();
-            foreach (KeyValuePair<string, List<Object>> pair in assets)
-            {
-                bool inside = folder.Length == 0 || string.Equals(pair.Key, folder, StringComparison.OrdinalIgnoreCase) || pair.Key.StartsWith(folder + "/", StringComparison.OrdinalIgnoreCase);
-                if (!inside)
-                {
-                    continue;
-                }
-                foreach (Object o in pair.Value)
-                {
-                    if (o != null && systemTypeInstance.IsInstanceOfType(o))
-                    {
-                        result.Add(o);
-                    }
-                }
-            }
-            return result.ToArray();
-        }
-
-        public static ResourceRequest LoadAsync(string path)
-        {
-            return LoadAsync(path, typeof(Object));
-        }
-
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object
-        {
-            return LoadAsync(path, typeof(T));
-        }
-
-        public static ResourceRequest LoadAsync(string path, Type type)
-        {
-            ResourceRequest request = new ResourceRequest();
-            request.m_Asset = Load(path, type);
-            request.progress = 1f;
-            request.Finish();
-            return request;
-        }
-
         public static void UnloadAsset(Object assetToUnload)
         {
-        }
-
-        public static AsyncOperation UnloadUnusedAssets()
-        {
-            AsyncOperation op = new AsyncOperation();
-            op.progress = 1f;
-            op.Finish();
-            return op;
         }
     }
 
@@ -361,15 +291,6 @@ namespace UnityEngine
             object result = Activator.CreateInstance(type, true);
             Overwrite(json, result);
             return result;
-        }
-
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (string.IsNullOrEmpty(json) || objectToOverwrite == null)
-            {
-                return;
-            }
-            Overwrite(json, objectToOverwrite);
         }
 
         private static void Overwrite(string json, object target)

@@ -68,8 +68,6 @@ namespace UnityEngine
         private static FullScreenMode s_Mode = FullScreenMode.FullScreenWindow;
 
         public static float dpi = 96f;
-        public static int sleepTimeout = -1;
-        public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
 
         static Screen()
         {
@@ -95,18 +93,6 @@ namespace UnityEngine
                 s_Mode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed;
             }
         }
-
-        public static FullScreenMode fullScreenMode
-        {
-            get => s_Mode;
-            set
-            {
-                s_Mode = value;
-                s_FullScreen = value != FullScreenMode.Windowed;
-            }
-        }
-
-        public static Rect safeArea => new Rect(0f, 0f, s_Width, s_Height);
 
         public static Resolution currentResolution
         {
@@ -153,12 +139,6 @@ namespace UnityEngine
             }
             fullScreen = fullscreen;
         }
-
-        public static void SetResolution(int width, int height, FullScreenMode fullscreenMode, int preferredRefreshRate = 0)
-        {
-            SetResolution(width, height, fullscreenMode != FullScreenMode.Windowed, preferredRefreshRate);
-            s_Mode = fullscreenMode;
-        }
     }
 
     public static class QualitySettings
@@ -166,17 +146,7 @@ namespace UnityEngine
         private static readonly string[] s_Names = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
         private static int s_Level = 3;
 
-        public static int vSyncCount = 1;
-        public static int antiAliasing;
-        public static int pixelLightCount = 4;
-        public static float lodBias = 1f;
-
         public static string[] names => (string[])s_Names.Clone();
-
-        public static int GetQualityLevel()
-        {
-            return s_Level;
-        }
 
         public static void SetQualityLevel(int index)
         {
@@ -196,21 +166,10 @@ namespace UnityEngine
         public bool orthographic = true;
         public float orthographicSize = 5f;
         public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
-        public float depth;
         public int cullingMask = -1;
         public DepthTextureMode depthTextureMode;
         public RenderTexture targetTexture;
-        public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public Rect rect = new Rect(0f, 0f, 1f, 1f);
-        public TransparencySortMode transparencySortMode;
-        public Vector3 transparencySortAxis = new Vector3(0f, 0f, 1f);
-        public bool allowHDR;
-        public bool allowMSAA = true;
-        public bool useOcclusionCulling = true;
-        public int targetDisplay;
 
         public static Camera main
         {
@@ -227,21 +186,10 @@ namespace UnityEngine
             }
         }
 
-        public static Camera current => null;
-
-        public static Camera[] allCameras => Array.FindAll(Object.FindObjectsOfType<Camera>(), c => c.enabled);
-
-        public static int allCamerasCount => allCameras.Length;
-
         public float aspect
         {
             get => m_Aspect > 0f ? m_Aspect : (pixelHeight > 0 ? pixelWidth / (float)pixelHeight : 1f);
             set => m_Aspect = value;
-        }
-
-        public void ResetAspect()
-        {
-            m_Aspect = -1f;
         }
 
         public int pixelWidth => Mathf.RoundToInt((targetTexture != null ? targetTexture.width : Screen.width) * rect.width);
@@ -257,10 +205,6 @@ namespace UnityEngine
                 return new Rect(rect.x * w, rect.y * h, rect.width * w, rect.height * h);
             }
         }
-
-        public int scaledPixelWidth => pixelWidth;
-
-        public int scaledPixelHeight => pixelHeight;
 
         // Half extents of the view at a distance in front of the camera.
         private Vector2 HalfExtents(float distance)
@@ -310,23 +254,6 @@ namespace UnityEngine
         public void Render()
         {
         }
-
-        public void CopyFrom(Camera other)
-        {
-            orthographic = other.orthographic;
-            orthographicSize = other.orthographicSize;
-            fieldOfView = other.fieldOfView;
-            nearClipPlane = other.nearClipPlane;
-            farClipPlane = other.farClipPlane;
-            depth = other.depth;
-            cullingMask = other.cullingMask;
-            backgroundColor = other.backgroundColor;
-            clearFlags = other.clearFlags;
-            rect = other.rect;
-            targetTexture = other.targetTexture;
-            transform.position = other.transform.position;
-            transform.rotation = other.transform.rotation;
-        }
     }
 
     public static class Graphics
@@ -339,26 +266,9 @@ namespace UnityEngine
         {
         }
 
-        public static void Blit(Texture source, RenderTexture dest, Material mat, int pass)
-        {
-        }
-
-        public static void Blit(Texture source, Material mat)
-        {
-        }
-
-        public static void CopyTexture(Texture src, Texture dst)
-        {
-            (dst as Texture2D)?.CopyPixelsFrom(src as Texture2D);
-        }
-
         public static void CopyTexture(Texture src, int srcElement, int srcMip, Texture dst, int dstElement, int dstMip)
         {
             (dst as Texture2D)?.CopyPixelsFrom(src as Texture2D);
-        }
-
-        public static void DrawTexture(Rect screenRect, Texture texture)
-        {
         }
     }
 
@@ -370,23 +280,7 @@ namespace UnityEngine
         {
         }
 
-        public static void DrawRay(Vector3 from, Vector3 direction)
-        {
-        }
-
         public static void DrawWireSphere(Vector3 center, float radius)
-        {
-        }
-
-        public static void DrawSphere(Vector3 center, float radius)
-        {
-        }
-
-        public static void DrawWireCube(Vector3 center, Vector3 size)
-        {
-        }
-
-        public static void DrawCube(Vector3 center, Vector3 size)
         {
         }
     }
@@ -447,18 +341,11 @@ namespace UnityEngine
             stretchHeight = other.stretchHeight;
             name = other.name;
         }
-
-        public static GUIStyle none => new GUIStyle();
-
     }
 
     public static class GUI
     {
         public static Color color = Color.white;
-        public static Color backgroundColor = Color.white;
-        public static Color contentColor = Color.white;
-        public static int depth;
-        public static bool enabled = true;
 
         public static void Label(Rect position, string text)
         {
@@ -468,19 +355,11 @@ namespace UnityEngine
         {
         }
 
-        public static void Box(Rect position, string text)
-        {
-        }
-
         public static void DrawTexture(Rect position, Texture image)
         {
         }
 
         public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode)
-        {
-        }
-
-        public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend)
         {
         }
     }

@@ -98,17 +98,11 @@ namespace UnityEngine
     {
         private static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
         private static readonly Dictionary<string, Shader> shaders = new Dictionary<string, Shader>();
-        private static readonly Dictionary<int, object> globals = new Dictionary<int, object>();
-        private static readonly HashSet<string> globalKeywords = new HashSet<string>();
-
-        public int maximumLOD = -1;
 
         private Shader(string name)
         {
             this.name = name;
         }
-
-        public bool isSupported => true;
 
         public static Shader Find(string name)
         {
@@ -138,44 +132,6 @@ namespace UnityEngine
                 return id;
             }
         }
-
-        public static void SetGlobalFloat(string name, float value) => globals[PropertyToID(name)] = value;
-        public static void SetGlobalFloat(int nameID, float value) => globals[nameID] = value;
-        public static void SetGlobalInt(string name, int value) => globals[PropertyToID(name)] = (float)value;
-        public static void SetGlobalColor(string name, Color value) => globals[PropertyToID(name)] = value;
-        public static void SetGlobalColor(int nameID, Color value) => globals[nameID] = value;
-        public static void SetGlobalVector(string name, Vector4 value) => globals[PropertyToID(name)] = value;
-        public static void SetGlobalVector(int nameID, Vector4 value) => globals[nameID] = value;
-        public static void SetGlobalTexture(string name, Texture value) => globals[PropertyToID(name)] = value;
-        public static void SetGlobalTexture(int nameID, Texture value) => globals[nameID] = value;
-
-        public static float GetGlobalFloat(string name)
-        {
-            object v;
-            return globals.TryGetValue(PropertyToID(name), out v) && v is float f ? f : 0f;
-        }
-
-        public static Color GetGlobalColor(string name)
-        {
-            object v;
-            return globals.TryGetValue(PropertyToID(name), out v) && v is Color c ? c : default(Color);
-        }
-
-        public static Vector4 GetGlobalVector(string name)
-        {
-            object v;
-            return globals.TryGetValue(PropertyToID(name), out v) && v is Vector4 c ? c : default(Vector4);
-        }
-
-        public static Texture GetGlobalTexture(string name)
-        {
-            object v;
-            return globals.TryGetValue(PropertyToID(name), out v) ? v as Texture : null;
-        }
-
-        public static void EnableKeyword(string keyword) => globalKeywords.Add(keyword);
-        public static void DisableKeyword(string keyword) => globalKeywords.Remove(keyword);
-        public static bool IsKeywordEnabled(string keyword) => globalKeywords.Contains(keyword);
     }
 
     // The property values shared by Material and MaterialPropertyBlock.
@@ -188,11 +144,6 @@ namespace UnityEngine
         internal readonly Dictionary<int, Texture> textures = new Dictionary<int, Texture>();
         internal readonly Dictionary<int, Vector2> offsets = new Dictionary<int, Vector2>();
         internal readonly Dictionary<int, Vector2> scales = new Dictionary<int, Vector2>();
-
-        internal bool Has(int id)
-        {
-            return floats.ContainsKey(id) || colors.ContainsKey(id) || vectors.ContainsKey(id) || textures.ContainsKey(id);
-        }
 
         internal void CopyFrom(PropertyValues other)
         {
@@ -215,8 +166,6 @@ namespace UnityEngine
             scales.Clear();
         }
 
-        internal bool IsEmpty => floats.Count + colors.Count + vectors.Count + textures.Count == 0;
-
         internal static T Get<T>(Dictionary<int, T> d, int id, T fallback)
         {
             T v;
@@ -226,15 +175,12 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        private static readonly int ColorId = Shader.PropertyToID("_Color");
         private static readonly int MainTexId = Shader.PropertyToID("_MainTex");
 
         internal PropertyValues values = new PropertyValues();
         private readonly List<string> keywords = new List<string>();
 
         public Shader shader;
-        public int renderQueue = -1;
-        public bool enableInstancing;
 
         public Material(Shader shader)
         {
@@ -249,28 +195,10 @@ namespace UnityEngine
             name = source.name;
         }
 
-        public Color color
-        {
-            get => GetColor(ColorId);
-            set => SetColor(ColorId, value);
-        }
-
         public Texture mainTexture
         {
             get => GetTexture(MainTexId);
             set => SetTexture(MainTexId, value);
-        }
-
-        public Vector2 mainTextureOffset
-        {
-            get => GetTextureOffset(MainTexId);
-            set => SetTextureOffset(MainTexId, value);
-        }
-
-        public Vector2 mainTextureScale
-        {
-            get => GetTextureScale(MainTexId);
-            set => SetTextureScale(MainTexId, value);
         }
 
         public string[] shaderKeywords
@@ -286,57 +214,15 @@ namespace UnityEngine
             }
         }
 
-        public int passCount => 1;
-
-        public void EnableKeyword(string keyword)
-        {
-            if (!keywords.Contains(keyword))
-            {
-                keywords.Add(keyword);
-            }
-        }
-
-        public void DisableKeyword(string keyword)
-        {
-            keywords.Remove(keyword);
-        }
-
-        public bool IsKeywordEnabled(string keyword)
-        {
-            return keywords.Contains(keyword);
-        }
-
-        public bool HasProperty(string name) => HasProperty(Shader.PropertyToID(name));
-        public bool HasProperty(int nameID) => values.Has(nameID) || nameID == ColorId || nameID == MainTexId;
-
         public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
         public void SetFloat(int nameID, float value) => values.floats[nameID] = value;
-        public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
-        public float GetFloat(int nameID) => PropertyValues.Get(values.floats, nameID, 0f);
-        public void SetInt(string name, int value) => SetFloat(name, value);
-        public void SetInt(int nameID, int value) => SetFloat(nameID, value);
-        public int GetInt(string name) => (int)GetFloat(name);
-        public int GetInt(int nameID) => (int)GetFloat(nameID);
         public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
         public void SetColor(int nameID, Color value) => values.colors[nameID] = value;
-        public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
-        public Color GetColor(int nameID) => PropertyValues.Get(values.colors, nameID, nameID == ColorId ? Color.white : default(Color));
         public void SetVector(string name, Vector4 value) => SetVector(Shader.PropertyToID(name), value);
         public void SetVector(int nameID, Vector4 value) => values.vectors[nameID] = value;
-        public Vector4 GetVector(string name) => GetVector(Shader.PropertyToID(name));
-        public Vector4 GetVector(int nameID) => PropertyValues.Get(values.vectors, nameID, default(Vector4));
         public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
         public void SetTexture(int nameID, Texture value) => values.textures[nameID] = value;
-        public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
         public Texture GetTexture(int nameID) => PropertyValues.Get(values.textures, nameID, null);
-        public void SetTextureOffset(string name, Vector2 value) => SetTextureOffset(Shader.PropertyToID(name), value);
-        public void SetTextureOffset(int nameID, Vector2 value) => values.offsets[nameID] = value;
-        public Vector2 GetTextureOffset(string name) => GetTextureOffset(Shader.PropertyToID(name));
-        public Vector2 GetTextureOffset(int nameID) => PropertyValues.Get(values.offsets, nameID, Vector2.zero);
-        public void SetTextureScale(string name, Vector2 value) => SetTextureScale(Shader.PropertyToID(name), value);
-        public void SetTextureScale(int nameID, Vector2 value) => values.scales[nameID] = value;
-        public Vector2 GetTextureScale(string name) => GetTextureScale(Shader.PropertyToID(name));
-        public Vector2 GetTextureScale(int nameID) => PropertyValues.Get(values.scales, nameID, Vector2.one);
 
         public void CopyPropertiesFromMaterial(Material mat)
         {
@@ -353,45 +239,14 @@ namespace UnityEngine
     public sealed class MaterialPropertyBlock
     {
         internal readonly PropertyValues values = new PropertyValues();
-
-        public bool isEmpty => values.IsEmpty;
-
-        public void Clear()
-        {
-            values.Clear();
-        }
-
-        public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
         public void SetFloat(int nameID, float value) => values.floats[nameID] = value;
-        public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
-        public float GetFloat(int nameID) => PropertyValues.Get(values.floats, nameID, 0f);
-        public void SetInt(string name, int value) => SetFloat(name, value);
-        public void SetInt(int nameID, int value) => SetFloat(nameID, value);
-        public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
         public void SetColor(int nameID, Color value) => values.colors[nameID] = value;
-        public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
-        public Color GetColor(int nameID) => PropertyValues.Get(values.colors, nameID, default(Color));
-        public void SetVector(string name, Vector4 value) => SetVector(Shader.PropertyToID(name), value);
-        public void SetVector(int nameID, Vector4 value) => values.vectors[nameID] = value;
-        public Vector4 GetVector(string name) => GetVector(Shader.PropertyToID(name));
-        public Vector4 GetVector(int nameID) => PropertyValues.Get(values.vectors, nameID, default(Vector4));
-        public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
-        public void SetTexture(int nameID, Texture value) => values.textures[nameID] = value;
-        public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
-        public Texture GetTexture(int nameID) => PropertyValues.Get(values.textures, nameID, null);
     }
 
     public class Texture : Object
     {
-        private static int s_Anisotropic = 1;
-
         protected int m_Width;
         protected int m_Height;
-
-        public FilterMode filterMode = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
-        public int anisoLevel = 1;
-        public float mipMapBias;
 
         public virtual int width
         {
@@ -404,24 +259,13 @@ namespace UnityEngine
             get => m_Height;
             set => m_Height = value;
         }
-
-        public Vector2 texelSize => new Vector2(m_Width > 0 ? 1f / m_Width : 0f, m_Height > 0 ? 1f / m_Height : 0f);
-
-        public static int anisotropicFiltering
-        {
-            get => s_Anisotropic;
-            set => s_Anisotropic = value;
-        }
     }
 
     public sealed class Texture2D : Texture
     {
         private Color[] m_Pixels;
-        private static Texture2D s_White;
-        private static Texture2D s_Black;
 
         public TextureFormat format;
-        public bool isReadable = true;
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
         {
@@ -437,39 +281,6 @@ namespace UnityEngine
 
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear) : this(width, height, textureFormat, mipChain)
         {
-        }
-
-        public static Texture2D whiteTexture
-        {
-            get
-            {
-                if (s_White == null)
-                {
-                    s_White = Solid(Color.white);
-                }
-                return s_White;
-            }
-        }
-
-        public static Texture2D blackTexture
-        {
-            get
-            {
-                if (s_Black == null)
-                {
-                    s_Black = Solid(Color.black);
-                }
-                return s_Black;
-            }
-        }
-
-        private static Texture2D Solid(Color c)
-        {
-            Texture2D t = new Texture2D(4, 4);
-            Color[] pixels = new Color[16];
-            Array.Fill(pixels, c);
-            t.SetPixels(pixels);
-            return t;
         }
 
         public override int width
@@ -496,70 +307,8 @@ namespace UnityEngine
             }
         }
 
-        public Color GetPixel(int x, int y)
-        {
-            x = Mathf.Clamp(x, 0, Math.Max(0, m_Width - 1));
-            y = Mathf.Clamp(y, 0, Math.Max(0, m_Height - 1));
-            return m_Pixels.Length > 0 ? m_Pixels[y * m_Width + x] : default(Color);
-        }
-
-        public Color GetPixelBilinear(float u, float v)
-        {
-            return GetPixel(Mathf.FloorToInt(u * m_Width), Mathf.FloorToInt(v * m_Height));
-        }
-
-        public void SetPixels(Color[] colors)
-        {
-            Array.Copy(colors, m_Pixels, Math.Min(colors.Length, m_Pixels.Length));
-        }
-
-        public Color[] GetPixels()
-        {
-            return (Color[])m_Pixels.Clone();
-        }
-
-        public void SetPixels32(Color32[] colors)
-        {
-            for (int i = 0; i < Math.Min(colors.Length, m_Pixels.Length); i++)
-            {
-                m_Pixels[i] = colors[i];
-            }
-        }
-
-        public Color32[] GetPixels32()
-        {
-            Color32[] result = new Color32[m_Pixels.Length];
-            for (int i = 0; i < result.Length; i++)
-            {
-                result[i] = m_Pixels[i];
-            }
-            return result;
-        }
-
         public void Apply()
         {
-        }
-
-        public void Apply(bool updateMipmaps)
-        {
-        }
-
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable)
-        {
-            isReadable = !makeNoLongerReadable;
-        }
-
-        public bool Reinitialize(int width, int height)
-        {
-            m_Width = width;
-            m_Height = height;
-            m_Pixels = new Color[Math.Max(0, width * height)];
-            return true;
-        }
-
-        public bool Resize(int width, int height)
-        {
-            return Reinitialize(width, height);
         }
 
         internal void CopyPixelsFrom(Texture2D other)
@@ -577,12 +326,6 @@ namespace UnityEngine
 
         public int depth;
         public RenderTextureFormat format;
-        public int antiAliasing = 1;
-        public bool useMipMap;
-        public bool autoGenerateMips = true;
-        public bool enableRandomWrite;
-
-        public static RenderTexture active { get; set; }
 
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default)
         {
@@ -610,30 +353,6 @@ namespace UnityEngine
         {
             m_Created = false;
         }
-
-        public bool IsCreated()
-        {
-            return m_Created;
-        }
-
-        public void DiscardContents()
-        {
-        }
-
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default)
-        {
-            RenderTexture rt = new RenderTexture(width, height, depthBuffer, format);
-            rt.Create();
-            return rt;
-        }
-
-        public static void ReleaseTemporary(RenderTexture temp)
-        {
-            if (temp != null)
-            {
-                temp.Release();
-            }
-        }
     }
 
     public sealed class Sprite : Object
@@ -642,42 +361,9 @@ namespace UnityEngine
         private Rect m_Rect;
         private Vector2 m_Pivot;
         private float m_PixelsPerUnit;
-        private Vector4 m_Border;
 
         private Sprite()
         {
-        }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-        {
-            return Create(texture, rect, pivot, 100f, 0, SpriteMeshType.Tight, Vector4.zero);
-        }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
-        {
-            return Create(texture, rect, pivot, pixelsPerUnit, 0, SpriteMeshType.Tight, Vector4.zero);
-        }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude)
-        {
-            return Create(texture, rect, pivot, pixelsPerUnit, extrude, SpriteMeshType.Tight, Vector4.zero);
-        }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType)
-        {
-            return Create(texture, rect, pivot, pixelsPerUnit, extrude, meshType, Vector4.zero);
-        }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border)
-        {
-            Sprite s = new Sprite();
-            s.m_Texture = texture;
-            s.m_Rect = rect;
-            s.m_Pivot = pivot;
-            s.m_PixelsPerUnit = pixelsPerUnit > 0f ? pixelsPerUnit : 100f;
-            s.m_Border = border;
-            s.name = texture != null ? texture.name : string.Empty;
-            return s;
         }
 
         public Texture2D texture => m_Texture;
@@ -686,15 +372,7 @@ namespace UnityEngine
 
         public Rect textureRect => m_Rect;
 
-        public Vector2 textureRectOffset => Vector2.zero;
-
-        public Vector2 pivot => new Vector2(m_Pivot.x * m_Rect.width, m_Pivot.y * m_Rect.height);
-
         public float pixelsPerUnit => m_PixelsPerUnit;
-
-        public Vector4 border => m_Border;
-
-        public bool packed => false;
 
         public Bounds bounds
         {
@@ -730,32 +408,8 @@ namespace UnityEngine
 
         public Vector3[] normals { get => (Vector3[])m_Normals.Clone(); set => m_Normals = value != null ? (Vector3[])value.Clone() : new Vector3[0]; }
         public Vector2[] uv { get => (Vector2[])m_UV.Clone(); set => m_UV = value != null ? (Vector2[])value.Clone() : new Vector2[0]; }
-        public Vector2[] uv2 { get => (Vector2[])m_UV2.Clone(); set => m_UV2 = value != null ? (Vector2[])value.Clone() : new Vector2[0]; }
         public Color[] colors { get => (Color[])m_Colors.Clone(); set => m_Colors = value != null ? (Color[])value.Clone() : new Color[0]; }
         public int[] triangles { get => (int[])m_Triangles.Clone(); set => m_Triangles = value != null ? (int[])value.Clone() : new int[0]; }
-
-        public Color32[] colors32
-        {
-            get
-            {
-                Color32[] c = new Color32[m_Colors.Length];
-                for (int i = 0; i < c.Length; i++)
-                {
-                    c[i] = m_Colors[i];
-                }
-                return c;
-            }
-            set
-            {
-                m_Colors = new Color[value != null ? value.Length : 0];
-                for (int i = 0; i < m_Colors.Length; i++)
-                {
-                    m_Colors[i] = value[i];
-                }
-            }
-        }
-
-        public int vertexCount => m_Vertices.Length;
 
         public void Clear()
         {
@@ -771,47 +425,6 @@ namespace UnityEngine
             m_Colors = new Color[0];
             m_Triangles = new int[0];
             bounds = new Bounds();
-        }
-
-        public void MarkDynamic()
-        {
-        }
-
-        public void SetVertices(List<Vector3> inVertices)
-        {
-            vertices = inVertices.ToArray();
-        }
-
-        public void SetUVs(int channel, List<Vector2> uvs)
-        {
-            if (channel == 0)
-            {
-                uv = uvs.ToArray();
-            }
-            else if (channel == 1)
-            {
-                uv2 = uvs.ToArray();
-            }
-        }
-
-        public void SetColors(List<Color> inColors)
-        {
-            colors = inColors.ToArray();
-        }
-
-        public void SetTriangles(int[] triangles, int submesh)
-        {
-            this.triangles = triangles;
-        }
-
-        public void SetTriangles(List<int> triangles, int submesh)
-        {
-            this.triangles = triangles.ToArray();
-        }
-
-        public int[] GetTriangles(int submesh)
-        {
-            return triangles;
         }
 
         public void RecalculateBounds()
@@ -850,25 +463,10 @@ namespace UnityEngine
             }
             m_Normals = n;
         }
-
-        public void RecalculateTangents()
-        {
-        }
-
-        public void Optimize()
-        {
-        }
-
-        public void UploadMeshData(bool markNoLongerReadable)
-        {
-        }
     }
 
     public sealed class Font : Object
     {
-        public Material material;
-        public string[] fontNames = new string[0];
-
         public Font()
         {
         }
@@ -877,9 +475,5 @@ namespace UnityEngine
         {
             this.name = name;
         }
-
-        public bool dynamic => true;
-
-        public int fontSize => 0;
     }
 }

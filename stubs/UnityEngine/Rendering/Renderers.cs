@@ -10,24 +10,7 @@ namespace UnityEngine
 
         private int m_Id;
 
-        public int id => m_Id;
-
         public string name => IDToName(m_Id);
-
-        public int value => GetLayerValueFromID(m_Id);
-
-        public static SortingLayer[] layers
-        {
-            get
-            {
-                SortingLayer[] result = new SortingLayer[names.Count];
-                for (int i = 0; i < result.Length; i++)
-                {
-                    result[i].m_Id = i;
-                }
-                return result;
-            }
-        }
 
         // Ids are given to layer names in the order they are first named (Default is 0).
         public static int NameToID(string name)
@@ -48,21 +31,6 @@ namespace UnityEngine
         public static string IDToName(int id)
         {
             return id >= 0 && id < names.Count ? names[id] : "<unknown layer>";
-        }
-
-        public static int GetLayerValueFromID(int id)
-        {
-            return id;
-        }
-
-        public static int GetLayerValueFromName(string name)
-        {
-            return NameToID(name);
-        }
-
-        public static bool IsValid(int id)
-        {
-            return id >= 0 && id < names.Count;
         }
     }
 
@@ -89,10 +57,7 @@ namespace UnityEngine
         private MaterialPropertyBlock m_Block;
 
         public int sortingOrder;
-        public bool receiveShadows;
         public bool forceRenderingOff;
-        public uint renderingLayerMask = 1;
-        public Rendering.ShadowCastingMode shadowCastingMode = Rendering.ShadowCastingMode.On;
 
         public bool enabled
         {
@@ -128,16 +93,6 @@ namespace UnityEngine
             }
         }
 
-        public Material[] sharedMaterials
-        {
-            get => (Material[])m_SharedMaterials.Clone();
-            set
-            {
-                m_SharedMaterials = value != null ? (Material[])value.Clone() : new Material[0];
-                m_InstancedMaterials = false;
-            }
-        }
-
         // Reading material(s) makes this renderer's own copies, as in Unity.
         public Material material
         {
@@ -149,20 +104,6 @@ namespace UnityEngine
             set
             {
                 sharedMaterial = value;
-                m_InstancedMaterials = true;
-            }
-        }
-
-        public Material[] materials
-        {
-            get
-            {
-                InstanceMaterials();
-                return (Material[])m_SharedMaterials.Clone();
-            }
-            set
-            {
-                sharedMaterials = value;
                 m_InstancedMaterials = true;
             }
         }
@@ -188,11 +129,6 @@ namespace UnityEngine
 
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 
-        public bool HasPropertyBlock()
-        {
-            return m_Block != null && !m_Block.isEmpty;
-        }
-
         public void SetPropertyBlock(MaterialPropertyBlock properties)
         {
             if (properties == null)
@@ -202,32 +138,6 @@ namespace UnityEngine
             }
             m_Block = new MaterialPropertyBlock();
             m_Block.values.CopyFrom(properties.values);
-        }
-
-        public void SetPropertyBlock(MaterialPropertyBlock properties, int materialIndex)
-        {
-            SetPropertyBlock(properties);
-        }
-
-        public void GetPropertyBlock(MaterialPropertyBlock dest)
-        {
-            if (dest == null)
-            {
-                return;
-            }
-            if (m_Block != null)
-            {
-                dest.values.CopyFrom(m_Block.values);
-            }
-            else
-            {
-                dest.Clear();
-            }
-        }
-
-        public void GetPropertyBlock(MaterialPropertyBlock dest, int materialIndex)
-        {
-            GetPropertyBlock(dest);
         }
 
         // World bounds of a local box through the transform.
@@ -251,11 +161,7 @@ namespace UnityEngine
         private Vector2 m_Size = Vector2.one;
 
         public Color color = Color.white;
-        public bool flipX;
-        public bool flipY;
         public SpriteDrawMode drawMode = SpriteDrawMode.Simple;
-        public SpriteMaskInteraction maskInteraction = SpriteMaskInteraction.None;
-        public float adaptiveModeThreshold = 0.5f;
 
         public Sprite sprite
         {
@@ -269,12 +175,6 @@ namespace UnityEngine
                     m_Size = new Vector2(b.size.x, b.size.y);
                 }
             }
-        }
-
-        public Vector2 size
-        {
-            get => m_Size;
-            set => m_Size = value;
         }
 
         public override Bounds bounds
@@ -343,8 +243,6 @@ namespace UnityEngine
 
     public sealed class MeshRenderer : Renderer
     {
-        public Mesh additionalVertexStreams;
-
         public override Bounds bounds
         {
             get
@@ -361,68 +259,11 @@ namespace UnityEngine
 
     public sealed class LineRenderer : Renderer
     {
-        private Vector3[] m_Positions = new Vector3[0];
-
-        public float startWidth = 1f;
-        public float endWidth = 1f;
-        public float widthMultiplier = 1f;
-        public Color startColor = Color.white;
-        public Color endColor = Color.white;
-        public bool useWorldSpace = true;
-        public bool loop;
-        public int numCornerVertices;
-        public int numCapVertices;
-        public AnimationCurve widthCurve;
-
-        public int positionCount
-        {
-            get => m_Positions.Length;
-            set => Array.Resize(ref m_Positions, Math.Max(0, value));
-        }
-
-        public void SetPosition(int index, Vector3 position)
-        {
-            m_Positions[index] = position;
-        }
-
-        public Vector3 GetPosition(int index)
-        {
-            return m_Positions[index];
-        }
-
-        public void SetPositions(Vector3[] positions)
-        {
-            Array.Copy(positions, m_Positions, Math.Min(positions.Length, m_Positions.Length));
-        }
-
-        public int GetPositions(Vector3[] positions)
-        {
-            int n = Math.Min(positions.Length, m_Positions.Length);
-            Array.Copy(m_Positions, positions, n);
-            return n;
-        }
     }
 
     public sealed class TrailRenderer : Renderer
     {
         public float time = 5f;
-        public float startWidth = 1f;
-        public float endWidth = 1f;
-        public float widthMultiplier = 1f;
-        public Color startColor = Color.white;
-        public Color endColor = Color.white;
-        public float minVertexDistance = 0.1f;
-        public bool autodestruct;
-        public bool emitting = true;
-        public int numCornerVertices;
-        public int numCapVertices;
-        public AnimationCurve widthCurve;
-
-        public int positionCount => 0;
-
-        public void Clear()
-        {
-        }
     }
 }
 
@@ -438,20 +279,6 @@ namespace UnityEngine.Rendering
 
     public sealed class SortingGroup : Behaviour
     {
-        private string m_SortingLayerName = "Default";
-
         public int sortingOrder;
-
-        public string sortingLayerName
-        {
-            get => m_SortingLayerName;
-            set => m_SortingLayerName = string.IsNullOrEmpty(value) ? "Default" : value;
-        }
-
-        public int sortingLayerID
-        {
-            get => SortingLayer.NameToID(m_SortingLayerName);
-            set => m_SortingLayerName = SortingLayer.IDToName(value);
-        }
     }
 }

@@ -42,30 +42,11 @@ namespace UnityEngine.SceneManagement
 
         public string name => Data?.name;
 
-        public string path => Data != null ? "Assets/Scenes/" + Data.name + ".unity" : string.Empty;
-
-        public int buildIndex => Data != null ? Data.buildIndex : -1;
-
         public bool isLoaded => Data != null && Data.isLoaded;
-
-        public bool isDirty => false;
-
-        public int rootCount => GetRootGameObjects().Length;
 
         public bool IsValid()
         {
             return Data != null;
-        }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            return SceneManager.RootsOf(m_Handle).ToArray();
-        }
-
-        public void GetRootGameObjects(List<GameObject> rootGameObjects)
-        {
-            rootGameObjects.Clear();
-            rootGameObjects.AddRange(SceneManager.RootsOf(m_Handle));
         }
 
         public bool Equals(Scene other)
@@ -146,12 +127,6 @@ namespace UnityEngine.SceneManagement
             builders[sceneName] = build;
         }
 
-        public static int sceneCount => Active() != null ? loaded.Count : 0;
-
-        public static int loadedSceneCount => sceneCount;
-
-        public static int sceneCountInBuildSettings => registeredNames.Count;
-
         internal static SceneData Find(int handle)
         {
             if (handle == 0)
@@ -223,64 +198,10 @@ namespace UnityEngine.SceneManagement
             return ToScene(Active());
         }
 
-        public static bool SetActiveScene(Scene scene)
-        {
-            SceneData d = Find(scene.handle);
-            if (d == null || !d.isLoaded)
-            {
-                return false;
-            }
-            AssignNewRoots();
-            SceneData old = active;
-            active = d;
-            if (old != d)
-            {
-                activeSceneChanged?.Invoke(ToScene(old), ToScene(d));
-            }
-            return true;
-        }
-
-        public static Scene GetSceneAt(int index)
-        {
-            Active();
-            if (index < 0 || index >= loaded.Count)
-            {
-                throw new ArgumentException("The scene index is out of range.");
-            }
-            return ToScene(loaded[index]);
-        }
-
         public static Scene GetSceneByName(string name)
         {
             Active();
             return ToScene(loaded.Find(s => s.name == name));
-        }
-
-        public static Scene GetSceneByBuildIndex(int buildIndex)
-        {
-            Active();
-            return ToScene(loaded.Find(s => s.buildIndex == buildIndex && buildIndex >= 0));
-        }
-
-        public static Scene GetSceneByPath(string scenePath)
-        {
-            Active();
-            return ToScene(loaded.Find(s => "Assets/Scenes/" + s.name + ".unity" == scenePath));
-        }
-
-        public static void MoveGameObjectToScene(GameObject go, Scene scene)
-        {
-            if (go == null || Find(scene.handle) == null || go.transform.parent != null)
-            {
-                return;
-            }
-            go.keptOnLoad = false;
-            rootScene[go] = scene.handle;
-        }
-
-        private static string NameOf(int buildIndex)
-        {
-            return buildIndex >= 0 && buildIndex < registeredNames.Count ? registeredNames[buildIndex] : null;
         }
 
         private static bool CanLoad(string sceneName, string shown)
@@ -306,25 +227,6 @@ namespace UnityEngine.SceneManagement
             }
         }
 
-        public static void LoadScene(int sceneBuildIndex)
-        {
-            LoadScene(sceneBuildIndex, LoadSceneMode.Single);
-        }
-
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
-        {
-            string name = NameOf(sceneBuildIndex);
-            if (CanLoad(name, "#" + sceneBuildIndex))
-            {
-                DoLoad(name, mode);
-            }
-        }
-
-        public static Scene LoadScene(string sceneName, LoadSceneParameters parameters)
-        {
-            return CanLoad(sceneName, sceneName) ? DoLoad(sceneName, parameters.loadSceneMode) : default(Scene);
-        }
-
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
             return LoadSceneAsync(sceneName, LoadSceneMode.Single);
@@ -339,34 +241,9 @@ namespace UnityEngine.SceneManagement
             return Queue(() => DoLoad(sceneName, mode), true);
         }
 
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
-        {
-            return LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single);
-        }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode)
-        {
-            string name = NameOf(sceneBuildIndex);
-            if (!CanLoad(name, "#" + sceneBuildIndex))
-            {
-                return null;
-            }
-            return Queue(() => DoLoad(name, mode), true);
-        }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneParameters parameters)
-        {
-            return LoadSceneAsync(sceneName, parameters.loadSceneMode);
-        }
-
         public static AsyncOperation UnloadSceneAsync(string sceneName)
         {
             return UnloadSceneAsync(GetSceneByName(sceneName));
-        }
-
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex)
-        {
-            return UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex));
         }
 
         public static AsyncOperation UnloadSceneAsync(Scene scene)

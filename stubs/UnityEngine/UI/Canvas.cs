@@ -24,14 +24,8 @@ namespace UnityEngine
     {
         public RenderMode renderMode = RenderMode.ScreenSpaceOverlay;
         public Camera worldCamera;
-        public float planeDistance = 100f;
-        public bool overrideSorting;
-        public bool pixelPerfect;
         public int sortingOrder;
-        public int targetDisplay;
         public float scaleFactor = 1f;
-        public float referencePixelsPerUnit = 100f;
-        public AdditionalCanvasShaderChannels additionalShaderChannels;
 
         private string m_SortingLayerName = "Default";
 
@@ -40,49 +34,6 @@ namespace UnityEngine
             get => m_SortingLayerName;
             set => m_SortingLayerName = string.IsNullOrEmpty(value) ? "Default" : value;
         }
-
-        public int sortingLayerID
-        {
-            get => SortingLayer.NameToID(m_SortingLayerName);
-            set => m_SortingLayerName = SortingLayer.IDToName(value);
-        }
-
-        public bool isRootCanvas
-        {
-            get
-            {
-                Transform p = transform.parent;
-                return p == null || p.GetComponentInParent<Canvas>() == null;
-            }
-        }
-
-        public Canvas rootCanvas
-        {
-            get
-            {
-                Canvas root = this;
-                Transform p = transform.parent;
-                while (p != null)
-                {
-                    Canvas c = p.GetComponent<Canvas>();
-                    if (c != null)
-                    {
-                        root = c;
-                    }
-                    p = p.parent;
-                }
-                return root;
-            }
-        }
-
-        public Rect pixelRect => new Rect(0f, 0f, Screen.width, Screen.height);
-
-        public static event Action willRenderCanvases;
-
-        public static void ForceUpdateCanvases()
-        {
-            willRenderCanvases?.Invoke();
-        }
     }
 
     public sealed class CanvasGroup : Behaviour
@@ -90,7 +41,6 @@ namespace UnityEngine
         private float m_Alpha = 1f;
 
         public bool interactable = true;
-        public bool blocksRaycasts = true;
         public bool ignoreParentGroups;
 
         public float alpha
@@ -104,9 +54,6 @@ namespace UnityEngine
     {
         private Color m_Color = Color.white;
         private float m_Alpha = 1f;
-
-        public bool cull;
-        public bool hasMoved;
 
         public void SetColor(Color color)
         {
@@ -126,10 +73,6 @@ namespace UnityEngine
         public float GetAlpha()
         {
             return m_Alpha;
-        }
-
-        public void Clear()
-        {
         }
     }
 }

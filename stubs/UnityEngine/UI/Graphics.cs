@@ -71,8 +71,6 @@ namespace UnityEngine.UI
 
         public RectTransform rectTransform => transform as RectTransform;
 
-        public Canvas canvas => GetComponentInParent<Canvas>();
-
         public CanvasRenderer canvasRenderer
         {
             get
@@ -88,8 +86,6 @@ namespace UnityEngine.UI
                 return m_CanvasRenderer;
             }
         }
-
-        public int depth => transform.GetSiblingIndex();
 
         public virtual void SetAllDirty()
         {
@@ -125,11 +121,6 @@ namespace UnityEngine.UI
         public virtual bool Raycast(Vector2 sp, Camera eventCamera)
         {
             return isActiveAndEnabled && raycastTarget;
-        }
-
-        public Rect GetPixelAdjustedRect()
-        {
-            return rectTransform != null ? rectTransform.rect : new Rect(0f, 0f, 0f, 0f);
         }
 
         public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
@@ -197,17 +188,6 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        [SerializeField]
-        private bool m_Maskable = true;
-
-        public bool isMaskingGraphic;
-
-        public bool maskable
-        {
-            get => m_Maskable;
-            set => m_Maskable = value;
-        }
-
         public virtual void RecalculateMasking()
         {
         }
@@ -245,15 +225,6 @@ namespace UnityEngine.UI
 
         private Sprite m_OverrideSprite;
 
-        public FillMethod fillMethod = FillMethod.Radial360;
-        public int fillOrigin;
-        public bool fillClockwise = true;
-        public bool fillCenter = true;
-        public bool preserveAspect;
-        public bool useSpriteMesh;
-        public float pixelsPerUnitMultiplier = 1f;
-        public float alphaHitTestMinimumThreshold;
-
         public Sprite sprite
         {
             get => m_Sprite;
@@ -284,8 +255,6 @@ namespace UnityEngine.UI
             get => m_FillAmount;
             set => m_FillAmount = Mathf.Clamp01(value);
         }
-
-        public bool hasBorder => overrideSprite != null && overrideSprite.border.sqrMagnitude > 0f;
 
         public override Texture mainTexture => overrideSprite != null ? overrideSprite.texture : null;
 
@@ -344,12 +313,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public Rect uvRect
-        {
-            get => m_UVRect;
-            set => m_UVRect = value;
-        }
-
         public override Texture mainTexture => m_Texture;
 
         public override void SetNativeSize()
@@ -378,19 +341,9 @@ namespace UnityEngine.UI
     {
         [SerializeField]
         protected string m_Text = string.Empty;
-
-        public Font font;
         public int fontSize = 14;
-        public FontStyle fontStyle = FontStyle.Normal;
         public TextAnchor alignment = TextAnchor.UpperLeft;
-        public bool supportRichText = true;
-        public bool resizeTextForBestFit;
-        public int resizeTextMinSize = 10;
-        public int resizeTextMaxSize = 40;
         public float lineSpacing = 1f;
-        public bool alignByGeometry;
-        public HorizontalWrapMode horizontalOverflow = HorizontalWrapMode.Wrap;
-        public VerticalWrapMode verticalOverflow = VerticalWrapMode.Truncate;
 
         public virtual string text
         {
@@ -447,17 +400,6 @@ namespace UnityEngine.UI
 
     public class Mask : UIBehaviour
     {
-        [SerializeField]
-        private bool m_ShowMaskGraphic = true;
-
-        public bool showMaskGraphic
-        {
-            get => m_ShowMaskGraphic;
-            set => m_ShowMaskGraphic = value;
-        }
-
-        public RectTransform rectTransform => transform as RectTransform;
-
         public Graphic graphic => GetComponent<Graphic>();
 
         public virtual bool MaskEnabled()
@@ -483,7 +425,6 @@ namespace UnityEngine.UI
         }
 
         public ScaleMode uiScaleMode = ScaleMode.ConstantPixelSize;
-        public float referencePixelsPerUnit = 100f;
         public float scaleFactor = 1f;
         public Vector2 referenceResolution = new Vector2(800f, 600f);
         public ScreenMatchMode screenMatchMode = ScreenMatchMode.MatchWidthOrHeight;

@@ -29,16 +29,6 @@ namespace UnityEngine
         public int horizontal => left + right;
 
         public int vertical => top + bottom;
-
-        public Rect Add(Rect rect)
-        {
-            return new Rect(rect.x - left, rect.y - bottom, rect.width + horizontal, rect.height + vertical);
-        }
-
-        public Rect Remove(Rect rect)
-        {
-            return new Rect(rect.x + left, rect.y + bottom, rect.width - horizontal, rect.height - vertical);
-        }
     }
 }
 
@@ -169,11 +159,6 @@ namespace UnityEngine.UI
             return axis == 0 ? GetPreferredWidth(rect) : GetPreferredHeight(rect);
         }
 
-        public static float GetFlexibleSize(RectTransform rect, int axis)
-        {
-            return axis == 0 ? GetFlexibleWidth(rect) : GetFlexibleHeight(rect);
-        }
-
         public static float GetMinWidth(RectTransform rect)
         {
             return Get(rect, e => e.minWidth, 0f);
@@ -193,16 +178,6 @@ namespace UnityEngine.UI
         {
             return Mathf.Max(GetMinHeight(rect), Get(rect, e => e.preferredHeight, 0f));
         }
-
-        public static float GetFlexibleWidth(RectTransform rect)
-        {
-            return Get(rect, e => e.flexibleWidth, 0f);
-        }
-
-        public static float GetFlexibleHeight(RectTransform rect)
-        {
-            return Get(rect, e => e.flexibleHeight, 0f);
-        }
     }
 
     public abstract class LayoutGroup : UIBehaviour, ILayoutElement, ILayoutGroup
@@ -217,7 +192,6 @@ namespace UnityEngine.UI
         private int m_LastChildCount = -1;
 
         public RectOffset padding { get => m_Padding; set => SetValue(ref m_Padding, value); }
-        public TextAnchor childAlignment { get => m_ChildAlignment; set => SetValue(ref m_ChildAlignment, value); }
 
         protected RectTransform rectTransform => transform as RectTransform;
 
@@ -357,20 +331,7 @@ namespace UnityEngine.UI
         [SerializeField]
         protected bool m_ChildControlHeight = true;
         [SerializeField]
-        protected bool m_ChildScaleWidth;
-        [SerializeField]
-        protected bool m_ChildScaleHeight;
-        [SerializeField]
         protected bool m_ReverseArrangement;
-
-        public float spacing { get => m_Spacing; set => SetValue(ref m_Spacing, value); }
-        public bool childForceExpandWidth { get => m_ChildForceExpandWidth; set => SetValue(ref m_ChildForceExpandWidth, value); }
-        public bool childForceExpandHeight { get => m_ChildForceExpandHeight; set => SetValue(ref m_ChildForceExpandHeight, value); }
-        public bool childControlWidth { get => m_ChildControlWidth; set => SetValue(ref m_ChildControlWidth, value); }
-        public bool childControlHeight { get => m_ChildControlHeight; set => SetValue(ref m_ChildControlHeight, value); }
-        public bool childScaleWidth { get => m_ChildScaleWidth; set => SetValue(ref m_ChildScaleWidth, value); }
-        public bool childScaleHeight { get => m_ChildScaleHeight; set => SetValue(ref m_ChildScaleHeight, value); }
-        public bool reverseArrangement { get => m_ReverseArrangement; set => SetValue(ref m_ReverseArrangement, value); }
 
         protected abstract bool IsVertical { get; }
 
@@ -516,13 +477,6 @@ namespace UnityEngine.UI
         [SerializeField]
         protected int m_ConstraintCount = 2;
 
-        public Corner startCorner { get => m_StartCorner; set => SetValue(ref m_StartCorner, value); }
-        public Axis startAxis { get => m_StartAxis; set => SetValue(ref m_StartAxis, value); }
-        public Vector2 cellSize { get => m_CellSize; set => SetValue(ref m_CellSize, value); }
-        public Vector2 spacing { get => m_Spacing; set => SetValue(ref m_Spacing, value); }
-        public Constraint constraint { get => m_Constraint; set => SetValue(ref m_Constraint, value); }
-        public int constraintCount { get => m_ConstraintCount; set => SetValue(ref m_ConstraintCount, Mathf.Max(1, value)); }
-
         private int Columns()
         {
             int n = Mathf.Max(1, rectChildren.Count);
@@ -606,22 +560,6 @@ namespace UnityEngine.UI
                 t = t.parent;
             }
         }
-
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
-        {
-            if (layoutRoot == null)
-            {
-                return;
-            }
-            LayoutGroup[] groups = layoutRoot.GetComponentsInChildren<LayoutGroup>();
-            for (int i = groups.Length - 1; i >= 0; i--)
-            {
-                if (groups[i].isActiveAndEnabled)
-                {
-                    groups[i].Arrange();
-                }
-            }
-        }
     }
 
     public class ScrollRect : UIBehaviour
@@ -640,13 +578,6 @@ namespace UnityEngine.UI
 
         public RectTransform content;
         public RectTransform viewport;
-        public bool horizontal = true;
-        public bool vertical = true;
-        public MovementType movementType = MovementType.Elastic;
-        public float elasticity = 0.1f;
-        public bool inertia = true;
-        public float decelerationRate = 0.135f;
-        public float scrollSensitivity = 1f;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
         public Vector2 velocity;
 
@@ -727,11 +658,6 @@ namespace UnityEngine.UI
                 SetNormalizedPosition(value.x, 0);
                 SetNormalizedPosition(value.y, 1);
             }
-        }
-
-        public void StopMovement()
-        {
-            velocity = Vector2.zero;
         }
     }
 }

@@ -186,10 +186,6 @@ namespace UnityEngine
                 fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
             }
         }
-
-        public void ForceUpdateRectTransforms()
-        {
-        }
     }
 
     public static class RectTransformUtility
@@ -205,24 +201,6 @@ namespace UnityEngine
             Vector3 local = rect.InverseTransformPoint(world);
             localPoint = new Vector2(local.x, local.y);
             return true;
-        }
-
-        public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
-        {
-            worldPoint = cam != null ? cam.ScreenToWorldPoint(new Vector3(screenPoint.x, screenPoint.y, 0f)) : new Vector3(screenPoint.x, screenPoint.y, 0f);
-            worldPoint.z = rect != null ? rect.position.z : 0f;
-            return rect != null;
-        }
-
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
-        {
-            Vector2 local;
-            return ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out local) && rect.rect.Contains(local);
-        }
-
-        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint)
-        {
-            return cam != null ? (Vector2)cam.WorldToScreenPoint(worldPoint) : new Vector2(worldPoint.x, worldPoint.y);
         }
     }
 }

@@ -22,8 +22,6 @@ namespace UnityEngine.UI
         [SerializeField]
         private Mode m_Mode;
         [SerializeField]
-        private bool m_WrapAround;
-        [SerializeField]
         private Selectable m_SelectOnUp;
         [SerializeField]
         private Selectable m_SelectOnDown;
@@ -33,7 +31,6 @@ namespace UnityEngine.UI
         private Selectable m_SelectOnRight;
 
         public Mode mode { get => m_Mode; set => m_Mode = value; }
-        public bool wrapAround { get => m_WrapAround; set => m_WrapAround = value; }
         public Selectable selectOnUp { get => m_SelectOnUp; set => m_SelectOnUp = value; }
         public Selectable selectOnDown { get => m_SelectOnDown; set => m_SelectOnDown = value; }
         public Selectable selectOnLeft { get => m_SelectOnLeft; set => m_SelectOnLeft = value; }
@@ -157,16 +154,8 @@ namespace UnityEngine.UI
             EngineLoop.ResetHandlers += s_Selectables.Clear;
         }
 
-        public static Selectable[] allSelectablesArray => s_Selectables.ToArray();
-
-        public static int allSelectableCount => s_Selectables.Count;
-
         public Navigation navigation { get => m_Navigation; set => m_Navigation = value; }
-        public Transition transition { get => m_Transition; set => SetValue(ref m_Transition, value); }
-        public ColorBlock colors { get => m_Colors; set => SetValue(ref m_Colors, value); }
         public SpriteState spriteState { get => m_SpriteState; set => SetValue(ref m_SpriteState, value); }
-        public AnimationTriggers animationTriggers { get => m_AnimationTriggers; set => m_AnimationTriggers = value; }
-        public Graphic targetGraphic { get => m_TargetGraphic; set => SetValue(ref m_TargetGraphic, value); }
 
         public bool interactable
         {
@@ -556,11 +545,6 @@ namespace UnityEngine.UI
             set => Set(value, true);
         }
 
-        public void SetIsOnWithoutNotify(bool value)
-        {
-            Set(value, false);
-        }
-
         private void Set(bool value, bool sendCallback)
         {
             if (m_IsOn == value)
@@ -637,53 +621,12 @@ namespace UnityEngine.UI
         protected float m_Value;
         [SerializeField]
         private SliderEvent m_OnValueChanged = new SliderEvent();
-
-        public RectTransform fillRect;
-        public RectTransform handleRect;
         public Direction direction = Direction.LeftToRight;
-
-        public float minValue
-        {
-            get => m_MinValue;
-            set
-            {
-                m_MinValue = value;
-                Set(m_Value, true);
-            }
-        }
-
-        public float maxValue
-        {
-            get => m_MaxValue;
-            set
-            {
-                m_MaxValue = value;
-                Set(m_Value, true);
-            }
-        }
-
-        public bool wholeNumbers
-        {
-            get => m_WholeNumbers;
-            set
-            {
-                m_WholeNumbers = value;
-                Set(m_Value, true);
-            }
-        }
-
-        public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
         public virtual float value
         {
             get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value;
             set => Set(value, true);
-        }
-
-        public float normalizedValue
-        {
-            get => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value);
-            set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value);
         }
 
         private float StepSize => m_WholeNumbers ? 1f : (m_MaxValue - m_MinValue) * 0.1f;
@@ -784,8 +727,6 @@ namespace UnityEngine.UI
         protected string m_Text = string.Empty;
 
         public int characterLimit;
-        public ContentType contentType = ContentType.Standard;
-        public bool readOnly;
         public SubmitEvent onEndEdit = new SubmitEvent();
         public SubmitEvent onSubmit = new SubmitEvent();
         public OnChangeEvent onValueChanged = new OnChangeEvent();
@@ -802,19 +743,10 @@ namespace UnityEngine.UI
             }
         }
 
-        public Graphic placeholder { get => m_Placeholder; set => m_Placeholder = value; }
-
-        public bool isFocused => m_Focused;
-
         public string text
         {
             get => m_Text;
             set => SetText(value, true);
-        }
-
-        public void SetTextWithoutNotify(string input)
-        {
-            SetText(input, false);
         }
 
         private void SetText(string value, bool sendCallback)

@@ -56,12 +56,6 @@ namespace UnityEngine.Video
         public double length => m_Length;
 
         public double frameRate => m_FrameRate;
-
-        public ulong frameCount => (ulong)Math.Round(m_Length * m_FrameRate);
-
-        public string originalPath => name;
-
-        public ushort audioTrackCount => 1;
     }
 
     public sealed class VideoPlayer : Behaviour
@@ -88,17 +82,11 @@ namespace UnityEngine.Video
 
         public VideoSource source = VideoSource.VideoClip;
         public bool playOnAwake = true;
-        public bool waitForFirstFrame = true;
         public bool isLooping;
-        public bool skipOnDrop = true;
         public float playbackSpeed = 1f;
         public VideoRenderMode renderMode = VideoRenderMode.MaterialOverride;
         public RenderTexture targetTexture;
-        public Camera targetCamera;
-        public float targetCameraAlpha = 1f;
-        public VideoAspectRatio aspectRatio = VideoAspectRatio.FitHorizontally;
         public VideoAudioOutputMode audioOutputMode = VideoAudioOutputMode.Direct;
-        public ushort controlledAudioTrackCount = 1;
         public bool sendFrameReadyEvents;
 
         public event EventHandler prepareCompleted;
@@ -121,32 +109,11 @@ namespace UnityEngine.Video
             }
         }
 
-        public string url
-        {
-            get => m_Url;
-            set
-            {
-                if (m_Url != value)
-                {
-                    m_Url = value ?? string.Empty;
-                    Unprepare();
-                }
-            }
-        }
-
         public bool isPrepared => m_Prepared;
-
-        public bool isPlaying => m_Playing && !m_Paused;
-
-        public bool isPaused => m_Paused;
-
-        public bool canSetTime => true;
 
         public double length => source == VideoSource.VideoClip && m_Clip != null ? m_Clip.length : 0.0;
 
         public float frameRate => source == VideoSource.VideoClip && m_Clip != null ? (float)m_Clip.frameRate : 0f;
-
-        public ulong frameCount => source == VideoSource.VideoClip && m_Clip != null ? m_Clip.frameCount : 0UL;
 
         public double time
         {
@@ -189,21 +156,9 @@ namespace UnityEngine.Video
             m_AudioEnabled[trackIndex] = enabled;
         }
 
-        public bool IsAudioTrackEnabled(ushort trackIndex)
-        {
-            bool e;
-            return !m_AudioEnabled.TryGetValue(trackIndex, out e) || e;
-        }
-
         public void SetTargetAudioSource(ushort trackIndex, AudioSource source)
         {
             m_AudioTargets[trackIndex] = source;
-        }
-
-        public AudioSource GetTargetAudioSource(ushort trackIndex)
-        {
-            AudioSource s;
-            return m_AudioTargets.TryGetValue(trackIndex, out s) ? s : null;
         }
 
         private bool HasSource => source == VideoSource.VideoClip ? m_Clip != null : !string.IsNullOrEmpty(m_Url);
@@ -290,14 +245,6 @@ namespace UnityEngine.Video
         public void Stop()
         {
             Unprepare();
-        }
-
-        public void StepForward()
-        {
-            if (frameRate > 0f)
-            {
-                frame = frame + 1;
-            }
         }
 
         private void Track()
