@@ -30,11 +30,6 @@ namespace DG.Tweening
         None = 0, X = 2, Y = 4, Z = 8, W = 16
     }
 
-    public enum LogBehaviour
-    {
-        Default, Verbose, ErrorsOnly
-    }
-
     public interface IDOTweenInit
     {
         IDOTweenInit SetCapacity(int tweenersCapacity, int sequencesCapacity);
@@ -52,13 +47,6 @@ namespace DG.Tweening.Plugins.Options
     public interface IPlugOptions
     {
         void Reset();
-    }
-
-    public struct NoOptions : IPlugOptions
-    {
-        public void Reset()
-        {
-        }
     }
 
     public struct FloatOptions : IPlugOptions

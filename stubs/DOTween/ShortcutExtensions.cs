@@ -213,16 +213,4 @@ namespace DG.Tweening
             return Shortcut.V2(target, () => target.sizeDelta, v => target.sizeDelta = v, endValue, duration, AxisConstraint.None, snapping);
         }
     }
-
-    public static class DOTweenModuleAudio
-    {
-    }
-
-    public static class DOTweenModuleSprite
-    {
-    }
-
-    public static class ShortcutExtensionsTMPText
-    {
-    }
 }

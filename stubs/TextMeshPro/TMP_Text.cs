@@ -28,15 +28,6 @@ namespace TMPro
         Strikethrough = 64, Superscript = 128, Subscript = 256, Highlight = 512
     }
 
-    public enum TextOverflowModes
-    {
-        Overflow = 0, Ellipsis = 1, Masking = 2, Truncate = 3, ScrollRect = 4, Page = 5, Linked = 6
-    }
-
-    public class TMP_FontAsset : ScriptableObject
-    {
-    }
-
     public class TMP_TextInfo
     {
         public TMP_Text textComponent;

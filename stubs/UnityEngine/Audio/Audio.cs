@@ -1,25 +1,10 @@
-// Stand-in for Unity's audio module (UnityEngine AudioSource, AudioClip; UnityEngine.Audio AudioMixer, AudioMixerGroup): play state and clock kept, no sound.
+// Stand-in for Unity's audio module (UnityEngine AudioSource; UnityEngine.Audio AudioMixerGroup): play state and clock kept, no sound.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Audio;
 
 namespace UnityEngine
 {
-    public enum AudioDataLoadState
-    {
-        Unloaded = 0,
-        Loading = 1,
-        Loaded = 2,
-        Failed = 3
-    }
-
-    public sealed class AudioClip : Object
-    {
-        private AudioClip()
-        {
-        }
-    }
-
     public class AudioBehaviour : Behaviour
     {
     }
@@ -37,10 +22,6 @@ namespace UnityEngine
 
 namespace UnityEngine.Audio
 {
-    public class AudioMixer : Object
-    {
-    }
-
     public class AudioMixerGroup : Object
     {
     }

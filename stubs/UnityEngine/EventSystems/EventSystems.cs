@@ -80,10 +80,6 @@ namespace UnityEngine.EventSystems
         }
     }
 
-    public struct RaycastResult
-    {
-    }
-
     public class PointerEventData : BaseEventData
     {
         public enum InputButton
@@ -91,14 +87,6 @@ namespace UnityEngine.EventSystems
             Left = 0,
             Right = 1,
             Middle = 2
-        }
-
-        public enum FramePressState
-        {
-            Pressed,
-            Released,
-            PressedAndReleased,
-            NotChanged
         }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
@@ -169,36 +157,6 @@ namespace UnityEngine.EventSystems
         void OnPointerClick(PointerEventData eventData);
     }
 
-    public interface IInitializePotentialDragHandler : IEventSystemHandler
-    {
-        void OnInitializePotentialDrag(PointerEventData eventData);
-    }
-
-    public interface IBeginDragHandler : IEventSystemHandler
-    {
-        void OnBeginDrag(PointerEventData eventData);
-    }
-
-    public interface IDragHandler : IEventSystemHandler
-    {
-        void OnDrag(PointerEventData eventData);
-    }
-
-    public interface IEndDragHandler : IEventSystemHandler
-    {
-        void OnEndDrag(PointerEventData eventData);
-    }
-
-    public interface IDropHandler : IEventSystemHandler
-    {
-        void OnDrop(PointerEventData eventData);
-    }
-
-    public interface IScrollHandler : IEventSystemHandler
-    {
-        void OnScroll(PointerEventData eventData);
-    }
-
     public interface IUpdateSelectedHandler : IEventSystemHandler
     {
         void OnUpdateSelected(BaseEventData eventData);
@@ -222,11 +180,6 @@ namespace UnityEngine.EventSystems
     public interface ISubmitHandler : IEventSystemHandler
     {
         void OnSubmit(BaseEventData eventData);
-    }
-
-    public interface ICancelHandler : IEventSystemHandler
-    {
-        void OnCancel(BaseEventData eventData);
     }
 
     public static class ExecuteEvents
@@ -273,13 +226,6 @@ namespace UnityEngine.EventSystems
                 }
             }
             return handlers.Count > 0;
-        }
-    }
-
-    public abstract class BaseInputModule : UIBehaviour
-    {
-        public virtual void Process()
-        {
         }
     }
 

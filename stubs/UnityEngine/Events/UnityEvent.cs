@@ -75,14 +75,4 @@ namespace UnityEngine.Events
             }
         }
     }
-
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1, T2> : UnityEventBase
-    {
-    }
 }

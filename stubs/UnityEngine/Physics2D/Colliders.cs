@@ -1,4 +1,4 @@
-// Stand-in for Unity's 2D physics module (UnityEngine Collider2D family, Rigidbody2D, RaycastHit2D, Ray2D, Collision2D, ContactFilter2D): world shapes from the transform, velocity moved each frame, no forces.
+// Stand-in for Unity's 2D physics module (UnityEngine Collider2D family, Rigidbody2D, RaycastHit2D, Ray2D, Collision2D): world shapes from the transform, velocity moved each frame, no forces.
 using System;
 using System.Collections.Generic;
 
@@ -20,29 +20,6 @@ namespace UnityEngine
         FreezePosition = 3,
         FreezeRotation = 4,
         FreezeAll = 7
-    }
-
-    public enum ForceMode2D
-    {
-        Force = 0,
-        Impulse = 1
-    }
-
-    public enum RigidbodyInterpolation2D
-    {
-        None = 0,
-        Interpolate = 1,
-        Extrapolate = 2
-    }
-
-    public enum CollisionDetectionMode2D
-    {
-        Discrete = 0,
-        Continuous = 1
-    }
-
-    public class PhysicsMaterial2D : Object
-    {
     }
 
     public sealed class Rigidbody2D : Component
@@ -339,9 +316,5 @@ namespace UnityEngine
                 return rb != null ? rb.transform : (m_Collider != null ? m_Collider.transform : null);
             }
         }
-    }
-
-    public struct ContactFilter2D
-    {
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's input module (UnityEngine Input, KeyCode, Touch, TouchPhase, Cursor, CursorLockMode): no devices; keys, buttons, axes, mouse and touches hold what a test or the host sets. Down/Up last the one frame in which the change was set.
+// Stand-in for Unity's input module (UnityEngine Input, KeyCode, Touch, Cursor, CursorLockMode): no devices; keys, buttons, axes, mouse and touches hold what a test or the host sets. Down/Up last the one frame in which the change was set.
 using System;
 using System.Collections.Generic;
 
@@ -174,22 +174,6 @@ namespace UnityEngine
         JoystickButton19 = 349
     }
 
-    public enum TouchPhase
-    {
-        Began = 0,
-        Moved = 1,
-        Stationary = 2,
-        Ended = 3,
-        Canceled = 4
-    }
-
-    public enum TouchType
-    {
-        Direct = 0,
-        Indirect = 1,
-        Stylus = 2
-    }
-
     public struct Touch
     {
     }
@@ -305,12 +289,6 @@ namespace UnityEngine
         None = 0,
         Locked = 1,
         Confined = 2
-    }
-
-    public enum CursorMode
-    {
-        Auto = 0,
-        ForceSoftware = 1
     }
 
     public static class Cursor

@@ -9,10 +9,6 @@ using System.Text.Json.Serialization.Metadata;
 
 namespace UnityEngine
 {
-    public class ResourceRequest : AsyncOperation
-    {
-    }
-
     public static class Resources
     {
         private static readonly Dictionary<string, List<Object>> assets = new Dictionary<string, List<Object>>(StringComparer.OrdinalIgnoreCase);

@@ -13,38 +13,12 @@ namespace UnityEngine
         MotionVectors = 4
     }
 
-    public enum CameraClearFlags
-    {
-        Skybox = 1,
-        Color = 2,
-        SolidColor = 2,
-        Depth = 3,
-        Nothing = 4
-    }
-
-    public enum TransparencySortMode
-    {
-        Default = 0,
-        Perspective = 1,
-        Orthographic = 2,
-        CustomAxis = 3
-    }
-
     public enum FullScreenMode
     {
         ExclusiveFullScreen = 0,
         FullScreenWindow = 1,
         MaximizedWindow = 2,
         Windowed = 3
-    }
-
-    public enum ScreenOrientation
-    {
-        Portrait = 1,
-        PortraitUpsideDown = 2,
-        LandscapeLeft = 3,
-        LandscapeRight = 4,
-        AutoRotation = 5
     }
 
     public struct Resolution

@@ -1,4 +1,4 @@
-// Stand-in for Unity's particle and animation modules (UnityEngine ParticleSystem, Animator, AnimatorStateInfo, StateMachineBehaviour, RuntimeAnimatorController): play state and parameters kept, nothing simulated or drawn.
+// Stand-in for Unity's particle and animation modules (UnityEngine ParticleSystem, Animator, AnimatorStateInfo, StateMachineBehaviour): play state and parameters kept, nothing simulated or drawn.
 using System;
 using System.Collections.Generic;
 
@@ -10,31 +10,12 @@ namespace UnityEngine
         StopEmitting = 1
     }
 
-    public enum ParticleSystemSimulationSpace
-    {
-        Local = 0,
-        World = 1,
-        Custom = 2
-    }
-
     public enum ParticleSystemCurveMode
     {
         Constant = 0,
         Curve = 1,
         TwoCurves = 2,
         TwoConstants = 3
-    }
-
-    public enum ParticleSystemShapeType
-    {
-        Sphere = 0,
-        Hemisphere = 2,
-        Cone = 4,
-        Box = 5,
-        Mesh = 6,
-        Circle = 10,
-        Edge = 12,
-        Rectangle = 18
     }
 
     public sealed class ParticleSystem : Component
@@ -117,10 +98,6 @@ namespace UnityEngine
         {
             internal MainValues v;
             public int maxParticles { get => v.maxParticles; set => v.maxParticles = value; }
-        }
-
-        public struct EmissionModule
-        {
         }
 
         public struct ShapeModule
@@ -221,14 +198,6 @@ namespace UnityEngine
         }
     }
 
-    public class RuntimeAnimatorController : Object
-    {
-    }
-
-    public class AnimationClip : Object
-    {
-    }
-
     public struct AnimatorStateInfo
     {
         internal int m_Name;
@@ -239,20 +208,6 @@ namespace UnityEngine
             int hash = Animator.StringToHash(name);
             return hash == m_FullPath || hash == m_Name;
         }
-    }
-
-    public enum AnimatorCullingMode
-    {
-        AlwaysAnimate = 0,
-        CullUpdateTransforms = 1,
-        CullCompletely = 2
-    }
-
-    public enum AnimatorUpdateMode
-    {
-        Normal = 0,
-        AnimatePhysics = 1,
-        UnscaledTime = 2
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject

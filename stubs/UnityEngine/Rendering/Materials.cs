@@ -45,21 +45,6 @@ namespace UnityEngine
         R8 = 16
     }
 
-    public enum FilterMode
-    {
-        Point = 0,
-        Bilinear = 1,
-        Trilinear = 2
-    }
-
-    public enum TextureWrapMode
-    {
-        Repeat = 0,
-        Clamp = 1,
-        Mirror = 2,
-        MirrorOnce = 3
-    }
-
     public enum FontStyle
     {
         Normal = 0,
@@ -86,12 +71,6 @@ namespace UnityEngine
         StretchToFill = 0,
         ScaleAndCrop = 1,
         ScaleToFit = 2
-    }
-
-    public enum SpriteMeshType
-    {
-        FullRect = 0,
-        Tight = 1
     }
 
     public sealed class Shader : Object

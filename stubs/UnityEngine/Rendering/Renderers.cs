@@ -1,4 +1,4 @@
-// Stand-in for Unity's rendering components (UnityEngine Renderer, SpriteRenderer, MeshRenderer, MeshFilter, LineRenderer, TrailRenderer, SortingLayer; UnityEngine.Rendering SortingGroup): state kept, nothing drawn.
+// Stand-in for Unity's rendering components (UnityEngine Renderer, SpriteRenderer, MeshRenderer, MeshFilter, TrailRenderer, SortingLayer; UnityEngine.Rendering SortingGroup): state kept, nothing drawn.
 using System;
 using System.Collections.Generic;
 
@@ -39,13 +39,6 @@ namespace UnityEngine
         Simple = 0,
         Sliced = 1,
         Tiled = 2
-    }
-
-    public enum SpriteMaskInteraction
-    {
-        None = 0,
-        VisibleInsideMask = 1,
-        VisibleOutsideMask = 2
     }
 
     public class Renderer : Component
@@ -257,10 +250,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed class LineRenderer : Renderer
-    {
-    }
-
     public sealed class TrailRenderer : Renderer
     {
         public float time = 5f;
@@ -269,14 +258,6 @@ namespace UnityEngine
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode
-    {
-        Off = 0,
-        On = 1,
-        TwoSided = 2,
-        ShadowsOnly = 3
-    }
-
     public sealed class SortingGroup : Behaviour
     {
         public int sortingOrder;

@@ -10,16 +10,6 @@ namespace UnityEngine
         WorldSpace = 2
     }
 
-    public enum AdditionalCanvasShaderChannels
-    {
-        None = 0,
-        TexCoord1 = 1,
-        TexCoord2 = 2,
-        TexCoord3 = 4,
-        Normal = 8,
-        Tangent = 16
-    }
-
     public sealed class Canvas : Behaviour
     {
         public RenderMode renderMode = RenderMode.ScreenSpaceOverlay;

@@ -207,15 +207,6 @@ namespace UnityEngine.UI
             Filled = 3
         }
 
-        public enum FillMethod
-        {
-            Horizontal = 0,
-            Vertical = 1,
-            Radial90 = 2,
-            Radial180 = 3,
-            Radial360 = 4
-        }
-
         [SerializeField]
         private Sprite m_Sprite;
         [SerializeField]
@@ -323,18 +314,6 @@ namespace UnityEngine.UI
                 rectTransform.sizeDelta = new Vector2(m_Texture.width * m_UVRect.width, m_Texture.height * m_UVRect.height);
             }
         }
-    }
-
-    public enum HorizontalWrapMode
-    {
-        Wrap = 0,
-        Overflow = 1
-    }
-
-    public enum VerticalWrapMode
-    {
-        Truncate = 0,
-        Overflow = 1
     }
 
     public class Text : MaskableGraphic, ILayoutElement

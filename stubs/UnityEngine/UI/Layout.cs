@@ -564,13 +564,6 @@ namespace UnityEngine.UI
 
     public class ScrollRect : UIBehaviour
     {
-        public enum MovementType
-        {
-            Unrestricted,
-            Elastic,
-            Clamped
-        }
-
         [Serializable]
         public class ScrollRectEvent : UnityEvent<Vector2>
         {

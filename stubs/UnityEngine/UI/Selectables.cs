@@ -1,4 +1,4 @@
-// Stand-in for Unity UI (UnityEngine.UI Selectable, Button, Toggle, Slider, Scrollbar, InputField, Navigation, ColorBlock, SpriteState): selection, navigation and value events, no input devices.
+// Stand-in for Unity UI (UnityEngine.UI Selectable, Button, Toggle, Slider, InputField, Navigation, ColorBlock, SpriteState): selection, navigation and value events, no input devices.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -695,20 +695,6 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable, ISubmitHandler
     {
-        public enum ContentType
-        {
-            Standard,
-            Autocorrected,
-            IntegerNumber,
-            DecimalNumber,
-            Alphanumeric,
-            Name,
-            EmailAddress,
-            Password,
-            Pin,
-            Custom
-        }
-
         [Serializable]
         public class SubmitEvent : UnityEvent<string>
         {

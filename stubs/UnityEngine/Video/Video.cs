@@ -27,16 +27,6 @@ namespace UnityEngine.Video
         Url = 1
     }
 
-    public enum VideoAspectRatio
-    {
-        NoScaling = 0,
-        FitVertically = 1,
-        FitHorizontally = 2,
-        FitInside = 3,
-        FitOutside = 4,
-        Stretch = 5
-    }
-
     public sealed class VideoClip : Object
     {
         private readonly double m_Length;
@@ -63,7 +53,6 @@ namespace UnityEngine.Video
         public delegate void EventHandler(VideoPlayer source);
         public delegate void ErrorEventHandler(VideoPlayer source, string message);
         public delegate void FrameReadyEventHandler(VideoPlayer source, long frameIdx);
-        public delegate void TimeEventHandler(VideoPlayer source, double seconds);
 
         private static readonly List<VideoPlayer> active = new List<VideoPlayer>();
         private static bool ticking;
