@@ -426,21 +426,9 @@ namespace Spine.Unity
         }
     }
 
+    // Inspector pickers for Spine names: the arguments only steer Unity's editor, so nothing keeps them.
     public abstract class SpineAttributeBase : PropertyAttribute
     {
-        public string dataField = "";
-        public string startsWith = "";
-        public bool includeNone = true;
-        public bool fallbackToTextField;
-
-        // Sets the fields every Spine attribute constructor takes.
-        private protected void SetCommon(string startsWith, string dataField, bool includeNone, bool fallbackToTextField)
-        {
-            this.startsWith = startsWith;
-            this.dataField = dataField;
-            this.includeNone = includeNone;
-            this.fallbackToTextField = fallbackToTextField;
-        }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
@@ -448,49 +436,19 @@ namespace Spine.Unity
     {
         public SpineAnimation(string startsWith = "", string dataField = "", bool includeNone = true, bool fallbackToTextField = false)
         {
-            SetCommon(startsWith, dataField, includeNone, fallbackToTextField);
         }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
     public class SpineEvent : SpineAttributeBase
     {
-        public SpineEvent(string startsWith = "", string dataField = "", bool includeNone = true, bool fallbackToTextField = false)
-        {
-            SetCommon(startsWith, dataField, includeNone, fallbackToTextField);
-        }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
     public class SpineSkin : SpineAttributeBase
     {
-        public bool defaultAsEmptyString;
-
         public SpineSkin(string startsWith = "", string dataField = "", bool includeNone = true, bool fallbackToTextField = false, bool defaultAsEmptyString = false)
         {
-            SetCommon(startsWith, dataField, includeNone, fallbackToTextField);
-            this.defaultAsEmptyString = defaultAsEmptyString;
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public class SpineBone : SpineAttributeBase
-    {
-        public SpineBone(string startsWith = "", string dataField = "", bool includeNone = true, bool fallbackToTextField = false)
-        {
-            SetCommon(startsWith, dataField, includeNone, fallbackToTextField);
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public class SpineSlot : SpineAttributeBase
-    {
-        public bool containsBoundingBox;
-
-        public SpineSlot(string startsWith = "", string dataField = "", bool containsBoundingBox = false, bool includeNone = true, bool fallbackToTextField = false)
-        {
-            SetCommon(startsWith, dataField, includeNone, fallbackToTextField);
-            this.containsBoundingBox = containsBoundingBox;
         }
     }
 }
