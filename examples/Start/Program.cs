@@ -10,7 +10,7 @@ namespace Start
         public static int Main()
         {
             StartScenes.Register();
-            bool reached = StartScenes.Play(Console.WriteLine);
+            bool reached = StartScenes.Run(Console.WriteLine);
             string saves = Path.Combine(Application.persistentDataPath, "save_data");
             foreach (string file in Directory.Exists(saves) ? Directory.GetFiles(saves) : new string[0])
             {

@@ -106,6 +106,16 @@ namespace PixelCrushers.DialogueSystem
     {
         public StandardUIDialogueControls conversationUIElements = new StandardUIDialogueControls();
 
+        // The main panel, which holds the rest of the UI, opens with the conversation.
+        public override void Open()
+        {
+            if (conversationUIElements.mainPanel != null)
+            {
+                conversationUIElements.mainPanel.Open();
+            }
+            base.Open();
+        }
+
         public override void ShowSubtitle(Subtitle subtitle)
         {
             conversationUIElements.standardSubtitleControls.ShowSubtitle(subtitle);
@@ -126,6 +136,7 @@ namespace PixelCrushers.DialogueSystem
     [System.Serializable]
     public class StandardUIDialogueControls
     {
+        public UIPanel mainPanel;
         public StandardUISubtitlePanel[] subtitlePanels = new StandardUISubtitlePanel[0];
         public int defaultNPCSubtitlePanel;
         public int defaultPCSubtitlePanel = 1;

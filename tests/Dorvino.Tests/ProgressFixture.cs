@@ -63,9 +63,7 @@ namespace Dorvino.Tests
             {
                 StartScenes.BuildCrossroadsCamp();
                 var zaldezo = Get<GameObject>(UnityEngine.Object.FindObjectOfType(Game("dorvino.code.game.gameplay.LevelRuntime")), "ZaldezoPrefab");
-                zaldezo.GetComponent<Entity>().Tags.AddTag("zaldezo");
                 Add(zaldezo, typeof(BuffHolder));
-                Add(zaldezo, Game("dorvino.code.game.behaviours.PlayerCharacter"));
             });
             if (!StartScenes.Play(line => { }))
             {

@@ -1,25 +1,34 @@
 using System;
 using System.IO;
+using dorvino.code.game.enums;
+using dorvino.code.game.user_data.data;
+using dorvino.code.game.utils;
 using Start;
 using UnityEngine;
 using Xunit;
 
 namespace Dorvino.Tests
 {
-    // Runs the start example's scenes: from the title pages to the main menu, saving on the way.
+    // Runs the start example's scenes: from the title pages to the main menu, saving on the way, then
+    // Play, the difficulty menu, and the hero moved by the stick in gameplay.
     public class StartTests
     {
         [Fact]
-        public void StartWritesTheSaveFilesAndReachesTheMainMenu()
+        public void StartWritesTheSaveFilesAndPlaysFromTheMainMenuIntoGameplay()
         {
             EngineLoop.Reset();
             string data = Path.Combine(Path.GetTempPath(), "dorvino-start-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("DORVINO_DATA", data);
+            string reachedMenu = null;
 
             StartScenes.Register();
-            bool reached = StartScenes.Play(line => { });
+            bool played = StartScenes.Run(line => reachedMenu = reachedMenu ?? (line.Contains("reached the main menu") ? line : null));
 
-            Assert.True(reached, StartScenes.WhereItGot());
+            Assert.NotNull(reachedMenu);
+            Assert.True(played, StartScenes.WhereItGot());
+            Assert.Equal(GameDirectorState.Gameplay, DorvinoGame.Director.State);
+            Assert.Equal(DifficultyMode.Default, DorvinoGame.CurrentGame.GetSaveData().Difficulty);
+            Assert.True(Globals.Instance.CurentGameState.GetPlayer(0).transform.position.x > 1f);
             string saves = Path.Combine(Application.persistentDataPath, "save_data");
             Assert.True(File.Exists(Path.Combine(saves, "global_data.dat")));
             Assert.True(File.Exists(Path.Combine(saves, "settings.dat")));

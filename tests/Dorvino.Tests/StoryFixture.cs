@@ -1,8 +1,8 @@
 // Builds what the story, dialogue, menu, crafting, localization and audio code looks up, as the
 // game's scenes hold it: the start scene and the crossroads camp of the start example (Globals and
-// its systems, the dorvino_game session, the camp whose LevelRuntime spawns the player), with the
-// Raltenex choice actor, the Dialogue Manager and the game's dialogue UI, menus, the forge screen
-// and the options' language row. Plays Unity's part only: serialized fields are set as the
+// its systems, the dorvino_game session with the Raltenex choice actor, the Dialogue Manager with
+// the game's dialogue UI, the camp whose LevelRuntime spawns the player), with menus, the forge
+// screen and the options' language row. Plays Unity's part only: serialized fields are set as the
 // inspector would set them.
 using System;
 using System.Collections.Generic;
@@ -74,16 +74,6 @@ namespace Dorvino.Tests
             {
                 game.GetComponent<StoryManager>().AvailableStories = stories;
             }
-            RaltenexDialogueManager raltenex = game.GetComponentInChildren<RaltenexDialogueManager>();
-            raltenex.ChoiceActor = Add<RaltenexConversation>(Child(game, "Raltenex"));
-            raltenex.FirstRaltenexDialogueThought = Add<RaltenexDialogueThought>(Child(game, "thought_1"));
-            raltenex.SecondRaltenexDialogueThought = Add<RaltenexDialogueThought>(Child(game, "thought_2"));
-            raltenex.ThirdRaltenexDialogueThought = Add<RaltenexDialogueThought>(Child(game, "thought_3"));
-            GameObject notifications = Child(GameObject.Find("globals"), "notifications");
-            notifications.AddComponent<Canvas>();
-            Globals.Instance.GameActions.NotificationsSystem = Add<NotificationsSystem>(notifications);
-            Globals.Instance.GameActions.NotificationsSystem.TargetCanvas = notifications.GetComponent<Canvas>();
-
             CoroutineHolder loader = new GameObject("loader").AddComponent<CoroutineHolder>();
             loader.StartCoroutine(DorvinoGame.LoadUserDataCoroutine());
             EngineLoop.RunUntil(() => DorvinoGame.Loaded && Globals.Content.IsContentLoaded(), 30);
@@ -95,8 +85,6 @@ namespace Dorvino.Tests
         public static PlayerController SpawnPlayer()
         {
             StartScenes.BuildCrossroadsCamp();
-            var runtime = UnityEngine.Object.FindObjectOfType(typeof(Globals).Assembly.GetType("dorvino.code.game.gameplay.LevelRuntime"));
-            Get<GameObject>(runtime, "ZaldezoPrefab").GetComponent<Entity>().Tags.AddTag("zaldezo");
             EngineLoop.RunUntil(() => Globals.Instance.CurentGameState != null && Globals.Instance.CurentGameState.Players.Count > 0, 30);
             EngineLoop.RunFrames(2);
             return Globals.Instance.CurentGameState.Players[0].GetComponent<PlayerController>();
@@ -117,87 +105,11 @@ namespace Dorvino.Tests
             return manager;
         }
 
-        // The scene's Dialogue Manager with the game's dialogue UI (subtitle panels, continue and
-        // back prompts, the normal and the Raltenex choice wheels) and the manager that starts
-        // conversations from the bus.
+        // The Dialogue Manager of the start scene, given the conversations of the test.
         public static DorvinoDialogueUIDSU BuildDialogue(DialogueDatabase database)
         {
-            GameObject root = Root("dialogue_manager");
-            DialogueSystemController controller = root.AddComponent<DialogueSystemController>();
-            controller.initialDatabase = database;
-            GameObject uiGo = Child(root, "dialogue_ui");
-            DorvinoDialogueUIDSU ui = Add<DorvinoDialogueUIDSU>(uiGo);
-            ui.conversationUIElements.subtitlePanels = new StandardUISubtitlePanel[]
-            {
-                Child(uiGo, "npc_subtitle").AddComponent<StandardUISubtitlePanel>(),
-                Child(uiGo, "pc_subtitle").AddComponent<StandardUISubtitlePanel>()
-            };
-            ui.ContinuePrompt = Prompt(uiGo, "continue_prompt", "AButton");
-            ui.BackPrompt = Prompt(uiGo, "back_prompt", "BButton");
-            ui.dialogueChoicesUi = Choices(uiGo, "dialogue_choices", typeof(DialogueInput));
-            ui.raltenexChoicesUi = Choices(uiGo, "raltenex_choices", typeof(RaltenexDialogInput));
-            Add<DorvinoDialogueManagerDSU>(root).conversationUi = ui;
-            root.SetActive(true);
-            return ui;
-        }
-
-        private static ControllerAwarePrompt Prompt(GameObject parent, string name, string action)
-        {
-            GameObject go = Child(parent, name);
-            go.AddComponent<RectTransform>();
-            go.AddComponent<CanvasGroup>();
-            ControllerAwarePrompt prompt = Add<ControllerAwarePrompt>(go);
-            prompt.UIAction = action;
-            prompt.Image = Child(go, "image").AddComponent<Image>();
-            return prompt;
-        }
-
-        // A choice wheel: four slots around the input, each a frame with its text, plus the leave
-        // option and the select prompt.
-        private static DialogueChoices Choices(GameObject parent, string name, Type inputType)
-        {
-            GameObject go = Child(parent, name);
-            go.AddComponent<RectTransform>();
-            GameObject input = Child(go, "input");
-            input.AddComponent<RectTransform>();
-            Prompt(go, "select_prompt", "AButton");
-            var frames = new List<DialogueChoiceFrame>();
-            for (int i = 0; i < DialogueChoices.NrChoices; i++)
-            {
-                float angle = Mathf.PI * (0.25f + 0.5f * i);
-                GameObject slot = Child(go, "selection_" + i, new Vector2(Mathf.Cos(angle), Mathf.Sin(angle)));
-                slot.AddComponent<RectTransform>();
-                slot.AddComponent<CanvasGroup>();
-                frames.Add(Frame(slot));
-            }
-            GameObject leave = Child(go, "leave", new Vector2(0f, -2f));
-            leave.AddComponent<RectTransform>();
-            DialogueInput dialogueInput = (DialogueInput)Add(input, inputType);
-            dialogueInput.Choices = frames;
-            dialogueInput.LeaveChoice = Frame(leave);
-            if (dialogueInput is RaltenexDialogInput raltenexInput)
-            {
-                // The Raltenex wheel pages through the choices of the game's Raltenex actor.
-                raltenexInput.raltenexConversation = UnityEngine.Object.FindObjectOfType<RaltenexDialogueManager>().ChoiceActor;
-                raltenexInput.paginationRoot = Child(go, "pagination");
-                raltenexInput.paginationPrevPrompt = Prompt(raltenexInput.paginationRoot, "previous", "MenuLeft");
-                raltenexInput.paginationNextPrompt = Prompt(raltenexInput.paginationRoot, "next", "MenuRight");
-                raltenexInput.paginationDots = new[] { Child(raltenexInput.paginationRoot, "dot_1").AddComponent<Image>(), Child(raltenexInput.paginationRoot, "dot_2").AddComponent<Image>() };
-            }
-            return Add<DialogueChoices>(go);
-        }
-
-        private static DialogueChoiceFrame Frame(GameObject slot)
-        {
-            GameObject frame = Child(slot, "frame");
-            frame.AddComponent<RectTransform>();
-            frame.AddComponent<VerticalLayoutGroup>();
-            Add<TextMeshProUGUI>(Child(frame, "text"));
-            DialogueChoiceFrame choiceFrame = Add<DialogueChoiceFrame>(frame);
-            GameObject background = Child(frame, "background");
-            background.AddComponent<RectTransform>();
-            choiceFrame.Background = background.AddComponent<Image>();
-            return choiceFrame;
+            DialogueManager.instance.initialDatabase = database;
+            return (DorvinoDialogueUIDSU)DialogueManager.instance.dialogueUI;
         }
 
         // A database with the player (actor 1) and one NPC (actor 2).

@@ -57,20 +57,22 @@ namespace UnityEngine
     {
         public static bool isDebugBuild => true;
 
-        public static void Log(object message) => Write(null, message);
-        public static void LogWarning(object message) => Write("Warning: ", message);
-        public static void LogError(object message) => Write("Error: ", message);
-        public static void LogErrorFormat(string format, params object[] args) => Write("Error: ", string.Format(format, args));
-        public static void LogException(Exception exception) => Write("Exception: ", exception);
+        public static void Log(object message) => Write(null, message, LogType.Log);
+        public static void LogWarning(object message) => Write("Warning: ", message, LogType.Warning);
+        public static void LogError(object message) => Write("Error: ", message, LogType.Error);
+        public static void LogErrorFormat(string format, params object[] args) => Write("Error: ", string.Format(format, args), LogType.Error);
+        public static void LogException(Exception exception) => Write("Exception: ", exception, LogType.Exception);
 
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
 
-        private static void Write(string prefix, object message)
+        private static void Write(string prefix, object message, LogType type)
         {
             string text = message == null ? "Null" : message.ToString();
             Console.Out.WriteLine(prefix == null ? text : prefix + text);
+            Exception e = message as Exception;
+            Application.Report(e != null ? e.Message : text, e != null ? e.StackTrace : string.Empty, type);
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's application and platform services (UnityEngine Application, RuntimePlatform, ThreadPriority, SystemInfo, PlayerPrefs): a desktop player; data under the temp folder or DORVINO_DATA; preferences kept in memory.
+// Stand-in for Unity's application and platform services (UnityEngine Application and its log messages, RuntimePlatform, ThreadPriority, SystemInfo, PlayerPrefs): a desktop player; data under the temp folder or DORVINO_DATA; preferences kept in memory.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -33,8 +33,23 @@ namespace UnityEngine
         High = 4
     }
 
+    public enum LogType
+    {
+        Error = 0,
+        Warning = 2,
+        Log = 3,
+        Exception = 4
+    }
+
     public static class Application
     {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+        // Every message that Debug writes, as the player reports it to its log handlers.
+        public static event LogCallback logMessageReceived;
+
+        internal static void Report(string condition, string stackTrace, LogType type) => logMessageReceived?.Invoke(condition, stackTrace, type);
+
         private static string s_PersistentDataPath;
 
         static Application()
