@@ -248,6 +248,13 @@ public class TouchControllerManager : MonoBehaviour
         OnDialogueUIHidden_callback = OnDialogueUIHidden;
         OnDialogueUIShown_callback = OnDialogueUIShown;
         OnNewPlayerSpawned_callback = OnNewPlayerSpawned;
+        HandleGameplayStart_callback = HandleGameplayStart;
+        OnAddMenu_callback = OnAddMenu;
+        OnRemoveMenu_callback = OnRemoveMenu;
+        OnInventoryRequested_callback = OnInventoryRequested;
+        OnCraftingOpen_callback = OnCraftingOpen;
+        OnCraftingDone_callback = OnCraftingDone;
+        OnGiftStarted_callback = OnGiftStarted;
     }
 
     void Update()
@@ -298,6 +305,14 @@ public class TouchControllerManager : MonoBehaviour
             Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.DialogueUIWasHidden, "TouchController", OnDialogueUIHidden_callback);
             Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.StartDialogueConversation, "TouchController", OnDialogueUIShown_callback);
             Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.NewPlayerSpawned, "TouchController", OnNewPlayerSpawned_callback);
+
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.GameplayStart, "TouchController", HandleGameplayStart_callback);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.AddMenu, "TouchController", OnAddMenu_callback);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.RemoveMenu, "TouchController", OnRemoveMenu_callback);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.OpenOrCloseInventoryUI, "TouchController", OnInventoryRequested_callback);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.CraftWeapon, "TouchController", OnCraftingOpen_callback);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.CraftingDone, "TouchController", OnCraftingDone_callback);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.GiftProcessStarted, "TouchController", OnGiftStarted_callback);
         }
     }
 
@@ -903,4 +918,11 @@ public class TouchControllerManager : MonoBehaviour
     DorvinoBusSystem.FrameEventCallback OnDialogueUIHidden_callback;
     DorvinoBusSystem.FrameEventCallback OnDialogueUIShown_callback;
     DorvinoBusSystem.FrameEventCallback OnNewPlayerSpawned_callback;
+    DorvinoBusSystem.FrameEventCallback HandleGameplayStart_callback;
+    DorvinoBusSystem.FrameEventCallback OnAddMenu_callback;
+    DorvinoBusSystem.FrameEventCallback OnRemoveMenu_callback;
+    DorvinoBusSystem.FrameEventCallback OnInventoryRequested_callback;
+    DorvinoBusSystem.FrameEventCallback OnCraftingOpen_callback;
+    DorvinoBusSystem.FrameEventCallback OnCraftingDone_callback;
+    DorvinoBusSystem.FrameEventCallback OnGiftStarted_callback;
 }

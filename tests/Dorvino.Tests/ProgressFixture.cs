@@ -16,11 +16,14 @@ using dorvino.code.game.gameplay;
 using dorvino.code.game.items;
 using dorvino.code.game.scriptableobjects;
 using dorvino.code.game.scriptableobjects.crafting;
+using dorvino.code.game.UI;
 using dorvino.code.game.utils;
 using Start;
 using static Start.StartScenes;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using TMPro;
 
 namespace Dorvino.Tests
 {
@@ -152,13 +155,74 @@ namespace Dorvino.Tests
             return go.GetComponent<Entity>();
         }
 
-        // Plays a Dialogue System sequence (such as a vendor's commands) to its end, as a
-        // conversation between speaker and listener does.
-        public static void PlaySequence(string sequence, Component speaker, Component listener)
+        // Plays a Dialogue System sequence (such as a vendor's commands) to its end, or for 10
+        // frames while it waits on the player, as a conversation between speaker and listener does.
+        public static PixelCrushers.DialogueSystem.Sequencer PlaySequence(string sequence, Component speaker, Component listener)
         {
             var sequencer = new GameObject("sequencer").AddComponent<PixelCrushers.DialogueSystem.Sequencer>();
             sequencer.PlaySequence(sequence, speaker.transform, listener.transform);
             EngineLoop.RunUntil(() => !sequencer.isPlaying, 10);
+            return sequencer;
+        }
+
+        // The give and sell screen as its prefab holds it: the four item tables (a scroll view with
+        // its content, slider and cell grid navigation, filled from the cell prefab), the tabs, the
+        // prompts and the texts of the selected item, on a canvas hidden until a gift or sale opens it.
+        public static UIInventoryGiftController GiftScreen()
+        {
+            var root = StoryFixture.Root("inventory_gift");
+            var screen = CombatFixture.Add<UIInventoryGiftController>(root);
+            var canvas = StoryFixture.Child(root, "canvas");
+            screen.Canvas = canvas.AddComponent<Canvas>();
+            var cell = EngineLoop.Prefab(new GameObject("inventory_cell"));
+            cell.AddComponent<RectTransform>();
+            var item = CombatFixture.Add<UINavigationElementInventoryItem>(cell);
+            item.Foreground = StoryFixture.Child(cell, "foreground").AddComponent<Image>();
+            item.ItemCountText = CombatFixture.Add<TextMeshProUGUI>(StoryFixture.Child(cell, "count"));
+            item.SelectionIndicator = StoryFixture.Child(cell, "selection");
+            item.SelectionIndicator.AddComponent<Image>();
+            item.HoverIndicator = StoryFixture.Child(cell, "hover");
+            item.IsQuestItemIndicator = StoryFixture.Child(cell, "quest_item").AddComponent<Image>();
+            item.ItemIsNotAvailableIndicator = StoryFixture.Child(cell, "not_available").AddComponent<Image>();
+            screen.AllItemsTableManager = Table(canvas, InventoryMode.InventoryModeAllGiftItems, cell);
+            screen.MagicItemsTableManager = Table(canvas, InventoryMode.InventoryModeMagicItems, cell);
+            screen.TalismanTableManager = Table(canvas, InventoryMode.InventoryModeTalismans, cell);
+            screen.CraftingTableManager = Table(canvas, InventoryMode.InventoryModeCrafting, cell);
+            screen.AllItemsTab = StoryFixture.Child(canvas, "all_items_tab").AddComponent<Image>();
+            screen.MagicItemsTab = StoryFixture.Child(canvas, "magic_items_tab").AddComponent<Image>();
+            screen.TalismansTab = StoryFixture.Child(canvas, "talismans_tab").AddComponent<Image>();
+            screen.CraftingTab = StoryFixture.Child(canvas, "crafting_tab").AddComponent<Image>();
+            screen.InventoryClosePrompt = StoryFixture.Prompt(canvas, "close", "BButton");
+            screen.GiftPrompt = StoryFixture.Prompt(canvas, "gift", "AButton");
+            screen.BuyBackPrompt = StoryFixture.Prompt(canvas, "buy_back", "YButton");
+            screen.SellPrompt = StoryFixture.Prompt(canvas, "sell", "AButton");
+            screen.InventoryLeftTabPrompt = StoryFixture.Prompt(canvas, "left_tab", "MenuLeft");
+            screen.InventoryRightTabPrompt = StoryFixture.Prompt(canvas, "right_tab", "MenuRight");
+            screen.SmallItemThumbnail = StoryFixture.Child(canvas, "thumbnail").AddComponent<Image>();
+            screen.CoinDisplay = StoryFixture.Child(canvas, "coin_display");
+            screen.SelectedItemNameText = CombatFixture.Add<TextMeshProUGUI>(StoryFixture.Child(canvas, "name"));
+            screen.SelectedItemValueText = CombatFixture.Add<TextMeshProUGUI>(StoryFixture.Child(canvas, "value"));
+            screen.SelectedItemTypeText = CombatFixture.Add<TextMeshProUGUI>(StoryFixture.Child(canvas, "type"));
+            screen.SelectedItemDescriptionText = CombatFixture.Add<TextMeshProUGUI>(StoryFixture.Child(canvas, "description"));
+            screen.ScreenTitle = CombatFixture.Add<TextMeshProUGUI>(StoryFixture.Child(canvas, "title"));
+            screen.CoinCount = CombatFixture.Add<TextMeshProUGUI>(StoryFixture.Child(canvas, "coin_count"));
+            canvas.SetActive(false);
+            root.SetActive(true);
+            return screen;
+        }
+
+        private static InventoryTableViewManager Table(GameObject canvas, InventoryMode mode, GameObject cell)
+        {
+            var view = StoryFixture.Child(canvas, mode.ToString());
+            view.AddComponent<RectTransform>();
+            var table = CombatFixture.Add<InventoryTableViewManager>(view);
+            table.InventoryType = mode;
+            table.InventoryCell = cell;
+            table.TableScrollRect = view.AddComponent<ScrollRect>();
+            table.TableRectTransform = StoryFixture.Child(view, "content").AddComponent<RectTransform>();
+            table.TableSlider = StoryFixture.Child(view, "slider").AddComponent<Slider>();
+            table.ItemsNavigationController = CombatFixture.Add<UIInventoryNavigationController>(view);
+            return table;
         }
 
         // What the notifications system was asked to show: (type, text, amount).

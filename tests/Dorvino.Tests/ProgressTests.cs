@@ -355,6 +355,27 @@ namespace Dorvino.Tests
             Assert.Equal(0, Globals.Instance.TradeAnimationsStackController.ItemsInStack());
         }
 
+        // Selling from the vendor's sell screen: the selected item goes to the vendor, who pays its
+        // price, and the screen's command ends.
+        [Fact]
+        public void ProgressSellingFromTheSellScreenPaysAndEndsIt()
+        {
+            var player = F.Play(Mirror(10)).Player;
+            var vendor = F.Vendor("vendor", "market");
+            var screen = F.GiftScreen();
+            Inventory.AddItem("mirror");
+            int coins = DorvinoGame.CurrentGame.Player.NrOfCoins;
+            EngineLoop.RunFrames(2);
+
+            var sale = F.PlaySequence("OpenSellUi(listener, speaker)", vendor, player);
+            Assert.True(screen.Canvas.gameObject.activeSelf);
+            screen.OnGiftClicked();
+
+            Assert.Equal(0, Inventory.GetItemCount("mirror"));
+            Assert.True(EngineLoop.RunUntil(() => !sale.isPlaying, 120));
+            Assert.Equal(coins + 10, DorvinoGame.CurrentGame.Player.NrOfCoins);
+        }
+
         // ---- (4) reputation, flags, quest state and achievements ------------------------------
 
         [Fact]

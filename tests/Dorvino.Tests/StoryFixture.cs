@@ -91,12 +91,18 @@ namespace Dorvino.Tests
         }
 
         // The crossroads camp: its LevelRuntime spawns the player prefab (an entity tagged
-        // "zaldezo") at the spawn point and GameState registers it; the director takes it as its player.
-        public static PlayerController SpawnPlayer()
+        // "zaldezo", with any further parts given) at the spawn point and GameState registers it; the
+        // director takes it as its player.
+        public static PlayerController SpawnPlayer(params Type[] parts)
         {
             StartScenes.BuildCrossroadsCamp();
             var runtime = UnityEngine.Object.FindObjectOfType(typeof(Globals).Assembly.GetType("dorvino.code.game.gameplay.LevelRuntime"));
-            Get<GameObject>(runtime, "ZaldezoPrefab").GetComponent<Entity>().Tags.AddTag("zaldezo");
+            GameObject zaldezo = Get<GameObject>(runtime, "ZaldezoPrefab");
+            zaldezo.GetComponent<Entity>().Tags.AddTag("zaldezo");
+            foreach (Type part in parts)
+            {
+                Add(zaldezo, part);
+            }
             EngineLoop.RunUntil(() => Globals.Instance.CurentGameState != null && Globals.Instance.CurentGameState.Players.Count > 0, 30);
             EngineLoop.RunFrames(2);
             return Globals.Instance.CurentGameState.Players[0].GetComponent<PlayerController>();
@@ -141,7 +147,7 @@ namespace Dorvino.Tests
             return ui;
         }
 
-        private static ControllerAwarePrompt Prompt(GameObject parent, string name, string action)
+        public static ControllerAwarePrompt Prompt(GameObject parent, string name, string action)
         {
             GameObject go = Child(parent, name);
             go.AddComponent<RectTransform>();
@@ -351,6 +357,65 @@ namespace Dorvino.Tests
             slot.HoverIndicator = Child(go, "hover");
             slot.FilledIndicator = Child(go, "filled");
             return slot;
+        }
+
+        // The save-slot screen as its prefab holds it: the cards' root with its navigation, the
+        // save slot and story card prefabs, the indicators, the dimmer and the action prompts.
+        public static SaveSlotsMenuManager BuildSaveSlots()
+        {
+            GameObject root = Root(Strings.ScreenIds.SaveSlotsMenu);
+            SaveSlotsMenuManager menu = Add<SaveSlotsMenuManager>(root);
+            menu.MenuName = Strings.ScreenIds.SaveSlotsMenu;
+            GameObject screen = Child(root, "screen");
+            screen.AddComponent<Canvas>();
+            menu.Menu = Add<ShowHideScreen>(screen);
+            menu.CardRoot = Child(screen, "cards");
+            menu.NavController = Add<UINavigationController>(menu.CardRoot);
+            menu.MakeAChoiceIndicator = Child(screen, "make_a_choice").AddComponent<CanvasGroup>();
+            menu.ChooseStoryIndicator = Child(screen, "choose_story").AddComponent<CanvasGroup>();
+            menu.ScreenDimmer = Child(screen, "dimmer").AddComponent<Image>();
+            menu.NavigationPrompt = Child(screen, "navigation_prompt");
+            menu.operationsRoot = Child(screen, "operations").AddComponent<RectTransform>();
+            GameObject operations = menu.operationsRoot.gameObject;
+            menu.ResetActionPrompt = Prompt(operations, "reset", "YButton");
+            menu.DeleteActionPrompt = Prompt(operations, "delete", "XButton");
+            menu.NewGameActionPrompt = Prompt(operations, "new_game", "AButton");
+            menu.SelectActionPrompt = Prompt(operations, "select", "AButton");
+            menu.BackActionPrompt = Prompt(screen, "back", "BButton");
+            menu.DeleteConfirmationScreen = Child(screen, "delete_confirmation");
+            menu.DeleteConfirmationActionPrompt = Prompt(menu.DeleteConfirmationScreen, "confirm", "AButton");
+            menu.DeleteBackActionPrompt = Prompt(menu.DeleteConfirmationScreen, "back", "BButton");
+            menu.ResetConfirmationScreen = Child(screen, "reset_confirmation");
+            menu.ResetConfirmationActionPrompt = Prompt(menu.ResetConfirmationScreen, "confirm", "AButton");
+            menu.ResetBackActionPrompt = Prompt(menu.ResetConfirmationScreen, "back", "BButton");
+
+            GameObject slot = EngineLoop.Prefab(new GameObject("save_slot_card"));
+            slot.AddComponent<RectTransform>();
+            UINavigationElementSaveSlotCard slotCard = Add<UINavigationElementSaveSlotCard>(slot);
+            slotCard.ForegroundSelected = Child(slot, "foreground_selected");
+            slotCard.ForegroundBasic = Child(slot, "foreground_basic");
+            slotCard.StoryThumbnail = Child(slot, "story_thumbnail").AddComponent<Image>();
+            slotCard.AvatarThumbnail = Child(slot, "avatar_thumbnail").AddComponent<Image>();
+            slotCard.SaveGameSlotText = Add<TextMeshProUGUI>(Child(slot, "slot"));
+            slotCard.StoryText = Add<TextMeshProUGUI>(Child(slot, "story"));
+            slotCard.TimePlayedText = Add<TextMeshProUGUI>(Child(slot, "time_played"));
+            slotCard.LastPlayedText = Add<TextMeshProUGUI>(Child(slot, "last_played"));
+            menu.SaveSlotCard = slot;
+
+            GameObject story = EngineLoop.Prefab(new GameObject("story_card"));
+            story.AddComponent<RectTransform>();
+            UINavigationElementStorySelectionCard storyCard = Add<UINavigationElementStorySelectionCard>(story);
+            storyCard.ForegroundGlow = Child(story, "foreground_glow");
+            storyCard.ForegroundBasic = Child(story, "foreground_basic");
+            storyCard.ComingSoonIndicator = Child(story, "coming_soon");
+            storyCard.StoryThumbnail = Child(story, "thumbnail").AddComponent<Image>();
+            storyCard.StoryTitle = Child(story, "title").AddComponent<Text>();
+            storyCard.StoryDescription = Child(story, "description").AddComponent<Text>();
+            menu.StoryCard = story;
+
+            screen.SetActive(false);
+            root.SetActive(true);
+            return menu;
         }
 
         // The language row of the options screen; its prefab lists one placeholder option.

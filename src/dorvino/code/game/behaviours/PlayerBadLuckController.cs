@@ -54,11 +54,9 @@ namespace dorvino.code.game.behaviours {
 
         #region updating states
 
-        /// <summary>
-        /// Only the state buffs are updated each frame; UpdateBadLuckMode and
-        /// UpdateBadLuckFromBlessings are never called here.
-        /// </summary>
         public override void OnUpdate() {
+            UpdateBadLuckMode();
+            UpdateBadLuckFromBlessings();
             UpdateBadLuckStateBuffs();
 
             base.OnUpdate();

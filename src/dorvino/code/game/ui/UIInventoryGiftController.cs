@@ -256,6 +256,7 @@ using TMPro;
                 if (selectedItem == null) return;
 
                 Globals.Instance.GameActions.AddGiftItemToQueue(playerController.EntityId, CurrentSelectionID, GiftTargetId);
+                Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.StartTradeStackAnimation, null);
 
                 // In gift mode the screen stays open so more items can be given; only a sale
                 // closes it.

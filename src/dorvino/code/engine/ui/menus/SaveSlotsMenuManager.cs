@@ -367,8 +367,7 @@ namespace dorvino.code.engine.ui.menus
 
         private void SaveSlotsHidden()
         {
-            // A used slot is made active and loaded; an empty slot always starts the "story_zaldezo"
-            // story without showing story selection.
+            // A used slot is made active and loaded; an empty slot goes on to the story selection.
             if (selectedSaveSlot.UsedSaveSlot)
             {
                 DorvinoGame.MetaData.GameSaves.SelectActiveGameSlot(selectedSaveSlot.Index);
@@ -376,7 +375,7 @@ namespace dorvino.code.engine.ui.menus
             }
             else
             {
-                CreateNewGame("story_zaldezo");
+                PresentTaleSelectionOptions();
             }
         }
 
