@@ -94,14 +94,8 @@ namespace Dorvino.Tests
         // until shown) on a canvas.
         public static DorvinoShowHideScreenManager Menu(string menuName, string managerType = "dorvino.code.engine.ui.menus.DorvinoShowHideScreenManager")
         {
-            GameObject root = Root(menuName);
-            DorvinoShowHideScreenManager manager = (DorvinoShowHideScreenManager)Add(root, typeof(Globals).Assembly.GetType(managerType, true));
-            manager.MenuName = menuName;
-            GameObject screen = Child(root, "screen");
-            screen.AddComponent<Canvas>();
-            manager.Menu = Add<ShowHideScreen>(screen);
-            screen.SetActive(false);
-            root.SetActive(true);
+            DorvinoShowHideScreenManager manager = StartScenes.Menu(menuName, typeof(Globals).Assembly.GetType(managerType, true));
+            manager.gameObject.SetActive(true);
             return manager;
         }
 
@@ -263,6 +257,60 @@ namespace Dorvino.Tests
             slot.HoverIndicator = Child(go, "hover");
             slot.FilledIndicator = Child(go, "filled");
             return slot;
+        }
+
+        // The save-slot screen as its prefab holds it: the cards' root with its navigation, the
+        // save slot and story card prefabs, the indicators, the dimmer and the action prompts.
+        public static SaveSlotsMenuManager BuildSaveSlots()
+        {
+            SaveSlotsMenuManager menu = (SaveSlotsMenuManager)StartScenes.Menu(Strings.ScreenIds.SaveSlotsMenu, typeof(SaveSlotsMenuManager));
+            GameObject screen = menu.Menu.gameObject;
+            menu.CardRoot = Child(screen, "cards");
+            menu.NavController = Add<UINavigationController>(menu.CardRoot);
+            menu.MakeAChoiceIndicator = Child(screen, "make_a_choice").AddComponent<CanvasGroup>();
+            menu.ChooseStoryIndicator = Child(screen, "choose_story").AddComponent<CanvasGroup>();
+            menu.ScreenDimmer = Child(screen, "dimmer").AddComponent<Image>();
+            menu.NavigationPrompt = Child(screen, "navigation_prompt");
+            menu.operationsRoot = Child(screen, "operations").AddComponent<RectTransform>();
+            GameObject operations = menu.operationsRoot.gameObject;
+            menu.ResetActionPrompt = Prompt(operations, "reset", "YButton");
+            menu.DeleteActionPrompt = Prompt(operations, "delete", "XButton");
+            menu.NewGameActionPrompt = Prompt(operations, "new_game", "AButton");
+            menu.SelectActionPrompt = Prompt(operations, "select", "AButton");
+            menu.BackActionPrompt = Prompt(screen, "back", "BButton");
+            menu.DeleteConfirmationScreen = Child(screen, "delete_confirmation");
+            menu.DeleteConfirmationActionPrompt = Prompt(menu.DeleteConfirmationScreen, "confirm", "AButton");
+            menu.DeleteBackActionPrompt = Prompt(menu.DeleteConfirmationScreen, "back", "BButton");
+            menu.ResetConfirmationScreen = Child(screen, "reset_confirmation");
+            menu.ResetConfirmationActionPrompt = Prompt(menu.ResetConfirmationScreen, "confirm", "AButton");
+            menu.ResetBackActionPrompt = Prompt(menu.ResetConfirmationScreen, "back", "BButton");
+
+            GameObject slot = EngineLoop.Prefab(new GameObject("save_slot_card"));
+            slot.AddComponent<RectTransform>();
+            UINavigationElementSaveSlotCard slotCard = Add<UINavigationElementSaveSlotCard>(slot);
+            slotCard.ForegroundSelected = Child(slot, "foreground_selected");
+            slotCard.ForegroundBasic = Child(slot, "foreground_basic");
+            slotCard.StoryThumbnail = Child(slot, "story_thumbnail").AddComponent<Image>();
+            slotCard.AvatarThumbnail = Child(slot, "avatar_thumbnail").AddComponent<Image>();
+            slotCard.SaveGameSlotText = Add<TextMeshProUGUI>(Child(slot, "slot"));
+            slotCard.StoryText = Add<TextMeshProUGUI>(Child(slot, "story"));
+            slotCard.TimePlayedText = Add<TextMeshProUGUI>(Child(slot, "time_played"));
+            slotCard.LastPlayedText = Add<TextMeshProUGUI>(Child(slot, "last_played"));
+            menu.SaveSlotCard = slot;
+
+            GameObject story = EngineLoop.Prefab(new GameObject("story_card"));
+            story.AddComponent<RectTransform>();
+            UINavigationElementStorySelectionCard storyCard = Add<UINavigationElementStorySelectionCard>(story);
+            storyCard.ForegroundGlow = Child(story, "foreground_glow");
+            storyCard.ForegroundBasic = Child(story, "foreground_basic");
+            storyCard.ComingSoonIndicator = Child(story, "coming_soon");
+            storyCard.StoryThumbnail = Child(story, "thumbnail").AddComponent<Image>();
+            storyCard.StoryTitle = Child(story, "title").AddComponent<Text>();
+            storyCard.StoryDescription = Child(story, "description").AddComponent<Text>();
+            menu.StoryCard = story;
+
+            menu.gameObject.SetActive(true);
+            return menu;
         }
 
         // The language row of the options screen; its prefab lists one placeholder option.
