@@ -1,7 +1,8 @@
 // Stand-in for Rewired: Player (action reads, its controllers and controller maps).
 // An action reads the value the host set (ReInput.SetButton/SetAxis) or the keys bound to it in the
 // player's enabled keyboard and mouse maps. An action that some map names reads nothing unless one of
-// the player's enabled maps holds it. Down/Up are measured between frames (Time.frameCount).
+// the player's enabled maps holds it. ReInput records every action once a frame, after Update: Down/Up
+// compare the value now with the one recorded at the end of the frame before.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -60,14 +61,9 @@ namespace Rewired
             }
         }
 
-        internal void SetVirtual(string actionName, float value, bool latch)
+        internal void SetVirtual(string actionName, float value)
         {
-            ActionState s = State(ReInput.mapping.ActionId(actionName));
-            s.hostValue = value;
-            if (latch && value > 0f)
-            {
-                s.latched = true;
-            }
+            State(ReInput.mapping.ActionId(actionName)).hostValue = value;
             if (value != 0f)
             {
                 virtualSource.MarkActive();
@@ -78,12 +74,28 @@ namespace Rewired
         {
             foreach (ActionState s in states.Values)
             {
-                if (s.hostValue != 0f || s.latched)
+                if (s.hostValue != 0f)
                 {
                     return true;
                 }
             }
             return false;
+        }
+
+        // Run once a frame by ReInput: keeps every action's value at the end of this frame.
+        internal void Record()
+        {
+            for (int id = 0; ReInput.mapping.GetAction(id) != null; id++)
+            {
+                State(id);
+            }
+            foreach (KeyValuePair<int, ActionState> pair in states)
+            {
+                ActionState s = pair.Value;
+                s.previous = s.recorded;
+                s.recorded = Sample(pair.Key, s);
+                s.frame = Time.frameCount;
+            }
         }
 
         private ActionState State(int actionId)
@@ -100,24 +112,16 @@ namespace Rewired
         {
             int actionId = ReInput.mapping.ActionId(actionName);
             ActionState s = State(actionId);
-            if (s.frame != Time.frameCount)
-            {
-                s.before = s.frame < 0 ? 0f : s.now;
-                s.now = Sample(actionId, s);
-                s.frame = Time.frameCount;
-            }
             bool on = isPlaying && ActionEnabled(actionId);
-            now = on ? s.now : 0f;
-            before = on ? s.before : 0f;
+            now = on ? Sample(actionId, s) : 0f;
+            before = on ? (s.frame == Time.frameCount ? s.previous : s.recorded) : 0f;
         }
 
         private float Sample(int actionId, ActionState s)
         {
-            float value = s.hostValue != 0f ? s.hostValue : (s.latched ? 1f : 0f);
-            s.latched = false;
-            if (value != 0f)
+            if (s.hostValue != 0f)
             {
-                return value;
+                return s.hostValue;
             }
             foreach (ControllerMap map in controllers.maps.GetAllMaps())
             {
@@ -154,9 +158,8 @@ namespace Rewired
         private sealed class ActionState
         {
             public float hostValue;
-            public bool latched;
-            public float now;
-            public float before;
+            public float recorded;
+            public float previous;
             public int frame = -1;
         }
 
@@ -248,7 +251,8 @@ namespace Rewired
             }
         }
 
-        // Maps exist for every category and layout the game names, made on first use from the host's defaults.
+        // Maps exist for every category and layout the game names, made on first use from the host's defaults
+        // and off until SetMapsEnabled turns them on (the game enables the maps it plays with).
         public sealed class MapHelper
         {
             private readonly Player player;
@@ -269,7 +273,7 @@ namespace Rewired
             public ControllerMap GetMap(ControllerType type, int controllerId, int categoryId, int layoutId)
             {
                 ControllerMap map = Find(type, controllerId, categoryId, layoutId);
-                return map ?? Create(type, controllerId, categoryId, layoutId, true);
+                return map ?? Create(type, controllerId, categoryId, layoutId);
             }
 
             // Rebuilds the maps of that controller type from the host's defaults, keeping which are enabled.
@@ -318,9 +322,9 @@ namespace Rewired
                 return maps.Find(m => m.controllerType == type && m.controllerId == controllerId && m.categoryId == categoryId && m.layoutId == layoutId);
             }
 
-            private ControllerMap Create(ControllerType type, int controllerId, int categoryId, int layoutId, bool enabled)
+            private ControllerMap Create(ControllerType type, int controllerId, int categoryId, int layoutId)
             {
-                ControllerMap map = Build(type, controllerId, categoryId, layoutId, enabled);
+                ControllerMap map = Build(type, controllerId, categoryId, layoutId, false);
                 maps.Add(map);
                 return map;
             }

@@ -1,6 +1,7 @@
 // Stand-in for Rewired: ReInput (players, controllers, mapping data, user data store, connection events).
-// Stand-in-only entries for the host: SetButton, SetAxis, ConnectJoystick and mapping.DefineAction.
-// EngineLoop.Reset clears it all.
+// Stand-in-only entries for the host: SetButton, SetAxis, ConnectJoystick, and mapping.DefineAction and
+// mapping.AddDefaultKey (the Input Manager's actions and default maps). Every player's actions are
+// recorded once a frame through EngineLoop. EngineLoop.Reset clears it all but the saved user data.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -20,6 +21,7 @@ namespace Rewired
         static ReInput()
         {
             EngineLoop.ResetHandlers += Reset;
+            EngineLoop.AddTicker(() => playerList.ForEach(p => p.Record()));
         }
 
         public static bool isReady => true;
@@ -27,7 +29,7 @@ namespace Rewired
         public static ControllerHelper controllers { get; } = new ControllerHelper();
         public static MappingHelper mapping { get; private set; } = new MappingHelper();
         public static TimeHelper time { get; } = new TimeHelper();
-        public static Interfaces.IUserDataStore userDataStore { get; private set; } = new MemoryUserDataStore();
+        public static Interfaces.IUserDataStore userDataStore { get; } = new FileUserDataStore();
 
         public static event Action<ControllerStatusChangedEventArgs> ControllerConnectedEvent;
         public static event Action<ControllerStatusChangedEventArgs> ControllerDisconnectedEvent;
@@ -35,13 +37,13 @@ namespace Rewired
         // Host entry: holds (true) or releases (false) the button of an action for a player.
         public static void SetButton(int playerId, string action, bool pressed)
         {
-            players.GetPlayer(playerId).SetVirtual(action, pressed ? 1f : 0f, true);
+            players.GetPlayer(playerId).SetVirtual(action, pressed ? 1f : 0f);
         }
 
         // Host entry: sets the value of an axis action for a player (0 releases it).
         public static void SetAxis(int playerId, string action, float value)
         {
-            players.GetPlayer(playerId).SetVirtual(action, Mathf.Clamp(value, -1f, 1f), false);
+            players.GetPlayer(playerId).SetVirtual(action, Mathf.Clamp(value, -1f, 1f));
         }
 
         // Host entry: plugs in a plain joystick; it goes to the first player without one.
@@ -61,7 +63,7 @@ namespace Rewired
             return joystick;
         }
 
-        // Run by EngineLoop.Reset: forgets players, joysticks, actions, maps and saved data.
+        // Run by EngineLoop.Reset: forgets players, joysticks, actions and maps.
         private static void Reset()
         {
             keyboard = new Keyboard();
@@ -72,7 +74,6 @@ namespace Rewired
             lastActive = null;
             nextJoystickId = 0;
             mapping = new MappingHelper();
-            userDataStore = new MemoryUserDataStore();
             ControllerConnectedEvent = null;
             ControllerDisconnectedEvent = null;
         }
@@ -252,7 +253,20 @@ namespace Rewired
                 return id;
             }
 
+            // Host entry: binds a key (KeyCode.Mouse0..6 go to the mouse) to an action in a map category.
+            // A null layout applies to every layout of that controller type.
+            public void AddDefaultKey(string mapCategory, string action, KeyCode key, Pole pole = Pole.Positive, string layout = null)
+            {
+                int mouseButton = key - KeyCode.Mouse0;
+                ControllerType type = mouseButton >= 0 && mouseButton <= 6 ? ControllerType.Mouse : ControllerType.Keyboard;
+                defaults.Add(new DefaultElement(type, CategoryId(mapCategory), layout == null ? -1 : LayoutId(type, layout), ActionId(action), pole, key, null));
+            }
+
             internal int ActionId(string name) => string.IsNullOrEmpty(name) ? -1 : DefineAction(name);
+
+            internal string CategoryName(int id) => categories[id];
+
+            internal string LayoutName(ControllerType type, int id) => layouts[type][id];
 
             internal int CategoryId(string name) => IdOf(categories, name);
 

@@ -42,13 +42,14 @@ namespace Dorvino.Tests
     {
         private const BindingFlags AnyInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-        // A fresh engine, a fresh save folder, and the static state the game keeps across scenes.
-        public static void CleanStart()
+        // A fresh engine, a fresh save folder (or the given one, as when the game starts again), and
+        // the static state the game keeps across scenes.
+        public static void CleanStart(string dir = null)
         {
             // Unity's runtime keeps BinaryFormatter, which the game saves with.
             AppContext.SetSwitch("System.Runtime.Serialization.EnableUnsafeBinaryFormatterSerialization", true);
             EngineLoop.Reset();
-            string dir = Path.Combine(Path.GetTempPath(), "dorvino-story-" + Guid.NewGuid().ToString("N"));
+            dir = dir ?? Path.Combine(Path.GetTempPath(), "dorvino-story-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             Environment.SetEnvironmentVariable("DORVINO_DATA", dir);
             // The engine stand-in keeps the first DORVINO_DATA it read: saves left there by an
@@ -141,7 +142,7 @@ namespace Dorvino.Tests
             return ui;
         }
 
-        private static ControllerAwarePrompt Prompt(GameObject parent, string name, string action)
+        public static ControllerAwarePrompt Prompt(GameObject parent, string name, string action)
         {
             GameObject go = Child(parent, name);
             go.AddComponent<RectTransform>();
@@ -238,6 +239,66 @@ namespace Dorvino.Tests
             EngineLoop.RunFrame();
             Rewired.ReInput.SetButton(pc.PlayerIndex, action, false);
             EngineLoop.RunFrames(3);
+        }
+
+        // The same with a key of the keyboard.
+        public static void PressKey(KeyCode key)
+        {
+            Input.SetKey(key, true);
+            EngineLoop.RunFrame();
+            Input.SetKey(key, false);
+            EngineLoop.RunFrames(3);
+        }
+
+        // The controls screen and the key remapping screen it opens for the keyboard, as their
+        // prefabs hold them: the remapping screen's close and reset prompts, warning, press-any-key
+        // panel, reset confirmation, and a cell for each action it lists. Opened from a menu (the
+        // UI map), as the player opens them; returns the remapping screen once it takes input.
+        public static UIControllsMapperPC OpenRemapping(PlayerController pc)
+        {
+            var buttons = (ControllerButtonsManager)Menu(Strings.ScreenIds.ControllerButtonsMenu, typeof(ControllerButtonsManager).FullName);
+            GameObject screen = buttons.Menu.gameObject;
+            buttons.EditControlsPrompt = Prompt(screen, "edit_controls", "YButton");
+            buttons.actionClose = Prompt(screen, "close", "BButton").gameObject;
+            foreach (string layout in new[] { "DefaultLayout", "KeyboardLayout", "PS4Layout", "XboxLayout", "SwitchLayout", "AppleLayout", "XboxAppleLayout", "PS4AppleLayout" })
+            {
+                Set(buttons, layout, Child(screen, layout));
+            }
+
+            var remap = (UIControllsMapperPC)Menu(Strings.ScreenIds.PCLayoutRemapMenu, nameof(UIControllsMapperPC));
+            remap.ScreenCanBeClosedByUser = false;
+            screen = remap.Menu.gameObject;
+            remap.ClosePrompt = Prompt(screen, "close", "BButton");
+            remap.ResetDefaults = Prompt(screen, "reset", "XButton");
+            remap.WarningTextLoc = Child(screen, "warning").AddComponent<I2.Loc.Localize>();
+            remap.PressAnyKey = Child(screen, "press_any_key");
+            GameObject reset = Child(screen, "reset_confirmation");
+            remap.KeysResetToDefaultsManager = reset.AddComponent<KeysResetToDefaultsManager>();
+            remap.KeysResetToDefaultsManager.ConfirmActionPrompt = Prompt(reset, "confirm", "AButton");
+            remap.KeysResetToDefaultsManager.CancelActionPrompt = Prompt(reset, "cancel", "BButton");
+            reset.SetActive(false);
+            remap.ActionsNavigationsController = Add<UINavigationController>(Child(screen, "actions"));
+            Rewired.Pole plus = Rewired.Pole.Positive, minus = Rewired.Pole.Negative;
+            foreach (var (field, action, pole) in new[] { ("NavigationElementUp", "Move Vertically", plus), ("NavigationElementDown", "Move Vertically", minus),
+                ("NavigationElementLeft", "Move Horizontally", minus), ("NavigationElementRight", "Move Horizontally", plus), ("NavigationElementAttack", "Melee", plus),
+                ("NavigationElementThrow", "Ranged", plus), ("NavigationElementMagic", "Item", plus), ("NavigationElementDodge", "Dodge", plus),
+                ("NavigationElementMiniMap", "Minimap", plus), ("NavigationElementQuickMenuMap", "QuickMenu", plus), ("NavigationElementTool", "SecondaryAttack", plus),
+                ("NavigationElementUse", "Take", plus) })
+            {
+                var cell = Add<UINavigationElementLayoutMap>(Child(remap.ActionsNavigationsController.gameObject, field));
+                cell.ActionName = action;
+                cell.AxisContribution = pole;
+                Set(remap, field, cell);
+                remap.ActionsNavigationsController.UIElements.Add(cell);
+            }
+
+            EngineLoop.RunFrames(2);
+            pc.PushRewiredMap(Strings.RewiredMaps.UIMap);
+            DorvinoEventsHelper.PostAddMenuEvent(pc, Strings.ScreenIds.ControllerButtonsMenu);
+            EngineLoop.RunFrame();
+            buttons.OnEditControllsClicked();
+            EngineLoop.RunFrames(12);
+            return remap;
         }
 
         // An item asset (a prefab with an Item component) in the game's item library.

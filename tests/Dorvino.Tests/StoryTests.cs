@@ -9,6 +9,7 @@ using dorvino.code.engine.ui.menus;
 using dorvino.code.game;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.behaviours.dialogue;
+using dorvino.code.game.components;
 using dorvino.code.game.enums;
 using dorvino.code.game.gameplay;
 using dorvino.code.game.items;
@@ -89,8 +90,8 @@ namespace Dorvino.Tests
             Assert.False(options.Menu.gameObject.activeSelf);
         }
 
-        // The menus' cancel input waits out the frames after opening, and a menu that the user
-        // may not close ignores it.
+        // The menus' cancel input waits out the frames after opening (a press made then is gone
+        // when it listens), and a menu that the user may not close ignores it.
         [Theory]
         [InlineData(3, true)]
         [InlineData(15, false)]
@@ -101,13 +102,68 @@ namespace Dorvino.Tests
             DorvinoShowHideScreenManager options = StoryFixture.Menu("options_menu");
             options.ScreenCanBeClosedByUser = closable;
             EngineLoop.RunFrames(2);
+            pc.PushRewiredMap(Strings.RewiredMaps.UIMap);
             DorvinoEventsHelper.PostAddMenuEvent(pc, "options_menu");
             EngineLoop.RunFrame();
 
             StoryFixture.Press(pc, "BButton", framesOpen);
+            EngineLoop.RunFrames(10);
 
             Assert.True(options.Menu.gameObject.activeSelf);
             Assert.Equal("options_menu", ScreenManagementGlobals.ScreenStack.CurrentShownScreen().Name);
+        }
+
+        // Job: key remapping. The remapping screen opened from the controls screen shows the
+        // start's default keys; Dodge clicked and Left Shift pressed binds it, closing saves it, and
+        // after a restart on the same data the screen loads it back and Left Shift dodges in play.
+        [Fact]
+        public void Remapped_key_is_saved_and_dodges_after_a_restart()
+        {
+            StoryFixture.BuildStart();
+            UIControllsMapperPC remap = StoryFixture.OpenRemapping(StoryFixture.SpawnPlayer());
+            Assert.Equal("W S A D Left Mouse Button Right Mouse Button F Space M R Q E", Keys(remap));
+
+            Rebind(remap.NavigationElementDodge, KeyCode.LeftShift);
+            StoryFixture.PressKey(KeyCode.Backspace);
+            Assert.False(remap.Menu.gameObject.activeSelf);
+
+            StoryFixture.CleanStart(Application.persistentDataPath);
+            StoryFixture.BuildStart();
+            PlayerController pc = StoryFixture.SpawnPlayer();
+            remap = StoryFixture.OpenRemapping(pc);
+            Assert.Equal("W S A D Left Mouse Button Right Mouse Button F Left Shift M R Q E", Keys(remap));
+            StoryFixture.PressKey(KeyCode.Backspace);
+            pc.PushRewiredMap(Strings.RewiredMaps.Zaldezo);
+            EngineLoop.RunFrames(3);
+            StoryFixture.PressKey(KeyCode.LeftShift);
+            Assert.Equal(1u, pc.GetComponent<InputData>().LastButtonPressedId);
+        }
+
+        // A key taken from another listed action leaves that one unbound: closing is refused with
+        // a warning.
+        [Fact]
+        public void Remapping_that_leaves_an_action_unbound_is_not_closed()
+        {
+            StoryFixture.BuildStart();
+            UIControllsMapperPC remap = StoryFixture.OpenRemapping(StoryFixture.SpawnPlayer());
+
+            Rebind(remap.NavigationElementDodge, KeyCode.E);
+            StoryFixture.PressKey(KeyCode.Backspace);
+
+            Assert.Equal(Strings.LocalizedKeys.WarningAssignAllActions, remap.WarningTextLoc.Term);
+            Assert.True(remap.Menu.gameObject.activeSelf);
+        }
+
+        private static void Rebind(UINavigationElementLayoutMap cell, KeyCode key)
+        {
+            cell.OnMouseClick();
+            EngineLoop.RunFrames(10);
+            StoryFixture.PressKey(key);
+        }
+
+        private static string Keys(UIControllsMapperPC remap)
+        {
+            return string.Join(" ", remap.ActionsNavigationsController.UIElements.Select(c => ((UINavigationElementLayoutMap)c).ActionElementMap.elementIdentifierName));
         }
 
         // The silent remove (posted when a Raltenex dialogue or a level load starts) closes every
