@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using dorvino.code.game.enums;
 using dorvino.code.game.user_data.data;
@@ -16,9 +15,8 @@ namespace Dorvino.Tests
         [Fact]
         public void StartWritesTheSaveFilesAndPlaysFromTheMainMenuIntoGameplay()
         {
-            EngineLoop.Reset();
-            string data = Path.Combine(Path.GetTempPath(), "dorvino-start-" + Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("DORVINO_DATA", data);
+            // A fresh engine, data folder and screen stack, as when the game is first started.
+            StoryFixture.CleanStart();
             string reachedMenu = null;
 
             StartScenes.Register();
