@@ -252,7 +252,7 @@ namespace Rewired
         }
 
         // Maps exist for every category and layout the game names, made on first use from the host's defaults
-        // and off until SetMapsEnabled turns them on (the game enables the maps it plays with).
+        // (or the user data saved for them) and off until SetMapsEnabled turns them on (the game enables the maps it plays with).
         public sealed class MapHelper
         {
             private readonly Player player;
@@ -325,6 +325,11 @@ namespace Rewired
             private ControllerMap Create(ControllerType type, int controllerId, int categoryId, int layoutId)
             {
                 ControllerMap map = Build(type, controllerId, categoryId, layoutId, false);
+                List<ActionElementMap> saved = FileUserDataStore.SavedElements(player.id, map);
+                if (saved != null)
+                {
+                    map.ReplaceElements(saved);
+                }
                 maps.Add(map);
                 return map;
             }

@@ -1,5 +1,7 @@
 // Stand-in for Rewired: the user data store. Save writes every player's controller maps to a file under
-// Application.persistentDataPath (maps, actions and layouts by name); Load puts them back.
+// Application.persistentDataPath (maps, actions and layouts by name); Load puts them back. As the Input
+// Manager loads the user data when Rewired starts, a player's map first made from the defaults takes the
+// saved elements of that map instead, if the file holds any; with no file, the defaults stay.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -41,36 +43,64 @@ namespace Rewired
 
         public void Load()
         {
+            foreach (var (map, elements) in ReadMaps())
+            {
+                Player player = ReInput.PlayerList.Find(x => x.id == int.Parse(map[1]));
+                if (player != null)
+                {
+                    var type = Enum.Parse<ControllerType>(map[2]);
+                    player.controllers.maps.Restore(type, int.Parse(map[3]), ReInput.mapping.CategoryId(map[4]), ReInput.mapping.LayoutId(type, map[5]), Elements(elements));
+                }
+            }
+        }
+
+        // The saved elements of that player's map, or null when the file holds none for it.
+        internal static List<ActionElementMap> SavedElements(int playerId, ControllerMap m)
+        {
+            foreach (var (map, elements) in ReadMaps())
+            {
+                if (int.Parse(map[1]) == playerId && map[2] == m.controllerType.ToString() && int.Parse(map[3]) == m.controllerId
+                    && ReInput.mapping.CategoryId(map[4]) == m.categoryId && ReInput.mapping.LayoutId(m.controllerType, map[5]) == m.layoutId)
+                {
+                    return Elements(elements);
+                }
+            }
+            return null;
+        }
+
+        // Each saved map: the fields of its line and of its element lines.
+        private static IEnumerable<(string[] map, List<string[]> elements)> ReadMaps()
+        {
             if (!File.Exists(FilePath))
             {
-                return;
+                yield break;
             }
-            Player player = null;
             string[] map = null;
-            var elements = new List<ActionElementMap>();
+            var elements = new List<string[]>();
             foreach (string line in File.ReadAllLines(FilePath))
             {
                 string[] f = line.Split('\t');
                 if (f[0] == "element")
                 {
-                    elements.Add(new ActionElementMap(ReInput.mapping.ActionId(f[1]), Enum.Parse<Pole>(f[2]), Enum.Parse<KeyCode>(f[3]), f[4]));
+                    elements.Add(f);
                     continue;
                 }
-                Restore(player, map, elements);
-                player = ReInput.PlayerList.Find(x => x.id == int.Parse(f[1]));
+                if (map != null)
+                {
+                    yield return (map, elements);
+                }
                 map = f;
-                elements.Clear();
+                elements = new List<string[]>();
             }
-            Restore(player, map, elements);
+            if (map != null)
+            {
+                yield return (map, elements);
+            }
         }
 
-        private static void Restore(Player player, string[] map, List<ActionElementMap> elements)
+        private static List<ActionElementMap> Elements(List<string[]> lines)
         {
-            if (player != null)
-            {
-                var type = Enum.Parse<ControllerType>(map[2]);
-                player.controllers.maps.Restore(type, int.Parse(map[3]), ReInput.mapping.CategoryId(map[4]), ReInput.mapping.LayoutId(type, map[5]), elements);
-            }
+            return lines.ConvertAll(f => new ActionElementMap(ReInput.mapping.ActionId(f[1]), Enum.Parse<Pole>(f[2]), Enum.Parse<KeyCode>(f[3]), f[4]));
         }
     }
 }

@@ -115,7 +115,8 @@ namespace Dorvino.Tests
 
         // Job: key remapping. The remapping screen opened from the controls screen shows the
         // start's default keys; Dodge clicked and Left Shift pressed binds it, closing saves it, and
-        // after a restart on the same data the screen loads it back and Left Shift dodges in play.
+        // after a restart on the same data Left Shift dodges in play before the screen is opened,
+        // Space does not, and the screen shows it.
         [Fact]
         public void Remapped_key_is_saved_and_dodges_after_a_restart()
         {
@@ -130,13 +131,14 @@ namespace Dorvino.Tests
             StoryFixture.CleanStart(Application.persistentDataPath);
             StoryFixture.BuildStart();
             PlayerController pc = StoryFixture.SpawnPlayer();
-            remap = StoryFixture.OpenRemapping(pc);
-            Assert.Equal("W S A D Left Mouse Button Right Mouse Button F Left Shift M R Q E", Keys(remap));
-            StoryFixture.PressKey(KeyCode.Backspace);
             pc.PushRewiredMap(Strings.RewiredMaps.Zaldezo);
             EngineLoop.RunFrames(3);
+            StoryFixture.PressKey(KeyCode.Space);
+            Assert.NotEqual(1u, pc.GetComponent<InputData>().LastButtonPressedId);
             StoryFixture.PressKey(KeyCode.LeftShift);
             Assert.Equal(1u, pc.GetComponent<InputData>().LastButtonPressedId);
+            remap = StoryFixture.OpenRemapping(pc);
+            Assert.Equal("W S A D Left Mouse Button Right Mouse Button F Left Shift M R Q E", Keys(remap));
         }
 
         // A key taken from another listed action leaves that one unbound: closing is refused with
