@@ -18,7 +18,11 @@ using UnityEngine.UI;
         private void Awake()
         {
         if (AppleArcadeSplashFinished)
+        {
+            gameObject.SetActive(false);
+            AppleArcadeSplashImage.gameObject.SetActive(false);
             return;
+        }
         gameObject.SetActive(false);
         AppleArcadeSplashImage.gameObject.SetActive(false);
 
