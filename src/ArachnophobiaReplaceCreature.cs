@@ -13,8 +13,8 @@ public class ArachnophobiaReplaceCreature : DorvinoBehaviour {
 
 		// Runs once, in the first late update, so settings are read after the spawn has finished.
 		if (!checkedForReplacement) {
-			ReplaceSpider();
 			checkedForReplacement = true;
+			ReplaceSpider();
 		}
 	}
 
@@ -25,6 +25,7 @@ public class ArachnophobiaReplaceCreature : DorvinoBehaviour {
 			var replacement = ReplacementCreature.Spawn();
 			replacement.transform.SetParent(this.transform.parent);
 		    replacement.transform.position = this.transform.position;
+			checkedForReplacement = false;
 			gameObject.Recycle();
 		}
 	}
