@@ -30,12 +30,11 @@ public class CM_SamovilaDash : dorvino.code.game.combat.datatypes.CombatMoveScri
         // Points from the target toward this entity, so the dash heads away from the target.
         dashDirection = (sourceEntity.transform.position - state.CurrentTarget.position).normalized;
          
-        // Atan2 is given (x, y), so the angle is measured from the +Y axis, not +X.
-        float angle = Mathf.Atan2(dashDirection.x, dashDirection.y) * Mathf.Rad2Deg;
+        // Atan2 is given (y, x), so the angle is measured from the +X axis.
+        float angle = Mathf.Atan2(dashDirection.y, dashDirection.x) * Mathf.Rad2Deg;
 
-        // Cos and Sin take radians while angle is in degrees; the offset is added to that same
-        // degree value.
-        Vector3 eulerRotation = new Vector3(Mathf.Cos((angle + StartingAngleOffset)), Mathf.Sin(angle + StartingAngleOffset), 0);
+        // The offset is added in degrees, then converted to radians for Cos and Sin.
+        Vector3 eulerRotation = new Vector3(Mathf.Cos((angle + StartingAngleOffset) * Mathf.Deg2Rad), Mathf.Sin((angle + StartingAngleOffset) * Mathf.Deg2Rad), 0);
 
         dashDirection = eulerRotation.normalized;
 
