@@ -26,6 +26,8 @@ public class CM_SpiderMotherDash : CombatMoveScript
     private float inAirTimelapse;
     private bool isJumping;
     private float currentDistance;
+    private float baseDashInAirTime = -1f;
+    private float previousTimeScale = 1f;
 
     private float distanceToActualPosition;
 
@@ -40,6 +42,7 @@ public class CM_SpiderMotherDash : CombatMoveScript
         // Vector2.zero, which readers treat as unset.
         sourceEntity.GetComponent<SpiderMotherBehaviour>().DashStartLocation = sourceEntity.transform.position;
         anim = sourceEntity.GetComponent<Spine.Unity.SkeletonAnimation>();
+        previousTimeScale = anim.timeScale;
     }
 
     public override void OnAnimationEvent(string animationName, string eventName, float floatParam, int intParam, string stringParam)
@@ -56,6 +59,8 @@ public class CM_SpiderMotherDash : CombatMoveScript
             {
                 sourceMovementData.StopMovement();
                 sourceEntity.MovementEnable(false);
+                inAirTimelapse = 0f;
+                currentDistance = 0f;
                 // The landing point is computed only when the jump starts, so a target that moves
                 // mid-air is not followed.
                 CalculateAttackParams();
@@ -110,6 +115,10 @@ public class CM_SpiderMotherDash : CombatMoveScript
         ConfigureSpider(true);
 
         sourceEntity.MovementEnable(true);
+        if (anim)
+        {
+            anim.timeScale = previousTimeScale;
+        }
 
         var spider = sourceEntity.GetComponent<SpiderMotherBehaviour>();
 
@@ -125,6 +134,10 @@ public class CM_SpiderMotherDash : CombatMoveScript
     {
         base.OnCombatMoveEnd();
         ConfigureSpider(true);
+        if (anim)
+        {
+            anim.timeScale = previousTimeScale;
+        }
         sourceEntity.MovementEnable(true);
     }
 
@@ -189,8 +202,11 @@ public class CM_SpiderMotherDash : CombatMoveScript
         // The animation speed and the air time scale together: a multiplier of 2 turns 0.7 s into
         // 0.35 s.
         anim.timeScale = DashSpeedMultiplier;
-        // This changes the serialized field itself, so each later use of the same instance divides
-        // again.
-        DashInAirTime /= DashSpeedMultiplier;
+        // This changes the serialized field itself, always starting from the first unscaled value.
+        if (baseDashInAirTime < 0f)
+        {
+            baseDashInAirTime = DashInAirTime;
+        }
+        DashInAirTime = baseDashInAirTime / DashSpeedMultiplier;
     }
 }
