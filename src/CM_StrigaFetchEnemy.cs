@@ -26,6 +26,7 @@ public class CM_StrigaFetchEnemy : CombatMoveScript
   private StrigaBehaviour strigaBehaviour;
   private CharacterStats strigaStats;
   private dorvino.code.game.behaviours.AnimationPlayback fetchedEnemyAnimPlayback;
+  private bool peakReached;
 
   public override void OnCombatMoveStart()
   {
@@ -66,14 +67,15 @@ public class CM_StrigaFetchEnemy : CombatMoveScript
       ChangeEntityAnimation("fly_in", false);
     if (animationName == "fly_in" && eventName == "Start")
     {
+      peakReached = false;
       strigaBehaviour = sourceEntity.GetComponent<StrigaBehaviour>();
       List<DorvinoContent> assetsList = new List<DorvinoContent>();
       Globals.Content.Creatures.GetAssetsList(assetsList, strigaBehaviour.FetchTargetTags, null, Rarity.VeryCommon, Rarity.VeryRare);
       // With no matching creature, nothing spawns and the "Peak" release finds no references.
       if (assetsList.Count == 0)
         return;
-      // Loading is asynchronous, so the creature may be spawned after "Peak" has already fired and
-      // then stay disabled.
+      // Loading is asynchronous, so the creature may be spawned after "Peak" has already fired; it is
+      // then released once attached.
       assetsList[UnityEngine.Random.Range(0, assetsList.Count)].LoadTemplateAsync(enemyTemplate =>
       {
         if (enemyTemplate == null)
@@ -114,6 +116,14 @@ public class CM_StrigaFetchEnemy : CombatMoveScript
     }
     if (animationName == "fly_in" && eventName == "Peak")
     {
+      peakReached = true;
+      ReleaseFetchedEnemy();
+    }
+  }
+
+  private void ReleaseFetchedEnemy()
+  {
+    {
       if (fetchedEnemyAnimPlayback)
         fetchedEnemyAnimPlayback.enabled = true;
       if (fetchedEnemyEntity)
@@ -140,5 +150,7 @@ public class CM_StrigaFetchEnemy : CombatMoveScript
     yield return new WaitForEndOfFrame();
     go.transform.parent = strigaBehaviour.EnemyBone.transform;
     go.transform.localPosition = Vector3.zero;
+    if (peakReached)
+      ReleaseFetchedEnemy();
   }
 }
