@@ -160,10 +160,11 @@ public class DMG_PickaxeDash : DamagerAttackScript
         var extraDamageUncleanMinion = AttackData.SourceEntity.HasTag("pickaxe_extra_damage_unclean");
         var extraDamageMagicMinion = AttackData.SourceEntity.HasTag("pickaxe_extra_damage_magic");
 
-        // Iterates the whole buffer, including slots left over from earlier checks;
+        // Iterates only the slots filled by this check;
         // IsValidColliderHit filters them.
-        foreach (var hit in hits)
+        for (var i = 0; i < numberHits; i++)
         {
+            var hit = hits[i];
             if (IsValidColliderHit(hit, out var entity))
             {
                 GetPointOfContactAndDirection(entity, out var bounceLocation, out var bounceDirection, AttackData.TargetMask);
