@@ -134,6 +134,7 @@ public class DecoBakeCam : MonoBehaviour
         {
             cam.orthographicSize = Globals.Instance.InGameCamera.orthographicSize * ortoSizeMultiplier;
             quad.localScale = new Vector3(cam.orthographicSize * quadXMultiplier, cam.orthographicSize * quadYMultiplier, 1);
+            previousOrtoSize = Globals.Instance.InGameCamera.orthographicSize;
         }
 
         lastRefresh = Time.time;
