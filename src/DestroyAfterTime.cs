@@ -20,6 +20,7 @@ public class DestroyAfterTime : DorvinoBehaviour
 
         if (timeLapse >= Duration)
         {
+            timeLapse = 0;
             gameObject.Recycle();
         }
     }
