@@ -25,7 +25,10 @@ public class FillCanvasWithImage : MonoBehaviour
     void Update()
     {
         //Fit canvas Height:
-        imageRectTransform.sizeDelta = new Vector2(canvasRectTransform.rect.height * imageAspectRatio, canvasRectTransform.rect.height);
+        if (canvasRectTransform.rect.width / canvasRectTransform.rect.height < imageAspectRatio)
+        {
+            imageRectTransform.sizeDelta = new Vector2(canvasRectTransform.rect.height * imageAspectRatio, canvasRectTransform.rect.height);
+        }
 
         UpdateSize();
     }
