@@ -22,13 +22,22 @@ public class InventoryCellPool : MonoBehaviour
 
     private void OnEnable()
     {
-        GameObject go = new GameObject("holder");
-        holder = go.transform;
-        holder.parent = transform;
-        // The holder is inactive, so pooled cells stay hidden until taken out of it.
-        go.SetActive(false);
+        if (holder == null)
+        {
+            GameObject go = new GameObject("holder");
+            holder = go.transform;
+            holder.parent = transform;
+            // The holder is inactive, so pooled cells stay hidden until taken out of it.
+            go.SetActive(false);
+        }
 
         StartStocking();
+    }
+
+    private void OnDisable()
+    {
+        StopAllCoroutines();
+        inventoryBeingStocked = false;
     }
 
     int CountObjects()

@@ -101,6 +101,7 @@ namespace UnityEngine
             return EngineLoop.StartCoroutine(this, routine, methodName);
         }
         public void StopCoroutine(Coroutine routine) => EngineLoop.StopCoroutines(this, c => c == routine);
+        public void StopAllCoroutines() => EngineLoop.StopCoroutines(this, c => true);
 
         public void Invoke(string methodName, float time) => EngineLoop.AddInvoke(this, methodName, time, -1f);
         public void CancelInvoke() => EngineLoop.CancelInvokes(this, null);
