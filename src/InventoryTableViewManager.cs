@@ -298,9 +298,8 @@ public class InventoryTableViewManager : TableViewManager
         {
             string runeId = runeIDs[i];
 	        var runeItem = Globals.Content.Items.GetById(runeId);
-	        // A missing rune item skips the filter but is still added, and then runeItem.UISprite
-	        // is read.
-	        if (runeItem && !DelegateManager.ShouldAddItem(runeItem))
+	        // A missing rune item is skipped, as is one the filter rejects.
+	        if (!runeItem || !DelegateManager.ShouldAddItem(runeItem))
 	        {
 		        continue;
 	        }
@@ -656,6 +655,7 @@ public class InventoryTableViewManager : TableViewManager
     public void OnInventoryChanged(DorvinoEventArgs eventArgs)
     {
         ItemsNavigationController.UIElements.Clear();
+        allCells.Clear();
         PopulateInventoryTable();
 
         if (ReselectCellOnInventoryChanged)
