@@ -294,9 +294,9 @@ public class LootDropConfig : ScriptableObject
         var itemsLib = Globals.Content.Items;
 
 
-        // An explicit list only counts with two or more ids; one id falls back to tag matching
+        // An explicit list counts with one or more ids; an empty list falls back to tag matching
         // through RequiredTags.
-        if (selectedPoolToDrop.ItemIds != null && selectedPoolToDrop.ItemIds.Length > 1)
+        if (selectedPoolToDrop.ItemIds != null && selectedPoolToDrop.ItemIds.Length > 0)
         {
             // Ids are weighted by the item library's rarity value for each id.
             string selectedId = selectedPoolToDrop.ItemIds.RandomWeightedElement(x => itemsLib.GetItemRarity(x), randomInt);
