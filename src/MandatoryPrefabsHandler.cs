@@ -357,7 +357,7 @@ public class MandatoryPrefabsHandler : MonoBehaviour
 		var handlers = GameObject.FindObjectsOfType<MandatoryPrefabsHandler>();
 
 		// if we're the first one spawning
-		if(handlers.Length == 1)
+		if(handlers.Length == 1 || !Array.Exists(handlers, h => h.original))
 		{
 			original = true;
 
