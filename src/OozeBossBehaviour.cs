@@ -444,10 +444,12 @@ public class OozeBossBehaviour : DorvinoBehaviour
     private void HandleRangedHammerHit(HitResultsEventArgs args)
     {
         // A ranged primary hit from anything but a flying hammer changes nothing here.
-        innerHammer = args.Damager.GetComponent<DMG_FlyingHammer>();
+        var hammer = args.Damager.GetComponent<DMG_FlyingHammer>();
 
-        if (innerHammer)
+        if (hammer)
         {
+            ReleaseHammer();
+            innerHammer = hammer;
             hasSwallowedHammer = true;
             innerHammer.HitOozeBoss();
             PuffVFX.Spawn(innerHammer.transform.position);
