@@ -375,11 +375,12 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
         }
 
         /// <summary>
-        /// This posts the event but never calls Stop().
+        /// This posts the event and then calls Stop().
         /// </summary>
         public void Start()
         {
             Globals.Instance.Events.PostPersistentEvent(0x58c, null);
+            base.Stop();
         }
     }
 
