@@ -42,12 +42,12 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
         }
 
         /// <summary>
-        /// Only records the continue flag and runs OnEnded. It does not mark the command finished.
+        /// Records the continue flag and ends the command.
         /// </summary>
         protected void EndCommand(bool forceContinueOnEnd)
         {
             this.autoContinueOnEnd = forceContinueOnEnd;
-            OnEnded();
+            EndCommand();
         }
 
         protected void EndCommand()
