@@ -15,13 +15,14 @@ namespace  PixelCrushers.DialogueSystem.SequencerCommands
 		}
 
 		/// <summary>
-		/// Fire and forget: the command is never stopped here and nothing tracks the sound
+		/// Fire and forget: the command stops right after starting the sound and nothing tracks the sound
 		/// afterwards.
 		/// </summary>
 		protected void Start()
 		{
 			var eventId = GetParameter(0, null);
 			TryPlaySoundEvent(eventId);
+			Stop();
 		}
 
 		protected void TryPlaySoundEvent(string eventId)
