@@ -42,8 +42,9 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 							// Cleans up death-related state such as loot before the enemy joins
 							// the combat.
 							entities[i].PostSelfEvent((uint)DorvinoEvents.FightActor); //remove loot etc
-							// Uses combatTrigger even when no CombatEncounter was found.
-							combatTrigger.MoveEnemy(entities[i].transform);
+							// Moves the enemy into the encounter when a CombatEncounter was found.
+							if (combatTrigger)
+								combatTrigger.MoveEnemy(entities[i].transform);
 						}
 					}
 
