@@ -33,6 +33,8 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
                 // the original facing.
                 actor.transform.localScale = new Vector3(-actor.transform.localScale.x, actor.transform.localScale.y, actor.transform.localScale.z);
             }
+
+            EndCommand();
         }
     }
 
