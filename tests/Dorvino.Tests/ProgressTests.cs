@@ -376,6 +376,19 @@ namespace Dorvino.Tests
             Assert.Equal(coins + 10, DorvinoGame.CurrentGame.Player.NrOfCoins);
         }
 
+        // A dialogue's drop of an item with given tags, when no item has them, drops nothing and lets
+        // the sequence end.
+        [Fact]
+        public void ProgressDropOfItemsWithUnknownTagsStillEndsTheSequence()
+        {
+            var player = F.Play(Mirror(10)).Player;
+            var vendor = F.Vendor("vendor", "market");
+
+            var drop = F.PlaySequence("DropItemWithTags(speaker, no_such_tag)", vendor, player);
+
+            Assert.False(drop.isPlaying);
+        }
+
         // ---- (4) reputation, flags, quest state and achievements ------------------------------
 
         [Fact]

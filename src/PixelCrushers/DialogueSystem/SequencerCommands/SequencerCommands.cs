@@ -415,9 +415,12 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             }
             var filteredItems = Globals.Content.Items.GetItemsWithTags(searchTags, searchTags2);
             
-            // When no item matches, the method returns without calling Stop.
+            // When no item matches, the method stops without dropping anything.
             if (filteredItems.Count()<=0) 
+            {
+                Stop();
                 return;
+            }
 
             Item selectedItem = filteredItems.RandomElement(UnityEngine.Random.Range);
 
@@ -579,7 +582,10 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             var filteredItems = Globals.Content.Items.GetItemsWithTags(searchTags, searchTags2);
 
             if (filteredItems.Count() <= 0)
+            {
+                Stop();
                 return;
+            }
 
             Item selectedItem = filteredItems.RandomElement(UnityEngine.Random.Range);
 
