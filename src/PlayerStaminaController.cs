@@ -15,6 +15,7 @@ public class PlayerStaminaController : DorvinoBehaviour
     private bool hasStartedRegenerating = false;
     private float timelapse = 0f;
     private RegenerationState regenerationState;
+    private bool regenerationDisabled = false;
 
     private CharacterStats stats;
 
@@ -28,9 +29,9 @@ public class PlayerStaminaController : DorvinoBehaviour
     {
 		base.OnUpdate ();
 
-        // Stop is re-armed as soon as stamina drops below full, so a drain that skips StaminaUsed
-        // still leads to a refill, but only after the full delay.
-        if (stats.StaminaRatio < 1f && regenerationState == RegenerationState.RegenerationStateStop)
+        // Unless regeneration was disabled, Stop is re-armed as soon as stamina drops below full, so a
+        // drain that skips StaminaUsed still leads to a refill, but only after the full delay.
+        if (!regenerationDisabled && stats.StaminaRatio < 1f && regenerationState == RegenerationState.RegenerationStateStop)
         {
             EnableStaminaRegeneration();
         }
@@ -71,11 +72,13 @@ public class PlayerStaminaController : DorvinoBehaviour
 
     public void EnableStaminaRegeneration ()
     {
+        regenerationDisabled = false;
         regenerationState = RegenerationState.RegenerationStateWait;
     }
 
     public void DisableStaminaRegeneration ()
     {
+        regenerationDisabled = true;
         regenerationState = RegenerationState.RegenerationStateStop;
     }
 
