@@ -25,7 +25,7 @@ public class SpineExtensionsData : DorvinoComponent
 
   public void Update()
   {
-    // The skeleton animates only while its renderer is visible to some camera.
-    Skeleton.enabled = myRenderer.isVisible;
+    // With disableOffScreen set, the skeleton animates only while its renderer is visible to some camera.
+    Skeleton.enabled = !disableOffScreen || myRenderer.isVisible;
   }
 }
