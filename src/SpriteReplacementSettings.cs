@@ -15,6 +15,8 @@ public class SpriteReplacementSettings : MonoBehaviour
 
   private SpriteRenderer rndr;
 
+  private Renderer[] hiddenRenderers;
+
   WaitForSeconds timeout;
   float WaitBetweenChecks = 1;
   /// <summary>
@@ -59,10 +61,11 @@ public class SpriteReplacementSettings : MonoBehaviour
             rndr.sprite = ReplacementSprite;
           }
           //hide whole go instead
-          if (ApplyToEntireGO)
+          if (ApplyToEntireGO && hiddenRenderers == null)
           {
-            // Disabling the object stops its own coroutine, so it does not turn itself back on.
-            gameObject.SetActive(false);
+            // The renderers are disabled instead of the object, so this coroutine keeps running.
+            hiddenRenderers = System.Array.FindAll(GetComponentsInChildren<Renderer>(true), r => r.enabled);
+            foreach (Renderer r in hiddenRenderers) r.enabled = false;
           }
         }
         else
@@ -73,9 +76,10 @@ public class SpriteReplacementSettings : MonoBehaviour
             rndr.sprite = OriginalSprite;
           }
           //if hidden, show the go instead
-          if (ApplyToEntireGO)
+          if (ApplyToEntireGO && hiddenRenderers != null)
           {
-            gameObject.SetActive(true);
+            foreach (Renderer r in hiddenRenderers) if (r) r.enabled = true;
+            hiddenRenderers = null;
           }
         }
         yield return timeout;
