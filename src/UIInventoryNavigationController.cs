@@ -40,6 +40,10 @@ public class UIInventoryNavigationController : UINavigationController
             skipFrames--;
             return;
         }
+        if (UIElements.Count == 0)
+        {
+            return;
+        }
         // Only one direction is handled per frame; left wins over right, right over up, up over
         // down.
         if (player.GetButtonDown(UseLeftStick ? "MenuLeft" : "RightMenuLeft"))
@@ -95,11 +99,11 @@ public class UIInventoryNavigationController : UINavigationController
                     yIndex--;
                 }
             }
-            // The last row is floor(Count / NumberOfItemsPerLine) - 1, so a partly filled final
-            // row is not reachable by moving down. With 12 elements and 5 per line, rows 0 and 1
-            // are reachable and row 2 (elements 10 and 11) is not.
+            // The last row is ceil(Count / NumberOfItemsPerLine) - 1, so a partly filled final
+            // row is reachable by moving down. With 12 elements and 5 per line, rows 0, 1 and 2
+            // (elements 10 and 11) are reachable.
             float number = (float) UIElements.Count / (float) NumberOfItemsPerLine;
-            yIndex = Mathf.Clamp(yIndex, 0, (int) Mathf.Floor(number-1));
+            yIndex = Mathf.Clamp(yIndex, 0, Mathf.CeilToInt(number) - 1);
             currentIndex = (yIndex*NumberOfItemsPerLine) + xIndex;
             ValidateIndex();
             isFound = UIElements[currentIndex].isInteractable;
