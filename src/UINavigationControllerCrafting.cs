@@ -5,6 +5,7 @@ public class UINavigationControllerCrafting : UIInventoryNavigationController
 {
 	protected override void UpdateUpDownIndex(string input)
 	{
+		int lastYIndex = yIndex, lastXIndex = xIndex;
 		if(input == "MenuDown")
 		{
 			yIndex++;
@@ -32,6 +33,8 @@ public class UINavigationControllerCrafting : UIInventoryNavigationController
 		
 		if(UIElements[tmpIndex].IsHidden || UIElements[tmpIndex].isInteractable == false)
 		{
+			yIndex = lastYIndex;
+			xIndex = lastXIndex;
 			return;
 		}
 		
