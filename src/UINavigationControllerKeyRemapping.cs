@@ -5,6 +5,8 @@ public class UINavigationControllerKeyRemapping : UIInventoryNavigationControlle
 {
 	protected override void UpdateUpDownIndex(string input)
 	{
+		int lastYIndex = yIndex;
+		int lastXIndex = xIndex;
 		if(input == "MenuDown")
 		{
 			yIndex++;
@@ -34,6 +36,8 @@ public class UINavigationControllerKeyRemapping : UIInventoryNavigationControlle
 		
 		if(UIElements[tmpIndex].IsHidden || UIElements[tmpIndex].isInteractable == false)
 		{
+			yIndex = lastYIndex;
+			xIndex = lastXIndex;
 			return;
 		}
 		
