@@ -72,8 +72,11 @@ public class UINavigationElementPersonalityCategory : UINavigationElement
 			NavController.UpadeUIForMouseOverSelection();
 		}
 		CurrentSubcategoryIndex = buttonIndex;
-		// NavController is used here even when the check above found it missing.
-		NavController.UpdateCurrentIndexWithElement(this);
+		// NavController is only used here when it is assigned.
+		if ((bool)NavController)
+		{
+			NavController.UpdateCurrentIndexWithElement(this);
+		}
 		Selected();
 	}
 
