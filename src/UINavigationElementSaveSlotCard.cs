@@ -106,8 +106,11 @@ public class UINavigationElementSaveSlotCard : UINavigationElement
 		{
 			return;
 		}
-		// NavController is used here before the null check below.
-		NavController.DeselectAllHighlightedButtons();
+		// NavController may be unassigned, so it is checked before each use.
+		if ((bool)NavController)
+		{
+			NavController.DeselectAllHighlightedButtons();
+		}
 		base.Selected();
 		if ((bool)NavController)
 		{
