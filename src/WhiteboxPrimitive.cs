@@ -133,7 +133,7 @@ public class WhiteboxPrimitive : MonoBehaviour
     {
         // Destroys the mesh, label children and this component, leaving only the collider and the
         // rest of the object.
-        for (int i = 0; i < transform.childCount; i++)
+        for (int i = transform.childCount - 1; i >= 0; i--)
         {
             Transform child = transform.GetChild(i);
             GameObject.DestroyImmediate(child.gameObject);
