@@ -56,8 +56,13 @@ namespace dorvino.code.engine
 
         /// <summary>
         /// Unity calls this directly as its OnDestroy message.
+        /// Overrides should call base.OnDestroy() so the event handler is unregistered.
         /// </summary>
-        public virtual void OnDestroy() {}
+        public virtual void OnDestroy()
+        {
+            //unregister for events
+            entity.UnregisterFromEvents(OnSelfEvent);
+        }
 
         /// <summary>
         /// Handles events about this Entity
