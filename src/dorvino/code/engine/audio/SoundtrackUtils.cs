@@ -29,6 +29,10 @@ namespace dorvino.code.engine.audio
         {
             // The choice of boss or normal track is kept in activeCombatMusic so that
             // StopCombatMusic fades out the same instance.
+            if (activeCombatMusic.isValid())
+            {
+                activeCombatMusic.setPaused(true);
+            }
             activeCombatMusic = isBossFight ? currentBossCombatMusic : currentCombatMusic;
             // Running fades are stopped first, so two coroutines never write the volume of the
             // same instance at once.
@@ -123,9 +127,10 @@ namespace dorvino.code.engine.audio
         {
             if (currentMusic.isValid())
             {
-                // ALLOWFADEOUT without release: the old handle is overwritten in PlayMusic right
-                // after.
+                // ALLOWFADEOUT then release: the instance is freed once it has faded, and the old
+                // handle is overwritten in PlayMusic right after.
                 currentMusic.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
+                currentMusic.release();
             }
         }
 
@@ -156,7 +161,11 @@ namespace dorvino.code.engine.audio
             {
                 // FadeOut pauses the event once the volume reaches 0, and ResumeMusic fades it
                 // back in from 0.
-                StartCoroutine(FadeOut(currentMusic));
+                if (musicRoutine != null)
+                {
+                    StopCoroutine(musicRoutine);
+                }
+                musicRoutine = StartCoroutine(FadeOut(currentMusic));
             }
         }
 
@@ -164,7 +173,11 @@ namespace dorvino.code.engine.audio
         {
             if (currentMusic.isValid())
             {
-                StartCoroutine(FadeIn(currentMusic));
+                if (musicRoutine != null)
+                {
+                    StopCoroutine(musicRoutine);
+                }
+                musicRoutine = StartCoroutine(FadeIn(currentMusic));
             }
         }
 
