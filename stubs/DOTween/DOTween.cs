@@ -49,6 +49,11 @@ namespace DG.Tweening
         {
             return TweenManager.ForEach(targetOrId, false, t => t.Kill(complete));
         }
+
+        public static bool IsTweening(object targetOrId)
+        {
+            return TweenManager.tweens.Exists(t => t.active && TweenManager.Matches(t, targetOrId));
+        }
     }
 
     internal static class TweenManager

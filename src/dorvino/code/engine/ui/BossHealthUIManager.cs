@@ -64,9 +64,8 @@ namespace dorvino.code.engine.ui {
 
                 float value = bossHealth.CharStats.HealthRatio;
                 bossHealth.HealthBar.fillAmount = value;
-                // A bar at zero starts a shrink tween on every frame it stays at zero, until it is
-                // removed.
-                if (value == 0) {
+                // A bar at zero starts one shrink tween, once no other tween runs on it.
+                if (value == 0 && !DOTween.IsTweening(bossHealth.HealthBar.transform.parent)) {
                     Tweener bossdestroyTween = bossHealth.HealthBar.transform.parent.DOScale(Vector3.zero, 0.5f);
                     bossdestroyTween.OnComplete(() => {
                         RemoveHealthBar(bossHealth);
@@ -152,6 +151,7 @@ namespace dorvino.code.engine.ui {
         /// The bar object is the parent of the fill image, so destroying it removes the whole bar.
         /// </summary>
         void RemoveHealthBar(BossHealth bossHealth) {
+            if (!listOfBosses.Contains(bossHealth)) return;
             Destroy(bossHealth.HealthBar.transform.parent.gameObject);
             // Struct equality compares fields, so this removes the first entry with the same
             // stats, image and entity.
