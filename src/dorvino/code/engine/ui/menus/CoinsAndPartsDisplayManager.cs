@@ -63,6 +63,10 @@ namespace dorvino.code.engine.ui.menus
             // A map without map data hides the display.
             bool displayCanvas = this.ZaldezoUIIsOnScreen && !DorvinoGame.MetaData.Settings.IsUIHidden && DorvinoGame.CurrentGame.MapTransition.CurrentMapData && 
             DorvinoGame.CurrentGame.MapTransition.CurrentMapData.CoinsAndPartsDisplay;
+            if (this.Canvas.enabled != displayCanvas)
+            {
+                this.Canvas.enabled = displayCanvas;
+            }
 
             Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.HideZaldezoUI, UniqueName, OnHideZaldezoUI_cb);
             Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ShowZaldezoUI, UniqueName, OnShowZaldezoUI_cb);
