@@ -32,7 +32,7 @@ namespace dorvino.code.engine.ui.menus
 
             if (isVisible)
             {
-                if (playerController.PlayerInput.GetButtonUp("Menu"))
+                if (playerController != null && playerController.PlayerInput.GetButtonUp("Menu"))
                 {
                     CloseMenu();
                 }
