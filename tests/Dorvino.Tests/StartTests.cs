@@ -1,4 +1,7 @@
 using System.IO;
+using dorvino.code.engine.ui.menus;
+using dorvino.code.game;
+using dorvino.code.game.behaviours;
 using dorvino.code.game.enums;
 using dorvino.code.game.user_data.data;
 using dorvino.code.game.utils;
@@ -31,6 +34,13 @@ namespace Dorvino.Tests
             Assert.True(File.Exists(Path.Combine(saves, "global_data.dat")));
             Assert.True(File.Exists(Path.Combine(saves, "settings.dat")));
             Assert.Single(Directory.GetFiles(saves, "saveslot_*.dat"));
+
+            // Back to the main menu from play, as the end of a game takes the player there: Play is
+            // offered again.
+            PlayerController hero = Globals.Instance.CurentGameState.GetPlayer(0).GetComponent<PlayerController>();
+            DorvinoGame.Director.DoMenuFromGameplay(hero, Strings.ScreenIds.MainMenu);
+            Assert.True(EngineLoop.RunUntil(StartScenes.ReachedMainMenu, 300), StartScenes.WhereItGot());
+            Assert.True(Object.FindObjectOfType<MainMenuScreenManager>().PlayGameButton.interactable);
         }
     }
 }

@@ -176,6 +176,7 @@ namespace dorvino.code.engine.ui.menus
             UpdateVersion();
             UpdateUserDisplayName();
             OnBackToRoot();
+            PlayGameButton.interactable = true;
 
             rootNavigationController.ResetNavigationData();
             
@@ -219,7 +220,7 @@ namespace dorvino.code.engine.ui.menus
                 }
             }
 
-            UpdatePrompts(BackPrompt.gameObject, versionPrompt.gameObject);
+            UpdatePrompts(versionPrompt ? new[] { BackPrompt.gameObject, versionPrompt.gameObject } : new[] { BackPrompt.gameObject });
 
             var quest = game.utils.DorvinoGame.CurrentGame.Narrative.GetQuestState("zaldezo_main_quest");
 
