@@ -111,6 +111,7 @@ namespace dorvino.code.engine.ui.menus
         const string UniqueName = "minimap_manager";
         Rect baseMapSize;
         bool isMinimapGenerationComplete = false;
+        Coroutine renderMinimapCoroutine;
 
         DorvinoBusSystem.FrameEventCallback GenerateMinimap_cb;
         DorvinoBusSystem.FrameEventCallback OnNewPlayerSpawned_cb;
@@ -818,6 +819,12 @@ namespace dorvino.code.engine.ui.menus
         {
             MinimapRoot.gameObject.SetActive(false);
 
+            if (renderMinimapCoroutine != null)
+            {
+                StopCoroutine(renderMinimapCoroutine);
+                renderMinimapCoroutine = null;
+            }
+
             playerGameObject = null;
             shouldCreateMinimap = false;
 
@@ -862,7 +869,7 @@ namespace dorvino.code.engine.ui.menus
             // spawn.
             if (CanDisplayMinimap())
             {
-                StartCoroutine(RenderMinimapTextureCoroutine());
+                renderMinimapCoroutine = StartCoroutine(RenderMinimapTextureCoroutine());
             }
             else
             {
