@@ -123,13 +123,6 @@ namespace dorvino.code.engine.ui.menus
                 if (operationsRoot)
                     operationsRoot.gameObject.SetActive(true);
 
-                // A selected card at x = 0 hides the operations group even though it was just
-                // shown.
-                if (pos.x == 0f)
-                {
-                    operationsRoot.gameObject.SetActive(false);
-                }
-
             }
             else if (operationsRoot)
                 operationsRoot.gameObject.SetActive(false);
