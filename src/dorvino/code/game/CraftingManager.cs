@@ -348,6 +348,11 @@ namespace dorvino.code.game
                             UpdateComponentTypeDescription(currentComponentType);
                         }
                     }
+                    else
+                    {
+                        SlotCostScreen.SetActive(true);
+                        CancelAction.gameObject.SetActive(true);
+                    }
                     break;
             }
         }
