@@ -52,7 +52,7 @@ namespace dorvino.code.game
             else
                 localTranslation = LocalizationManager.GetTranslation(key);
 
-            if (LocalizationManager.CurrentLanguageCode == "ja")
+            if (LocalizationManager.CurrentLanguageCode == "ja" && localTranslation != null)
             {
                 var missing_zwsp = localTranslation;
                 // Text already containing a zero-width space is treated as already prepared and
@@ -63,7 +63,7 @@ namespace dorvino.code.game
                 }
             }
 
-            if(LocalizationManager.CurrentLanguageCode == "zh-TW" || LocalizationManager.CurrentLanguageCode == "zh-CN")
+            if(localTranslation != null && (LocalizationManager.CurrentLanguageCode == "zh-TW" || LocalizationManager.CurrentLanguageCode == "zh-CN"))
             {
                 var missing_zwsp = localTranslation;
                 // Chinese text gets the same fix as Japanese, with no check for zero-width spaces.
@@ -107,7 +107,7 @@ namespace dorvino.code.game
             else
                 localTranslation = LocalizationManager.GetTranslation(key);
 
-            if (LocalizationManager.CurrentLanguageCode == "ja")
+            if (LocalizationManager.CurrentLanguageCode == "ja" && localTranslation != null)
             {
                 var missing_zwsp = localTranslation;
                 if (!missing_zwsp.Contains("\u200B"))
@@ -116,7 +116,7 @@ namespace dorvino.code.game
                 }
             }
 
-            if (LocalizationManager.CurrentLanguageCode == "zh-TW" || LocalizationManager.CurrentLanguageCode == "zh-CN")
+            if (localTranslation != null && (LocalizationManager.CurrentLanguageCode == "zh-TW" || LocalizationManager.CurrentLanguageCode == "zh-CN"))
             {
                 var missing_zwsp = localTranslation;
                 localTranslation = LocalizationManager.ApplyJAFix(missing_zwsp);
