@@ -1,3 +1,4 @@
+using System.Linq;
 using dorvino.code.game;
 using dorvino.code.game.enums;
 using dorvino.code.game.ui;
@@ -24,7 +25,7 @@ namespace dorvino.code.game
             ValidateIndex();
             // When ValidateIndex keeps the index unchanged, for example at an edge, nothing is
             // reselected; the move sound has already played by then.
-            if (currentIndex != oldIndex)
+            if (currentIndex != oldIndex && IsValidIndex(currentIndex))
             {
                 DeselectAllHighlightedButtons();
                 UIElements[currentIndex].CurrentSubcategoryIndex = currentSubcategoryIndex;
@@ -34,7 +35,14 @@ namespace dorvino.code.game
 
         void UpdateSubcategoryIndex()
         {
+            if (!IsValidIndex(currentIndex))
+                return;
             currentSubcategoryIndex = UIElements[currentIndex].CurrentSubcategoryIndex;
+        }
+
+        bool IsValidIndex(int index)
+        {
+            return UIElements != null && index >= 0 && index < UIElements.Count();
         }
     
         public int GetSubcategoryIndex()
