@@ -261,11 +261,19 @@ namespace dorvino.code.game
 
 			DorvinoEventsHelper.PostUISoundEvent (UISfx.MenuMove);
 			int lastIndex = currentIndex;
+			int steps = 0;
 			do 
 			{
 				currentIndex += direction;
 				ValidateIndex();
-			} while(UIElements[currentIndex].gameObject.activeSelf == false);
+				steps++;
+			} while(UIElements[currentIndex].gameObject.activeSelf == false && steps < UIElements.Count);
+
+			if(UIElements[currentIndex].gameObject.activeSelf == false)
+			{
+				currentIndex = lastIndex;
+				return;
+			}
 
 
 			if(currentIndex != lastIndex)
