@@ -106,6 +106,7 @@ namespace dorvino.code.game.behaviours {
 
                 // The available-animation cache is filled after this first play, so
                 // HasAnimation(name) fills it on demand in the meantime.
+                availableAnimations = null;
                 PlayDefaultAnimation(baseTimeScale, defaultLoop);
                 CacheAvailableAnimations();
             }
@@ -147,8 +148,7 @@ namespace dorvino.code.game.behaviours {
         }
 
         private void CacheAvailableAnimations() {
-            // The set is only ever added to, so after a skeleton change names from the previous
-            // skeleton stay in it.
+            // The set is only ever added to here; it is reset whenever a skeleton is initialized.
             if (availableAnimations == null) {
                 availableAnimations = new HashSet<string>();
             }
@@ -279,20 +279,19 @@ namespace dorvino.code.game.behaviours {
         
             // Once the death animation is playing, nothing replaces it unless overrideDeath is
             // set.
-            if (CurrentSkeleton.AnimationName == deathAnimation && !overrideDeath) {
+            if (deathAnimation != null && CurrentSkeleton.AnimationName == deathAnimation && !overrideDeath) {
                 return;
             }
 
-            if (EnableTimeTracking && IsAnimationTracked(simpleAnimationName)) {
+            if (EnableTimeTracking && CurrentSkeleton.AnimationName != null) {
                 var currentAnimationName = CurrentSkeleton.AnimationName;
                 currentAnimationName = DorvinoAnimsHelper.TrimModifiedAnimationName(currentAnimationName);
-                // Only one animation's saved time is kept. Switching to a different tracked
-                // animation wipes the saved times, then stores the time of the one being left.
-                if (simpleAnimationName != currentAnimationName) {
-                    animationTimes.Clear();
+                // When a tracked animation is left, its time is stored under its own name so it
+                // can be resumed when played again.
+                if (IsAnimationTracked(currentAnimationName)) {
+                    var currentAnimationTime = CurrentSkeleton.state.GetCurrent(0).TrackTime;
+                    animationTimes[currentAnimationName] = currentAnimationTime;
                 }
-                var currentAnimationTime = CurrentSkeleton.state.GetCurrent(0).TrackTime;
-                animationTimes[currentAnimationName] = currentAnimationTime;
             }
 
 
