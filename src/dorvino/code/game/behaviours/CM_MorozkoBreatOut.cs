@@ -82,7 +82,7 @@ namespace dorvino.code.game.behaviours
         {
             var distance = Vector2.Distance(ZaldezoTransform.position, sourceEntity.transform.position);
 
-            var hitNumber = Physics2D.RaycastNonAlloc(sourceEntity.transform.position, (ZaldezoTransform.transform.position - sourceEntity.transform.position).normalized, hits, EffectRadius, EnvironmentFilterMask);
+            var hitNumber = Physics2D.RaycastNonAlloc(sourceEntity.transform.position, (ZaldezoTransform.transform.position - sourceEntity.transform.position).normalized, hits, distance, EnvironmentFilterMask);
             // Any environment hit along the line shields the player from both the debuff and the
             // wind.
             if (hitNumber != 0)
