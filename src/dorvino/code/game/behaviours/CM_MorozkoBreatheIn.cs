@@ -90,7 +90,7 @@ namespace dorvino.code.game.behaviours
                 {
                     return;
                 }
-                var hitNumber = Physics2D.RaycastNonAlloc(sourceEntity.transform.position, (ZaldezoTransform.transform.position - sourceEntity.transform.position).normalized, hits, AttractionRadius, EnvironmentFilterMask);
+                var hitNumber = Physics2D.RaycastNonAlloc(sourceEntity.transform.position, (ZaldezoTransform.transform.position - sourceEntity.transform.position).normalized, hits, distance, EnvironmentFilterMask);
                 // if there are walls or rocks in between, we won't have an attraction
                 if (hitNumber != 0)
                 {
