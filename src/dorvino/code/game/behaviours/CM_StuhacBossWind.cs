@@ -74,6 +74,7 @@ namespace dorvino.code.game.behaviours
 				ZaldezoTransform = Globals.Instance.CurentGameState.Players[0].transform;
 				bh = ZaldezoTransform.GetComponent<BuffHolder>();
 				staminaController = ZaldezoTransform.GetComponent<PlayerStaminaController>();
+				timelapse = 0;
 				isDuringWind = true;
 			}
 		}
@@ -82,7 +83,7 @@ namespace dorvino.code.game.behaviours
 		{
 			float distance = Vector2.Distance(ZaldezoTransform.position, sourceEntity.transform.position);
 			// Any environment hit along the ray within EffectRadius counts as cover.
-			int hitsNumber = Physics2D.RaycastNonAlloc(sourceEntity.transform.position, (ZaldezoTransform.transform.position - sourceEntity.transform.position).normalized, hits, EffectRadius, EnvironmentFilterMask);
+			int hitsNumber = Physics2D.RaycastNonAlloc(sourceEntity.transform.position, (ZaldezoTransform.transform.position - sourceEntity.transform.position).normalized, hits, Mathf.Min(distance, EffectRadius), EnvironmentFilterMask);
 
 			//Exit if zaldezo is behind a wall
 			if (hitsNumber != 0)
@@ -140,6 +141,10 @@ namespace dorvino.code.game.behaviours
 			if (bh)
 			{
 				bh.RemoveBuff(BuffToBeApplied.Id);
+			}
+			if (staminaController)
+			{
+				staminaController.EnableStaminaRegeneration();
 			}
 			if (VFXEntity)
 			{
