@@ -779,9 +779,9 @@ namespace dorvino.code.game.behaviours
 			foreach (var state in states)
 			{
 				State |= state;
-				// This overwrites the flag with the last state added, not all active states, so
-				// adding another state after Stunned in the same call clears it.
-				Entity.IsStunnedOrStaggered = state == LifecycleState.Stunned || state == LifecycleState.Staggered;
+				// The flag is recomputed from every active state, so adding another state keeps it
+				// true while Stunned or Staggered is still active.
+				Entity.IsStunnedOrStaggered = (State & LifecycleState.Stunned) != 0 || (State & LifecycleState.Staggered) != 0;
 			}
 		}
 
