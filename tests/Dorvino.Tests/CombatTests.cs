@@ -201,6 +201,23 @@ namespace Dorvino.Tests
             Assert.Empty(wolfHeard);
         }
 
+        // The gold-health blessing lets the player's coins soak part of the player's own damage, never an enemy's.
+        [Fact]
+        public void GoldHealthBlessingLeavesTheCoinsAloneWhenAnEnemyIsHit()
+        {
+            var (bandit, wolf) = Duel();
+            DorvinoGame.CurrentGame.GetSaveData().CharacterData.Charms.Blessings.Add("blessing_witch_gold_health");
+            DorvinoGame.CurrentGame.Player.NrOfCoins = 100;
+
+            for (int i = 0; i < 3; i++)
+            {
+                Strike(bandit, wolf);
+            }
+
+            Assert.Equal(100, DorvinoGame.CurrentGame.Player.NrOfCoins);
+            Assert.Equal(15f, wolf.CurrentWillpower);
+        }
+
         // A combat move as an AI or the player starts it: the animation's hit event spawns the move's damager,
         // which hits the enemy in reach; the move ends with its animation and cools down.
         [Fact]

@@ -578,16 +578,15 @@ namespace dorvino.code.game.behaviours
                 return 0f;
             }
 
-            // Willpower is clamped at zero, so this only passes when not forced and the value was
-            // set below zero elsewhere.
-            if (!forceDamage && CurrentWillpower < 0)
+            // A character already at zero willpower takes no further unforced damage.
+            if (!forceDamage && CurrentWillpower <= 0)
             {
                 return 0f; // There's no need to deal more damage if he cannot be hurt at this frame
             }
             var retVal = 0f;
 
             // With the gold health blessing, coins may absorb part of the damage
-            if(DorvinoGame.CurrentGame.Player.Charms.HasBlessing("blessing_witch_gold_health") && MathHelpers.Chance01(0.6f))
+            if(playerRef != null && DorvinoGame.CurrentGame.Player.Charms.HasBlessing("blessing_witch_gold_health") && MathHelpers.Chance01(0.6f))
             {
                 var negCoins = Mathf.Min(damage / 2.0f, DorvinoGame.CurrentGame.Player.NrOfCoins);
                 if (negCoins > 0)
