@@ -33,10 +33,9 @@ namespace dorvino.code.game.behaviours
             // Reveal the hidden item
             if (HiddenTreasure != null && !ItemAlreadySpawned)
             {
-                // The position is set on the prefab reference after Spawn, not on the spawned
-                // object.
-                HiddenTreasure.Spawn();
-                HiddenTreasure.transform.position = Args.PickedItemPosition;
+                // The position is set on the spawned object after Spawn.
+                var spawnedTreasure = HiddenTreasure.Spawn();
+                spawnedTreasure.transform.position = Args.PickedItemPosition;
 
                 ItemAlreadySpawned = true;
             }
