@@ -42,18 +42,17 @@ namespace dorvino.code.game.behaviours
                 return;
             }
 
-            // Iterates the whole buffer, so entries left over from earlier frames are passed to
-            // IsValidColliderHit as well.
-            foreach (var otherCollider in hits)
+            // Iterates only the entries filled this frame.
+            for (int i = 0; i < num; i++)
             {
+                var otherCollider = hits[i];
                 if (IsValidColliderHit(otherCollider, out Entity other))
                 {
                     var state = other.GetComponent<CharacterState>();
-                    // This return ends the check for the remaining colliders as well, not just
-                    // this one.
+                    // Skips only this collider; the remaining colliders are still checked.
                     if (Dodgeable && state.HasActiveState(LifecycleState.Flying))
                     {
-                        return;
+                        continue;
                     }
                     GetPointOfContactAndDirection(other, out Vector2 pointOfContact, out Vector2 direction, AttackData.TargetMask);
                     AttackValues processedDamageValues = CombatRules.ComputeDamageValues(Damage, DamagerEffects);
