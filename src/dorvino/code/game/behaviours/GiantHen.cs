@@ -449,6 +449,7 @@ namespace dorvino.code.game.behaviours
         {
             // Attacking stays set until MeleeAttackEnded arrives. Pathing is stopped so the hen
             // does not slide during the move.
+            RemoveState(HenState.WalkingTowardsEnemy);
             AddState(HenState.Attacking);
 
             combatMoves.ExecuteCombatMove(
