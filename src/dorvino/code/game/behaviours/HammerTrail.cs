@@ -18,6 +18,7 @@ namespace dorvino.code.game.behaviours
 		public float TransitionOutSpeed = 0.1f;
 
 		float oldTrailTime;
+		Coroutine decreaseTrailRoutine;
 
 		public void Awake()
 		{
@@ -39,7 +40,7 @@ namespace dorvino.code.game.behaviours
 				// The current length is saved so FadeIn can restore it after DecreaseTrail has
 				// shrunk it to zero or below.
 				oldTrailTime = TrailRenderer.time;
-				StartCoroutine( DecreaseTrail() );
+				decreaseTrailRoutine = StartCoroutine( DecreaseTrail() );
 			}
 		}
 
@@ -48,6 +49,12 @@ namespace dorvino.code.game.behaviours
 			if( PsSparkles ) { PsSparkles.Play(true); }
 			if( PsSmoke ) { PsSmoke.Play(true); }
 			if( Glow ) { Glow.Play(); }
+
+			if( decreaseTrailRoutine != null )
+			{
+				StopCoroutine( decreaseTrailRoutine );
+				decreaseTrailRoutine = null;
+			}
 
 			if( TrailRenderer ) { TrailRenderer.time = oldTrailTime; }
 		}
