@@ -16,10 +16,11 @@ namespace dorvino.code.game.behaviours
             if (StartCountdown)
             {
                 timelapse += DorvinoTime.GetElapsedGameTime(entity);
-                // The counter is never reset, so a recycled object that still has StartCountdown
-                // set recycles itself again on its next update.
+                // The counter is reset on recycle, so a reused object that still has StartCountdown
+                // set counts down again from zero.
                 if (timelapse >= Countdown)
                 {
+                    timelapse = 0f;
             
                     // When there is a parent, the whole parent is recycled, because the trail is
                     // expected to sit under the hammer object it belongs to.
