@@ -27,7 +27,7 @@ namespace dorvino.code.game.behaviours
 
         /// <summary>
         /// Pods are found by name among the children with behaviour trees, inactive ones included.
-        /// These lists are never cleared, so each enable adds the same pods again.
+        /// A pod already in a list is not added again on a later enable.
         /// </summary>
         void OnEnable()
         {
@@ -36,17 +36,17 @@ namespace dorvino.code.game.behaviours
             var bosses = this.transform.GetComponentsInChildren<BehaviourTreeOwner>(true);
             for (var i = 0; i < bosses.Length; i++)
             {
-                if (bosses[i].gameObject.name.Contains("hatching_pod"))
+                if (bosses[i].gameObject.name.Contains("hatching_pod") && !hatchingPods.Contains(bosses[i].transform))
                     hatchingPods.Add(bosses[i].transform);
-                if (bosses[i].gameObject.name.Contains("spore_pod"))
+                if (bosses[i].gameObject.name.Contains("spore_pod") && !sporePods.Contains(bosses[i].transform))
                     sporePods.Add(bosses[i].transform);
             }
         }
 
         void OnTriggerEnter2D(Collider2D other)
         {
-            // Only the first player contact starts the room, but combatStarted is set only by
-            // PlayerChecker, so a second entry before then runs this again.
+            // Only the first player contact starts the room, but combatStarted is set only when
+            // combat starts, so a second entry before then runs this again.
             if (other.tag != "Player" || this.combatStarted)
                 return;
             zaldezo = other.transform;
@@ -78,7 +78,10 @@ namespace dorvino.code.game.behaviours
 
             // StartCombat is skipped if PlayerChecker already started it when the player left.
             if (!combatStarted)
+            {
                 this.combat.StartCombat();
+                combatStarted = true;
+            }
 
             if (hatchingPods.Count > 0)
             {
