@@ -176,7 +176,9 @@ namespace dorvino.code.game.behaviours {
                     }
 
                     // An entity has left the "speech bubble" zone
-                    if (exitSensorData.EntityId == actionSensor.EntityId && playerController != null) {
+                    Entity exitingEntity = Globals.Instance.EntityStore.GetEntityFromId(exitSensorData.OtherEntityId);
+                    if (exitSensorData.EntityId == actionSensor.EntityId && playerController != null
+                        && (exitingEntity == null || exitingEntity.GetComponent<PlayerController>() == playerController)) {
                         // Fade away speech bubble
                         playerController.interactionPrompts.Remove(transform);
 
