@@ -250,21 +250,21 @@ namespace dorvino.code.game.behaviours
             {
                 if (hits[i] == null)
                 {
-                    // This returns instead of continuing, so one invalid hit ends the check for
-                    // every target after it in the buffer.
-                    return;
+                    // An invalid hit is skipped, so the check goes on for every target after it
+                    // in the buffer.
+                    continue;
                 }
 
                 Entity target = hits[i].GetComponent<Entity>();
                 if (target == null || target.IsDead)
                 {
-                    return;
+                    continue;
                 }
 
                 BuffHolder targetBuffHolder = target.GetComponent<BuffHolder>();
                 if (targetBuffHolder == null)
                 {
-                    return;
+                    continue;
                 }
 
                 // Runs every frame while a target stays in range, so AddBuff is called again each
