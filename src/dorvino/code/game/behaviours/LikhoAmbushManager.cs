@@ -84,12 +84,11 @@ namespace dorvino.code.game.behaviours
 			{
 				return;
 			}
-			// The index is incremented after the reset, so slot 0 is never used once reset; with 4
-			// buffs the order runs 1, 2, 3, then back to 1. A one-item list would index past the
-			// end.
+			// The index is incremented after the reset, so with 4 buffs the order runs 0, 1, 2, 3,
+			// then back to 0.
 			if (this.currentBuffIndex < 0 || this.currentBuffIndex >= this.BuffList.Count - 1)
 			{
-				this.currentBuffIndex = 0;
+				this.currentBuffIndex = -1;
 			}
 			this.currentBuffIndex++;
 			foreach (object obj in base.transform.Find("enemies"))
@@ -160,7 +159,7 @@ namespace dorvino.code.game.behaviours
 
 		private bool isDuringLikhoCall;
 
-		private int currentBuffIndex;
+		private int currentBuffIndex = -1;
 
 		private DorvinoBusSystem.FrameEventCallback OnEntityKilledOrKnockedOut_cb;
 
