@@ -136,7 +136,7 @@ namespace dorvino.code.game.behaviours
 			Debug.DrawLine(pos, pos + dir * 3.0f, Color.red);
 
 			// Left is blocked sooner, so it turns with a negative angle, away from the left side.
-			if (hLeft < hCenter || hLeft < hRight)
+			if (hLeft < hRight || (hLeft == hRight && hLeft < hCenter))
 			{
 				return ComputeAutoAvoidDir(pos, dir.Rotate(-DeviationDelta), radius, avoidLookahead, deviationSoFar + DeviationDelta, out newDir);
 			}
