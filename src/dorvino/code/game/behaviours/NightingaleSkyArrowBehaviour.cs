@@ -77,11 +77,15 @@ namespace dorvino.code.game.behaviours
 		}
 
 		/// <summary>
-		/// Only re-posts the collider bounds; the collider itself stays enabled here.
+		/// Disables the collider and re-posts its last bounds so pathfinding rescans that area.
 		/// </summary>
 		void RemoveAsObstacle()
 		{
-			UpdatePathfinding();
+			Bounds lastBounds = obstacleCollider.bounds;
+			obstacleCollider.enabled = false;
+			Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.UpdateGridForObject,
+				new ObstacleColliderBoundsEventArgs {
+					ColliderBounds = lastBounds });
 		}
 
 		void UpdatePathfinding()
