@@ -103,8 +103,10 @@ namespace dorvino.code.game.behaviours {
         /// </summary>
         public override void OnUpdate() {
             base.OnUpdate();
-            if (CanUpdatePath() == false)
+            if (CanUpdatePath() == false) {
+                movementData.InputDirection = Vector2.zero;
                 return;
+            }
             UpdateTargetAndPath();
             //If there is a path, follow it
             if (path != null && currentWaypoint	< path.vectorPath.Count) {
