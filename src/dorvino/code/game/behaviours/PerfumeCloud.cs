@@ -27,10 +27,9 @@ namespace dorvino.code.game.behaviours {
             if (buffHolder == null)
                 return;
             buffHolder.AddAndCustomizeBuff(Buff, delegate (Buff buff) {
-                // The values are written to the StatModifierBuff on the Buff asset, not on the
-                // buff instance passed in, so every entity that shares that asset gets the last
-                // values written.
-                StatModifierBuff statModifierBuff = Buff.GetComponent<StatModifierBuff>();
+                // The values are written to the StatModifierBuff on the buff instance passed in,
+                // so each entity gets the values of the cloud that applied it.
+                StatModifierBuff statModifierBuff = buff.GetComponent<StatModifierBuff>();
                 statModifierBuff.Multiplier = SpeedMultiplier;
                 statModifierBuff.Bonus = SpeedBonus;
             },
