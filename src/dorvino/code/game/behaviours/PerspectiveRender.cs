@@ -10,6 +10,7 @@ namespace dorvino.code.game.behaviours {
     public class PerspectiveRender : MonoBehaviour
     {
         Quaternion savedRotation;
+        bool rotationSaved;
 
         /// <summary>
         /// Before each render, a z rotation θ is mapped to atan2(2·sin θ, cos θ) with a fixed 60°
@@ -21,6 +22,7 @@ namespace dorvino.code.game.behaviours {
             // The real rotation is stored so OnPostRender can put it back, keeping the rendering
             // tilt out of gameplay.
             savedRotation = transform.rotation;
+            rotationSaved = true;
             Vector3 eulerAngles = transform.rotation.eulerAngles;
             float phase = - eulerAngles.z * Mathf.Deg2Rad + Mathf.PI / 2;
             float x = Mathf.Sin(phase);
@@ -37,6 +39,18 @@ namespace dorvino.code.game.behaviours {
         void OnPostRender()
         {
             transform.rotation = savedRotation;
+        }
+
+        /// <summary>
+        /// Called on any object after a camera renders, so the saved rotation is put back here.
+        /// </summary>
+        void OnRenderObject()
+        {
+            if (rotationSaved)
+            {
+                transform.rotation = savedRotation;
+                rotationSaved = false;
+            }
         }
     }
 }
