@@ -92,6 +92,9 @@ namespace dorvino.code.game.behaviours {
                 if (lastFrameBadLuck == playerStats.MaxBadLuck) { // Just got out of max bad luck
                     playerBuffs.RemoveBuff(UnluckyStateBuff.Id);
                 }
+                if (lastFrameBadLuck == 0) { // Just got out of 0
+                    playerBuffs.RemoveBuff(LuckyStateBuff.Id);
+                }
             } else if (currentBadLuck == 0 && !playerBuffs.HasBuff(LuckyStateBuff.Id)) { // Initialization
                 playerStats.CurrentBadLuck = 1;
             }
