@@ -36,7 +36,9 @@ namespace dorvino.code.game.behaviours
 
         private void Start ()
         {
-            MinionsRoot = new List<CharacterStats> ();
+            if (MinionsRoot == null) {
+                MinionsRoot = new List<CharacterStats> ();
+            }
         }
 
         public override void GetReferences ()
@@ -62,7 +64,7 @@ namespace dorvino.code.game.behaviours
         {
             // Contains matches substrings, so "appleFight" also passes this check and starts the
             // fight as well as arming the real-apple result.
-            if (parameters[0].Contains ("fight")) {
+            if (parameters[0].IndexOf ("fight", StringComparison.OrdinalIgnoreCase) >= 0) {
                 for (int i = 0; i < attackComponents.Length; i++) {
                     // Toggles rather than enables, so a second "fight" trigger would switch attack
                     // components back off.
