@@ -18,7 +18,8 @@ namespace dorvino.code.game.behaviours
 
         private void Start ()
         {
-            MinionsRoot = new List<CharacterStats> ();
+            if (MinionsRoot == null)
+                MinionsRoot = new List<CharacterStats> ();
         }
 
         #region Get lowest HP minion
