@@ -44,6 +44,7 @@ namespace dorvino.code.game.behaviours
         public string OverwriteConversation = string.Empty;
         private string UniqueName;
         private GameObject instance;
+        private GameObject fallbackInstance;
         
         private DorvinoBusSystem.FrameEventCallback OnLevelLoaded_cb;
 
@@ -103,8 +104,8 @@ namespace dorvino.code.game.behaviours
             }
             else
             {
-                // When the conditions fail, the fallback spawns on every check that fails. Under
-                // CheckLive that means once per second until the conditions hold.
+                // When the conditions fail, the fallback spawns once. Later failed checks under
+                // CheckLive reuse the existing fallback.
                 if (FallbackPrefab != null)
                 {
                     LoadFallback();
@@ -173,7 +174,14 @@ namespace dorvino.code.game.behaviours
                 DorvinoDebug.LogError("Someone wants to load an empty prefab: " + name);
                 return;
             }
-            
+
+            // The fallback only stands in while the conditions fail.
+            if (fallbackInstance != null)
+            {
+                fallbackInstance.Recycle();
+                fallbackInstance = null;
+            }
+
             instance = Prefab.Spawn(gameObject.transform.position);
 
             // Conversation, preserve-state and leave settings are applied only when an override
@@ -213,7 +221,12 @@ namespace dorvino.code.game.behaviours
 
         public void LoadFallback()
         {
+            if (fallbackInstance != null)
+            {
+                return;
+            }
             instance = FallbackPrefab.Spawn(gameObject.transform.position);
+            fallbackInstance = instance;
         }
 
         /// <summary>
