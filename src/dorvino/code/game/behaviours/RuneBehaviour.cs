@@ -36,6 +36,7 @@ namespace dorvino.code.game.behaviours
         {
             // Candidates are enhancements whose names contain "rune_" and are not unlocked yet.
             // They are gathered on every enable.
+            this.availableRunes.Clear();
             List<EnhancementDefinition> list = Globals.Instance.ContentLibrary.Enhancements.Items;
             for(int i = 0; i < list.Count; i++){
                 if(list[i].name.Contains("rune_") && !DorvinoGame.CurrentGame.Player.Runes.IsRuneUnlocked(list[i].name)){
