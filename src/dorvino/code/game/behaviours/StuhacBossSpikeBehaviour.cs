@@ -75,7 +75,11 @@ namespace dorvino.code.game.behaviours
 
     private void RemoveAsObstacle()
     {
-      this.UpdatePathfinding();
+      // Bounds are read before disabling, since a disabled collider reports empty bounds.
+      Bounds bounds = this.obstacleCollider.bounds;
+      this.obstacleCollider.enabled = false;
+      Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.UpdateGridForObject,
+        new ObstacleColliderBoundsEventArgs { ColliderBounds = bounds });
     }
     /// <summary>
     /// Sends the collider bounds as a persistent event so pathfinding refreshes that area.
