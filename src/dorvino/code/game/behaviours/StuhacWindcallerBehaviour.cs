@@ -13,7 +13,10 @@ namespace dorvino.code.game.behaviours
         List<CharacterStats> MinionsRoot;
         private void Start()
         {
-            MinionsRoot = new List<CharacterStats>();
+            if (MinionsRoot == null)
+            {
+                MinionsRoot = new List<CharacterStats>();
+            }
         }
 
         public int GetMinionsCount()
