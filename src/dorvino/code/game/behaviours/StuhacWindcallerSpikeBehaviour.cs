@@ -81,8 +81,10 @@ namespace dorvino.code.game.behaviours
 
         void RemoveAsObstacle()
         {
-            // Only re-posts the bounds; the collider stays enabled.
+            // Posts the bounds while the collider is still enabled, then disables it so the
+            // recomputed area no longer blocks paths.
             UpdatePathfinding();
+            obstacleCollider.enabled = false;
         }
 
         void UpdatePathfinding()
