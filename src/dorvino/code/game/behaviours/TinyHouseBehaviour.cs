@@ -20,13 +20,15 @@ namespace dorvino.code.game.behaviours
         public string finalHouse = "collected__all_houses";
 
         string nrOfHouses = "nr_of_houses";
+        bool counted;
 
 
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if (eventId == DorvinoEvents.SensorEnter)
+            if (eventId == DorvinoEvents.SensorEnter && !counted)
             {
+                counted = true;
                 // The count lives in quest flags, not the field, so it survives saves and is
                 // shared between houses.
                 housesCount = DorvinoGame.CurrentGame.Narrative.GetQuestFlagAsInt(QuestId, nrOfHouses);
