@@ -75,8 +75,8 @@ namespace dorvino.code.game.behaviours
                         waitUntilAudioEnds = false;
                         speechBubble.Hide(false);
 
-                        // Cleared only on the voiced path, matching where it was set in
-                        // ThinkOutLoud.
+                        // Cleared when a voiced thought ends or is cut off, matching where it was
+                        // set in ThinkOutLoud.
                         DorvinoAudioManager.IsThoughtOpen = false;
 
                         thoughtAudio = AudioEventInstance.Empty;
@@ -118,6 +118,7 @@ namespace dorvino.code.game.behaviours
             {
                 thoughtAudio.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
                 thoughtAudio = AudioEventInstance.Empty;
+                DorvinoAudioManager.IsThoughtOpen = false;
             }
 
             // If no FMOD event exists for this text key, the returned instance is invalid and the
