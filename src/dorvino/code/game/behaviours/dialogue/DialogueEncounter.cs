@@ -158,23 +158,16 @@ namespace dorvino.code.game.behaviours.dialogue {
             DialogueManager.instance.conversationEnded -= Dialogue_conversationEnd;
             if (PreserveConversationState)
             {
-                if (DialogueManager.instance == null)
+                ConversationState state = DialogueManager.instance != null ? DialogueManager.instance.CurrentConversationState : null;
+                if (state != null)
                 {
-                    return;
+                    // Stores the current entry so that the next talk with this character resumes where
+                    // this one stopped.
+                    ConversationEntryId = state.subtitle.dialogueEntry.id;
                 }
-
-                ConversationState state = DialogueManager.instance.CurrentConversationState;
-                if (state == null)
-                {
-                    return;
-                }
-
-                // Stores the current entry so that the next talk with this character resumes where
-                // this one stopped.
-                ConversationEntryId = state.subtitle.dialogueEntry.id;
             }
 
-            // On an early return above the player is never put back into world mode.
+            // The player is always put back into world mode, even when no state could be stored.
             ConversationEnded();
         }
 
