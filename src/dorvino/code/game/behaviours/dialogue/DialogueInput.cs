@@ -358,7 +358,7 @@ namespace dorvino.code.game.behaviours.dialogue
 			int indexStart;
 			int resultingChoice = -1;
 
-			if (selectedChoice == null)
+			if (selectedChoice == null || !Choices.Contains(selectedChoice))
 			{
 				indexStart = 0;
 				// With no selection, going forward starts from the first choice and going back
