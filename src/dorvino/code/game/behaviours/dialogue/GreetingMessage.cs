@@ -62,6 +62,7 @@ namespace dorvino.code.game.behaviours.dialogue
 	                greetingObject = gft.GreetingBubblePrefab.Spawn(transform, Vector3.zero);
 
                 greetingObject.SetActive(true);
+                greetingObject.transform.DOKill();
                 greetingObject.transform.localScale = Vector3.zero;
                 TryToMatchSpeechBubbleLocation();
 
@@ -124,6 +125,7 @@ namespace dorvino.code.game.behaviours.dialogue
         {
             if (greetingObject)
             {
+                greetingObject.transform.DOKill();
                 greetingObject.transform.localScale = Vector3.zero;
                 RecycleMe();
             }
