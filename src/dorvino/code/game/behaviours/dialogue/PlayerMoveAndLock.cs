@@ -71,6 +71,7 @@ namespace dorvino.code.game.behaviours.dialogue
         protected List<Transform> zaldezoPositions;
 
         protected Coroutine zaldezoTranslation;
+        private Coroutine cameraScaling;
         protected bool cameraFinshedIntro;
         protected bool zaldezoFinishedIntro;
 
@@ -140,7 +141,7 @@ namespace dorvino.code.game.behaviours.dialogue
 
             if (ShouldScaleCamera)
             {
-                StartCoroutine(CamScalingProcess(cam, CameraTargetSize, TransitionDuration, EaseType.EaseInOut, proCam));
+                cameraScaling = StartCoroutine(CamScalingProcess(cam, CameraTargetSize, TransitionDuration, EaseType.EaseInOut, proCam));
             }
             
             // With neither camera option set, there is no delay coroutine, so the check runs at
@@ -255,6 +256,8 @@ namespace dorvino.code.game.behaviours.dialogue
                 StopCoroutine(zaldezoTranslation);
                 Collider2D collider = playerEntity.GetComponent<Collider2D>();
                 collider.isTrigger = false;
+                playerEntity.GetComponent<MoveBehaviour>().AutoAvoid = true;
+                playerEntity.GetComponent<MovementData>().InputDirection = Vector2.zero;
             }
 
             // manage camera
@@ -280,7 +283,11 @@ namespace dorvino.code.game.behaviours.dialogue
 
             if (ShouldScaleCamera)
             {
-                proCam.UpdateScreenSize(cachedCameraSize, TransitionDuration, EaseType.EaseInOut);
+                if (cameraScaling != null)
+                    StopCoroutine(cameraScaling);
+                if (cachedCameraSize >= 0)
+                    proCam.UpdateScreenSize(cachedCameraSize, TransitionDuration, EaseType.EaseInOut);
+                cachedCameraSize = -1;
             }
 
             // Cleared so TransitionToWorldMode cannot run twice for one conversation.
@@ -323,7 +330,7 @@ namespace dorvino.code.game.behaviours.dialogue
             }
             else
             {
-                StartCoroutine(CamScalingProcess(cam, newSize, changeDuratio, ease, proCam));
+                cameraScaling = StartCoroutine(CamScalingProcess(cam, newSize, changeDuratio, ease, proCam));
             }
 
         }
