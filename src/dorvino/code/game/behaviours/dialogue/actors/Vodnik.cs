@@ -63,11 +63,13 @@ namespace dorvino.code.game.behaviours.dialogue.actors
             // Real and fake water both lower the blocker the same way here.
             if (parameters[0].Contains("giveRealWater"))
             {
+                SetPortal(realWater);
                 LowerBlocker();
             }
 
             if (parameters[0].Contains("giveFakeWater"))
             {
+                SetPortal(fakeWater);
                 LowerBlocker();
             }
 
