@@ -3,8 +3,8 @@ using dorvino.code.engine;
 
 namespace dorvino.code.game.buffs {
     /// <summary>
-    /// Sets the Spine time scale whenever the named combat move fires event 503. The scale is never
-    /// restored in the shown code.
+    /// Sets the Spine time scale whenever the named combat move fires event 503. The original scale is
+    /// restored when the buff is removed.
     /// </summary>
     class CMAttackSpeedIncrease : BuffEffect {
         public float AttackSpeedMultiplier = 1.1f;
@@ -12,6 +12,9 @@ namespace dorvino.code.game.buffs {
         public string CMName;
 
         Entity buffTarget;
+
+        float originalTimeScale = 1f;
+        bool timeScaleChanged;
 
         public override void OnApply(Entity buffTarget, float buffDuration) {
             base.OnApply(buffTarget, buffDuration);
@@ -29,6 +32,10 @@ namespace dorvino.code.game.buffs {
 
                 if (args.Settings.Name == CMName) {
                     var anim = buffTarget.GetComponent<Spine.Unity.SkeletonAnimation>();
+                    if (!timeScaleChanged) {
+                        originalTimeScale = anim.timeScale;
+                        timeScaleChanged = true;
+                    }
                     anim.timeScale = AttackSpeedMultiplier;
                 }
             }
@@ -38,6 +45,14 @@ namespace dorvino.code.game.buffs {
             base.OnRemoved(buffTarget);
 
             buffTarget.UnregisterFromEvents(OnEntityEvents);
+
+            if (timeScaleChanged) {
+                var anim = buffTarget.GetComponent<Spine.Unity.SkeletonAnimation>();
+                if (anim != null) {
+                    anim.timeScale = originalTimeScale;
+                }
+                timeScaleChanged = false;
+            }
         }
     }
 }
