@@ -52,6 +52,10 @@ namespace dorvino.code.game.buffs {
         }
         public override void OnRemoved(Entity buffTarget) {
             stats = null;
+            if (instanceVFX != null) {
+                instanceVFX.Recycle();
+                instanceVFX = null;
+            }
             base.OnRemoved(buffTarget);
         }
 
