@@ -53,6 +53,10 @@ namespace dorvino.code.game.buffs
         {
             base.OnRemoved(buffTarget);
             buffTarget.UnregisterFromEvents(OnEntityEvents);
+            if (damagerInstance)
+            {
+                damagerInstance.SetActive(false);
+            }
         }
 
         private void OnEntityEvents(uint eventId, DorvinoEventArgs eventArgs)
