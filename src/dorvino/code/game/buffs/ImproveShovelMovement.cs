@@ -21,6 +21,8 @@ namespace dorvino.code.game.buffs
 
         private Entity buffTarget;
         private ZaldezoCombatMoves zaldezoCM;
+        private object boostedSettings;
+        private System.Action restoreInputScale;
         public override void OnApply(Entity buffTarget, float buffDuration)
         {
             base.OnApply(buffTarget, buffDuration);
@@ -34,6 +36,9 @@ namespace dorvino.code.game.buffs
         {
             base.OnRemoved(buffTarget);
             buffTarget.UnregisterFromEvents(OnEntityEvents);
+            restoreInputScale?.Invoke();
+            restoreInputScale = null;
+            boostedSettings = null;
         }
 
         private void OnEntityEvents(uint eventId, DorvinoEventArgs eventArgs)
@@ -45,10 +50,17 @@ namespace dorvino.code.game.buffs
                 if (args.Settings.Name == TargetCombatMove)
                 {
                     zaldezoCM.ActiveCombatMove.Settings.Speed.Curve = NewAnimationCurve;
-                    // The bonus is added on top of the current input scale on every start. If the
-                    // settings persist between uses, the value keeps growing. Example: 1 becomes
-                    // 3, then 5.
-                    zaldezoCM.ActiveCombatMove.Settings.Speed.InputScale += SpeedScaleBonus;
+                    // The bonus is added once per settings instance on top of its original input
+                    // scale, which is restored when the buff is removed.
+                    var settings = zaldezoCM.ActiveCombatMove.Settings;
+                    if (!ReferenceEquals(boostedSettings, settings))
+                    {
+                        restoreInputScale?.Invoke();
+                        boostedSettings = settings;
+                        var originalInputScale = settings.Speed.InputScale;
+                        restoreInputScale = () => settings.Speed.InputScale = originalInputScale;
+                        settings.Speed.InputScale += SpeedScaleBonus;
+                    }
                 }
             }
         }
