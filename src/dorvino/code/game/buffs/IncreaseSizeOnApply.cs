@@ -17,7 +17,7 @@ namespace dorvino.code.game.buffs
 
             // The scale from before the buff is stored so that OnRemoved can restore it.
             originalScale = buffTarget.transform.localScale;
-            buffTarget.transform.DOScale(SizeIncrease, SizeIncreaseDuration);
+            buffTarget.transform.DOScale(originalScale * SizeIncrease, SizeIncreaseDuration);
 
             // The scale is set right away to the original times SizeIncrease. For example, (1,1,1)
             // becomes (1.1,1.1,1.1).
