@@ -18,6 +18,7 @@ namespace dorvino.code.game.buffs
         public float AttackSpeedMultiplier = 1f;
         private Entity buffTarget;
         private AnimationPlayback animPlayback;
+        private bool targetMoveActive;
 
         public override void OnApply(Entity buffTarget, float buffDuration)
         {
@@ -35,6 +36,11 @@ namespace dorvino.code.game.buffs
         {
             base.OnRemoved(buffTarget);
             buffTarget.UnregisterFromEvents(OnEntityEvents);
+            if (targetMoveActive)
+            {
+                this.animPlayback.baseTimeScale = 1;
+                targetMoveActive = false;
+            }
         }
 
         private void OnEntityEvents(uint eventId, DorvinoEventArgs eventArgs)
@@ -47,6 +53,7 @@ namespace dorvino.code.game.buffs
                 if (castEventArgs.Settings.Name == TargetCombatMove)
                 {
                     this.animPlayback.baseTimeScale = AttackSpeedMultiplier;
+                    targetMoveActive = true;
                 }
             }
             if (eventId == (uint)DorvinoEvents.CombatMoveEnded)
@@ -56,6 +63,7 @@ namespace dorvino.code.game.buffs
                 if (castEventArgs.Name == TargetCombatMove)
                 {
                     this.animPlayback.baseTimeScale = 1;
+                    targetMoveActive = false;
                 }
             }
         }
