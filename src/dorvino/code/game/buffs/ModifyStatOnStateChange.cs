@@ -52,14 +52,14 @@ namespace dorvino.code.game.buffs
                     {
                         return;
                     }
-                    // The mod is present only while the Idle state is active. It is added on
-                    // entering Idle and removed on leaving it.
-                    if (targetState.HasActiveState(LifecycleState.Idle) && !statModifies)
+                    // The mod is present only while the configured state is active. It is added on
+                    // entering that state and removed on leaving it.
+                    if (targetState.HasActiveState(this.LifecycleState) && !statModifies)
                     {
                         statModifies = true;
                         targetStats.AddStatMod(RuntimeUniqueId, AppliesTo, Multiplier, Bonus);
                     }
-                    if (!targetState.HasActiveState(LifecycleState.Idle) && statModifies)
+                    if (!targetState.HasActiveState(this.LifecycleState) && statModifies)
                     {
                         statModifies = false;
                         targetStats.RemoveStatMod(RuntimeUniqueId);
