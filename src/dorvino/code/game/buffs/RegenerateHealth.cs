@@ -30,9 +30,11 @@ namespace dorvino.code.game.buffs {
                 if (ApplyPerSecond) {
                     // Per-second mode never reduces Amount, so CheckExpired cannot end the buff
                     // from here.
-                    stats.HealUp(Amount * buffTarget.GetElapsedGameTime());
+                    if (idealRate != 0) {
+                        ApplyHeal(Amount * buffTarget.GetElapsedGameTime());
+                    }
                 } else if(time == 0) {
-                    ApplyHeal(Amount);
+                    ApplyHeal(idealRate);
                     Amount = 0;
                 } else {
                     // Heal in proportion to elapsed time; 10 over a 5 s lifetime heals 2 per
