@@ -12,8 +12,9 @@ namespace dorvino.code.game.buffs {
         public override void OnBuffEvent(BuffEvent eventId, Entity buffTarget, global::dorvino.code.engine.Entity other, HitResultsEventArgs hitResults) {
             // Recycles the effect when the heal is used up, the buff is removed, or willpower and
             // stamina are both zero.
-            if(Amount == 0 || stats == null || stats.CurrentWillpower + stats.CurrentStamina == 0) {
+            if((Amount == 0 || stats == null || stats.CurrentWillpower + stats.CurrentStamina == 0) && spawnedVFX) {
                 spawnedVFX.Recycle();
+                spawnedVFX = null;
             }
             base.OnBuffEvent(eventId, buffTarget, other, hitResults);
         }
@@ -40,6 +41,7 @@ namespace dorvino.code.game.buffs {
             // Guards against buffs whose VFX was never set.
             if(spawnedVFX) {
                 spawnedVFX.Recycle();
+                spawnedVFX = null;
             }
 
             base.OnRemoved(buffTarget);
