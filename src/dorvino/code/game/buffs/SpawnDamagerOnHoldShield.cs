@@ -78,6 +78,7 @@ namespace dorvino.code.game.buffs
                 if(dmgGO)
                 {
                     dmgGO.Recycle();
+                    dmgGO = null;
                 }
             }
         }
