@@ -6,6 +6,7 @@ namespace dorvino.code.game.buffs
     class WhirlwindDeflect : BuffEffect
     {
         Entity buffTarget;
+        bool addedDeflect;
 
         public override void OnApply(Entity buffTarget, float buffDuration)
         {
@@ -26,6 +27,7 @@ namespace dorvino.code.game.buffs
                     if(arg.Settings.Name == "ZaldezoSecondaryScytheWhirlwind")
                     {
                         buffTarget.AddTag("deflect");
+                        addedDeflect = true;
                     }
                 }
             }
@@ -37,6 +39,7 @@ namespace dorvino.code.game.buffs
                     if(arg.Name == "ZaldezoSecondaryScytheWhirlwind")
                     {
                         buffTarget.RemoveTag("deflect");
+                        addedDeflect = false;
                     }
                 }
             }
@@ -46,6 +49,10 @@ namespace dorvino.code.game.buffs
         {
             base.OnRemoved(buffTarget);
             buffTarget.UnregisterFromEvents(OnEntityEvents);
+            if (addedDeflect)
+            {
+                buffTarget.RemoveTag("deflect");
+            }
         }
     }
 }
