@@ -46,8 +46,8 @@ namespace dorvino.code.game.buffs.passives
 
                 if (elapsedTime < 0)
                 {
-                    // The scale is restored only when this timer runs out. An earlier removal does
-                    // not restore it.
+                    // The scale is restored when this timer runs out, and also when the buff is
+                    // removed earlier.
                     trans.localScale = Vector3.one * initialScale;
                     OnRemoved(this.buffTarget);
                 }
@@ -59,6 +59,7 @@ namespace dorvino.code.game.buffs.passives
         public override void OnRemoved(Entity buffTarget)
         {
             base.OnRemoved(buffTarget);
+            trans.localScale = Vector3.one * initialScale;
         }
 
 
