@@ -319,6 +319,11 @@ namespace dorvino.code.game.combat
 
             foreach (var blocker in AdditionalBlockers)
             {
+                if (blocker == null)
+                {
+                    continue;
+                }
+
                 if (blocker.isActiveAndEnabled)
                 {
                     blocker.Lower();
