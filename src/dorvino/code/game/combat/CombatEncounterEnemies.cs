@@ -51,6 +51,7 @@ namespace dorvino.code.game.combat
                 }
             }
 
+            enemyCount = count;
             return count;
         }
 
