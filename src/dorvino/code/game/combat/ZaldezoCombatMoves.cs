@@ -205,6 +205,9 @@ namespace dorvino.code.game.combat
             if (!stats.TryUseStamina(consumeStaminaValue, isDodge))
             {
                 Globals.Instance.Events.PostPersistentEvent(810u, null);
+                cachedMagicItem = null;
+                cachedZaldezoAction = null;
+                cachedLuckCost = 0;
                 return;
             }
 
