@@ -24,8 +24,11 @@ namespace dorvino.code.game.combat.damagereffects
 
         public override void Apply(Entity target, AttackData attackData, Vector2 direction, AttackValues damageValues, DamagerAttackScript damager)
         {
-            // Sound plays before the null checks, so target must not be null here.
-            DorvinoAudioHelper.TryPlaySoundWithID(OnHitSound, target.transform);
+            // Sound plays before the null checks, so it is skipped when there is no target.
+            if (target != null)
+            {
+                DorvinoAudioHelper.TryPlaySoundWithID(OnHitSound, target.transform);
+            }
 
             if (attackData.SourceEntity == null)
             {
