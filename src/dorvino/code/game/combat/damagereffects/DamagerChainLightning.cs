@@ -100,9 +100,13 @@ namespace dorvino.code.game.combat.damagereffects
                 previousHits.Add(target.transform);
 
                 bounce++;
-                // Reaching the cap exits early, which also skips destroying the holder.
+                // Reaching the cap exits early, destroying the holder first.
                 if (bounce == MaxNumberOfBounces)
                 {
+                    if (holder)
+                    {
+                        GameObject.Destroy(holder.gameObject);
+                    }
                     yield break;
                 }
 
