@@ -129,7 +129,7 @@ namespace dorvino.code.game.combat.damagers
                 lastAngle = currentAngle;
             }
 
-            var diffBetweenAngles = Mathf.Abs(Mathf.Abs(lastAngle) - Mathf.Abs(currentAngle));
+            var diffBetweenAngles = Mathf.Abs(lastAngle - currentAngle);
 
             // Small steps cast just one ray; larger steps fill the gap with rays spaced by the
             // minimum angle, so fast sweeps leave no holes.
