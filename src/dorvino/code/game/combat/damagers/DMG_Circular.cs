@@ -135,9 +135,10 @@ namespace dorvino.code.game.combat.damagers {
         return;
       }
 
-      // The whole buffer is walked, not just the first nrCollisions entries, so slots left over
-      // from earlier steps are visited too.
-      foreach (Collider2D hit in hits) {
+      // Only the first nrCollisions entries are walked, so slots left over from earlier steps are
+      // not visited.
+      for (int i = 0; i < nrCollisions; i++) {
+        Collider2D hit = hits[i];
         if (hit != null && hit.transform != null) {
           // The physics circle is round; this isometric distance trims hits to the flattened area,
           // so colliders inside the circle can still be skipped.
