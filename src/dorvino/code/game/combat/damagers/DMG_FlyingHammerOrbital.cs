@@ -68,8 +68,8 @@ namespace dorvino.code.game.combat.damagers {
       }
 
       // The angle step is flightDir/speed, so faster hammers step less per frame; a speed of 0
-      // divides by zero.
-      float newAngle = originAngle + (flightDir / state.CurrentSpeed);
+      // adds no step.
+      float newAngle = originAngle + (state.CurrentSpeed != 0 ? flightDir / state.CurrentSpeed : 0f);
       // The vertical axis is shortened to 0.7 to draw an isometric ellipse.
       float vDistFactor = 0.7f;
       Vector2 destination = new Vector2() {
