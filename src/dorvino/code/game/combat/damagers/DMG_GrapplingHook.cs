@@ -263,7 +263,7 @@ namespace dorvino.code.game.combat.damagers
                         }
                         else
                         {
-                            targetEntity = entity;
+                            targetEntity = other;
                             ReturnToPlayer();
                         }
                     }
