@@ -38,8 +38,9 @@ namespace dorvino.code.game.combat.damagers
             if (numberHits <= 0)
                 return;
 
-            foreach (var hit in hits)
+            for (var i = 0; i < numberHits; i++)
             {
+                var hit = hits[i];
                 if (hit != null && hit.transform != null)
                 {
                     var distance =
