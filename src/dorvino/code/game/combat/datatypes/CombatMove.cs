@@ -88,6 +88,8 @@ namespace dorvino.code.game.combat.datatypes
             // The move counts as started only when the starting animation sends its Start event,
             // not when Setup runs.
             started = false;
+            CancellableByDodge = false;
+            AllowsInputBuffering = false;
 
             if (attackValues == null)
             {
