@@ -260,6 +260,7 @@ namespace dorvino.code.game.combat.datatypes
 
             // hammer deflections
             if (AttackData.CombatMoveSettings.MeleeAttack &&
+                AttackData.SourceEntity &&
                 AttackData.SourceEntity.HasTag("hammer_deflection") &&
                 other.HasTag("projectile"))
             {
@@ -278,7 +279,7 @@ namespace dorvino.code.game.combat.datatypes
                 return false;
             }
 
-            if (AttackData.SourceEntity.HasTag("exploding"))
+            if (AttackData.SourceEntity && AttackData.SourceEntity.HasTag("exploding"))
             {
                 // Exploding sources bypass ghost, dodge, shield and tag filters and do not add the
                 // target to memory.
