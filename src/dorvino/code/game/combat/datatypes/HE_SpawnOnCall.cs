@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.combat.damagers;
@@ -14,12 +15,24 @@ namespace dorvino.code.game.combat.datatypes
         public float Delay = 0.2f;
 
         /// <summary>
-        /// These flags live on the upgrade asset, so OnInit has to reset them for every throw.
+        /// These flags are kept per hammer, and OnInit resets them for every throw.
         /// </summary>
         private bool StartCoutdownToSpawn;
         private bool shot;
         private float timelapse;
         Vector2 PositionOnCall;
+        private readonly Dictionary<DMG_FlyingHammer, (bool, bool, float, Vector2)> perHammer = new Dictionary<DMG_FlyingHammer, (bool, bool, float, Vector2)>();
+
+        private void Load(DMG_FlyingHammer hammer)
+        {
+            perHammer.TryGetValue(hammer, out var s);
+            (StartCoutdownToSpawn, shot, timelapse, PositionOnCall) = s;
+        }
+
+        private void Save(DMG_FlyingHammer hammer)
+        {
+            perHammer[hammer] = (StartCoutdownToSpawn, shot, timelapse, PositionOnCall);
+        }
 
         public override void OnInit(DMG_FlyingHammer hammer)
         {
@@ -27,10 +40,12 @@ namespace dorvino.code.game.combat.datatypes
             StartCoutdownToSpawn = false;
             timelapse = 0;
             shot = false;
+            Save(hammer);
         }
 
         public override void OnHammerCall(DMG_FlyingHammer hammer)
         {
+            Load(hammer);
             // Only one spawn happens per throw, however many recalls come before the next OnInit.
             if (shot)
                 return;
@@ -40,6 +55,7 @@ namespace dorvino.code.game.combat.datatypes
             PositionOnCall = hammer.transform.position;
             StartCoutdownToSpawn = true;
             shot = true;
+            Save(hammer);
             if(VFX != null)
             {
                 ObjectPoolExtensions.Spawn(VFX, PositionOnCall);
@@ -49,6 +65,7 @@ namespace dorvino.code.game.combat.datatypes
         public override void OnHammerUpdate(DMG_FlyingHammer hammer)
         {
             base.OnHammerUpdate(hammer);
+            Load(hammer);
 
             if (StartCoutdownToSpawn)
             {
@@ -64,6 +81,7 @@ namespace dorvino.code.game.combat.datatypes
                     ObjectPoolExtensions.Spawn(ToCreate, PositionOnCall);
                 }
             }
+            Save(hammer);
         }
     }
 }
