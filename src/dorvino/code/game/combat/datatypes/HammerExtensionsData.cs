@@ -144,7 +144,13 @@ namespace dorvino.code.game.combat.datatypes
             }
 
             // SetObjective resets timeMultiplier to 1, so the 2 must be set after it.
-            SetObjective(direction, currentSpeed, speedCurve, priority, attackValues);
+            if (priority < currentObjectivePriority)
+            {
+                return;
+            }
+
+            float speed = attackValues == null ? currentSpeed : currentSpeed / attackValues.SpeedMultiplier;
+            SetObjective(direction, speed, speedCurve, priority, attackValues);
             timeMultiplier = 2f;
         }
 
