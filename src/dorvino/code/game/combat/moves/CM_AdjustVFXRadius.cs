@@ -52,8 +52,8 @@ namespace dorvino.code.game.combat.moves
                 radiusVFXSet = true;
                 var meshRender = RadiusVFXInstance.GetComponent<MeshRenderer>();
                 // The scale is chosen so the mesh spans 2*EffectRadius. If a radius of 3 gives
-                // bounds 2 wide, the scale is 3.
-                var sizeX = (EffectRadius * 2) / meshRender.bounds.size.x;
+                // bounds 2 wide at an x scale of 1, the scale is 3.
+                var sizeX = (EffectRadius * 2) / meshRender.bounds.size.x * meshRender.transform.localScale.x;
                 // The mesh's x:y scale ratio is kept. With a local scale of (2,1) and sizeX 3,
                 // sizeY is 1.5.
                 var sizeY = sizeX / (meshRender.transform.localScale.x / meshRender.transform.localScale.y);
