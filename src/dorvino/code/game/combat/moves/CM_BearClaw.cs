@@ -272,6 +272,7 @@ namespace dorvino.code.game.combat.moves
             {
                 PushbackIndicatorInstance.Recycle();
                 PushbackIndicatorInstance = null;
+                playerController.RemoveTargetingMode();
             }
 
             EnableDeflect(false);
