@@ -92,6 +92,7 @@ namespace dorvino.code.game.combat.moves {
             var damagerObj = damagerId.Spawn(transform);
             var damager = damagerObj.GetComponent<DMG_ChortHook>();
             grapplingHook = damager;
+            hookTarget = null;
             var instancingDamager = GetComponent<Damager>();
             // The hook starts at the source position plus the chain hand offset taken from this
             // object's own Damager data.
