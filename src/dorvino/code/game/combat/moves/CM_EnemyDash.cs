@@ -61,6 +61,7 @@ namespace dorvino.code.game.combat.moves
         {
             initialPos = sourceEntity.transform.position;
             stats = sourceEntity.GetComponent<CharacterStats>();
+            timelapse = 0;
         }
 
         public override void OnAnimationEvent(string animationName, string eventName, float floatParam, int intParam, string stringParam)
@@ -87,8 +88,9 @@ namespace dorvino.code.game.combat.moves
                 var nrHits = Physics2D.OverlapCircleNonAlloc(sourceEntity.transform.position, EnvironemntCollisionRadius, hits, CollisionLayers);
                 if (nrHits > 0)
                 {
-                    foreach (var collider in hits)
+                    for (var i = 0; i < nrHits; i++)
                     {
+                        var collider = hits[i];
                         if (collider == null || collider.gameObject == null)
                             continue;
 
@@ -172,8 +174,11 @@ namespace dorvino.code.game.combat.moves
             var nrHits = Physics2D.OverlapCircleNonAlloc(sourceEntity.transform.position, EnvironemntCollisionRadius, hits, CollisionLayers);
             if (nrHits > 0)
             {
-                foreach (var collider in hits)
+                for (var i = 0; i < nrHits; i++)
                 {
+                    var collider = hits[i];
+                    if (!checkCollisions)
+                        return;
                     if (collider == null || collider.gameObject == null)
                         continue;
                     var hitEntity = collider.GetComponent<Entity>();
