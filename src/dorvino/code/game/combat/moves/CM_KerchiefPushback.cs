@@ -20,6 +20,8 @@ namespace dorvino.code.game.combat.moves
 		private bool isDuringBlowing;
 		private float timelapse;
 		private int currentSneeze;
+		private bool hasBaseCircleRadius;
+		private float baseCircleRadius;
 
 		public override void OnAnimationEvent(string animationName, string eventName, float floatParam, int intParam, string stringParam)
 		{
@@ -28,6 +30,7 @@ namespace dorvino.code.game.combat.moves
 			if (animationName == "use_kerchief_start" && eventName != "Complete")
 			{
 				isDuringBlowing = true;
+				currentSneeze = 0;
 				ChangeEntityAnimation("use_kerchief_loop", true);
 			}
 
@@ -41,9 +44,13 @@ namespace dorvino.code.game.combat.moves
 				// set to 10.
 				var circleRadiusInc = loops * CircleRadiusIncrement;
 				var damageIncrement = loops * DamageIncrement;
-				// Radius is added to the existing value on every loop event, so it keeps growing
-				// over sneezes and uses; the damage bonus is overwritten instead.
-				damager.DamagerData.CircleRadius = damager.DamagerData.CircleRadius + circleRadiusInc;
+				// Radius is the original value plus the bonus, and the damage bonus is overwritten.
+				if (!hasBaseCircleRadius)
+				{
+					baseCircleRadius = damager.DamagerData.CircleRadius;
+					hasBaseCircleRadius = true;
+				}
+				damager.DamagerData.CircleRadius = baseCircleRadius + circleRadiusInc;
 				damager.DamageMods.DamageBonus = damageIncrement;
 				currentSneeze++;
 
