@@ -30,6 +30,7 @@ namespace dorvino.code.game.combat.moves
         {
             base.OnCombatMoveStart();
             CorruptedLeshyBehaviour = sourceEntity.GetComponent<CorruptedLeshyBehaviour>();
+            noOfKilledLimbs = 0;
         }
 
         public override void OnAnimationEvent(string animationName, string eventName, float floatParam, int intParam, string stringParam)
@@ -77,8 +78,7 @@ namespace dorvino.code.game.combat.moves
             if (entity == CorruptedLeshyBehaviour.BackArmEntity_L2 || entity == CorruptedLeshyBehaviour.FrontArmEntity_L2)
             {
                 noOfKilledLimbs++;
-                // The counter is never reset in the code shown, so a later cast of this move may
-                // end as soon as one arm dies.
+                // The counter is reset at the start of each cast of this move.
                 if (noOfKilledLimbs >= 2)
                 {
                     ChangeEntityAnimation("L2_hands_burrow_end", false);
