@@ -45,6 +45,9 @@ namespace dorvino.code.game.combat.moves
         public override void OnCombatMoveStart()
         {
             base.OnCombatMoveStart();
+            hideHands = false;
+            noOfLostLimbs = 0;
+            timelapse = 0;
             CorruptedLeshyBehaviour = sourceEntity.GetComponent<CorruptedLeshyBehaviour>();
         }
 
