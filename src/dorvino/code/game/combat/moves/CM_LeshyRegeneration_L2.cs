@@ -66,6 +66,7 @@ namespace dorvino.code.game.combat.moves
             // IgnoreDamage set.
             charStats.IgnoreDamage = false;
             anim.timeScale = 1.0f;
+            this.triggerGodMode = false;
         }
     }
 }
