@@ -45,6 +45,12 @@ namespace dorvino.code.game.combat.moves
             this.MinionsRoot = new List<CharacterStats>();
         }
 
+        public override void OnCombatMoveStart()
+        {
+            base.OnCombatMoveStart();
+            this.timelapse = 0;
+        }
+
         public override void OnUpdate()
         {
             base.OnUpdate();
@@ -70,6 +76,7 @@ namespace dorvino.code.game.combat.moves
 
             if (animationName == "raise_shield_start" && eventName == "Peak")
             {
+                this.endingCM = false;
                 Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ShakeCameraCustom, new CameraShakeEventArgs()
                 {
                     Type = ShakeType.Large
