@@ -61,6 +61,8 @@ namespace dorvino.code.game.combat.moves
             if (animationName == "tendril_lash_start" && eventName == "Complete")
             {
                 startTendrils = true;
+                currentAttackCount = 0;
+                timelapse = 0;
                 this.ChangeEntityAnimation("tendril_lash_loop", true);
             }
         }
