@@ -51,8 +51,9 @@ namespace dorvino.code.game.combat.moves
 
                 corruptedLeshyBehaviour = this.sourceEntity.GetComponent<CorruptedLeshyBehaviour>();
 
-                foreach (Collider2D hit in this.hits)
+                for (int i = 0; i < hitCount; i++)
                 {
+                    Collider2D hit = this.hits[i];
                     if (hit != null)
                     {
                         Entity killEntity = hit.GetComponent<Entity>();
