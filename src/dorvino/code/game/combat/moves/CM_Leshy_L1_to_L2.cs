@@ -37,13 +37,14 @@ namespace dorvino.code.game.combat.moves
             {
                 Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.ShakeCameraCustom, new CameraShakeEventArgs { Type = ShakeType.Large });
 
-                // The count is ignored; the loop scans the whole buffer and skips nulls, but slots
-                // from earlier casts are not cleared, so stale colliders can appear.
+                // Only the first count slots are scanned; slots from earlier casts are not
+                // cleared, so anything past count is ignored.
                 var count = Physics2D.OverlapCircleNonAlloc(sourceEntity.transform.position, HathingPodSearchRadius, hits, EnemyCollisionLayer);
 
                 int maxHathingPods = 0;
-                foreach (var hit in hits)
+                for (int i = 0; i < count; i++)
                 {
+                    var hit = hits[i];
                     if(hit == null)
                     {
                         continue;
