@@ -12,8 +12,7 @@ namespace dorvino.code.game.combat.moves
     public class CM_LikhoMultipleThrow : CombatMoveScript
     {
         /// <summary>
-        /// Counts completed throws; it is not reset in this class, so a second run of the same
-        /// instance starts from the previous count.
+        /// Counts completed throws; it is reset when the move starts.
         /// </summary>
         private int currentKniveCount = 0;
         private int maxKniveCount = 0;
@@ -30,6 +29,7 @@ namespace dorvino.code.game.combat.moves
         public override void OnCombatMoveStart()
         {
             base.OnCombatMoveStart();
+            currentKniveCount = 0;
             /* we should determine max kniv number before starting */
             var stats = sourceEntity.GetComponent<CharacterStats>();
             if (stats.HealthRatio < 0.33)
