@@ -385,8 +385,10 @@ namespace dorvino.code.game.combat.moves
 
                 // Clamp01 makes the last probe land exactly on maxDistanceLandPosition, which ends
                 // the loop when nothing is hit.
-                currentDestination = Vector2.Lerp(initialPlayerPos, maxDistanceLandPosition,
-                    Mathf.Clamp01(currentProbedDistance / desiredDistance));
+                float probeT = Mathf.Clamp01(currentProbedDistance / desiredDistance);
+                currentDestination = probeT >= 1f
+                    ? maxDistanceLandPosition
+                    : Vector2.Lerp(initialPlayerPos, maxDistanceLandPosition, probeT);
 
                 //check if position is valid
                 destinationOrb = Physics2D.OverlapCircle(currentDestination, orbSize, EnvironmentMask);
