@@ -182,11 +182,20 @@ namespace dorvino.code.game.combat.moves
         }
 
         /// <summary>
-        /// Stops the drain; the speed mod and vines are not cleared here.
+        /// Stops the drain; if the hold is still active, the speed mod and vines are cleared here.
         /// </summary>
         public override void OnCombatMoveEnd()
         {
             base.OnCombatMoveEnd();
+            if (isTickling)
+            {
+                if (enemyStats)
+                {
+                    enemyStats.RemoveStatMod(StatsUniqueId);
+                }
+
+                KillVines();
+            }
             isTickling = false;
         }
 
