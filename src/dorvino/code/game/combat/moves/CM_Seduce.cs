@@ -86,6 +86,7 @@ namespace dorvino.code.game.combat.moves
 
             if (!pulling)
                 return;
+            pulling = false;
 
             // The pushed-back state has to be cleared here; otherwise the target stays pushed
             // after the move ends.
