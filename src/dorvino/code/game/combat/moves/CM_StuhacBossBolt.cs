@@ -28,6 +28,7 @@ namespace dorvino.code.game.combat.moves
                 {
                     ChangeEntityAnimation("shoot_frost_bolt", false);
                 }else {
+                    currentBoltCount = 0;
                     ChangeEntityAnimation("shoot_frost_bolt_with_recovery", false);
                 }
             }
