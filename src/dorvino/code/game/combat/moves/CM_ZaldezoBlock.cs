@@ -31,6 +31,7 @@ namespace dorvino.code.game.combat.moves
 
             inputData = sourceEntity.GetComponent<InputData>();
             buttonId = inputData.LastButtonPressedId;
+            timelapse = 0;
         }
 
         public override void OnAnimationEvent(string animationName, string eventName, float floatParam, int intParam, string stringParam)
@@ -63,7 +64,7 @@ namespace dorvino.code.game.combat.moves
             base.OnUpdate();
 
             bool shieldIsPressed = inputData.BlockIsPressed;
-            if (shieldIsPressed)
+            if (shieldIsPressed && state.CurrentAnimationName == LoopAnim)
             {
                 timelapse += DorvinoTime.GetElapsedGameTime(sourceEntity);
             }
