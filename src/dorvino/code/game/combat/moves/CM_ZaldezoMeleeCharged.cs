@@ -79,6 +79,7 @@ namespace dorvino.code.game.combat.moves
 			if(vfxLoop)
 			{
 				vfxLoop.Recycle();
+				vfxLoop = null;
 			}
 		}
 
@@ -103,6 +104,7 @@ namespace dorvino.code.game.combat.moves
 			if( vfxLoop )
 			{
 				vfxLoop.Recycle();
+				vfxLoop = null;
 			}
 
 			ChangeEntityAnimation( "melee_charged_end", false );
