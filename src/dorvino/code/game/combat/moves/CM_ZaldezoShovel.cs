@@ -176,8 +176,8 @@ namespace dorvino.code.game.combat.moves
 				hits = new Collider2D[10];
 			}
 
-			// At most 10 colliders are collected; the return value is only checked for zero, so
-			// the loop below checks every slot for null.
+			// At most 10 colliders are collected; the loop below checks only the slots
+			// filled by this call.
 			var num = Physics2D.OverlapCircleNonAlloc(sourceEntity.transform.position, DiggingRadius, hits, DiggingLayerMask);
 
 			if (num == 0)
@@ -185,8 +185,9 @@ namespace dorvino.code.game.combat.moves
 				return null;
 			}
 
-			foreach (var hit in hits)
+			for (int i = 0; i < num; i++)
 			{
+				var hit = hits[i];
 				if (hit == null)
 				{
 					continue;
