@@ -124,18 +124,26 @@ namespace dorvino.code.game.combat.moves
 			// this object.
 			yield return new WaitForEndOfFrame();
 
-			// This coroutine runs on a child of the parent it hides, so the camera step only runs
-			// if the coroutine keeps running after the hide.
-			transform.parent.gameObject.SetActive(false);
-			yield return new WaitForSeconds(0.5f);
-
+			// This coroutine runs on a child of the parent it hides, so the delayed camera step
+			// runs on the camera instead.
 			ProCamera2D proCamera = Globals.Instance.InGameCamera.GetComponent<ProCamera2D>();
 
 			var cam_center = PostHitchDialogue.transform.FindDeepChild("scene_center");
 
+			transform.parent.gameObject.SetActive(false);
+
 			if (proCamera && cam_center)
 			{
-				proCamera.AddCameraTarget(cam_center);
+				proCamera.StartCoroutine(AddCameraTargetAfterDelay(proCamera, cam_center));
+			}
+		}
+
+		private IEnumerator AddCameraTargetAfterDelay(ProCamera2D proCamera, Transform target)
+		{
+			yield return new WaitForSeconds(0.5f);
+			if (proCamera && target)
+			{
+				proCamera.AddCameraTarget(target);
 			}
 		}
 
