@@ -91,10 +91,10 @@ namespace dorvino.code.game.components
                 var charStats = otherEntity.GetComponent<CharacterStats>();
                 if (charStats != null && RestoreWillpower)
                     StartCoroutine(WillRestoreWillpower(charStats));
-                if (SetGodMode)
+                if (SetGodMode && charStats != null)
                     charStats.GodMode = true;
                 
-                var badLuck = pc.GetComponent<PlayerBadLuckController>();
+                var badLuck = pc != null ? pc.GetComponent<PlayerBadLuckController>() : null;
                 if (badLuck)
                     badLuck.SetBadLuckEnabledArea(UpdateBadLuckFromBlessings);
                 
