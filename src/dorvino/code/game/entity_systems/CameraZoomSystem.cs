@@ -23,8 +23,10 @@ namespace dorvino.code.game.entity_systems
 
         private void OnEntityDamaged(DorvinoEventArgs eventArgs)
         {
-            // Every damage event starts its own zoom; overlapping zooms each restore the size they
-            // saw at their start.
+            // A damage event that arrives while a zoom is running is ignored, so each zoom restores
+            // the size it saw at its start.
+            if (isZooming) return;
+            isZooming = true;
             StartCoroutine(CameraZoomCoroutine());
         }
 
@@ -43,6 +45,7 @@ namespace dorvino.code.game.entity_systems
                 camera.orthographicSize + Increment,
                 TransitionDuration).WaitForCompletion();
             camera.orthographicSize = cachedSize;
+            isZooming = false;
         }
     }
 }
