@@ -93,9 +93,8 @@ namespace dorvino.code.game.entitysystems
             if (neighbourAmount > 0)
             {
                 centerOfFlockmates /= neighbourAmount;
-                // Subtracts the entity's speed from the neighbours' mean position rather than
-                // subtracting its own position.
-                centerOfFlockmates -= entityMD.DesiredSpeed;
+                // Subtracts the entity's own position from the neighbours' mean position.
+                centerOfFlockmates -= (Vector2) entity.transform.position;
             }
 
             return centerOfFlockmates;
