@@ -221,9 +221,9 @@ namespace dorvino.code.game.entitysystems
 
             }
 
-            // Add throws if the entity already has a ring, for example when the same player spawns
-            // twice.
-            PossiblePointsDictionary.Add(targetEntity, pointsList);
+            // If the entity already has a ring, for example when the same player spawns twice, the
+            // new ring replaces it.
+            PossiblePointsDictionary[targetEntity] = pointsList;
 
             return pointsList;
         }
@@ -297,14 +297,14 @@ namespace dorvino.code.game.entitysystems
         {
             foreach (var item in PossiblePointsDictionary)
             {
-                if (item.Value == null || playerGO == null) continue;
+                if (item.Value == null || item.Key == null) continue;
                 foreach (var point in item.Value)
                 {
-                    // The ray is cast from the player's position, not from the ring's owner, using
-                    // the point offset as the direction.
+                    // The ray is cast from the ring's owner position, using the point offset as the
+                    // direction.
                     Vector2 targetDirection = point.PointPosition;
                     float crtMaxDist = point.CircleIndex * DistanceBetweenCircles;
-                    int hitNr = Physics2D.RaycastNonAlloc(playerGO.transform.position, targetDirection, hits, crtMaxDist, (int)EnvironmentFilterMask);
+                    int hitNr = Physics2D.RaycastNonAlloc(item.Key.transform.position, targetDirection, hits, crtMaxDist, (int)EnvironmentFilterMask);
                     if (hitNr == 0)
                     {
                         point.IsEnabled = true;
