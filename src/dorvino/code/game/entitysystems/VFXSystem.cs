@@ -125,10 +125,10 @@ namespace dorvino.code.game.entitysystems {
 
         private void RemoveStatusEffect(DorvinoEventArgs eventArgs) {
             var args = eventArgs as RemoveStatusEffectEventArgs;
-            // Only the first effect matching entity, name and source is expired. The other bones
-            // spawned for that same status keep running.
-            var value = activeEffects.FirstOrDefault(x => x.Entity == args.Entity && x.EffectName == args.EffectName && x.SourceID == args.SourceID);
-            value?.SetExpired();
+            // Every effect matching entity, name and source is expired, including the ones on the
+            // other bones spawned for that same status.
+            foreach ( var value in activeEffects.FindAll(x => x.Entity == args.Entity && x.EffectName == args.EffectName && x.SourceID == args.SourceID) )
+                value.SetExpired();
         }
 
         private void OnEntityDamaged(DorvinoEventArgs eventArgs) {
