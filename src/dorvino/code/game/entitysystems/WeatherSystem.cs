@@ -100,6 +100,9 @@ public class WeatherSystem : DorvinoSystem {
         var topRight = Camera.main.ViewportToWorldPoint(new Vector2(1, 0));
         var diameter = Vector2.Distance(topLeft, topRight);
 
+        if ( !Snow )
+            return;
+
         var ps = Snow.shape;
         ps.radius = diameter + BufferAreaSize;
     }
