@@ -48,6 +48,8 @@ namespace dorvino.code.game.gameplay
             // cleared.
             foreach(var TradeAnimation in TradeAnimationsStack)
             {
+                if (TradeAnimation.Item == null)
+                    continue;
                 Inventory inventory = DorvinoGame.CurrentGame.Player.Inventory;
                 inventory.AddItem(TradeAnimation.Item.Id);
             }
