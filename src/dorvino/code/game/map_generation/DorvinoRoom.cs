@@ -427,6 +427,7 @@ namespace dorvino.code.game.map_generation
 
         public void UseCombatCamera(CombatEncounter combatEnc)
 		{
+			combatEncounter = combatEnc;
 			// With the close-up camera setting on, combat framing is skipped completely.
 			if (DorvinoGame.MetaData.Settings.UseCloseUpCamera)
 			{
