@@ -194,7 +194,7 @@ namespace dorvino.code.game.map_generation {
         /// receive it.
         /// </summary>
         private void NotifyLevelGenCompleted() {
-            if (DorvinoGame.CurrentGame.MapTransition != null) {
+            if (DorvinoGame.CurrentGame != null && DorvinoGame.CurrentGame.MapTransition != null) {
                 //we store the selected map generation seed after a success generation attempt
                 DorvinoGame.CurrentGame.MapTransition.SelectedSeed = Seed;
             }
@@ -264,7 +264,7 @@ namespace dorvino.code.game.map_generation {
                 }
             }
 
-            string houseQuestFlag = DorvinoGame.CurrentGame.Narrative.GetQuestFlag("onion_kingdom", "houses");
+            string houseQuestFlag = DorvinoGame.CurrentGame != null ? DorvinoGame.CurrentGame.Narrative.GetQuestFlag("onion_kingdom", "houses") : null;
             if (houseQuestFlag == "started" && deadEnds.Count > 0) {
                 SpawnedRoom room = GetAvailableRoomForExtraPerkSpawning(deadEnds);
                 if (room != null) {

@@ -124,7 +124,7 @@ namespace dorvino.code.game.map_generation
                     continue;
 
                 //Check for unique quests limitations
-                if (Globals.Instance)
+                if (Globals.Instance && DorvinoGame.CurrentGame != null)
                 {
                     var ht = DorvinoGame.CurrentGame.HistoryTracker;
                     if (questData.Restrictions.NoRepeatInStory &&
@@ -348,7 +348,7 @@ namespace dorvino.code.game.map_generation
         
         public bool HasDoubleSecretRoomPerk()
         {
-            var value_active = DorvinoGame.CurrentGame.Narrative.GetQuestFlag("secret_perk_dumb", "perk_status") == "active";
+            var value_active = DorvinoGame.CurrentGame != null && DorvinoGame.CurrentGame.Narrative.GetQuestFlag("secret_perk_dumb", "perk_status") == "active";
             return value_active;
         }
 
