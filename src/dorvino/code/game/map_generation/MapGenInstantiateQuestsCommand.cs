@@ -79,6 +79,10 @@ namespace dorvino.code.game.map_generation
 					var groupRooms = dorvinoRoomGroup.GetComponentsInChildren<DorvinoRoom>();
 					foreach (var child in groupRooms)
 					{
+						if (child == dorvinoRoom)
+						{
+							continue;
+						}
 						ProcessQuestRoom(child, quest, questData, state, input);
 					}
 				}
