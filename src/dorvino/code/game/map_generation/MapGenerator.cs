@@ -336,7 +336,7 @@ namespace dorvino.code.game.map_generation
             }
             foreach (var section in this.input.mapData.Sections)
             {
-                if (section.UseOven == false)
+                if (section.UseOven == false || !SectionSupportsOven(section))
                     continue;
                 var sectionData = state.sectionsData[section.SectionId];
                 PlaceRoomsFromPool(sectionData.OvenRoomsPool, 1, RoomPlacementMode.AddLeaf, section.SectionId);
