@@ -6,7 +6,7 @@ namespace dorvino.code.game.map_generation
     public class MapGridHelpers
     {
         /// <summary>
-        /// Maps a world point to a cell by rounding its offset from bounds.min; points on or
+        /// Maps a world point to a cell by flooring its offset from bounds.min; points on or
         /// outside the edges return false with x and y set to -1.
         /// </summary>
         public static bool WorldToGrid(Bounds bounds, Vector3 world, out int x, out int y)
@@ -15,8 +15,8 @@ namespace dorvino.code.game.map_generation
 
             if (local.x > 0 && local.y > 0 && world.x < bounds.max.x && world.y < bounds.max.y)
             {
-                x = Mathf.RoundToInt(local.x);
-                y = Mathf.RoundToInt(local.y);
+                x = Mathf.FloorToInt(local.x);
+                y = Mathf.FloorToInt(local.y);
                 return true;
             }
 
@@ -25,7 +25,7 @@ namespace dorvino.code.game.map_generation
         }
 
         /// <summary>
-        /// Same mapping with no bounds test, so the result may fall outside the grid.
+        /// Rounds the offset from bounds.min with no bounds test, so the result may fall outside the grid.
         /// </summary>
         public static void WorldToGridComputed(Bounds bounds, Vector3 world, out int x, out int y)
         {
