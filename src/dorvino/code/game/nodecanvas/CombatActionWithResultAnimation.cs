@@ -17,14 +17,27 @@ namespace dorvino.code.game.nodecanvas
 
         private HitMissState hitMissState;
         private string CurrentAnimation;
+        private bool registeredForEvents;
 
         /// <summary>
         /// This runs at init, before OnExecute of the base class has assigned entity.
         /// </summary>
         protected override string OnInit()
         {
-            entity.RegisterForEvents(OnEntityEvent);
             return base.OnInit();
+        }
+
+        /// <summary>
+        /// Registers for entity events once the base class has assigned entity.
+        /// </summary>
+        protected override void OnExecute()
+        {
+            base.OnExecute();
+            if (!registeredForEvents && entity != null)
+            {
+                entity.RegisterForEvents(OnEntityEvent);
+                registeredForEvents = true;
+            }
         }
 
         /// <summary>
