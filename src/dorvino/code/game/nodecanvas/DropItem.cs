@@ -55,9 +55,9 @@ namespace dorvino.code.game.nodecanvas{
                 });
 
                 droppedCount++;
-                // The check is strictly greater, so count = 1 drops two items; count + 1 drops
+                // The check is greater or equal, so count = 1 drops one item; count drops
                 // happen in total.
-                if(droppedCount > count)
+                if(droppedCount >= count)
                 {
                     EndAction(true);
                 }
