@@ -35,6 +35,12 @@ namespace dorvino.code.game.nodecanvas
         {
             base.OnExecute();
 
+            if (FlankingTarget.value == null)
+            {
+                EndAction(false);
+                return;
+            }
+
             // The offset is fixed for the whole run, while the target's position is re-read each
             // update.
             GetFlankingOffset();
