@@ -44,6 +44,7 @@ namespace dorvino.code.game.nodecanvas
                 combatMoves.ExecuteCombatMove("LikhoBuffSelf", "polish_knives", TargetLayer.value, Target.value.transform);
                 
             }
+            EndAction(true);
             
 
         }
