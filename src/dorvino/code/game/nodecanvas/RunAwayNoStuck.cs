@@ -63,15 +63,21 @@ namespace dorvino.code.game.nodecanvas
             Vector2 runAwayVector = UnityEngine.Random.insideUnitCircle * max_distance.value;
 
             // Without a room, one sample is used as is, so min_distance is not enforced. With a
-            // room, the loop runs until a sample lies in the band and inside the room, and never
-            // ends if no such point exists.
+            // room, the loop runs until a sample lies in the band and inside the room, or until
+            // the attempts run out, after which the last sample is kept inside the room.
+            const int maxAttempts = 100;
+            int attempts = 0;
             if (roomRekt != null)
-                while (runAwayVector.magnitude < min_distance.value || !roomRekt.Value.Contains(enemeyPosition + runAwayVector))
+                while ((runAwayVector.magnitude < min_distance.value || !roomRekt.Value.Contains(enemeyPosition + runAwayVector)) && ++attempts < maxAttempts)
                 {
                     runAwayVector = UnityEngine.Random.insideUnitCircle * max_distance.value;
                 }
 
-            pathfindingBehaviour.PathfindingTarget = enemeyPosition + runAwayVector;
+            Vector2 target = enemeyPosition + runAwayVector;
+            if (roomRekt != null)
+                target = Vector2.Min(Vector2.Max(target, roomRekt.Value.min), roomRekt.Value.max);
+
+            pathfindingBehaviour.PathfindingTarget = target;
             
         }
         #endregion
