@@ -36,8 +36,8 @@ namespace dorvino.code.game.nodecanvas.action_tasks
 
         protected override string OnInit()
         {
-            // Fixed buffer of 10; extra overlapping colliders are dropped, and slots from earlier
-            // runs are not cleared, so stale hits can remain.
+            // Fixed buffer of 10; extra overlapping colliders are dropped, and only the slots
+            // filled by the current run are read.
             hits = new Collider2D[10];
             combatMoves = agent.gameObject.GetComponent<CombatMoves>();
 
@@ -51,12 +51,13 @@ namespace dorvino.code.game.nodecanvas.action_tasks
 
 
             // Only colliders on the "Damager" layer within ParryDistance are considered.
-            Physics2D.OverlapCircleNonAlloc(source.transform.position, ParryDistance, hits, 1 << LayerMask.NameToLayer("Damager"));
+            var count = Physics2D.OverlapCircleNonAlloc(source.transform.position, ParryDistance, hits, 1 << LayerMask.NameToLayer("Damager"));
 
             var hasHit = false;
 
-            foreach (var collider in hits)
+            for (var i = 0; i < count; i++)
             {
+                var collider = hits[i];
                 if (collider == null || collider.transform == null)
                 {
                     continue;
