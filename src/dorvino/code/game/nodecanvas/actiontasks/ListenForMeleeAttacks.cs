@@ -33,9 +33,9 @@ namespace dorvino.code.game.nodecanvas.actiontasks {
             {
 
                 HitResultsEventArgs args = eventArgs as HitResultsEventArgs;
-                // Nothing happens unless an Attacker is already stored, so a first melee hit alone
-                // never sets one.
-                if (args.IsMelee && Attacker.value && (Vector2.Distance(agent.transform.position, Attacker.value.transform.position) > MaxDistanceToCurrentTarget))
+                // A melee hit stores the attacker when none is stored yet, or when the stored one
+                // is farther away than MaxDistanceToCurrentTarget.
+                if (args.IsMelee && (!Attacker.value || (Vector2.Distance(agent.transform.position, Attacker.value.transform.position) > MaxDistanceToCurrentTarget)))
                 {
                     Attacker.value = (args.Attacker == null) ? null : args.Attacker.gameObject;
                     EndAction(true);
