@@ -42,13 +42,12 @@ namespace dorvino.code.game.nodecanvas.actiontasks {
         protected override void OnUpdate() {
             base.OnUpdate();
 
-            // Once elapsed reaches Duration without exceeding it, the task never ends, for example
-            // when Duration is 0.
-            if (this.elapsed < this.Duration.value) {
+            // The task ends once elapsed reaches Duration, including when Duration is 0.
+            if (this.elapsed <= this.Duration.value) {
                 this.elapsed += DorvinoTime.GetElapsedGameTime(this.agentEntity);
                 // Uses the entity's game time, so pauses or time scaling of that entity lengthen
                 // the wander.
-                if (this.elapsed > this.Duration.value) {
+                if (this.elapsed >= this.Duration.value) {
                     this.EndAction(true);
                 }
             }
