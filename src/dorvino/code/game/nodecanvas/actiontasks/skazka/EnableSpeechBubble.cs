@@ -22,7 +22,7 @@ namespace dorvino.code.game.nodecanvas.actiontasks.skazka
         {
             base.OnExecute();
 
-            // Enabled picks Show or Hide; the action never calls EndAction, so it stays running
+            // Enabled picks Show or Hide; the action ends successfully
             // after toggling.
             if (Enabled.value)
             {
@@ -32,6 +32,8 @@ namespace dorvino.code.game.nodecanvas.actiontasks.skazka
             {
                 SpeechBubble.value.Hide();
             }
+
+            EndAction(true);
         }
     }
 }
