@@ -77,9 +77,8 @@ namespace dorvino.code.game.scriptable_objects.narrative
                 if (DorvinoGame.CurrentGame.WorldFlags.FlagHasState(summaryWorldFlagId, summaryWorldFlagValue))
                     summaryId = summaryId + "." + summaryWorldFlagPostfix;
             }
-            // Runtime keys use the lower-cased Id, while the export keys in GetSummaryKey use the
-            // raw asset name, so the two match only when the asset name is already lower case.
-            return string.Format("quests.{0}.summary.{1}", Id, summaryId);
+            // Runtime keys use the raw asset name, the same as the export keys in GetSummaryKey.
+            return string.Format("quests.{0}.summary.{1}", name, summaryId);
         }
         private string GetSummaryKey(string summaryId)
         {
