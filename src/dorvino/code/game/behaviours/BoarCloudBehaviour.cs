@@ -32,9 +32,8 @@ namespace dorvino.code.game.behaviours {
 			int num = Physics2D.OverlapCircleNonAlloc(this.transform.position, CollisionRadius, hits, CollisionLayers);
 
 			if (num > 0) {
-				// The whole buffer is scanned, not just the first num entries, so colliders left
-				// from an earlier call can also match.
-				foreach(Collider2D hit in hits) {
+				for (int i = 0; i < num; i++) {
+					Collider2D hit = hits[i];
 					if (hit) {
 						var hitEntity = hit.GetComponent<Entity>();
 						if (hitEntity != null && hitEntity.EntityName == "Zaldezo") {

@@ -261,7 +261,8 @@ namespace dorvino.code.game.combat.damagers {
         return;
       }
 
-      foreach (var hit in hits) {
+      for (int i = 0; i < nrCollisions; i++) {
+        var hit = hits[i];
         Entity entity = null;
         if (hit == null) {
           continue;

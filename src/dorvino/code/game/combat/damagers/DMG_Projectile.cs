@@ -88,10 +88,11 @@ namespace dorvino.code.game.combat.damagers
                 currentColliderRadius, hits, AttackData.TargetMask | ExtraAffectedLayers);
             if (numberHits == 0) return;
 
-            // The whole buffer is walked, so entries from earlier checks remain;
+            // Only the slots filled by this check are walked;
             // IsValidColliderHit filters them.
-            foreach (var hit in hits)
+            for (int i = 0; i < numberHits; i++)
             {
+                var hit = hits[i];
                 if (IsValidColliderHit(hit, out var entity))
                 {
                     GetPointOfContactAndDirection(entity, out var bounceLocation, out var bounceDirection,

@@ -87,10 +87,9 @@ namespace dorvino.code.game.combat.moves
 
                 int noOfSpawns = 0;
 
-                // The whole buffer is walked; null entries are skipped, and stale entries from
-                // earlier casts may still be present.
-                foreach (Collider2D hit in this.hits)
+                for (int i = 0; i < hitCount; i++)
                 {
+                    Collider2D hit = this.hits[i];
                     if (hit != null)
                     {
                         Entity killEntity = hit.GetComponent<Entity>();

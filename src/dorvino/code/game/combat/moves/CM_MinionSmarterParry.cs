@@ -54,15 +54,14 @@ namespace dorvino.code.game.combat.moves
             {
                 delay -= DorvinoTime.GetElapsedGameTime(sourceEntity);
                 
-                // The return count is not used; the loop skips nulls instead, so the buffer must
-                // not keep old colliders.
-                Physics2D.OverlapCircleNonAlloc(sourceEntity.transform.position, ParryDistance, hits, 1 << LayerMask.NameToLayer(Strings.LayerMasks.Damager));
+                int n = Physics2D.OverlapCircleNonAlloc(sourceEntity.transform.position, ParryDistance, hits, 1 << LayerMask.NameToLayer(Strings.LayerMasks.Damager));
 
                 bool possibleDamagerWasSeen = false;
                 Transform possibleDamagerTransform = null;
                 
-                foreach (var hit in hits)
+                for (int i = 0; i < n; i++)
                 {
+                    var hit = hits[i];
                     if (hit == null || hit.transform == null) continue;
                     
                     AttackData possibleDamager = hit.GetComponent<AttackData>();
