@@ -14,8 +14,10 @@ namespace dorvino.code.game.behaviours {
 
         public override void OnUpdate() {
            
-            if (CanUpdatePath() == false)
+            if (CanUpdatePath() == false) {
+                movementData.InputDirection = Vector2.zero;
                 return;
+            }
 
             if (hasTarget) {
                 Vector2 curPos = transform.position;
