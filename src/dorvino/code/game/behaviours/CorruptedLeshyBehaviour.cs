@@ -61,7 +61,8 @@ namespace dorvino.code.game.behaviours
 
         void Start()
         {
-            MinionsRoot = new List<CharacterStats>();
+            if (MinionsRoot == null)
+                MinionsRoot = new List<CharacterStats>();
         }
 
         public override void GetReferences()

@@ -21,7 +21,7 @@ namespace dorvino.code.game.behaviours
 
         private void Start()
         {
-            MinionsRoot = new List<CharacterStats>();
+            if (MinionsRoot == null) MinionsRoot = new List<CharacterStats>();
         }
 
         /// <summary>

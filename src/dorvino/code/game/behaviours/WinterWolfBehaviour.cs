@@ -13,7 +13,10 @@ namespace dorvino.code.game.behaviours
 
         private void Start()
         {
-            this.MinionsRoot = new List<CharacterStats>();
+            if (this.MinionsRoot == null)
+            {
+                this.MinionsRoot = new List<CharacterStats>();
+            }
         }
 
         /// <summary>
