@@ -26,6 +26,7 @@ public class CM_SpiderMotherEvade : CombatMoveScript
     private float inAirTimelapse;
     private bool isJumping;
     private float currentDistance;
+    private float baseDashInAirTime = -1f;
 
     private float distanceToActualPosition;
 
@@ -38,6 +39,7 @@ public class CM_SpiderMotherEvade : CombatMoveScript
     {
         anim = sourceEntity.GetComponent<Spine.Unity.SkeletonAnimation>();
         sourceMovementData = sourceEntity.GetComponent<MovementData>();
+        jumpCalculated = false;
     }
 
     public override void OnAnimationEvent(string animationName, string eventName, float floatParam, int intParam, string stringParam)
@@ -52,6 +54,8 @@ public class CM_SpiderMotherEvade : CombatMoveScript
             {
                 sourceMovementData.StopMovement();
                 sourceEntity.MovementEnable(false);
+                inAirTimelapse = 0f;
+                currentDistance = 0f;
                 SetRetreatPosition();
                 AdjustValuesForSpeed();
                 jumpCalculated = true;
@@ -109,9 +113,12 @@ public class CM_SpiderMotherEvade : CombatMoveScript
     private void AdjustValuesForSpeed()
     {
         anim.timeScale = DashSpeedMultiplier;
-        // The field is divided in place, so a reused instance shortens its air time again on each
-        // use.
-        DashInAirTime /= DashSpeedMultiplier;
+        // The field is set in place, always starting from the first unscaled value.
+        if (baseDashInAirTime < 0f)
+        {
+            baseDashInAirTime = DashInAirTime;
+        }
+        DashInAirTime = baseDashInAirTime / DashSpeedMultiplier;
     }
 
     private void SetRetreatPosition()

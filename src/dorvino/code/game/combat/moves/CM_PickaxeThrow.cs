@@ -106,6 +106,7 @@ namespace dorvino.code.game.combat.moves
         private float inAirTimelapse = 0;
         private float timelapse = 0;
         private float currentDistance;
+        private float baseDashInAirTime = -1f;
         private float distanceToActualPosition;
         private Spine.Unity.SkeletonAnimation anim;
 
@@ -275,6 +276,8 @@ namespace dorvino.code.game.combat.moves
 
             CalculateDesiredDirection();
             
+            inAirTimelapse = 0f;
+            currentDistance = 0f;
             SetTargetPosition();
             // Colliders become triggers for the flight so the player passes through enemies;
             // ResetCMState restores them.
@@ -451,9 +454,12 @@ namespace dorvino.code.game.combat.moves
         private void AdjustValuesForSpeed()
         {
             anim.timeScale = DashSpeedMultiplier;
-            // Divides the field itself, so the shorter air time stays on this instance after the
-            // move.
-            DashInAirTime /= DashSpeedMultiplier;
+            // Sets the field itself, always starting from the first unscaled value.
+            if (baseDashInAirTime < 0f)
+            {
+                baseDashInAirTime = DashInAirTime;
+            }
+            DashInAirTime = baseDashInAirTime / DashSpeedMultiplier;
         }
         
         /// <summary>
