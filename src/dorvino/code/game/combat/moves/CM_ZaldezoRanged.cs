@@ -148,10 +148,12 @@ namespace dorvino.code.game.combat.moves
 			if( vfxStart )
 			{
 				vfxStart.Recycle();
+				vfxStart = null;
 			}
 			if( vfxStartOverZaldezo )
 			{
 				vfxStartOverZaldezo.Recycle();
+				vfxStartOverZaldezo = null;
 			}
 		}
 
@@ -198,13 +200,17 @@ namespace dorvino.code.game.combat.moves
 			if( vfxStart )
 			{
 				vfxStart.Recycle();
+				vfxStart = null;
 				vfxStartOverZaldezo.Recycle();
+				vfxStartOverZaldezo = null;
 			}
 
 			if( vfxLoop )
 			{
 				vfxLoop.Recycle();
+				vfxLoop = null;
 				vfxLoopOverZaldezo.Recycle();
+				vfxLoopOverZaldezo = null;
 			}
 
 			if(activeSfx.isValid())
@@ -229,7 +235,9 @@ namespace dorvino.code.game.combat.moves
 			if( vfxLoop )
 			{
 				vfxLoop.Recycle();
+				vfxLoop = null;
 				vfxLoopOverZaldezo.Recycle();
+				vfxLoopOverZaldezo = null;
 			}
 
 			TryDestroyStartVFX();
