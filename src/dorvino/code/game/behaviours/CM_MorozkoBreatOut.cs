@@ -75,6 +75,7 @@ namespace dorvino.code.game.behaviours
                 ChangeEntityAnimation("breathe_out_loop", true);
                 ZaldezoTransform = Globals.Instance.CurentGameState.Players[0].transform;
                 bh = ZaldezoTransform.GetComponent<BuffHolder>();
+                timelapse = 0f;
                 isDuringBlowing = true;
             }
         }

@@ -68,6 +68,7 @@ namespace dorvino.code.game.behaviours
                 ChangeEntityAnimation("breathe_in_loop", true);
                 // Only the first player is pulled.
                 ZaldezoTransform = Globals.Instance.CurentGameState.Players[0].transform;
+                timelapse = 0f;
                 isDuringAttracting = true;
             }
         }

@@ -18,6 +18,11 @@ namespace dorvino.code.game.combat.moves
 
         private int currentLightningCount;
 
+        public override void OnCombatMoveStart()
+        {
+            base.OnCombatMoveStart();
+            currentLightningCount = 0;
+        }
 
         public override void OnAnimationEvent(string animationName, string eventName, float floatParam, int intParam, string stringParam)
         {
