@@ -28,6 +28,7 @@ namespace dorvino.code.game.behaviours.dialogue
 
             if(greetingObject)
             {
+                greetingObject.transform.DOKill();
                 greetingObject.Recycle();
             }
         }
@@ -83,6 +84,7 @@ namespace dorvino.code.game.behaviours.dialogue
 
                 if (greetingObject)
                 {
+                    greetingObject.transform.DOKill();
                     greetingObject.transform.DOScale(0, 0.3f).OnComplete(
                         () =>
                         {
