@@ -26,6 +26,7 @@ public class AddPathfindingBlocker : DorvinoBehaviour
     {
         // Disables the collider before posting so pathfinding stops treating this area as blocked.
         RemoveAsObstacle();
+        base.OnDestroy();
     }
 
     private void AddAsObstacle()

@@ -173,6 +173,7 @@ namespace dorvino.code.game.behaviours
             }
 
             RemoveAsObstacle();
+            base.OnDestroy();
         }
 
         protected void AddAsObstacle()

@@ -44,6 +44,7 @@ namespace dorvino.code.game.behaviours
         public override void OnDestroy()
         {
             spawnedEntities.Clear();
+            base.OnDestroy();
         }
 
     }

@@ -38,6 +38,7 @@ namespace dorvino.code.game.behaviours
         public override void OnDestroy()
         {
             playerEntity.UnregisterFromEvents(OnPlayerEvents);
+            base.OnDestroy();
         }
 
         /// <summary>
