@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using dorvino.code.game.combat.damagers;
 using UnityEngine.Rendering;
@@ -20,12 +21,14 @@ namespace dorvino.code.game.combat.datatypes
 
 
         private Vector2 currentPos;
+        private readonly Dictionary<DMG_FlyingHammer, Vector2> perHammer = new Dictionary<DMG_FlyingHammer, Vector2>();
 
         public override void OnInit(DMG_FlyingHammer hammer)
         {
             base.OnInit(hammer);
 
             currentPos = hammer.transform.position;
+            perHammer[hammer] = currentPos;
         }
 
         public override void OnHammerUpdate(DMG_FlyingHammer hammer)
@@ -33,6 +36,7 @@ namespace dorvino.code.game.combat.datatypes
             // When SpawnOnReturn is false, the trail stops while the hammer flies back to its
             // owner.
             var check = SpawnOnReturn ? true : !hammer.State.IsReturningToOwner;
+            perHammer.TryGetValue(hammer, out currentPos);
             if (Vector2.Distance(currentPos, hammer.transform.position) >= DistanceBetweenSpawns)
             {
                 if (check)
@@ -40,6 +44,7 @@ namespace dorvino.code.game.combat.datatypes
                     // The anchor moves only when something spawns, so the distance on the way back
                     // keeps growing from the last spawn point.
                     currentPos = hammer.transform.position;
+                    perHammer[hammer] = currentPos;
                     var spawn = ObjectPoolExtensions.Spawn(ToBeSpawned, currentPos);
                 }
             }
