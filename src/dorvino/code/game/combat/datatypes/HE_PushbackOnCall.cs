@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using dorvino.code.engine;
 using dorvino.code.game.behaviours;
@@ -26,14 +27,26 @@ namespace dorvino.code.game.combat.datatypes
         public TagList ExcludeObjectsWithTags;
 
         /// <summary>
-        /// These flags sit on the shared asset, so two hammers with this extension at once share
-        /// them.
+        /// These flags are kept per hammer, so two hammers with this extension at once do not
+        /// share them.
         /// </summary>
         private float timelapse;
         private bool attract;
         private bool shot;
 
         private GameObject OnGroundVFXInstance;
+        private readonly Dictionary<DMG_FlyingHammer, (float, bool, bool, GameObject)> perHammer = new Dictionary<DMG_FlyingHammer, (float, bool, bool, GameObject)>();
+
+        private void Load(DMG_FlyingHammer hammer)
+        {
+            perHammer.TryGetValue(hammer, out var s);
+            (timelapse, attract, shot, OnGroundVFXInstance) = s;
+        }
+
+        private void Save(DMG_FlyingHammer hammer)
+        {
+            perHammer[hammer] = (timelapse, attract, shot, OnGroundVFXInstance);
+        }
 
         public override void OnInit(DMG_FlyingHammer hammer)
         {
@@ -41,11 +54,13 @@ namespace dorvino.code.game.combat.datatypes
             attract = false;
             shot = false;
             timelapse = 0f;
+            Save(hammer);
         }
 
         public override void OnHammerUpdate(DMG_FlyingHammer hammer)
         {
             base.OnHammerUpdate(hammer);
+            Load(hammer);
             if (attract)
             {
                 Collider2D[] hits = Physics2D.OverlapCircleAll(hammer.transform.position,
@@ -71,6 +86,7 @@ namespace dorvino.code.game.combat.datatypes
                     ReturnHammer(hammer);
                 }
             }
+            Save(hammer);
         }
 
         private void ApplyTornadoEffect(DMG_FlyingHammer hammer, Entity touchedEntity)
@@ -91,6 +107,7 @@ namespace dorvino.code.game.combat.datatypes
 
         public override void OnHammerCall(DMG_FlyingHammer hammer)
         {
+            Load(hammer);
             if (shot)
             {
                 return;
@@ -112,10 +129,12 @@ namespace dorvino.code.game.combat.datatypes
                     OnGroundVFXInstance = OnGroundVFX.Spawn(hammer.transform.position);
                 }
             }
+            Save(hammer);
         }
 
         public override void OnHammerReturned(DMG_FlyingHammer hammer)
         {
+            Load(hammer);
             if (OnGroundVFXInstance)
             {
                 // VFX is destroyed on return too, in case the hammer comes back while attracting.
