@@ -75,6 +75,7 @@ namespace dorvino.code.game.behaviours
                 ChangeEntityAnimation("breathe_out_loop", true);
                 ZaldezoTransform = Globals.Instance.CurentGameState.Players[0].transform;
                 bh = ZaldezoTransform.GetComponent<BuffHolder>();
+                timelapse = 0f;
                 isDuringBlowing = true;
             }
         }
@@ -82,7 +83,7 @@ namespace dorvino.code.game.behaviours
         {
             var distance = Vector2.Distance(ZaldezoTransform.position, sourceEntity.transform.position);
 
-            var hitNumber = Physics2D.RaycastNonAlloc(sourceEntity.transform.position, (ZaldezoTransform.transform.position - sourceEntity.transform.position).normalized, hits, EffectRadius, EnvironmentFilterMask);
+            var hitNumber = Physics2D.RaycastNonAlloc(sourceEntity.transform.position, (ZaldezoTransform.transform.position - sourceEntity.transform.position).normalized, hits, distance, EnvironmentFilterMask);
             // Any environment hit along the line shields the player from both the debuff and the
             // wind.
             if (hitNumber != 0)

@@ -68,6 +68,7 @@ namespace dorvino.code.game.behaviours
                 ChangeEntityAnimation("breathe_in_loop", true);
                 // Only the first player is pulled.
                 ZaldezoTransform = Globals.Instance.CurentGameState.Players[0].transform;
+                timelapse = 0f;
                 isDuringAttracting = true;
             }
         }
@@ -90,7 +91,7 @@ namespace dorvino.code.game.behaviours
                 {
                     return;
                 }
-                var hitNumber = Physics2D.RaycastNonAlloc(sourceEntity.transform.position, (ZaldezoTransform.transform.position - sourceEntity.transform.position).normalized, hits, AttractionRadius, EnvironmentFilterMask);
+                var hitNumber = Physics2D.RaycastNonAlloc(sourceEntity.transform.position, (ZaldezoTransform.transform.position - sourceEntity.transform.position).normalized, hits, distance, EnvironmentFilterMask);
                 // if there are walls or rocks in between, we won't have an attraction
                 if (hitNumber != 0)
                 {

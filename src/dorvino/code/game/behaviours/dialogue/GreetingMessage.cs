@@ -28,6 +28,7 @@ namespace dorvino.code.game.behaviours.dialogue
 
             if(greetingObject)
             {
+                greetingObject.transform.DOKill();
                 greetingObject.Recycle();
             }
         }
@@ -62,6 +63,7 @@ namespace dorvino.code.game.behaviours.dialogue
 	                greetingObject = gft.GreetingBubblePrefab.Spawn(transform, Vector3.zero);
 
                 greetingObject.SetActive(true);
+                greetingObject.transform.DOKill();
                 greetingObject.transform.localScale = Vector3.zero;
                 TryToMatchSpeechBubbleLocation();
 
@@ -82,6 +84,7 @@ namespace dorvino.code.game.behaviours.dialogue
 
                 if (greetingObject)
                 {
+                    greetingObject.transform.DOKill();
                     greetingObject.transform.DOScale(0, 0.3f).OnComplete(
                         () =>
                         {
@@ -124,6 +127,7 @@ namespace dorvino.code.game.behaviours.dialogue
         {
             if (greetingObject)
             {
+                greetingObject.transform.DOKill();
                 greetingObject.transform.localScale = Vector3.zero;
                 RecycleMe();
             }

@@ -45,6 +45,12 @@ namespace dorvino.code.game.combat.moves
             this.MinionsRoot = new List<CharacterStats>();
         }
 
+        public override void OnCombatMoveStart()
+        {
+            base.OnCombatMoveStart();
+            this.timelapse = 0;
+        }
+
         public override void OnUpdate()
         {
             base.OnUpdate();
@@ -70,6 +76,7 @@ namespace dorvino.code.game.combat.moves
 
             if (animationName == "raise_shield_start" && eventName == "Peak")
             {
+                this.endingCM = false;
                 Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ShakeCameraCustom, new CameraShakeEventArgs()
                 {
                     Type = ShakeType.Large
@@ -80,10 +87,9 @@ namespace dorvino.code.game.combat.moves
 
                 int noOfSpawns = 0;
 
-                // The whole buffer is walked; null entries are skipped, and stale entries from
-                // earlier casts may still be present.
-                foreach (Collider2D hit in this.hits)
+                for (int i = 0; i < hitCount; i++)
                 {
+                    Collider2D hit = this.hits[i];
                     if (hit != null)
                     {
                         Entity killEntity = hit.GetComponent<Entity>();
