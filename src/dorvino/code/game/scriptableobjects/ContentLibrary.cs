@@ -240,6 +240,7 @@ namespace dorvino.code.game.scriptableobjects
             NarrativeIconSprites.ClearList();
             Cutscenes.ClearList();
             MapDataLibrary.ClearList();
+            isContentLoaded = false;
         }
 
         /// <summary>
