@@ -106,6 +106,7 @@ namespace dorvino.code.game.ui {
 		public PlayerController CurrentController {  get { return playerController; } }
 
 		private CanvasGroup myCanvasGroup;
+		private float alphaBeforeUIHidden = -1.0f;
 		private TextMeshProUGUI promptText;
 
 		private bool buttonAlreadyPressed;
@@ -178,6 +179,9 @@ namespace dorvino.code.game.ui {
 				} else {
 					return;
 				}
+				if (playerController == null) {
+					return;
+				}
 			}
 			CheckCurrentControllerType();
 
@@ -187,7 +191,12 @@ namespace dorvino.code.game.ui {
 			}
 
 			if (myCanvasGroup && DorvinoGame.MetaData.Settings.IsUIHidden) {
+				if (alphaBeforeUIHidden < 0.0f || myCanvasGroup.alpha > 0.0f)
+					alphaBeforeUIHidden = myCanvasGroup.alpha;
 				myCanvasGroup.alpha = 0.0f;
+			} else if (myCanvasGroup && alphaBeforeUIHidden >= 0.0f) {
+				myCanvasGroup.alpha = alphaBeforeUIHidden;
+				alphaBeforeUIHidden = -1.0f;
 			}
 		}
 
