@@ -174,6 +174,7 @@ namespace dorvino.code.game.ui {
 
 			for (int i = 0; i < 4; i++) {
 				if (fast) {
+					optionTransforms[i].DOKill();
 					optionTransforms[i].localScale = Vector2.zero;
 				} else {
 					// Hiding staggers the other way: 0.4 s for the first down to 0.1 s for the
