@@ -171,7 +171,7 @@ namespace dorvino.code.game.ui {
             
             // Maps the index onto the 0..1 scroll position. For example, index 2 of 5 items gives
             // 2/4 = 0.5.
-            scrollTargetH = selectedIndex / (float)(items.Count-1);
+            scrollTargetH = items.Count > 1 ? selectedIndex / (float)(items.Count-1) : 0;
 
             // Mathf.Lerp clamps t to 1, so the view lands on the target on any frame where this
             // product reaches 1.
