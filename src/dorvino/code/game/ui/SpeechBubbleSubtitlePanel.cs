@@ -90,7 +90,8 @@ namespace dorvino.code.game.ui
                 var tr = subtitle.speakerInfo.transform;
                 if (tr)
                 {
-                    var actorName = tr.GetComponentInChildren<DialogueActor>().GetActorName();
+                    var actor = tr.GetComponentInChildren<DialogueActor>();
+                    var actorName = actor ? actor.GetActorName() : string.Empty;
 
                     if (actorName != string.Empty)
                     {
