@@ -119,6 +119,23 @@ namespace Dorvino.Tests
             Assert.True(File.Exists(slot));
         }
 
+        [Fact]
+        public void ProgressASaveThatCannotBeWrittenDoesNotRefuseTheNextOne()
+        {
+            F.Play();
+            string slot = SlotFile(0);
+            File.Delete(slot);
+            Directory.CreateDirectory(slot); // the slot file cannot be opened for writing
+            DorvinoGame.CurrentGame.Player.NrOfCoins = 42;
+            DorvinoGame.SaveCurrentGameData();
+
+            Directory.Delete(slot);
+            DorvinoGame.SaveCurrentGameData();
+            F.Restart();
+
+            Assert.Equal(42, DorvinoGame.CurrentGame.Player.NrOfCoins);
+        }
+
         [Theory]
         [InlineData(2, false, 3, 2)] // the slot being played is refused
         [InlineData(0, true, 2, 1)] // an earlier slot goes and the active index follows it down

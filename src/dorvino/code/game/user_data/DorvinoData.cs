@@ -520,8 +520,17 @@ namespace dorvino.code.game.user_data
             isSavingInProgress = true;
 
             // local write bytedata
-            string filePath = GetPersistentSavePath(fileName);
-            success = TryWriteByteData(filePath, data);
+            string filePath = null;
+            try
+            {
+                filePath = GetPersistentSavePath(fileName);
+                success = TryWriteByteData(filePath, data);
+            }
+            catch (Exception e)
+            {
+                DorvinoDebug.Log("Save attempt failed: " + fileName + "\n" + e.Message);
+                success = false;
+            }
 
             // debug info purposes
             if (success && DorvinoGame.IsDevMode)
