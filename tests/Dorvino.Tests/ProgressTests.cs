@@ -467,6 +467,20 @@ namespace Dorvino.Tests
         }
 
         [Fact]
+        public void ProgressAchievementsAreKeptWhenTheGlobalDataHeldNoList()
+        {
+            F.Play();
+            UnityEngine.Object.FindObjectOfType<DorvinoData>().GlobalData.AwardedAchievementIds = null;
+            DorvinoGame.MetaData.SaveGlobalData(true);
+            var player = F.Restart().Player;
+
+            Globals.Instance.GameActions.ChangeReputation(player, "aggressive", 27);
+            F.Restart();
+
+            Assert.Equal(new[] { "achievement.personality_aggressive" }, DorvinoGame.MetaData.AwardedAchievementIds);
+        }
+
+        [Fact]
         public void ProgressObjectiveItemSetsItsQuestFlagWhenEquipped()
         {
             Func<Item[]> letter = () =>

@@ -27,9 +27,10 @@ namespace dorvino.code.game.user_data
 			AwardedAchievementIds = data.GlobalData.AwardedAchievementIds;
 			if(AwardedAchievementIds == null)
 			{
-				// This fallback list is not assigned back into GlobalData, so ids added to it are
-				// not in data.GlobalData.AwardedAchievementIds.
+				// This fallback list is assigned back into GlobalData, so ids added to it are
+				// in data.GlobalData.AwardedAchievementIds.
 				AwardedAchievementIds = new List<string>();
+				data.GlobalData.AwardedAchievementIds = AwardedAchievementIds;
 			}
 		}
 
