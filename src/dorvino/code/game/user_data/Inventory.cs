@@ -367,20 +367,17 @@ namespace dorvino.code.game.user_data
             var rand = UnityEngine.Random.Range(0, hammers.Count);
             var weapon = hammers[rand];
             // This draws from all enhancements, runes included, and changes the chosen hammer's
-            // saved data in place. It never ends if fewer than three unused enhancements remain.
+            // saved data in place. It adds fewer than three if fewer unused enhancements remain.
             for (int i = 0; i < 3; i++)
             {
-                var randomEnhancement =
-                    Globals.Content.Enhancements.Items[
-                            UnityEngine.Random.Range(0, Globals.Content.Enhancements.Items.Count)]
-                        .name;
-                while (weapon.Data.ForgedEnhancements.Contains(randomEnhancement))
+                var available = Globals.Content.Enhancements.Items
+                    .Where(x => !weapon.Data.ForgedEnhancements.Contains(x.name)).ToList();
+                if (available.Count == 0)
                 {
-                    randomEnhancement =
-                        Globals.Content.Enhancements.Items[
-                                UnityEngine.Random.Range(0, Globals.Content.Enhancements.Items.Count)]
-                            .name;
+                    break;
                 }
+
+                var randomEnhancement = available[UnityEngine.Random.Range(0, available.Count)].name;
 
                 weapon.Data.ForgedEnhancements.Add(randomEnhancement);
             }
