@@ -55,10 +55,10 @@ namespace dorvino.code.game.user_data.states
             // If it exists, don't add anything
             if (HasBlessing(charm_id))
             {
-                // The definition must exist when the id is already held.
+                // The definition may be missing even when the id is already held.
                 PersonalCharmDefinition existing = Globals.Content.PersonalCharms.GetById(charm_id);
                 // But! Only if it's not multiple instances!
-                if (existing.SingleInstance)
+                if (existing == null || existing.SingleInstance)
                 {
                     return existing;
                 }
