@@ -245,13 +245,13 @@ namespace dorvino.code.game.utils
 		/// </summary>
 		private static ColliderData CalculatePolygonColliderData(PolygonCollider2D poly)
 		{
-			// The scale is applied to points only; Edges and Center come unscaled from poly's own
-			// helpers, and only Project reads Points.
+			// The scale is applied to points, and Edges are built from the scaled points; Center
+			// comes unscaled from poly's own helper, and only Project reads Points.
 			var points = ApplyScaleOnPoints(poly.points, poly.transform.localScale);
 			ColliderData data = new ColliderData()
 			{
 				Points = points,
-				Edges = poly.Edges(),
+				Edges = EdgesFromPoints(points),
 				Center = poly.Center()
 			};
 			return data;
@@ -273,6 +273,16 @@ namespace dorvino.code.game.utils
 			};
 
 			return data;
+		}
+
+		private static Vector2[] EdgesFromPoints(Vector2[] points)
+		{
+			Vector2[] edges = new Vector2[points.Length];
+			for (int i = 0; i < points.Length; i++)
+			{
+				edges[i] = points[(i + 1) % points.Length] - points[i];
+			}
+			return edges;
 		}
 
 		private static Vector2[] ApplyScaleOnPoints(Vector2[] originalPoints, Vector3 scale)
