@@ -61,7 +61,7 @@ namespace dorvino.code.game.utils
             
             // A shake already running is restarted without reading the base size again, so the
             // unshaken size it held is kept.
-            if (remainingTime > 0.0f)
+            if (isRunning)
             {
                 RestoreCameraRotationAndSize();
                     
@@ -139,7 +139,7 @@ namespace dorvino.code.game.utils
             
             // Once the time left drops under the smooth-out length, the fade-out elapsed is
             // derived from it: SmoothOut 0.5 with 0.2 left gives 0.3.
-            if (remainingTime < currentParams.SmoothOutDuration)
+            if (remainingTime >= 0.0f && remainingTime < currentParams.SmoothOutDuration)
             {
                 smoothingOut = true;
                 currentSmoothOutTime = currentParams.SmoothOutDuration - remainingTime;
@@ -180,7 +180,7 @@ namespace dorvino.code.game.utils
             // Offsets add up each frame instead of being set, so the position drifts and is
             // clamped to the radius below.
             parent.position += (Vector3)PosXY;
-            if (parent.localPosition.sqrMagnitude > MaxSquareMagnitude)
+            if (parent.localPosition.sqrMagnitude > MaxSquareMagnitude * MaxSquareMagnitude)
             {
                 parent.localPosition = parent.localPosition.normalized * MaxSquareMagnitude;
             }
