@@ -37,6 +37,9 @@ namespace UnityEngine
         public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
         public static float Clamp01(float value) => value < 0f ? 0f : value > 1f ? 1f : value;
 
+        public static bool Approximately(float a, float b) =>
+            Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
+
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 
         public static float MoveTowards(float current, float target, float maxDelta)

@@ -98,7 +98,7 @@ namespace dorvino.code.game.utils
 
         public static bool Collinear(Vector2 StartPoint, Vector2 PointToBeChecked, Vector2 EndPoint)
         {
-            return Vector2.Distance(StartPoint, PointToBeChecked) + Vector2.Distance(PointToBeChecked, EndPoint) == Vector2.Distance(StartPoint, EndPoint);
+            return Mathf.Approximately(Vector2.Distance(StartPoint, PointToBeChecked) + Vector2.Distance(PointToBeChecked, EndPoint), Vector2.Distance(StartPoint, EndPoint));
         }
 
         public static bool linesIntersect(Vector2 Point0, Vector2 Point1, Vector2 Point2, Vector2 Point3)
@@ -110,7 +110,7 @@ namespace dorvino.code.game.utils
             bool collinear;
             if (denom == 0)
             {
-                collinear = (Collinear(Point0, Point1, Point2) || Collinear(Point0, Point1, Point3) || Collinear(Point2, Point3, Point0) || Collinear(Point2, Point3, Point1));
+                collinear = (Collinear(Point0, Point2, Point1) || Collinear(Point0, Point3, Point1) || Collinear(Point2, Point0, Point3) || Collinear(Point2, Point1, Point3));
                 return collinear;
             }
 
@@ -243,7 +243,7 @@ namespace dorvino.code.game.utils
             // isometric correction
             var isometricRadius = radius;
             // With a unit dir, radius 10 along (0,1) becomes 7, while along (1,0) it stays 10.
-            isometricRadius -= Mathf.Abs(dir.y) * (1.0f - ISOMETRIC_RATIO);
+            isometricRadius -= radius * Mathf.Abs(dir.y) * (1.0f - ISOMETRIC_RATIO);
             return isometricRadius;
         }
 
