@@ -33,9 +33,10 @@ namespace dorvino.code.game.utils
 
         public T Pop()
         {
-            // On an empty stack this returns default(T), and top still decreases.
+            // On an empty stack this returns default(T), and top stays -1.
             var item = Peak();
-            top--;
+            if (top >= 0)
+                top--;
             return item;
         }
 
