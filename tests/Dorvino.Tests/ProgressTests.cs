@@ -406,6 +406,24 @@ namespace Dorvino.Tests
             Assert.False(drop.isPlaying);
         }
 
+        // A dialogue's gift of an item with given tags never picks one whose spawn probability is 0.
+        [Fact]
+        public void ProgressGiftOfItemsWithTagsLeavesOutItemsThatNeverSpawn()
+        {
+            var player = F.Play(() =>
+            {
+                var mirror = F.Item("mirror", 10, Item.ItemType.Talisman, "market");
+                mirror.SpawnProbability = 1;
+                return new[] { F.Item("comb", 5, Item.ItemType.Talisman, "market"), mirror };
+            }).Player;
+            var vendor = F.Vendor("vendor", "market");
+
+            F.PlaySequence("GiftItemWithTags(speaker, listener, market)", vendor, player);
+
+            Assert.True(EngineLoop.RunUntil(() => Inventory.GetItemCount("mirror") == 1, 120));
+            Assert.Equal(0, Inventory.GetItemCount("comb"));
+        }
+
         // ---- (4) reputation, flags, quest state and achievements ------------------------------
 
         [Fact]

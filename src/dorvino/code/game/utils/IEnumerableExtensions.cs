@@ -76,8 +76,8 @@ internal static class IEnumerableExtensions
 	}
 
     /// <summary>
-    /// With weights 2 and 3 and an exclusive-max random like Random.Range, the draw is 0 to 3;
-    /// index 0 gets draws 0 to 2 and index 1 gets 3.
+    /// With weights 2 and 3 and an exclusive-max random like Random.Range, the draw is 0 to 4;
+    /// index 0 gets draws 0 and 1 and index 1 gets 2 to 4.
     /// </summary>
     public static int RandomWeightedIndex<T>(this T[] array, Func<T, int> weightFunc, Func<int, int, int> randomFunc)
     {
@@ -86,7 +86,7 @@ internal static class IEnumerableExtensions
             total += weightFunc(array[i]);
         }
 
-        var selectedIndex = randomFunc(0, total-1);
+        var selectedIndex = randomFunc(0, total);
         int loop = 0;
         for (int i = 0; i < array.Length; i++)
         {
@@ -95,9 +95,9 @@ internal static class IEnumerableExtensions
                 continue;
 
             loop += weight;
-            // Returns the first slot whose running total reaches the draw; a zero weight is
+            // Returns the first slot whose running total exceeds the draw; a zero weight is
             // skipped so it can never be chosen.
-            if (loop >= selectedIndex)
+            if (loop > selectedIndex)
             {
                 return i;
             }
@@ -114,14 +114,14 @@ internal static class IEnumerableExtensions
             total += weightFunc(item);
         }
 
-        // As with RandomWeightedIndex, the draw is compared with >=, but zero-weight items are not
-        // skipped here and can match a draw of 0.
-        var selected = randomFunc(0, total-1);
+        // As with RandomWeightedIndex, the draw is compared with >, so zero-weight items are not
+        // skipped here but can never match a draw.
+        var selected = randomFunc(0, total);
         int loop = 0;
         foreach (var item in enumerable)
         {
             loop += weightFunc(item);
-            if (loop >= selected)
+            if (loop > selected)
             {
                 ret = item;
                 break;
