@@ -42,6 +42,7 @@ public class TargetSelection : MonoBehaviour
 	public Transform GetTarget( Entity attacker, float range, bool meleeAttack )
 	{
 		Vector3 attackerPosition = attacker.transform.position;
+		Array.Clear( hits, 0, hits.Length );
 		Physics2D.CircleCastNonAlloc( attackerPosition, range, Vector2.zero, hits, Mathf.Infinity, GetEnemyLayer(meleeAttack) );
 		return AdjustTowardsTarget( attacker, meleeAttack );
 	}
