@@ -34,6 +34,7 @@ public class TargetSelection : MonoBehaviour
 	public Transform GetThrowableTarget( Entity attacker, float range, bool meleeAttack, bool overrideAutoAimNone = false )
 	{
 		Vector3 attackerPosition = attacker.transform.position;
+		Array.Clear( hits, 0, hits.Length );
 		// A zero direction makes the cast a pure overlap test at the attacker's position.
 		Physics2D.CircleCastNonAlloc( attackerPosition, range, Vector2.zero, hits, Mathf.Infinity, GetThrowableEntitiesLayer() );
 		return AdjustTowardsTarget( attacker, meleeAttack, overrideAutoAimNone );
