@@ -247,6 +247,7 @@ namespace dorvino.code.game.behaviours.dialogue
 			{
 				if (fast)
 				{
+					choiceTransforms[i].DOKill();
 					choiceTransforms[i].localScale = Vector2.zero;
 				}
 				else
@@ -262,9 +263,11 @@ namespace dorvino.code.game.behaviours.dialogue
 			}
 			if (fast)
 			{
+				selectPrompt.DOKill();
 				selectPrompt.localScale = Vector2.zero;
 				if (leaveChoice)
 				{
+					leaveChoice.DOKill();
 					leaveChoice.localScale = Vector2.zero;
 				}
 			}

@@ -174,6 +174,7 @@ namespace dorvino.code.game.behaviours.dialogue
 
 			if (fast == true)
 			{
+				transform.DOKill();
 				transform.localScale = Vector2.zero;
 			}
 			else
