@@ -313,8 +313,8 @@ namespace dorvino.code.game.user_data
 
         /// <summary>
         /// Enhancements whose name contains "rune_" go to the rune pool and all others to the
-        /// enhancement pool. Three distinct entries are drawn from each pool. A pool with fewer
-        /// than three entries not already on the weapon makes the while loop spin forever.
+        /// enhancement pool. Three distinct entries are drawn from each pool, fewer if fewer entries
+        /// not already on the weapon remain.
         /// </summary>
         public void AddRandomHammerEnhancements(WeaponData data)
         {
@@ -332,14 +332,14 @@ namespace dorvino.code.game.user_data
                 }
             }
 
-            // The retry loop skips ids the weapon already has, so ForgedEnhancements gains exactly
-            // three new, distinct entries.
+            // Ids the weapon already has are left out of the draw, so ForgedEnhancements gains up
+            // to three new, distinct entries.
             for (int i = 0; i < 3; i++)
             {
-                var randomEnhancement = enhancements.RandomElement();
-                while (data.ForgedEnhancements.Contains(randomEnhancement))
+                var randomEnhancement = enhancements.Except(data.ForgedEnhancements).RandomElement();
+                if (randomEnhancement == null)
                 {
-                    randomEnhancement = enhancements.RandomElement();
+                    break;
                 }
 
                 data.ForgedEnhancements.Add(randomEnhancement);
@@ -347,10 +347,10 @@ namespace dorvino.code.game.user_data
 
             for (int i = 0; i < 3; i++)
             {
-                var randomRune = runes.RandomElement();
-                while (data.ForgedRunes.Contains(randomRune))
+                var randomRune = runes.Except(data.ForgedRunes).RandomElement();
+                if (randomRune == null)
                 {
-                    randomRune = runes.RandomElement();
+                    break;
                 }
 
                 data.ForgedRunes.Add(randomRune);
