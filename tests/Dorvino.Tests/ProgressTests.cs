@@ -119,6 +119,23 @@ namespace Dorvino.Tests
             Assert.True(File.Exists(slot));
         }
 
+        [Fact]
+        public void ProgressASaveThatCannotBeWrittenDoesNotRefuseTheNextOne()
+        {
+            F.Play();
+            string slot = SlotFile(0);
+            File.Delete(slot);
+            Directory.CreateDirectory(slot); // the slot file cannot be opened for writing
+            DorvinoGame.CurrentGame.Player.NrOfCoins = 42;
+            DorvinoGame.SaveCurrentGameData();
+
+            Directory.Delete(slot);
+            DorvinoGame.SaveCurrentGameData();
+            F.Restart();
+
+            Assert.Equal(42, DorvinoGame.CurrentGame.Player.NrOfCoins);
+        }
+
         [Theory]
         [InlineData(2, false, 3, 2)] // the slot being played is refused
         [InlineData(0, true, 2, 1)] // an earlier slot goes and the active index follows it down
@@ -389,6 +406,24 @@ namespace Dorvino.Tests
             Assert.False(drop.isPlaying);
         }
 
+        // A dialogue's gift of an item with given tags never picks one whose spawn probability is 0.
+        [Fact]
+        public void ProgressGiftOfItemsWithTagsLeavesOutItemsThatNeverSpawn()
+        {
+            var player = F.Play(() =>
+            {
+                var mirror = F.Item("mirror", 10, Item.ItemType.Talisman, "market");
+                mirror.SpawnProbability = 1;
+                return new[] { F.Item("comb", 5, Item.ItemType.Talisman, "market"), mirror };
+            }).Player;
+            var vendor = F.Vendor("vendor", "market");
+
+            F.PlaySequence("GiftItemWithTags(speaker, listener, market)", vendor, player);
+
+            Assert.True(EngineLoop.RunUntil(() => Inventory.GetItemCount("mirror") == 1, 120));
+            Assert.Equal(0, Inventory.GetItemCount("comb"));
+        }
+
         // ---- (4) reputation, flags, quest state and achievements ------------------------------
 
         [Fact]
@@ -447,6 +482,20 @@ namespace Dorvino.Tests
             var ids = DorvinoGame.MetaData.AwardedAchievementIds;
             if (awarded == null) Assert.Empty(ids);
             else Assert.Equal(new[] { awarded }, ids);
+        }
+
+        [Fact]
+        public void ProgressAchievementsAreKeptWhenTheGlobalDataHeldNoList()
+        {
+            F.Play();
+            UnityEngine.Object.FindObjectOfType<DorvinoData>().GlobalData.AwardedAchievementIds = null;
+            DorvinoGame.MetaData.SaveGlobalData(true);
+            var player = F.Restart().Player;
+
+            Globals.Instance.GameActions.ChangeReputation(player, "aggressive", 27);
+            F.Restart();
+
+            Assert.Equal(new[] { "achievement.personality_aggressive" }, DorvinoGame.MetaData.AwardedAchievementIds);
         }
 
         [Fact]
