@@ -251,7 +251,7 @@ namespace dorvino.code.game.utils
 			ColliderData data = new ColliderData()
 			{
 				Points = points,
-				Edges = EdgesFromPoints(points),
+				Edges = poly.Edges(points),
 				Center = poly.Center()
 			};
 			return data;
@@ -273,16 +273,6 @@ namespace dorvino.code.game.utils
 			};
 
 			return data;
-		}
-
-		private static Vector2[] EdgesFromPoints(Vector2[] points)
-		{
-			Vector2[] edges = new Vector2[points.Length];
-			for (int i = 0; i < points.Length; i++)
-			{
-				edges[i] = points[(i + 1) % points.Length] - points[i];
-			}
-			return edges;
 		}
 
 		private static Vector2[] ApplyScaleOnPoints(Vector2[] originalPoints, Vector3 scale)

@@ -8,11 +8,11 @@ namespace dorvino.code.game.utils
     public static class PolygonColliderExtensions
     {
         /// <summary>
-        /// Gives back list of vectors (polygon sides); edge i runs from point i to point i+1.
+        /// Gives back list of vectors (polygon sides) of the given points, such as the scaled
+        /// poly.points; edge i runs from point i to point i+1.
         /// </summary>
-        public static Vector2[] Edges(this PolygonCollider2D poly)
+        public static Vector2[] Edges(this PolygonCollider2D poly, Vector2[] points)
         {
-            var points = poly.points;
             var edges = new Vector2[points.Length];
 
             for (int edgeIndex = 0; edgeIndex < points.Length; edgeIndex++)
