@@ -81,12 +81,12 @@ const string CustomControllsXML = "rewired_custom_controlls";
     }
 
     /// <summary>
-    /// This is polled every frame for event 23u; the hash code is used as the listener name.
+    /// This is polled every frame for event KeyRemappingEvent; the hash code is used as the listener name.
     /// </summary>
     void Update()
     {
         // Register to some events
-        Globals.Instance.Events.ProcessPersistentEvents(23u, UniqueName, OnKeyRemappingEvent);
+        Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.KeyRemappingEvent, UniqueName, OnKeyRemappingEvent);
     }
 
     void OnKeyRemappingEvent(DorvinoEventArgs args)

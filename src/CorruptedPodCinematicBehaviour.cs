@@ -59,7 +59,7 @@ public class CorruptedPodCinematicBehaviour : DorvinoBehaviour, ITriggeredActor
 
             // The fog event is posted before the one-second wait so it plays before the boss
             // appears.
-            Globals.Instance.Events.PostPersistentEvent(430);//PlayVFX_RoomFog_Out
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.OozeBossReunite);//PlayVFX_RoomFog_Out
 
             yield return new WaitForSeconds(1);
             // Falls back to this object's position when no spawn point is set.

@@ -37,9 +37,9 @@ public class DebugAttackStats : MonoBehaviour
 			ShowHideCanvas();
 
 		// Add observers
-		Globals.Instance.Events.ProcessPersistentEvents(701u, UniqueName, UpdateAttackInfo_cb);
-		Globals.Instance.Events.ProcessPersistentEvents(709u, UniqueName, UpdateAttackMissInfo_cb);
-		Globals.Instance.Events.ProcessPersistentEvents(710u, UniqueName, UpdateGoldDamageInfo_cb);
+		Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.EntityDamaged, UniqueName, UpdateAttackInfo_cb);
+		Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ZaldezoAttackMiss, UniqueName, UpdateAttackMissInfo_cb);
+		Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ZaldezoGoldBonusDamage, UniqueName, UpdateGoldDamageInfo_cb);
 	}
 
 	/// <summary>

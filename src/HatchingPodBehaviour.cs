@@ -56,7 +56,7 @@ public class HatchingPodBehaviour : DorvinoBehaviour
 				charState.ReviveNonZaldezoEntity("appear");
 				// OverrideDeathAnimation lets "appear" replace the death animation that is still
 				// showing.
-				entity.PostSelfEvent(601, new AnimationChangingEventArgs { AnimationName = "appear", Loop = false, OverrideDeathAnimation = true });
+				entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = "appear", Loop = false, OverrideDeathAnimation = true });
 
 				// This undoes the GroundFX sorting set when the death animation completed, so the
 				// revived pod draws with other objects again.
@@ -75,17 +75,17 @@ public class HatchingPodBehaviour : DorvinoBehaviour
 	{
 		base.OnSelfEvent(eventId, eventArgs);
 
-		if (eventId == 401)
+		if (eventId == DorvinoEvents.Hit)
 		{
 			OnHit(eventArgs);
 		}
 
-		if (eventId == 603)
+		if (eventId == DorvinoEvents.AnimationEvent)
 		{
 			OnAnimationEvent(eventArgs);
 		}
 
-		if (eventId == 429)
+		if (eventId == DorvinoEvents.HatchlingSpawn)
 		{
 			HatchlingSpawn(eventArgs);
 		}
@@ -113,7 +113,7 @@ public class HatchingPodBehaviour : DorvinoBehaviour
 		{
 			if (aea.AnimationEvent == "Complete")
 			{
-				entity.PostSelfEvent(601, new AnimationChangingEventArgs { AnimationName = "idle", Loop = true });
+				entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = "idle", Loop = true });
 			}
 		}
 	}

@@ -120,9 +120,9 @@ public class InventoryTableViewManager : TableViewManager
     {
         UpdateTableView();
 
-        // Event 1201 is the inventory-changed signal handled under this manager's UniqueName; each
+        // Event InventoryChanged is the inventory-changed signal handled under this manager's UniqueName; each
         // change rebuilds the whole table.
-        Globals.Instance.Events.ProcessPersistentEvents(1201u, UniqueName, OnInventoryChanged);
+        Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.InventoryChanged, UniqueName, OnInventoryChanged);
     }
 
     void LateUpdate()
@@ -649,7 +649,7 @@ public class InventoryTableViewManager : TableViewManager
 
     /// <summary>
     /// The old UIElements are cleared before repopulating, otherwise placeholders and stale cells
-    /// would pile up in navigation. Afterwards event 1206 is posted so listeners can react once the
+    /// would pile up in navigation. Afterwards event InventoryRefreshed is posted so listeners can react once the
     /// table has been rebuilt.
     /// </summary>
     public void OnInventoryChanged(DorvinoEventArgs eventArgs)
@@ -663,7 +663,7 @@ public class InventoryTableViewManager : TableViewManager
             ItemsNavigationController.GetCurrentElement().Selected();
         }
 
-        Globals.Instance.Events.PostPersistentEvent(1206u, null);
+        Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.InventoryRefreshed, null);
     }
 
     private void ClearSelection()

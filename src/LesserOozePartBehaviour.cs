@@ -40,7 +40,7 @@ public class LesserOozePartBehaviour : DorvinoBehaviour
 	public override void OnUpdate()
 	{
 		base.OnUpdate();
-		Globals.Instance.Events.ProcessPersistentEvents(431U, this.UniqueName, this.HandleReuniteEvent_cb);
+		Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.OozeReunite, this.UniqueName, this.HandleReuniteEvent_cb);
 		this.SpawnTrail();
 	}
 

@@ -64,8 +64,8 @@ public class RaltenexOverlayUtilities : MonoBehaviour
     private bool AddBabaDorvino = true;
 
     private const string UniqueName = "raltenex_overlay_utilities";
-    private const uint NewPlayerSpawnedEventId = 4u;
-    private const uint CloseCutsceneEventId = 807u;
+    private const uint NewPlayerSpawnedEventId = DorvinoEvents.NewPlayerSpawned;
+    private const uint CloseCutsceneEventId = DorvinoEvents.HideZaldezoUI;
     private dorvino.code.engine.systems.DorvinoBusSystem.FrameEventCallback OnNewPlayerSpawned_cb;
     public float AllowedDistanceToCamera = 1f;
 

@@ -176,9 +176,9 @@ public class SfxAnimTest : MonoBehaviour
 
         var animName = animations[currentAnimIndex];
 
-        // Event 601 carries the animation change; Loop is true, but 603 "Complete" still advances
+        // Event AnimationChanging carries the animation change; Loop is true, but AnimationEvent "Complete" still advances
         // the list.
-        currentSubjectEntity.PostSelfEvent(601, new AnimationChangingEventArgs() {AnimationName = animName, Loop = true});
+        currentSubjectEntity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs() {AnimationName = animName, Loop = true});
     }
 
     void OnGUI()
@@ -206,9 +206,9 @@ public class SfxAnimTest : MonoBehaviour
 
     void OnEntityEvent(uint eventId, DorvinoEventArgs eventArgs)
     {
-        // On 603 with a "Complete" event, SetAnimation replays the current index; it doesn't step
+        // On AnimationEvent with a "Complete" event, SetAnimation replays the current index; it doesn't step
         // forward.
-        if (eventId == 603)
+        if (eventId == DorvinoEvents.AnimationEvent)
         {
             var args = eventArgs as AnimationEventArgs;
 

@@ -306,7 +306,7 @@ public class UIControllsMapperPC : DorvinoShowHideScreenManager
             if (data.actionElementMap.controllerMap != _replaceTargetMapping.controllerMap)
                 _replaceTargetMapping.controllerMap.DeleteElementMap(_replaceTargetMapping.actionElementMapId);
 
-        Globals.Instance.Events.PostPersistentEvent(23u, null);
+        Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.KeyRemappingEvent, null);
         RefreshControlls();
     }
     /// <summary>
@@ -580,7 +580,7 @@ public class UIControllsMapperPC : DorvinoShowHideScreenManager
         player.controllers.maps.LoadDefaultMaps(ControllerType.Mouse);
         player.controllers.maps.LoadDefaultMaps(ControllerType.Keyboard);
 
-        Globals.Instance.Events.PostPersistentEvent(23u, null);
+        Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.KeyRemappingEvent, null);
 
         RefreshControlls();
     }

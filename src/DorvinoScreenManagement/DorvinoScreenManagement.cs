@@ -240,8 +240,8 @@ namespace DorvinoScreenManagement
             if (Globals.Instance) //we are not clearing the event manager on level startup since it also resets startup events (like raltenex creation, in combat)
             {
                 Globals.Instance.Events.FlushEventsRecords();
-                Globals.Instance.Events.PostPersistentEvent(9u, null);
-                Globals.Instance.Events.PostPersistentEvent(847u, null);
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.StartTransitionToNewScene, null);
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.SilentlyCloseAllMenus, null);
             }
             // Reset before loading so the wait at the end blocks until the new level sets it
             // again.

@@ -115,7 +115,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
         }
 
         /// <summary>
-        /// Runs once the fade has reached full black (event 851 arrives with this command's key),
+        /// Runs once the fade has reached full black (event FadeToBlackPitchBlack arrives with this command's key),
         /// so the move happens off screen. Parameters: subject 0 is the actor to move, parameter 1
         /// is the destination tag, and parameter 2 (default false) moves the subject's parent
         /// instead of the subject.
@@ -214,7 +214,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
         {
             if (Globals.Instance)
             {
-                Globals.Instance.Events.ProcessPersistentEvents(851, "FadeToBlackAndMove", new DorvinoBusSystem.FrameEventCallback(MoveOnPitchBlack));
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.FadeToBlackPitchBlack, "FadeToBlackAndMove", new DorvinoBusSystem.FrameEventCallback(MoveOnPitchBlack));
             }
         }
     }
@@ -261,7 +261,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
                 Globals.Instance.TradeAnimationsStackController.GiftItem(this.itemId, this.sourceActorEntity.transform.position, this.sourceActorEntity.Id, this.destinationActorEntity.Id, this.forceSaveAfterGifting);
             }
             // Posted once after all gifts are queued, not once per item.
-            Globals.Instance.Events.PostPersistentEvent(0x33f, null);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.StartTradeStackAnimation, null);
             base.Stop();
         }
     }
@@ -302,7 +302,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
                 else
                 {
                     Globals.Instance.TradeAnimationsStackController.GiftItem(item.Id, this.sourceActorEntity.transform.position, this.sourceActorEntity.Id, this.destinationActorEntity.Id, false);
-                    Globals.Instance.Events.PostPersistentEvent(0x33f, null);
+                    Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.StartTradeStackAnimation, null);
                     base.Stop();
                 }
             }
@@ -332,7 +332,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
                 // dialogue is closed when the room change begins.
                 base.Stop();
                 DialogueManager.StopConversation();
-                Globals.Instance.Events.PostPersistentEvent(0x68, new TransitionToAnotherRoomEventArgs { 
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.TransitionToAnotherRoom, new TransitionToAnotherRoomEventArgs { 
                     Entity = component,
                     SpawnPointName = parameter
                 });
@@ -466,7 +466,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
         }
 
         /// <summary>
-        /// The command stays open until the upgrades screen reports it has closed (event 0x34c
+        /// The command stays open until the upgrades screen reports it has closed (event HideAnvilUpgradesUI
         /// carrying uniqueId).
         /// </summary>
         protected override void OnStart()
@@ -483,7 +483,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
                 // The key includes the instance id so that a close event is matched to this
                 // command alone.
                 this.uniqueId = $"SequencerCommandOpenAnvilUpgrades_{base.gameObject.GetInstanceID()}";
-                Globals.Instance.Events.PostPersistentEvent(0x321, new CraftingUIRequestedArgs { 
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.AddMenu, new CraftingUIRequestedArgs { 
                     MenuName = "anvil_upgrades_menu",
                     PlayerController = this.source.GetComponent<PlayerController>()
                 });
@@ -494,7 +494,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
         {
             if (Globals.Instance)
             {
-                Globals.Instance.Events.ProcessPersistentEvents(0x34c, this.uniqueId, new DorvinoBusSystem.FrameEventCallback(this.OnHideAnvilUpgradesUI));
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.HideAnvilUpgradesUI, this.uniqueId, new DorvinoBusSystem.FrameEventCallback(this.OnHideAnvilUpgradesUI));
             }
             base.OnUpdate();
         }
@@ -532,7 +532,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             else
             {
                 this.uniqueId = $"SequencerCommandOpenCrafting_{base.gameObject.GetInstanceID()}";
-                Globals.Instance.Events.PostPersistentEvent(0x321, new CraftingUIRequestedArgs { 
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.AddMenu, new CraftingUIRequestedArgs { 
                     MenuName = "crafting_menu",
                     ForgeType = this.anvil.ForgeType,
                     PlayerController = this.source.GetComponent<PlayerController>()
@@ -546,8 +546,8 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
         /// </summary>
         protected override void OnUpdate()
         {
-            Globals.Instance.Events.ProcessPersistentEvents(0x345, this.uniqueId, new DorvinoBusSystem.FrameEventCallback(this.HandleForgingDone));
-            Globals.Instance.Events.ProcessPersistentEvents(0x346, this.uniqueId, new DorvinoBusSystem.FrameEventCallback(this.HandleForgingDone));
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.CraftingDone, this.uniqueId, new DorvinoBusSystem.FrameEventCallback(this.HandleForgingDone));
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.CraftingCancelled, this.uniqueId, new DorvinoBusSystem.FrameEventCallback(this.HandleForgingDone));
             base.OnUpdate();
         }
 
@@ -630,7 +630,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
                 // Registers for the receiver's events so that a received item can end the command.
                 // OnEnded removes the handler again.
                 this.receiver.RegisterForEvents(new Entity.EntityEvent(this.OnReceiverEvent));
-                Globals.Instance.Events.PostPersistentEvent(0x4b2, new GiftProcessStartedEventArgs { 
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.GiftProcessStarted, new GiftProcessStartedEventArgs { 
                     Player = this.source.GetComponent<PlayerReference>(),
                     RecipientId = this.receiver.Id,
                     CloseOnGift = true,
@@ -664,12 +664,12 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
         }
 
         /// <summary>
-        /// Event 0x44e carries the received item id. It is written to the Lua variable
+        /// Event ItemReceived carries the received item id. It is written to the Lua variable
         /// received_item before the command ends, so the following dialogue can branch on it.
         /// </summary>
         private void OnReceiverEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if (eventId == 0x44eu)
+            if (eventId == DorvinoEvents.ItemReceived)
             {
                 string itemId = (eventArgs as ItemReceivedEventArgs).ItemId;
                 DialogueLua.SetVariable("received_item", itemId);
@@ -681,7 +681,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
         {
             if (Globals.Instance)
             {
-                Globals.Instance.Events.ProcessPersistentEvents(0x4b4, "SequencerCommandOpenGiftUi", new DorvinoBusSystem.FrameEventCallback(this.OnGiftProcessCanceled));
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.GiftProcessCanceled, "SequencerCommandOpenGiftUi", new DorvinoBusSystem.FrameEventCallback(this.OnGiftProcessCanceled));
             }
         }
     }
@@ -725,7 +725,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
         /// </summary>
         private void OnReceiverEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if (eventId == 0x44eu)
+            if (eventId == DorvinoEvents.ItemReceived)
             {
                 int num = Globals.Instance.TradeAnimationsStackController.ItemsInStack();
                 if (Globals.Instance && (num == 0))
@@ -748,7 +748,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             else
             {
                 this.receiver.RegisterForEvents(new Entity.EntityEvent(this.OnReceiverEvent));
-                Globals.Instance.Events.PostPersistentEvent(0x4b2, new GiftProcessStartedEventArgs { 
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.GiftProcessStarted, new GiftProcessStartedEventArgs { 
                     Player = this.source.GetComponent<PlayerReference>(),
                     RecipientId = this.receiver.Id,
                     CloseOnGift = false,
@@ -762,7 +762,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
         {
             if (Globals.Instance)
             {
-                Globals.Instance.Events.ProcessPersistentEvents(0x4b4, "SequencerCommandOpenMultipleGiftUI", new DorvinoBusSystem.FrameEventCallback(this.OnGiftProcessClosed));
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.GiftProcessCanceled, "SequencerCommandOpenMultipleGiftUI", new DorvinoBusSystem.FrameEventCallback(this.OnGiftProcessClosed));
             }
         }
     }
@@ -777,7 +777,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
         }
 
         /// <summary>
-        /// The command stays open until the salvage screen reports it has closed (event 0x349
+        /// The command stays open until the salvage screen reports it has closed (event HideSalvageUI
         /// carrying uniqueId).
         /// </summary>
         protected override void OnStart()
@@ -792,7 +792,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             else
             {
                 this.uniqueId = $"SequencerCommandOpenSalvageUI_{base.gameObject.GetInstanceID()}";
-                Globals.Instance.Events.PostPersistentEvent(0x321, new CraftingUIRequestedArgs { 
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.AddMenu, new CraftingUIRequestedArgs { 
                     MenuName = "salvage_menu",
                     PlayerController = this.source.GetComponent<PlayerController>()
                 });
@@ -803,7 +803,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
         {
             if (Globals.Instance)
             {
-                Globals.Instance.Events.ProcessPersistentEvents(0x349, this.uniqueId, new DorvinoBusSystem.FrameEventCallback(this.OnHideSalvageUI));
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.HideSalvageUI, this.uniqueId, new DorvinoBusSystem.FrameEventCallback(this.OnHideSalvageUI));
             }
             base.OnUpdate();
         }

@@ -148,8 +148,8 @@ namespace dorvino.code.engine
                 // per-frame retry ends.
                 this.enabled = false; // Only run once
                 Globals.Instance.EntityStore.Register(this);
-                // Event 7 is posted as persistent after the store holds the entity.
-                Globals.Instance.Events.PostPersistentEvent(7, new EntityRefEventArgs() { entity = this });
+                // Event EntitySpawned is posted as persistent after the store holds the entity.
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.EntitySpawned, new EntityRefEventArgs() { entity = this });
 
                 TimeScaleMultiplier = 1.0f;
                 TimeScaleBase = 1.0f;

@@ -71,7 +71,7 @@ namespace dorvino.code.game
             // request event again with this menu's name.
             if (isVisible && playerController.PlayerInput.GetButtonUp("CharacterScreen"))
             {
-                Globals.Instance.Events.PostPersistentEvent(802u, new UIRequestedEventArgs
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.RemoveMenu, new UIRequestedEventArgs
                 {
                     MenuName = "character_menu"
                 });

@@ -428,7 +428,7 @@ namespace dorvino.code.game
             // closeActionIsCancelled to false just before CloseMenu.
             if (closeActionIsCancelled)
             {
-                Globals.Instance.Events.PostPersistentEvent(838u, (DorvinoEventArgs)null);
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.CraftingCancelled, (DorvinoEventArgs)null);
             }
         }
 
@@ -1003,7 +1003,7 @@ namespace dorvino.code.game
                 runes
             );
 
-            Globals.Instance.Events.PostPersistentEvent(322u, new CraftWeaponEventArgs{Weapon = weaponData});
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.CraftWeapon, new CraftWeaponEventArgs{Weapon = weaponData});
             // Must be cleared before CloseMenu so OnMenuClosing does not also post the cancel
             // event.
             closeActionIsCancelled = false;

@@ -69,8 +69,8 @@ namespace dorvino.code.game
         {
             // Events are polled before the visibility check so the wheel can be opened while it is
             // hidden.
-            Globals.Instance.Events.ProcessPersistentEvents(848u, UniqueName, DisplayFavourites_cb);
-            Globals.Instance.Events.ProcessPersistentEvents(849u, UniqueName, CloseFavourites_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.FavouritesMenuOpen, UniqueName, DisplayFavourites_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.FavouritesMenuClose, UniqueName, CloseFavourites_cb);
             Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ControllerDisconnected, UniqueName, ControllerDisconnected_cb);
             // Input is ignored until a display event has supplied a player controller.
             if (!isOnScreen || !playerController)
@@ -234,7 +234,7 @@ namespace dorvino.code.game
 
             if (this.FavoritesScreenType == FavoritesScreenType.FavoritesScreenTypeSelectItem)
             {
-                Globals.Instance.Events.PostPersistentEvent(807u, null);
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.HideZaldezoUI, null);
                 Globals.Instance.PostProcEffects.TransitionTo(PostProcType.PauseScreen);
                 playerController.GetComponent<MoveBehaviour>().enabled = false;
             }

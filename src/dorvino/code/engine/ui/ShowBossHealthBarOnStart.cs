@@ -22,9 +22,9 @@ namespace dorvino.code.engine.UI
         {
             // References are set first so that entity is filled in before the event is posted.
             GetReferences();
-            // Event 820 hands the entity, its stats and the indicator list to whichever handler
+            // Event ShowBossHealthBar hands the entity, its stats and the indicator list to whichever handler
             // shows the boss bar.
-            Globals.Instance.Events.PostPersistentEvent(820u, new ShowBossHealthBarEventArgs()
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ShowBossHealthBar, new ShowBossHealthBarEventArgs()
             {
                 Entity = this.entity,
                 CharStats = GetComponent<CharacterStats>(),

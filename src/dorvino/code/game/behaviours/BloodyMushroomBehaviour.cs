@@ -28,9 +28,9 @@ namespace dorvino.code.game.behaviours
             // Always call the super method first
             base.OnSelfEvent(eventId, eventArgs);
 
-            // Only event 101 is handled; its args are assumed to be InteractedWithEventArgs, so
+            // Only event InteractedWith is handled; its args are assumed to be InteractedWithEventArgs, so
             // any other args type makes the cast null and the next line throws.
-            if (eventId == 101u)
+            if (eventId == DorvinoEvents.InteractedWith)
             {
                 var interactionArgs = eventArgs as InteractedWithEventArgs;
 
@@ -42,7 +42,7 @@ namespace dorvino.code.game.behaviours
                     sourceActorEntity.Id, destinationActorEntity.Id, false);
 
                 //Also trigger the cut scene
-                Globals.Instance.Events.PostPersistentEvent(831u, null);
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.StartTradeStackAnimation, null);
                 DorvinoGame.CurrentGame.Narrative.ActiveChapterEnd();
                 DorvinoGame.CurrentGame.Narrative.SetQuestFlag("quest_mq3_vodnik_mother", "weed_status",
                 "acquired");

@@ -56,7 +56,7 @@ namespace dorvino.code.game.behaviours
             // Uses the entity's game time, so slow motion or pause stretches the puddle's life.
             timeLapse += DorvinoTime.GetElapsedGameTime(entity);
 
-            Globals.Instance.Events.ProcessPersistentEvents(22, UniqueID, OnGoToCutscene_cb); // GoToCutscene
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.GoToCutscene, UniqueID, OnGoToCutscene_cb);
 
             // The flag makes the death animation post only once after the timer expires.
             if (!this.deathTriggered && timeLapse >= Duration)

@@ -46,7 +46,7 @@ namespace dorvino.code.game.behaviours
             // Always call the super method first
             base.OnSelfEvent(eventId, eventArgs);
 
-            if (eventId == 402u)
+            if (eventId == DorvinoEvents.Destroyed)
             {
                 if (firstDeath)
                 {

@@ -14,7 +14,7 @@ namespace dorvino.code.game.behaviours
 		protected override void OnSelfEvent( uint eventId, engine.DorvinoEventArgs eventArgs )
 		{
 			//VANILLA BEHAVIOURS
-			if (eventId == 101)
+			if (eventId == engine.DorvinoEvents.InteractedWith)
 			{
 				// open the exit from the room here after the 1st pickup. 
 				RoomExit.SetActive( true );

@@ -53,7 +53,7 @@ namespace dorvino.code.game.behaviours
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if (eventId == 402)
+            if (eventId == DorvinoEvents.Destroyed)
             {
                 isDead = true;
                 // stop chicken sound

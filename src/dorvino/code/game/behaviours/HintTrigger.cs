@@ -29,7 +29,7 @@ namespace dorvino.code.game.behaviours
             base.OnSelfEvent( eventId, eventArgs );
 
             //VANILLA BEHAVIOURS
-            if (eventId == 101)
+            if (eventId == DorvinoEvents.InteractedWith)
             {
                 this.PlayerTrigger( eventArgs );
             }
@@ -37,7 +37,7 @@ namespace dorvino.code.game.behaviours
 
         void PlayerTrigger( DorvinoEventArgs eventArgs )
         {
-            // Event 101 here must carry InteractedWithEventArgs; any other args make ieea null and
+            // Event InteractedWith here must carry InteractedWithEventArgs; any other args make ieea null and
             // the next line throws.
             var ieea = eventArgs as InteractedWithEventArgs;
             var player = ieea.SourceEntity.GetComponent<PlayerController>();

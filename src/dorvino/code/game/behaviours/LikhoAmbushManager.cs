@@ -32,7 +32,7 @@ namespace dorvino.code.game.behaviours
 			if (this.CombatEncounter.IsDuringCombat)
 			{
 				// Kill events are only consumed while combat is on; outside it they stay queued.
-				Globals.Instance.Events.ProcessPersistentEvents(8U, this.uniqueName, this.OnEntityKilledOrKnockedOut_cb);
+				Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.EntityKilled, this.uniqueName, this.OnEntityKilledOrKnockedOut_cb);
 			}
 		}
 
@@ -53,16 +53,16 @@ namespace dorvino.code.game.behaviours
 		{
 			base.OnSelfEvent(eventId, eventArgs);
 			// Only the encounter-finished event clears the ambush flag and pays the XP bonus.
-			if (eventId != 11U)
+			if (eventId != DorvinoEvents.CombatEncounterCleared)
 			{
 				return;
 			}
 			DorvinoGame.CurrentGame.WorldFlags.UpdateOrCreateNewFlag("zaldezo_is_during_ambush", "false");
-			Globals.Instance.Events.PostPersistentEvent(1007U, new QuantityEventArgs
+			Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.AwardXP, new QuantityEventArgs
 			{
 				Amount = this.XPBonusOnWin
 			});
-			Globals.Instance.Events.PostPersistentEvent(1009U, null);
+			Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ResetBadLuck, null);
 		}
 
 		private void TriggerLikhoBuff()
@@ -80,7 +80,7 @@ namespace dorvino.code.game.behaviours
 
 		public void BadLuckEventCallback(uint eventId, DorvinoEventArgs eventArgs)
 		{
-			if (eventId != 318U)
+			if (eventId != DorvinoEvents.BadLuckVFXPeak)
 			{
 				return;
 			}

@@ -66,14 +66,14 @@ namespace dorvino.code.game.behaviours
 		protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
 		{
 			base.OnSelfEvent(eventId, eventArgs);
-			// Event 401 staggers the boss only while its self-buff move is active.
-			if (eventId == 401U && this.cm != null && this.cm.ActiveCombatMove != null && this.cm.ActiveCombatMove.Settings.Name == "LikhoBuffSelf")
+			// Event Hit staggers the boss only while its self-buff move is active.
+			if (eventId == DorvinoEvents.Hit && this.cm != null && this.cm.ActiveCombatMove != null && this.cm.ActiveCombatMove.Settings.Name == "LikhoBuffSelf")
 			{
 				this.cm.ExecuteCombatMove("Staggered", "stagger", default(LayerMask), null, true, false);
 			}
-			if (eventId == 402U)
+			if (eventId == DorvinoEvents.Destroyed)
 			{
-				// Event 402 kills every other entity in the encounter; the boss itself is skipped.
+				// Event Destroyed kills every other entity in the encounter; the boss itself is skipped.
 				foreach (Entity entity in this.combatEncounter.GetComponentsInChildren<Entity>())
 				{
 					if (entity != this.entity)
@@ -92,11 +92,11 @@ namespace dorvino.code.game.behaviours
 
 		private void OnCombatEvent(uint eventId, DorvinoEventArgs eventArgs)
 		{
-			if (eventId == 11U)
+			if (eventId == DorvinoEvents.CombatEncounterCleared)
 			{
 				this.isFighting = false;
 				// On combat end the boss switches to dialogue and runs, within its current room.
-				Globals.Instance.Events.PostPersistentEvent(114U, new EnableBossDialogueArgs
+				Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.EnableBossDialogue, new EnableBossDialogueArgs
 				{
 					BossEntity = this.entity,
 					MovementType = BossMovementType.Run,
@@ -137,7 +137,7 @@ namespace dorvino.code.game.behaviours
 				this.behaviourTree.enabled = true;
 				this.entity.MovementEnable(true);
 				this.stats.GodMode = false;
-				Globals.Instance.Events.PostPersistentEvent(820U, new ShowBossHealthBarEventArgs
+				Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ShowBossHealthBar, new ShowBossHealthBarEventArgs
 				{
 					Entity = this.entity,
 					CharStats = base.GetComponent<CharacterStats>()
@@ -159,7 +159,7 @@ namespace dorvino.code.game.behaviours
 			{
 				// Assumes the fight trigger ran first and found an encounter.
 				this.combatEncounter.Entity.UnregisterFromEvents(new Entity.EntityEvent(this.OnCombatEvent));
-				this.entity.PostSelfEvent(601U, new AnimationChangingEventArgs
+				this.entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs
 				{
 					AnimationName = "disappear",
 					Loop = false,

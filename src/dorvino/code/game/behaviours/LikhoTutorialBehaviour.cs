@@ -52,7 +52,7 @@ namespace dorvino.code.game.behaviours
 
 		protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
 		{
-			if (eventId == 406U && this.combatStarted)
+			if (eventId == DorvinoEvents.HasHitOther && this.combatStarted)
 			{
 				this.currentHitNo++;
 				// Equality fires the cutscene exactly once; combatStarted is cleared inside
@@ -81,7 +81,7 @@ namespace dorvino.code.game.behaviours
 			}
 			if (parameters[0].Contains("knives"))
 			{
-				this.entity.PostSelfEvent(601U, new AnimationChangingEventArgs
+				this.entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs
 				{
 					AnimationName = "polish_knives",
 					Loop = true,
@@ -128,7 +128,7 @@ namespace dorvino.code.game.behaviours
 				// cutscene.
 				component.FlushBufferedMoves();
 				component.ForceCancelActiveMove(true);
-				entity.PostSelfEvent(302U, null);
+				entity.PostSelfEvent(DorvinoEvents.HammerReturned, null);
 				MovementData component2 = entity.GetComponent<MovementData>();
 				component2.StopMovement();
 			}

@@ -61,7 +61,7 @@ namespace dorvino.code.game.behaviours
 			CharacterStats component = zaldezo.GetComponent<CharacterStats>();
 			float healthRegenerated = component[Stat.MaxWillpower] * modifier;
 			// Healing is posted as regeneration over one second rather than applied at once.
-			zaldezo.PostSelfEvent(704U, new HealthRegenerationEventArgs
+			zaldezo.PostSelfEvent(DorvinoEvents.EntityHealthRegeneration, new HealthRegenerationEventArgs
 			{
 				HealthRegenerated = healthRegenerated,
 				Duration = 1f

@@ -16,9 +16,9 @@ namespace dorvino.code.game.behaviours
 
         private void Update()
         {
-            // Leshy death freezes the leader; event 434 later wakes him.
-            Globals.Instance.Events.ProcessPersistentEvents(433U, UniqueName, OnLeshyKilled);
-            Globals.Instance.Events.ProcessPersistentEvents(434U, UniqueName, ReadyMilitiaLeaderForBattle);
+            // Leshy death freezes the leader; event ReadyMilitiaLeaderForBattle later wakes him.
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.LeshyWasKilled, UniqueName, OnLeshyKilled);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ReadyMilitiaLeaderForBattle, UniqueName, ReadyMilitiaLeaderForBattle);
         }
 
         private void OnLeshyKilled(DorvinoEventArgs eventArgs)

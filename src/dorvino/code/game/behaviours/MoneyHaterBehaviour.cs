@@ -49,7 +49,7 @@ namespace dorvino.code.game.behaviours
 		{
 			base.OnSelfEvent(eventId, eventArgs);
 
-			if (eventId == 603)
+			if (eventId == DorvinoEvents.AnimationEvent)
 			{
 				var eventArgument = eventArgs as AnimationEventArgs;
 				// Returning here keeps a Complete event from also being treated as any later event
@@ -61,7 +61,7 @@ namespace dorvino.code.game.behaviours
 				}
 			}
 
-			if (eventId == 428)
+			if (eventId == DorvinoEvents.FightActor)
 			{
 				ReadyForBattle();
 			}

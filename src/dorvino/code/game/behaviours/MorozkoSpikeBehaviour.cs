@@ -14,7 +14,7 @@ namespace dorvino.code.game.behaviours
 		{
 			base.OnSelfEvent(eventId, eventArgs);
 
-			if (eventId == 603)
+			if (eventId == DorvinoEvents.AnimationEvent)
 			{
 				var eventArgument = eventArgs as AnimationEventArgs;
 

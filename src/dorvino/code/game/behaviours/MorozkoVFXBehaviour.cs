@@ -16,7 +16,7 @@ namespace dorvino.code.game.behaviours
 		{
 			base.OnSelfEvent(eventId, eventArgs);
 
-			if (eventId == 603)
+			if (eventId == DorvinoEvents.AnimationEvent)
 			{
 				var eventArgument = eventArgs as AnimationEventArgs;
 				// After the one-shot start animation finishes, switches to a looping idle;

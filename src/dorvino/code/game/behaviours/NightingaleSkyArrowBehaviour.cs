@@ -27,7 +27,7 @@ namespace dorvino.code.game.behaviours
 		{
 			base.OnSelfEvent(eventId, eventArgs);
 
-			if (eventId == 603)
+			if (eventId == DorvinoEvents.AnimationEvent)
 			{
 				var eventArgument = eventArgs as AnimationEventArgs;
 				if (eventArgument.AnimationName == "fall" || eventArgument.AnimationName == "short_fall")
@@ -63,7 +63,7 @@ namespace dorvino.code.game.behaviours
 					}
 				}
 			}
-			else if (eventId == 401)
+			else if (eventId == DorvinoEvents.Hit)
 			{
 				RemoveAsObstacle();
 			}

@@ -29,7 +29,7 @@ namespace dorvino.code.game.behaviours
 		protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
 		{
 			base.OnSelfEvent(eventId, eventArgs);
-			if (eventId == 101)
+			if (eventId == DorvinoEvents.InteractedWith)
 			{
 				OnObjectPickup(eventArgs);
 			}

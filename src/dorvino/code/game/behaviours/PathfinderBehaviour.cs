@@ -170,7 +170,7 @@ namespace dorvino.code.game.behaviours {
             movementData.InputDirection = Vector2.zero;
             // Announces arrival to the entity's own listeners; this runs every frame the character
             // stays within range.
-            entity.PostSelfEvent(1701u, null);
+            entity.PostSelfEvent(DorvinoEvents.ReachedTarget, null);
         }
 
         void OnPathComplete(Path path) {

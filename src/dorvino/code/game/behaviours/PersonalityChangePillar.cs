@@ -17,13 +17,13 @@ namespace dorvino.code.game.behaviours {
         public float BadLuckAwardAward;
 
         /// <summary>
-        /// Event 101 records the choice and pays out every time it is received; nothing in this
+        /// Event InteractedWith records the choice and pays out every time it is received; nothing in this
         /// class stops it from repeating.
         /// </summary>
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs) {
             base.OnSelfEvent(eventId, eventArgs);
             switch (eventId) {
-                case 101:
+                case DorvinoEvents.InteractedWith:
                     DorvinoGame.CurrentGame.PersonalityTracker.AddEvent(PersonalityID, EventID, Score, Description);
                     // The notification text is just the four fields joined with no separator, for
                     // example "kind" + "gift" + "3" + "note".
@@ -36,7 +36,7 @@ namespace dorvino.code.game.behaviours {
                     if (XPAward != 0) {
                         // XP is posted as a persistent event so it is handled on the next
                         // processing pass instead of straight away.
-                        Globals.Instance.Events.PostPersistentEvent(1007u,
+                        Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.AwardXP,
                             new QuantityEventArgs {
                                 Amount = XPAward
                             }

@@ -19,8 +19,8 @@ namespace dorvino.code.game.behaviours {
             base.OnSelfEvent(eventId, eventArgs);
             switch (eventId) { 
                 // Damage is spawned at the animation's "Peak" frame so the hit lines up with the
-                // bolt visually. Event 603 must carry AnimationEventArgs.
-                case 603:
+                // bolt visually. Event AnimationEvent must carry AnimationEventArgs.
+                case DorvinoEvents.AnimationEvent:
                     AnimationEventArgs animationArgs = eventArgs as AnimationEventArgs;
                     if (animationArgs.AnimationEvent == "Peak") { 
                         SpawnDamager();

@@ -162,26 +162,26 @@ namespace dorvino.code.game.behaviours {
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs) {
             base.OnSelfEvent(eventId, eventArgs);
             switch (eventId) {
-                case 423:
+                case DorvinoEvents.HookHit:
                     OnHookHit(eventArgs);
                     break;
-                case 425:
-                case 427:
+                case DorvinoEvents.ZaldezoBearPawFocusPushedOther:
+                case DorvinoEvents.ZaldezoBearPawPushedOther:
                     OnBearpawPushed(eventArgs);
                     break;
-                case 406:
+                case DorvinoEvents.HasHitOther:
                     HasHitOtherHandler(eventArgs);
                     break;
-                case 509:
+                case DorvinoEvents.IncreaseBadLuck:
                     OnIncreaseBadLuckFromWeapon(eventArgs);
                     break;
-                case 419:
+                case DorvinoEvents.EnemyShieldHit:
                     OnShieldWasHit(eventArgs);
                     break;
-                case 503:
+                case DorvinoEvents.CombatMoveStarted:
                     OnCombatMoveStarted(eventArgs);
                     break;
-                case 426:
+                case DorvinoEvents.WeaponDurabilityHit:
                     OnWeaponDurabilityHit(eventArgs);
                     break;
             }

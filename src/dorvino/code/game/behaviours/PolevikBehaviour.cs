@@ -116,7 +116,7 @@ namespace dorvino.code.game.behaviours
 
             // Death always lowers the blocker and kills remaining minions; the portal and story
             // flag change only if the fight began via "appleFight".
-            if (eventId == 402) // My EntityStoreDetachedEntity (OnKill)
+            if (eventId == DorvinoEvents.Destroyed) // My EntityStoreDetachedEntity (OnKill)
             {
                 if (allowRealAppleOnDeath == true)
                 {

@@ -62,16 +62,16 @@ namespace dorvino.code.game.behaviours
                 cm.ExecuteCombatMove("Stagger With Pitcher", "stagger_with_pitcher");
             }
 
-            // Event 428 starts the fight without dialogue, through the same path as the "fight"
+            // Event FightActor starts the fight without dialogue, through the same path as the "fight"
             // trigger.
-            if (eventId == 428) //outtro_polevik start attacking
+            if (eventId == DorvinoEvents.FightActor) //outtro_polevik start attacking
             {
                 InitiateFight();
             }
 
             // Setting endChapterOnDeath to false keeps this death from ending the chapter or
             // setting the quest flag.
-            if (eventId == 402 && endChapterOnDeath == true) // My EntityStoreDetachedEntity (OnKill)
+            if (eventId == DorvinoEvents.Destroyed && endChapterOnDeath == true) // My EntityStoreDetachedEntity (OnKill)
             {
                 ActiveChapterEnd();
                 SetStoryFlag();

@@ -28,9 +28,9 @@ namespace dorvino.code.game.behaviours
             case (uint)DorvinoEvents.InteractedWith:
                 InteractedWithEventArgs interactedWithEventArgs = eventArgs as InteractedWithEventArgs;
 
-                // Event 104 asks for the room change, carrying this portal so arrival can be
+                // Event TransitionToAnotherRoom asks for the room change, carrying this portal so arrival can be
                 // placed relative to it.
-                Globals.Instance.Events.PostPersistentEvent (104, new TransitionToAnotherRoomEventArgs () {
+                Globals.Instance.Events.PostPersistentEvent (DorvinoEvents.TransitionToAnotherRoom, new TransitionToAnotherRoomEventArgs () {
                     Entity = interactedWithEventArgs.SourceEntity,
                     SpawnPointName = TargetSpawnPoint,
                     PortalUsed = transform

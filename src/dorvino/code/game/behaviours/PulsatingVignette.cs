@@ -49,7 +49,7 @@ namespace dorvino.code.game.behaviours
         {
             base.OnSelfEvent (eventId, eventArgs);
 
-            if (eventId == 402) // My EntityStoreDetachedEntity (OnKill)
+            if (eventId == DorvinoEvents.Destroyed) // My EntityStoreDetachedEntity (OnKill)
             {
                 // After death the vignette stops updating and keeps its last intensity.
                 pulsatingAllowed = false;

@@ -8,7 +8,7 @@ namespace dorvino.code.game.behaviours
         /// <summary>
         /// Raw event id, posted as a persistent event with the restore amount as its payload.
         /// </summary>
-        private const uint StaminaRestoreEventId = 320;
+        private const uint StaminaRestoreEventId = DorvinoEvents.RestoreStamina;
 
         public float StaminaToRestore = 3f;
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)

@@ -15,8 +15,8 @@ namespace dorvino.code.game.behaviours
     /// </summary>
     class RuneBehaviour : DorvinoBehaviour
     {
-        private const uint PlayAnimationEventId = 601;
-        private const uint FollowUpAnimationEventId = 604;
+        private const uint PlayAnimationEventId = DorvinoEvents.AnimationChanging;
+        private const uint FollowUpAnimationEventId = DorvinoEvents.QueueAnimation;
 
         public GameObject learnVFX;
         public float waitTillUnlock = 2f;

@@ -20,7 +20,7 @@ namespace dorvino.code.game.behaviours
     /// </summary>
     public class RusalkaBehaviour : DorvinoBehaviour, ITriggeredActor
     {
-        private const uint TeleportTriggerEventId = 401;
+        private const uint TeleportTriggerEventId = DorvinoEvents.Hit;
 
         private CombatMoves cm;
         private bool teleportOnNextOcasion = false;

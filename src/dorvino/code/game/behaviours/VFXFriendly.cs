@@ -11,7 +11,7 @@ namespace dorvino.code.game.behaviours
         /// <summary>
         /// Event ID posted to request the animation change.
         /// </summary>
-        private const uint IdleAnimationChangeEventID = 604;
+        private const uint IdleAnimationChangeEventID = DorvinoEvents.QueueAnimation;
 
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {

@@ -26,8 +26,8 @@ namespace dorvino.code.game.behaviours
             base.OnUpdate();
             // The same consumer key is used for both events; each handler runs once for every
             // queued persistent event of its id.
-            Globals.Instance.Events.ProcessPersistentEvents(106u, "worls_objects_pickup", OnPlayerPickingUpObject);
-            Globals.Instance.Events.ProcessPersistentEvents(1601u, "worls_objects_pickup", RemovePickableEntityFromPool);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.PlayerTriedToPickupObject, "worls_objects_pickup", OnPlayerPickingUpObject);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.RemovePickableObjectFromPool, "worls_objects_pickup", RemovePickableEntityFromPool);
         }
 
         public void RemovePickableEntityFromPool(DorvinoEventArgs eventArgs) {
@@ -77,12 +77,12 @@ namespace dorvino.code.game.behaviours
             // starts.
             holded.Object = worldObject;
 
-            zaldezo.PostSelfEvent(501u, new ZaldezoCombatMoveChangingEventArgs() {
+            zaldezo.PostSelfEvent(DorvinoEvents.CombatMoveRequested, new ZaldezoCombatMoveChangingEventArgs() {
                 CombatMoveAction = "Item",
                 CombatMoveName = "ZaldezoThrowObject"
             });
 
-            worldObject.PostSelfEvent(1602u, new ItemPickedUpEventArgs() {
+            worldObject.PostSelfEvent(DorvinoEvents.ItemPickedUp, new ItemPickedUpEventArgs() {
                 PickedItemPosition = worldObject.transform.position
             });
         }

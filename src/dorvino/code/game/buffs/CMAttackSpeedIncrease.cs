@@ -3,7 +3,7 @@ using dorvino.code.engine;
 
 namespace dorvino.code.game.buffs {
     /// <summary>
-    /// Sets the Spine time scale whenever the named combat move fires event 503. The original scale is
+    /// Sets the Spine time scale whenever the named combat move fires event CombatMoveStarted. The original scale is
     /// restored when the buff is removed.
     /// </summary>
     class CMAttackSpeedIncrease : BuffEffect {
@@ -26,7 +26,7 @@ namespace dorvino.code.game.buffs {
         }
 
         private void OnEntityEvents(uint eventId, DorvinoEventArgs eventArgs) {
-            if (eventId == 503) {
+            if (eventId == DorvinoEvents.CombatMoveStarted) {
                 var args = eventArgs as CombatMoveEventArgs;
                 if (args == null) { return; }
 

@@ -30,7 +30,7 @@ namespace dorvino.code.game.buffs {
             if (eventId == BuffEvent.Update) {
                 // This registers on every OnApply event. The unique name is what keeps the handler
                 // from being added more than once.
-                Globals.Instance.Events.ProcessPersistentEvents(316, uniqueName, HandlePersonalityEvent_cb);
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ReputationChanged, uniqueName, HandlePersonalityEvent_cb);
             }
         }
         void ReputationChanged(DorvinoEventArgs eventArgs) {

@@ -37,9 +37,9 @@ namespace dorvino.code.game.buffs {
         }
         public override void OnBuffEvent(BuffEvent eventId, Entity buffTarget, Entity other = null, HitResultsEventArgs hitResults = null) {
             if (eventId == BuffEvent.Update) {
-                // Removes this buff when event 22 arrives. The unique id keeps one registration
+                // Removes this buff when event GoToCutscene arrives. The unique id keeps one registration
                 // per effect.
-                Globals.Instance.Events.ProcessPersistentEvents(22, UniqueId, OnGoToCutscene_cb);
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.GoToCutscene, UniqueId, OnGoToCutscene_cb);
 
                 HandleVisuals(buffTarget);
                 ApplyEffect(buffTarget);
@@ -71,7 +71,7 @@ namespace dorvino.code.game.buffs {
                     flashTimelapse = 0f;
                     var fea = new FlashRequestedEventArgs();
                     fea.TargetEntity = buffTarget;
-                    Globals.Instance.Events.PostPersistentEvent(332, fea);
+                    Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.FlashRequested, fea);
                 }
             }
         }

@@ -19,8 +19,8 @@ namespace dorvino.code.game.buffs {
             base.OnBuffEvent(eventId, buffTarget, other);
 
             if (eventId == BuffEvent.Update) {
-                Globals.Instance.Events.ProcessPersistentEvents(8, "DealerRingExtraDrop", OnEntityKilled);
-                Globals.Instance.Events.ProcessPersistentEvents(21, "DealerRingExtraDrop", OnCombatEncounterStarted);
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.EntityKilled, "DealerRingExtraDrop", OnEntityKilled);
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.CombatEncounterStarted, "DealerRingExtraDrop", OnCombatEncounterStarted);
             }
         }
         void OnCombatEncounterStarted(DorvinoEventArgs eventArgs) {

@@ -14,7 +14,7 @@ namespace dorvino.code.game.buffs {
             base.OnApply(buffTarget, buffDuration);
 
             DorvinoGame.CurrentGame.WorldFlags.UpdateOrCreateNewFlag("magic_items_usage_disabled", "true");
-            Globals.Instance.Events.PostPersistentEvent(337, null);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.MagicItemUseDisabled, null);
         }
 
         public override void OnRemoved(Entity buffTarget) {
@@ -23,7 +23,7 @@ namespace dorvino.code.game.buffs {
             // This is reset to "false" rather than restored, so overlapping instances clear the
             // flag when the first of them is removed.
             DorvinoGame.CurrentGame.WorldFlags.UpdateOrCreateNewFlag("magic_items_usage_disabled", "false");
-            Globals.Instance.Events.PostPersistentEvent(338, null);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.MagicItemUseEnabled, null);
         }
     }
 }

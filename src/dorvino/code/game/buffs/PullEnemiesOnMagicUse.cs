@@ -37,10 +37,10 @@ namespace dorvino.code.game.buffs
             switch (eventId)
             {
                 case BuffEvent.Update:
-                    // Drains pending events of id 503 under this effect's id once per Update. 503
+                    // Drains pending events of id CombatMoveStarted under this effect's id once per Update. It
                     // is handled as a combat move start, and the callback casts its args to
                     // CombatMoveEventArgs.
-                    Globals.Instance.Events.ProcessPersistentEvents(503u, UniqueId, OnCombatMoveStarted);
+                    Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.CombatMoveStarted, UniqueId, OnCombatMoveStarted);
                     break;
             }
             base.OnBuffEvent(eventId, buffTarget, other);
@@ -66,7 +66,7 @@ namespace dorvino.code.game.buffs
                         {
                             // A pull is sent as a pushback whose direction points from the enemy
                             // toward the target. Distance is PullDistance.
-                            entity.PostSelfEvent(404u, new PushbackEventArgs
+                            entity.PostSelfEvent(DorvinoEvents.PushbackEvent, new PushbackEventArgs
                             {
                                 Distance = PullDistance,
                                 PusherPosition = (Vector2)buffTarget.transform.position,

@@ -41,7 +41,7 @@ namespace dorvino.code.game.buffs
             {
                 // The direction runs from the hit entity toward the buff holder, which turns the
                 // pushback into a pull.
-                other.PostSelfEvent(404u, new PushbackEventArgs
+                other.PostSelfEvent(DorvinoEvents.PushbackEvent, new PushbackEventArgs
                 {
                     Distance = PullDistance,
                     PusherPosition = (Vector2)buffTarget.transform.position,

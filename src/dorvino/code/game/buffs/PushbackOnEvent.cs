@@ -27,7 +27,7 @@ namespace dorvino.code.game.buffs
             {
                 // No direction or type is set, so the pushback uses the defaults of
                 // PushbackEventArgs, relative to the pusher position.
-                other.PostSelfEvent(404u, new PushbackEventArgs
+                other.PostSelfEvent(DorvinoEvents.PushbackEvent, new PushbackEventArgs
                 {
                     Distance = PushbackDistance,
                     PusherPosition = (Vector2)buffTarget.transform.position,

@@ -41,7 +41,7 @@ namespace dorvino.code.game.buffs
                 --NoOfJumps;
                 // The buff target is pushed by the touched entity, away from it, with Focused type
                 // so the chain can continue.
-                buffTarget.PostSelfEvent(404u, new PushbackEventArgs
+                buffTarget.PostSelfEvent(DorvinoEvents.PushbackEvent, new PushbackEventArgs
                 {
                     Distance = PushbackDistance,
                     PusherPosition = (Vector2)other.transform.position,

@@ -52,7 +52,7 @@ namespace dorvino.code.game.buffs
 
                                     if (enemyEntity)
                                     {
-                                        enemyEntity.PostSelfEvent(404u, new PushbackEventArgs
+                                        enemyEntity.PostSelfEvent(DorvinoEvents.PushbackEvent, new PushbackEventArgs
                                         {
                                             Distance = PushDistance,
                                             PusherPosition = (Vector2)buffTarget.transform.position,

@@ -37,9 +37,9 @@ namespace dorvino.code.game.buffs
         }
         void OnEntityEvents(uint eventId, DorvinoEventArgs eventArgs)
         {
-            // 503 is the CombatMoveStarted event, read the same way as in the other magic-use
+            // The CombatMoveStarted event is read the same way as in the other magic-use
             // buffs.
-            if (eventId == 503) //CombatMoveStarted
+            if (eventId == DorvinoEvents.CombatMoveStarted)
             {
                 var settings = (eventArgs as CombatMoveEventArgs);
                 if (settings.Settings.Name == TargetCombatMove && cm)

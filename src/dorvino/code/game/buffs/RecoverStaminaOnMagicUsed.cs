@@ -37,9 +37,9 @@ namespace dorvino.code.game.buffs
             switch (eventId)
             {
                 case BuffEvent.Update:
-                    // Pending events of id 1108 are drained under this effect's id once per
+                    // Pending events of id ItemConsumed are drained under this effect's id once per
                     // Update. No magic-item flag is checked on them.
-                    Globals.Instance.Events.ProcessPersistentEvents(1108u, UniqueId, OnMagicItemConsumed);
+                    Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ItemConsumed, UniqueId, OnMagicItemConsumed);
                     break;
             }
             base.OnBuffEvent(eventId, buffTarget, other);

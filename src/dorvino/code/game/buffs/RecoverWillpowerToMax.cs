@@ -36,7 +36,7 @@ namespace dorvino.code.game.buffs
             switch (eventId)
             {
                 case BuffEvent.Update:
-                    Globals.Instance.Events.ProcessPersistentEvents(503u, UniqueId, OnCombatMoveStarted);
+                    Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.CombatMoveStarted, UniqueId, OnCombatMoveStarted);
                     break;
             }
             base.OnBuffEvent(eventId, buffTarget, other);

@@ -247,16 +247,16 @@ namespace dorvino.code.game.combat {
                 Damager = damager
             };
 
-            defender.PostSelfEvent(401u, hitEvent);
+            defender.PostSelfEvent(DorvinoEvents.Hit, hitEvent);
 
             if (attacker)
             {
-                attacker.PostSelfEvent(406u, hitEvent);
+                attacker.PostSelfEvent(DorvinoEvents.HasHitOther, hitEvent);
 
                 // Pushback on attacked knocks the attacker away from the defender.
                 if (defenderStats && defenderStats.PushbackOnAttacked != 0f)
                 {
-                    attacker.PostSelfEvent(404u, new PushbackEventArgs
+                    attacker.PostSelfEvent(DorvinoEvents.PushbackEvent, new PushbackEventArgs
                     {
                         Distance = defenderStats.PushbackOnAttacked,
                         PusherPosition = defender.transform.position,
@@ -270,15 +270,15 @@ namespace dorvino.code.game.combat {
             // follows the general kill event.
             if (defenderHealthAfterDamage <= 0 && attacker != null)
             {
-                attacker.PostSelfEvent(416u, hitEvent);
+                attacker.PostSelfEvent(DorvinoEvents.HasKilledOther, hitEvent);
 
                 if (defender.HasTag("enemy"))
                 {
-                    attacker.PostSelfEvent(424u, hitEvent);
+                    attacker.PostSelfEvent(DorvinoEvents.HasKilledEnemy, hitEvent);
                 }
             }
             
-            Globals.Instance.Events.PostPersistentEvent(701u, hitEvent);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.EntityDamaged, hitEvent);
         }
 
         #region Helpers

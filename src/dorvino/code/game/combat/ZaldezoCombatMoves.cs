@@ -88,7 +88,7 @@ namespace dorvino.code.game.combat
                 return;
 
             // While a magic item move is active, every new request is dropped until the item is
-            // spent or event 502 clears it.
+            // spent or event CombatMoveEnded clears it.
             if (cachedMagicItem != null) // Currently performing a magic item move from zaldezo
                 return;
 
@@ -174,7 +174,7 @@ namespace dorvino.code.game.combat
             if (IsCombatMoveInCooldown(combatMove.Settings.Name))
             {
 
-                Globals.Instance.Events.PostPersistentEvent(812u, null);
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ShakeItemCooldownUI, null);
                 return;
             }
 
@@ -204,7 +204,7 @@ namespace dorvino.code.game.combat
             var consumeStaminaValue = combatMove.Settings.StaminaCost * attackValues.StaminaCostMultiplier * GetCMMultiplier(combatMove.Settings.Name);
             if (!stats.TryUseStamina(consumeStaminaValue, isDodge))
             {
-                Globals.Instance.Events.PostPersistentEvent(810u, null);
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ShakeStaminaBarUI, null);
                 cachedMagicItem = null;
                 cachedZaldezoAction = null;
                 cachedLuckCost = 0;
@@ -330,7 +330,7 @@ namespace dorvino.code.game.combat
             
             switch (eventId)
             {
-                case 603u:
+                case DorvinoEvents.AnimationEvent:
                     var eventArgsConverted = eventArgs as AnimationEventArgs;
                     if (eventArgsConverted.AnimationEvent != "Peak")
                         return;
@@ -347,11 +347,11 @@ namespace dorvino.code.game.combat
                     cachedLuckCost = 0;
 
                     // Sent after the cache is cleared, so MagicItemId is null here.
-                    Globals.Instance.Events.PostPersistentEvent(1108u, new MagicItemChangedEventArgs { MagicItemId = cachedMagicItem }); //handles the UI and equiped item count
+                    Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ItemConsumed, new MagicItemChangedEventArgs { MagicItemId = cachedMagicItem }); //handles the UI and equiped item count
                     break;
-                // Event 502 drops the pending item without spending it and without charging bad
+                // Event CombatMoveEnded drops the pending item without spending it and without charging bad
                 // luck.
-                case 502u:
+                case DorvinoEvents.CombatMoveEnded:
                     cachedMagicItem = null;
                     cachedZaldezoAction = null;
                     cachedLuckCost = 0;

@@ -46,7 +46,7 @@ namespace dorvino.code.game.components
         {
             switch (eventId)
             {
-                case 312u:
+                case DorvinoEvents.SpawnPointActivated:
                     OnSpawnPointActivated(eventArgs);
                     break;
             }
@@ -54,7 +54,7 @@ namespace dorvino.code.game.components
 
         private void OnSpawnPointActivated(DorvinoEventArgs eventArgs)
         {
-            // The cast is unchecked, so event 312 must always carry an EntityRefEventArgs naming
+            // The cast is unchecked, so event SpawnPointActivated must always carry an EntityRefEventArgs naming
             // the spawned entity.
             var otherEntityArgs = eventArgs as EntityRefEventArgs;
             var otherEntity = otherEntityArgs.entity;
@@ -120,7 +120,7 @@ namespace dorvino.code.game.components
                 // override does not persist.
                 weatherEvent.NewWeatherConditions = OverrideWeather ? weatherConditionOVerride : DorvinoGame.CurrentGame.MapTransition.CurrentWeather;
                 
-                Globals.Instance.Events.PostPersistentEvent(2001u, weatherEvent);
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.StartWeatherEffect, weatherEvent);
             }
 
             // When null, the current camera bounds are kept.
@@ -171,9 +171,9 @@ namespace dorvino.code.game.components
             // A sleeping start plays the ZaldezoWakeUp combat move; otherwise the animation time
             // scale is reset to 1.
             if (StartZaldezoSleeping)
-                entity.PostSelfEvent(501u, new ZaldezoCombatMoveChangingEventArgs{CombatMoveAction = "SecondaryAttack", CombatMoveName = "ZaldezoWakeUp"});
+                entity.PostSelfEvent(DorvinoEvents.CombatMoveRequested, new ZaldezoCombatMoveChangingEventArgs{CombatMoveAction = "SecondaryAttack", CombatMoveName = "ZaldezoWakeUp"});
             else
-                entity.PostSelfEvent(605u, new AnimationChangingEventArgs { TimeScale = 1f });
+                entity.PostSelfEvent(DorvinoEvents.PlayDefaultAnimation, new AnimationChangingEventArgs { TimeScale = 1f });
         }
 
         IEnumerator WillRestoreWillpower(CharacterStats charStats)

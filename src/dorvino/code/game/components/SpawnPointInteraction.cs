@@ -15,7 +15,7 @@ namespace dorvino.code.game.components
         {
             switch (eventId)
             {
-                case 312u:
+                case DorvinoEvents.SpawnPointActivated:
                     OnSpawnPointActivated(eventArgs);
                     break;
             }
@@ -32,8 +32,8 @@ namespace dorvino.code.game.components
 
             if (unpauseMapDrawingAfterSpawn)
             {
-                // Event 120 with a value of 1.0 resumes map drawing.
-                Globals.Instance.Events.PostPersistentEvent(120u, 1.0f);
+                // Event ExitedHiddenRoom with a value of 1.0 resumes map drawing.
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ExitedHiddenRoom, 1.0f);
             }
         }
 

@@ -53,7 +53,7 @@ namespace dorvino.code.game.entity_systems
             base.OnUpdate();
             // The damage event is drained each update under this system's identifier, so every hit
             // is seen once here.
-            Globals.Instance.Events.ProcessPersistentEvents(701,
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.EntityDamaged,
                 UniqueIdentifier,
                 OnEntityDamaged);
 

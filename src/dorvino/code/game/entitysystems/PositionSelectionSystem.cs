@@ -101,11 +101,11 @@ namespace dorvino.code.game.entitysystems
         {
             base.OnUpdate();
 
-            Globals.Instance.Events.ProcessPersistentEvents(4,
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.NewPlayerSpawned,
                 UniqueName,
                 OnNewPlayerSpawned_cb);
 
-            Globals.Instance.Events.ProcessPersistentEvents(8,
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.EntityKilled,
                 UniqueName,
                 OnEntityKilled_cb);
 

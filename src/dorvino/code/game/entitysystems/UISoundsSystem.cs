@@ -60,7 +60,7 @@ namespace dorvino.code.game.entitysystems
         {
             var bus = Globals.Instance.Events;
 
-            bus.ProcessPersistentEvents(805,
+            bus.ProcessPersistentEvents(DorvinoEvents.PlayUISound,
                 "ui_sound_system",
                 PlayUISound_cb);
         }

@@ -94,7 +94,7 @@ namespace dorvino.code.game.gameplay
 
             // The spawned world item gets its id, position, direction and animation through an
             // event posted to itself, not through direct setup.
-            item.PostSelfEvent(1101, new ItemSpawnedEventArgs { ItemId = item_id, Position = position, Direction = direction, Animation = animation });
+            item.PostSelfEvent(DorvinoEvents.ItemSpawned, new ItemSpawnedEventArgs { ItemId = item_id, Position = position, Direction = direction, Animation = animation });
         }
 
 
@@ -105,7 +105,7 @@ namespace dorvino.code.game.gameplay
             // The gifted item leaves the inventory before the trade animation starts. The 1201
             // event is posted after the removal, so listeners see the updated inventory.
             inventory.RemoveItem(itemId, gifterEntity, 1);
-            Globals.Instance.Events.PostPersistentEvent(1201);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.InventoryChanged);
             Globals.Instance.TradeAnimationsStackController.GiftItem(itemId, gifterEntity.transform.position, gifterEntityId, targetEntityId);
         }
 
@@ -213,7 +213,7 @@ namespace dorvino.code.game.gameplay
             Item item = Globals.Content.Items.GetById(item_id);
 
 
-            // Only an entity tagged "zaldezo" loses the item from the player inventory. Event 1201 is
+            // Only an entity tagged "zaldezo" loses the item from the player inventory. Event InventoryChanged is
             // still posted for any target.
             if (target.HasTag("zaldezo"))
             {
@@ -221,17 +221,17 @@ namespace dorvino.code.game.gameplay
                 inventory.RemoveItem(item_id, target, amount);
                 ShowItemLostNotification(target.transform.position, item.Type, 0f, "-" + item.DisplayName);
             }
-            Globals.Instance.Events.PostPersistentEvent(1201);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.InventoryChanged);
         }
 
         public void ChangeGold(Entity target, int delta)
         {
-            target.PostSelfEvent(311, new CoinsChangedEventArgs { CoinsDelta = delta });
+            target.PostSelfEvent(DorvinoEvents.CoinsChanged, new CoinsChangedEventArgs { CoinsDelta = delta });
         }
 
         public void ChangeBodyParts(Entity target, int delta)
         {
-            target.PostSelfEvent(331, new BodyPartsChangedEventArgs { BodyPartsDelta = delta });
+            target.PostSelfEvent(DorvinoEvents.BodyPartsChanged, new BodyPartsChangedEventArgs { BodyPartsDelta = delta });
         }
 
         public void AddItem(Entity target, string item_id, int source_id = 0)
@@ -276,7 +276,7 @@ namespace dorvino.code.game.gameplay
             }
 
             // The sound is chosen by substring of the id. Any id containing "coin", "gold" or
-            // "ore" (for example "iron_ore") gets the coin sound. The sound and the 1102 event
+            // "ore" (for example "iron_ore") gets the coin sound. The sound and the ItemReceived event
             // happen even when the target has no PlayerReference.
             string soundID = DefaultPickupSoundID;
             if (item.Id.Contains("coin") || item.Id.Contains("gold") || item.Id.Contains("ore"))
@@ -285,7 +285,7 @@ namespace dorvino.code.game.gameplay
             }
             DorvinoAudioHelper.TryPlaySoundWithID(soundID, target.gameObject, true);
 
-            target.PostSelfEvent(1102, new ItemReceivedEventArgs { EntityId = target.Id, ItemId = item_id, SourceEntityId = source_id });
+            target.PostSelfEvent(DorvinoEvents.ItemReceived, new ItemReceivedEventArgs { EntityId = target.Id, ItemId = item_id, SourceEntityId = source_id });
         }
 
         public void RemoveBuff(Entity target, string buff_name)
@@ -353,7 +353,7 @@ namespace dorvino.code.game.gameplay
 
         public void AddWorldCharm(WorldCharmDefinition worldCharm)
         {
-            Globals.Instance.Events.PostPersistentEvent(1404, new WorldCharmArgs { worldCharm = worldCharm, });
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.AddWorldCharm, new WorldCharmArgs { worldCharm = worldCharm, });
             Transform player = Globals.Instance.CurentGameState.Players[0].transform;
             Globals.Instance.GameActions.ShowNotification(player.position, NotificationType.CharmReceived, 0f,
                 worldCharm.GetDisplayName());
@@ -409,7 +409,7 @@ namespace dorvino.code.game.gameplay
             }
 
             DorvinoEventsHelper.ShakeCamera(ShakeType.Medium);
-            Globals.Instance.Events.PostPersistentEvent(707, new FrameFreezeEventArgs { Duration = 1.5f, TimeScale = 0.25f });
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.FrameFreeze, new FrameFreezeEventArgs { Duration = 1.5f, TimeScale = 0.25f });
 
             //remove the items and the tools
             string toolName = string.Empty;
@@ -436,7 +436,7 @@ namespace dorvino.code.game.gameplay
 
             ShowNotification(entity.transform.position, NotificationType.WeaponLost, 0f, toolName);
 
-            Globals.Instance.Events.PostPersistentEvent(420);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.WeaponDestroyedByLikho);
 
             // The weapon's ore is always dropped back into the world when it breaks.
             SpawnItem(weapon.OreId, entity.transform.position, "drop");
@@ -498,9 +498,9 @@ namespace dorvino.code.game.gameplay
 
         public void BadLuckEventCallback(uint eventId, DorvinoEventArgs eventArgs)
         {
-            // Only event 318 applies the outcome. Other ids return early and leave
+            // Only event BadLuckVFXPeak applies the outcome. Other ids return early and leave
             // badLuckEventInProgress set.
-            if (eventId != 318) return;
+            if (eventId != DorvinoEvents.BadLuckVFXPeak) return;
 
             BadLuckEventArgs args = eventArgs as BadLuckEventArgs;
             Entity target = args.Target;
@@ -568,13 +568,13 @@ namespace dorvino.code.game.gameplay
         public static void AwardXP(Vector3 sourcePos, float amount)
         {
             // Event to add XP to the player:
-            Globals.Instance.Events.PostPersistentEvent(1007, new QuantityEventArgs { Amount = amount });
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.AwardXP, new QuantityEventArgs { Amount = amount });
         }
 
         public static void AwardBadLuck(Vector3 sourcePos, float amount)
         {
             // Event to add bad luck to the player:
-            Globals.Instance.Events.PostPersistentEvent(1010, new QuantityEventArgs { Amount = amount });
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.AwardBadLuck, new QuantityEventArgs { Amount = amount });
         }
 
         public void SetQuestFlag(Transform zaldezo, string questId, string questState)

@@ -190,8 +190,8 @@ namespace dorvino.code.game.map_generation
 	        {
 		        // Both events are polled every frame using this room's UniqueName. UniqueName must
 		        // be final before the first Update, and Start sets it.
-		        Globals.Instance.Events.ProcessPersistentEvents( 11u, UniqueName, LastEnemyKilled_cb );
-	        	Globals.Instance.Events.ProcessPersistentEvents( 5u, UniqueName, OnPlayerDied_cb );
+		        Globals.Instance.Events.ProcessPersistentEvents( DorvinoEvents.CombatEncounterCleared, UniqueName, LastEnemyKilled_cb );
+	        	Globals.Instance.Events.ProcessPersistentEvents( DorvinoEvents.PlayerDied, UniqueName, OnPlayerDied_cb );
 	        }
         }
 
@@ -487,12 +487,12 @@ namespace dorvino.code.game.map_generation
 			}
 			
 			// send public event
-			Globals.Instance.Events.PostPersistentEvent( 109u, new DorvinoRoomArgs { Room = this } );
+			Globals.Instance.Events.PostPersistentEvent( DorvinoEvents.PlayerEnteredRoom, new DorvinoRoomArgs { Room = this } );
 			
 			isZaldezoInside = true;
 			
 			// send room's event
-            entity.PostSelfEvent( 109u, null );
+            entity.PostSelfEvent( DorvinoEvents.PlayerEnteredRoom, null );
             
             // Additional blockers are raised only on the first entry into the room.
             if (isFirstEnter)
@@ -572,10 +572,10 @@ namespace dorvino.code.game.map_generation
 			isZaldezoInside = false;
 			
 			// send public event
-			Globals.Instance.Events.PostPersistentEvent( 110u, new DorvinoRoomArgs { Room = this } );
+			Globals.Instance.Events.PostPersistentEvent( DorvinoEvents.PlayerExitedRoom, new DorvinoRoomArgs { Room = this } );
 			
 			// send room's event
-			entity.PostSelfEvent( 110u, null );
+			entity.PostSelfEvent( DorvinoEvents.PlayerExitedRoom, null );
 		}
 		
         private void AddProCameraTarget(Transform targetObject)

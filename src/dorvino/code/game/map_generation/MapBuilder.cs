@@ -202,7 +202,7 @@ namespace dorvino.code.game.map_generation {
 
             if (Globals.Instance) {
                 DorvinoBusSystem bus = Globals.Instance.Events;
-                bus.PostPersistentEvent(2u,
+                bus.PostPersistentEvent(DorvinoEvents.LevelGenerationCompleted,
                     new LevelGenerationCompletedEventArgs() {
                         SpawnedRooms = Generator.State.spawnedRooms,
                         LevelBounds = Generator.State.mapBoundingBox

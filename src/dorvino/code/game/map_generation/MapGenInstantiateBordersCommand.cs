@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using dorvino.code.engine;
 using dorvino.code.game.utils;
 
 namespace dorvino.code.game.map_generation
@@ -9,7 +10,7 @@ namespace dorvino.code.game.map_generation
 	/// times, fit boxes, spawn boxes, then post the minimap event.
 	/// </summary>
 	public class MapGenInstantiateBordersCommand : IMapGenCommand {
-		private const uint GenerateMinimapEventId = 814;
+		private const uint GenerateMinimapEventId = DorvinoEvents.GenerateMinimap;
 
 		private MapGridData grid;
 		private MapGridData tempGrid;

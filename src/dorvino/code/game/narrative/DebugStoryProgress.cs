@@ -42,8 +42,8 @@ namespace dorvino.code.game.narrative
 
             // The text only refreshes on these events, so map or quest changes show only after the
             // next Zaldezo spawn or room entry.
-            Globals.Instance.Events.ProcessPersistentEvents(312u, UniqueName, EntitySpawned_cb);
-            Globals.Instance.Events.ProcessPersistentEvents(109u, UniqueName, OnPlayerEnteredRoom_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.SpawnPointActivated, UniqueName, EntitySpawned_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.PlayerEnteredRoom, UniqueName, OnPlayerEnteredRoom_cb);
         }
 
         private void OnPlayerEnteredRoom(DorvinoEventArgs eventArgs)

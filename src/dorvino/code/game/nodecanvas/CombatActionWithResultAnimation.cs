@@ -51,8 +51,8 @@ namespace dorvino.code.game.nodecanvas
 
         private void OnEntityEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
-            // Only animation events with id 603 are handled; all others are ignored.
-            if (eventId != 603u)
+            // Only animation events with id AnimationEvent are handled; all others are ignored.
+            if (eventId != DorvinoEvents.AnimationEvent)
             {
                 return;
             }
@@ -67,13 +67,13 @@ namespace dorvino.code.game.nodecanvas
             if (eventName == "Complete")
             {
                 // When the main animation finishes, a set hit or miss state chains into the
-                // matching follow-up animation, posted non-looping with id 601.
+                // matching follow-up animation, posted non-looping with id AnimationChanging.
                 if (animationName == Animation)
                 {
                     if (hitMissState != HitMissState.NoState)
                     {
                         CurrentAnimation = hitMissState == HitMissState.Hit ? HitAnimation : MissAnimation;
-                        entity.PostSelfEvent(601u,
+                        entity.PostSelfEvent(DorvinoEvents.AnimationChanging,
                             new AnimationChangingEventArgs
                             {
                                 AnimationName = CurrentAnimation,

@@ -46,7 +46,7 @@ namespace dorvino.code.game.nodecanvas{
                 var dropDir = new Vector2(UnityEngine.Random.Range(-0.5f,0.5f), -1.0f);
                 dropDir.Normalize();
                 var offset = UnityEngine.Random.insideUnitCircle;
-                Globals.Instance.Events.PostPersistentEvent(1101, new ItemSpawnedEventArgs()
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ItemSpawned, new ItemSpawnedEventArgs()
                 {
                     Position = (Vector2)agent.transform.position + offset,
                     Direction = dropDir,
@@ -100,7 +100,7 @@ namespace dorvino.code.game.nodecanvas{
             // Narrower sideways spread than DropItem and no random position offset.
             var dropDir = new Vector2(UnityEngine.Random.Range(-0.3f,0.3f), -1.0f);
             dropDir.Normalize();
-            Globals.Instance.Events.PostPersistentEvent(1101, new ItemSpawnedEventArgs()
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ItemSpawned, new ItemSpawnedEventArgs()
             {
                 Position = (Vector2)agent.transform.position,
                 Direction = dropDir,

@@ -15,7 +15,7 @@ namespace dorvino.code.game.nodecanvas
 
         protected override bool PrepareEvent()
         {
-            eventId = 1001u;
+            eventId = DorvinoEvents.TraitReceived;
             eventArgs = new TraitReceivedEventArgs
             {
                 EntityId = TargetEntityId.value,
@@ -36,7 +36,7 @@ namespace dorvino.code.game.nodecanvas
 
         protected override bool PrepareEvent()
         {
-            eventId = 1002u;
+            eventId = DorvinoEvents.NewWeaponReceived;
             eventArgs = new NewWeaponReceivedEventArgs
             {
                 EntityId = TargetEntityId.value,
@@ -64,7 +64,7 @@ namespace dorvino.code.game.nodecanvas
         {
             // When RandomDirection is set, the blackboard direction is ignored and a random unit
             // vector is used.
-            eventId = 1101u;
+            eventId = DorvinoEvents.ItemSpawned;
             eventArgs = new ItemSpawnedEventArgs
             {
                 ItemId = ItemId.value,
@@ -81,7 +81,7 @@ namespace dorvino.code.game.nodecanvas
         {
             protected override void PrepareEvent()
             {
-                eventId = 1402u;
+                eventId = DorvinoEvents.SkazkaPathRemoveBarrier;
                 eventArgs = null;
             }
 

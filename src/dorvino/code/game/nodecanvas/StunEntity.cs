@@ -30,9 +30,9 @@ namespace dorvino.code.game.nodecanvas {
 				return;
 			}
 
-			// Event 403 carries the stun; the action then stays running until the state leaves
+			// Event StunnedEvent carries the stun; the action then stays running until the state leaves
 			// Stunned.
-			this.targetEntity.PostSelfEvent(403, new StunnedEventArgs {
+			this.targetEntity.PostSelfEvent(DorvinoEvents.StunnedEvent, new StunnedEventArgs {
 				Duration = this.StunDuration.value
 			});
 		}

@@ -16,9 +16,9 @@ namespace dorvino.code.game.ui
         protected override void OnUpdate()
         {
             base.OnUpdate();
-            // Shows the restart prompt when the persistent event 5 arrives, checked every frame
+            // Shows the restart prompt when the persistent event PlayerDied arrives, checked every frame
             // for the overlay key used here.
-            Globals.Instance.Events.ProcessPersistentEvents(5u, "raltenex_overlay", OnPlayerDied);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.PlayerDied, "raltenex_overlay", OnPlayerDied);
         }
 
         private void OnPlayerDied(DorvinoEventArgs eventArgs)

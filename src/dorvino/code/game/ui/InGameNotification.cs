@@ -189,7 +189,7 @@ namespace dorvino.code.game.ui
             // follows the notification rather than overlapping it.
             if (notifType == NotificationType.NewWorldFlag)
             {
-                Globals.Instance.Events.PostPersistentEvent(817u);
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.PresentCharmStack);
             }
 
             gameObject.Recycle();

@@ -93,15 +93,15 @@ namespace dorvino.code.game.utils
 
         /// <summary>
         /// The order matters. The object is disabled only while the screen is fully black, between
-        /// events 850 and 852, so the change is never seen.
+        /// events FadeToBlackStart and FadeToBlackBackToNormal, so the change is never seen.
         /// </summary>
         private IEnumerator FadeInOut(Transform goToDisable = null)
         {
-            Globals.Instance.Events.PostPersistentEvent(850u, null);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.FadeToBlackStart, null);
 
             yield return TransitionOutOfScene();
 
-            Globals.Instance.Events.PostPersistentEvent(851u, null);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.FadeToBlackPitchBlack, null);
 
             if (goToDisable)
             {
@@ -110,7 +110,7 @@ namespace dorvino.code.game.utils
 
             yield return TransitionIntoScene();
 
-            Globals.Instance.Events.PostPersistentEvent(852u, null);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.FadeToBlackBackToNormal, null);
         }
 
         #endregion

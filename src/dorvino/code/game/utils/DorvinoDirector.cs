@@ -102,7 +102,7 @@ namespace dorvino.code.game.utils
             {
                 // Persistent events are drained here every frame under this object's unique name,
                 // so a spawn posted before this object existed is still delivered.
-                Globals.Instance.Events.ProcessPersistentEvents(4u, UniqueName, OnNewPlayerSpawned_cb);
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.NewPlayerSpawned, UniqueName, OnNewPlayerSpawned_cb);
             }
 
             // The request is only latched in ReturnToTitleScreen and acted on once the overlay
@@ -147,7 +147,7 @@ namespace dorvino.code.game.utils
                 return;
             }
             
-            Globals.Instance.Events.PostPersistentEvent(807u, null);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.HideZaldezoUI, null);
             
             Globals.Instance.PostProcEffects.TransitionTo(postProc);
             playerController.PushRewiredMap(targetMap);
@@ -202,7 +202,7 @@ namespace dorvino.code.game.utils
             
             
             SetPlayerControllerEnabled(false);
-            Globals.Instance.Events.PostPersistentEvent(818u, conversationData);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.StartDialogueConversation, conversationData);
         }
     
         public void DoRaltenexDialogue(RaltenexDialogueData dialogueData, RaltenexDialogueCallback callback = null,
@@ -214,7 +214,7 @@ namespace dorvino.code.game.utils
             State = GameDirectorState.Dialogue;
 
             if (Globals.Instance) {
-                Globals.Instance.Events.PostPersistentEvent(847u, null);
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.SilentlyCloseAllMenus, null);
             }
         
             SetPlayerControllerEnabled(false);
@@ -301,7 +301,7 @@ namespace dorvino.code.game.utils
                 return;
             }
 
-            Globals.Instance.Events.PostPersistentEvent(22u, null);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.GoToCutscene, null);
             StartCoroutine(DialogueCutsceneCoroutine(videoId, options));
         }
     
@@ -547,8 +547,8 @@ namespace dorvino.code.game.utils
                 return;
             }
             
-            Globals.Instance.Events.PostPersistentEvent(821u, null);
-            Globals.Instance.Events.PostPersistentEvent(2002u, null);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.HideBossHealthBar, null);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.StopWeatherEffect, null);
             StartCoroutine(RestartChapterCoroutine());
         }
         
@@ -575,8 +575,8 @@ namespace dorvino.code.game.utils
         
             if (Globals.Instance)
             {
-                Globals.Instance.Events.PostPersistentEvent(807u, null);
-                Globals.Instance.Events.PostPersistentEvent(2002u, null);
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.HideZaldezoUI, null);
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.StopWeatherEffect, null);
             }
 
             if (OnChapterEnd != null)
@@ -617,7 +617,7 @@ namespace dorvino.code.game.utils
         {
             DoGameplay(enablePlayerController);
             
-            Globals.Instance.Events.PostPersistentEvent(16u, null);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.GameplayStart, null);
             
             yield return StartCoroutine(raltenexManager.GoToGameRoutine());
         }
@@ -632,7 +632,7 @@ namespace dorvino.code.game.utils
                 return;
             }
             
-            Globals.Instance.Events.PostPersistentEvent(808u, new UIRequestedEventArgs() { PlayerController = playerController });
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ShowZaldezoUI, new UIRequestedEventArgs() { PlayerController = playerController });
             Globals.Instance.PostProcEffects.TransitionTo(PostProcType.None);
             
             if (playerController)

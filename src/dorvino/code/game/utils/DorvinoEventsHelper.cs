@@ -34,7 +34,7 @@ namespace dorvino.code.game.utils
             // Unlike PostEventS, a missing Globals drops the sound with no warning.
             if (Globals.Instance != null)
             {
-                Globals.Instance.Events.PostPersistentEvent(805u, new UISoundEventArgs()
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.PlayUISound, new UISoundEventArgs()
                 {
                     UiSoundID = soundId
                 });
@@ -49,11 +49,11 @@ namespace dorvino.code.game.utils
             // When overrideArgs is given, pc, menuName and isFirstMenu are ignored.
             if (overrideArgs != null)
             {
-                PostEventS(801u, overrideArgs);
+                PostEventS(DorvinoEvents.AddMenu, overrideArgs);
             }
             else
             {
-                PostEventS(801u,
+                PostEventS(DorvinoEvents.AddMenu,
                     new UIRequestedEventArgs
                     {
                         MenuName = menuName
@@ -73,7 +73,7 @@ namespace dorvino.code.game.utils
 
         {
             // This goes through the entity's own PostSelfEvent, not the global event queue.
-            entity.PostSelfEvent(601u, 
+            entity.PostSelfEvent(DorvinoEvents.AnimationChanging, 
                 new AnimationChangingEventArgs()
                 {
                     AnimationName = animation,
@@ -86,7 +86,7 @@ namespace dorvino.code.game.utils
 
         public static void ShakeCamera(ShakeType shakeType)
         {
-            PostEventS(706u, new CameraShakeEventArgs
+            PostEventS(DorvinoEvents.ShakeCameraCustom, new CameraShakeEventArgs
             {
                 Type = shakeType
             });
@@ -127,7 +127,7 @@ namespace dorvino.code.game.utils
 
         public static void IncreaseBadLuck(Entity entity, PlayerBadLuckController.BadLuckIncreaseType type)
         {
-            entity.PostSelfEvent(509u, new BadLuckTriggerEventArgs()
+            entity.PostSelfEvent(DorvinoEvents.IncreaseBadLuck, new BadLuckTriggerEventArgs()
             {
                 triggerType = type
             });
@@ -147,9 +147,9 @@ namespace dorvino.code.game.utils
                 return;
             }
 
-            // Gameplay hints, bad-luck hints and prompt hints all share event 832. Only the fields
+            // Gameplay hints, bad-luck hints and prompt hints all share event ShowGameTip. Only the fields
             // set on TipIndicatorEventArgs tell them apart.
-            Globals.Instance.Events.PostPersistentEvent(832u, new TipIndicatorEventArgs
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ShowGameTip, new TipIndicatorEventArgs
             {
                 hintType = hintType,
                 hintTextKey = textKey
@@ -165,7 +165,7 @@ namespace dorvino.code.game.utils
                 return;
             }
 
-            Globals.Instance.Events.PostPersistentEvent(832u, new TipIndicatorEventArgs
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ShowGameTip, new TipIndicatorEventArgs
             {
                 hintType = UITipDisplayManager.HintType.BadLuckHint,
                 hintTextKey = key
@@ -190,7 +190,7 @@ namespace dorvino.code.game.utils
                 return;
             }
 
-            Globals.Instance.Events.PostPersistentEvent(832u, new TipIndicatorEventArgs
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ShowGameTip, new TipIndicatorEventArgs
             {
                 playerController = pc,
                 buttonId = uiAction,
@@ -208,7 +208,7 @@ namespace dorvino.code.game.utils
         /// <param name="bounds"></param>
         public static void UpdatePathfindingGrid(Bounds bounds)
         {
-            Globals.Instance.Events.PostPersistentEvent(405u, new ObstacleColliderBoundsEventArgs
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.UpdateGridForObject, new ObstacleColliderBoundsEventArgs
             {
                 ColliderBounds = bounds
             });

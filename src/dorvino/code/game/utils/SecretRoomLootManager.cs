@@ -93,8 +93,8 @@ namespace dorvino.code.game.utils {
 			if(Globals.Instance != null) {
 				// Persistent events are polled every frame under this room's unique key; the
 				// numeric ids are event types.
-				Globals.Instance.Events.ProcessPersistentEvents(117, UniqueName, SecretRoomDiscovered_cb);
-				Globals.Instance.Events.ProcessPersistentEvents(104, UniqueName, StorePortal_cb);
+				Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.SecretRoomPortalFound, UniqueName, SecretRoomDiscovered_cb);
+				Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.TransitionToAnotherRoom, UniqueName, StorePortal_cb);
 			}
 		}
 

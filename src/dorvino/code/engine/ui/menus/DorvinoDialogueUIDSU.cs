@@ -119,12 +119,12 @@ namespace dorvino.code.engine.UI.menus
                 UpdateBackPrompt();
             }
 
-            // Persistent events 1202 and 1204 are polled every frame under this UI's unique name;
+            // Persistent events GiftProcessStarted and GiftProcessCanceled are polled every frame under this UI's unique name;
             // the guard skips polling while Globals has no instance.
             if (Globals.Instance)
             {
-                Globals.Instance.Events.ProcessPersistentEvents(1202u, UniqueName, OnGiftProcessStarted_cb);
-                Globals.Instance.Events.ProcessPersistentEvents(1204u, UniqueName, OnGiftProcessCanceled_cb);
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.GiftProcessStarted, UniqueName, OnGiftProcessStarted_cb);
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.GiftProcessCanceled, UniqueName, OnGiftProcessCanceled_cb);
             }
         }
 
@@ -613,11 +613,10 @@ namespace dorvino.code.engine.UI.menus
 
             if(uiSettings.CoinsAndBodyPartsUI)
             {
-                int event_id = 836;
                 CoinsAndBodyPartsUIEventArgs args = new CoinsAndBodyPartsUIEventArgs();
                 args.Visible = true;
                 args.Explicit = true;
-                DorvinoEventsHelper.PostEventS((uint)event_id, args);
+                DorvinoEventsHelper.PostEventS(DorvinoEvents.CoinsAndBodyPartsUI, args);
             }
 
         }
@@ -629,12 +628,12 @@ namespace dorvino.code.engine.UI.menus
             HideBackPrompt();
 
 
-            // Event 829 is posted only after the choices panel is inactive. When the panel is
+            // Event DialogueUIWasHidden is posted only after the choices panel is inactive. When the panel is
             // visible, this happens in the hide callback.
             if (currentDialogueChoices.Hidden)
             {
                 currentDialogueChoices.gameObject.SetActive(false);
-                Globals.Instance.Events.PostPersistentEvent(829u, new StartConversastionEventArgs() { PlayerController = playerController  });
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.DialogueUIWasHidden, new StartConversastionEventArgs() { PlayerController = playerController  });
             }
             else
             {
@@ -643,16 +642,15 @@ namespace dorvino.code.engine.UI.menus
                     // Disable holder gameObject
                     // warning: this will affect other closing logic that sets content to inactive
                     currentDialogueChoices.gameObject.SetActive(false);
-                    Globals.Instance.Events.PostPersistentEvent(829u, new StartConversastionEventArgs() { PlayerController = playerController  });
+                    Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.DialogueUIWasHidden, new StartConversastionEventArgs() { PlayerController = playerController  });
                 });
             }
 
             if(uiSettings.CoinsAndBodyPartsUI)
             {
-                int event_id = 836;
                 CoinsAndBodyPartsUIEventArgs args = new CoinsAndBodyPartsUIEventArgs();
                 args.Visible = false;
-                DorvinoEventsHelper.PostEventS((uint)event_id, args);
+                DorvinoEventsHelper.PostEventS(DorvinoEvents.CoinsAndBodyPartsUI, args);
             }
         }
 

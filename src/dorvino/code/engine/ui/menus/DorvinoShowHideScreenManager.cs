@@ -13,8 +13,8 @@ namespace dorvino.code.engine.ui.menus
 {
 
     /// <summary>
-    /// Opens and closes one screen, chosen by MenuName, in response to bus events 801 (add), 802
-    /// (remove) and 847 (silent remove), and closes it on Menu or B button presses.
+    /// Opens and closes one screen, chosen by MenuName, in response to bus events AddMenu (add), RemoveMenu
+    /// (remove) and SilentlyCloseAllMenus (silent remove), and closes it on Menu or B button presses.
     /// </summary>
     public class DorvinoShowHideScreenManager : DorvinoSceneManager
     {
@@ -86,11 +86,11 @@ namespace dorvino.code.engine.ui.menus
         {
             base.OnUpdate();
 
-            Globals.Instance.Events.ProcessPersistentEvents(801u, MenuName, AddMenu_cb);
-            Globals.Instance.Events.ProcessPersistentEvents(802u, MenuName, RemoveMenu_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.AddMenu, MenuName, AddMenu_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.RemoveMenu, MenuName, RemoveMenu_cb);
             // The silent-remove handler does not check the menu name, so it closes this menu
-            // whenever event 847 reaches it.
-            Globals.Instance.Events.ProcessPersistentEvents(847u, MenuName, SilentlyRemoveMenus_cb);
+            // whenever event SilentlyCloseAllMenus reaches it.
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.SilentlyCloseAllMenus, MenuName, SilentlyRemoveMenus_cb);
 
             if (isVisible)
             {

@@ -177,17 +177,17 @@ namespace dorvino.code.engine.ui.menus
 
         private void Update()
         {
-            Globals.Instance.Events.ProcessPersistentEvents(814u, UniqueName, GenerateMinimap_cb);
-            Globals.Instance.Events.ProcessPersistentEvents(4u,   UniqueName, OnNewPlayerSpawned_cb);
-            Globals.Instance.Events.ProcessPersistentEvents(9u,   UniqueName, StartTransitionToNewScene_cb);
-            Globals.Instance.Events.ProcessPersistentEvents(815u, UniqueName, EnlargeMinimap_cb);
-            Globals.Instance.Events.ProcessPersistentEvents(822u, UniqueName, ShowMinimap_cb);
-            Globals.Instance.Events.ProcessPersistentEvents(823u, UniqueName, HideMinimap_cb);
-            Globals.Instance.Events.ProcessPersistentEvents(845u, UniqueName, RedrawMinimap_cb);
-            Globals.Instance.Events.ProcessPersistentEvents(818u, UniqueName, DialogueStarted_cb);
-            Globals.Instance.Events.ProcessPersistentEvents(119u, UniqueName, PauseMapDrawing_cb);
-            Globals.Instance.Events.ProcessPersistentEvents(120u, UniqueName, UnpauseMapDrawing_cb);
-            Globals.Instance.Events.ProcessPersistentEvents(7u,   UniqueName, OnEnemySpawned_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.GenerateMinimap, UniqueName, GenerateMinimap_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.NewPlayerSpawned,   UniqueName, OnNewPlayerSpawned_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.StartTransitionToNewScene,   UniqueName, StartTransitionToNewScene_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.EnlargeMinimap, UniqueName, EnlargeMinimap_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ShowMinimap, UniqueName, ShowMinimap_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.HideMinimap, UniqueName, HideMinimap_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.RedrawMinimap, UniqueName, RedrawMinimap_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.StartDialogueConversation, UniqueName, DialogueStarted_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.EnteredHiddenRoom, UniqueName, PauseMapDrawing_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ExitedHiddenRoom, UniqueName, UnpauseMapDrawing_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.EntitySpawned,   UniqueName, OnEnemySpawned_cb);
 
             if (CanDisplayMinimap() && isMinimapGenerationComplete)
             {

@@ -388,9 +388,9 @@ namespace dorvino.code.engine.ui.menus
         {
             // The menu closes and the main menu is requested before its screen is removed from the
             // stack; the save load comes last.
-            Globals.Instance.Events.PostPersistentEvent(821u, null);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.HideBossHealthBar, null);
             CloseMenu();
-            Globals.Instance.Events.PostPersistentEvent(802u, new UIRequestedEventArgs()
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.RemoveMenu, new UIRequestedEventArgs()
             {
                 MenuName = "main_menu"
             });
@@ -453,7 +453,7 @@ namespace dorvino.code.engine.ui.menus
             // including that one.
             HideCards(SaveSlotsHidden, data.Index);
 
-            Globals.Instance.Events.PostPersistentEvent(20u, null);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ResetCoinsDisplay, null);
         }
 
         public void StorySelected(StoryCardData data)

@@ -46,7 +46,7 @@ namespace dorvino.code.game.behaviours.dialogue
 
         void Update()
         {
-            Globals.Instance.Events.ProcessPersistentEvents(114u, UniqueName, OnBossDialogue_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.EnableBossDialogue, UniqueName, OnBossDialogue_cb);
         }
 
         public void OnBossDialogue(DorvinoEventArgs eventArgs)

@@ -29,7 +29,7 @@ namespace dorvino.code.game.behaviours.dialogue
             base.OnUpdate();
 
             if (Globals.Instance)
-                Globals.Instance.Events.ProcessPersistentEvents(2u, UniqueName, OnLevelLoaded);
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.LevelGenerationCompleted, UniqueName, OnLevelLoaded);
         }
 
         public void DemandLoad()

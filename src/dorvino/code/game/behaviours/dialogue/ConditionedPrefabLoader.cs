@@ -40,10 +40,10 @@ namespace dorvino.code.game.behaviours.dialogue
             if (!gameObject.activeSelf) return;
             base.OnUpdate();
             
-            // Event 2 is handled through the callback below; this runs only while the object is
+            // Event LevelGenerationCompleted is handled through the callback below; this runs only while the object is
             // active.
             if (Globals.Instance)
-                Globals.Instance.Events.ProcessPersistentEvents(2u, UniqueName, OnLevelLoaded);
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.LevelGenerationCompleted, UniqueName, OnLevelLoaded);
         }
 
         private void OnLevelLoaded(DorvinoEventArgs eventArgs)

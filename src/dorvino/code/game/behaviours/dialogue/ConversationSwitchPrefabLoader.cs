@@ -40,7 +40,7 @@ namespace dorvino.code.game.behaviours.dialogue
             base.OnUpdate();
 
             if (Globals.Instance)
-                Globals.Instance.Events.ProcessPersistentEvents(2u, UniqueName, OnLevelLoaded_cb);
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.LevelGenerationCompleted, UniqueName, OnLevelLoaded_cb);
 
             if (checkLive)
             {

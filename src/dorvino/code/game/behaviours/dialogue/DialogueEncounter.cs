@@ -79,8 +79,8 @@ namespace dorvino.code.game.behaviours.dialogue {
         {
             base.OnSelfEvent(eventId, eventArgs);
 
-            // Event 101 is the interaction that starts a talk.
-            if (eventId == 101u)
+            // Event InteractedWith is the interaction that starts a talk.
+            if (eventId == DorvinoEvents.InteractedWith)
             {
                 PlayerWantsToTalkNew(eventArgs);
             }

@@ -41,7 +41,7 @@ namespace dorvino.code.game.behaviours.dialogue
             base.OnSelfEvent(eventId, eventArgs);
 
             // dialogue in progress
-            if (eventId == 102)
+            if (eventId == DorvinoEvents.SensorEnter)
             {
                 // Also recycles a bubble left from earlier when the actor is off screen or the UI
                 // is hidden.
@@ -71,7 +71,7 @@ namespace dorvino.code.game.behaviours.dialogue
             }
 
             // dialog ending
-            if (eventId == 103) {
+            if (eventId == DorvinoEvents.SensorExit) {
                 if(ActorHidden())
                 {
                     if(greetingObject)

@@ -65,7 +65,7 @@ namespace dorvino.code.game.combat.damagereffects
                     SourceWeapon = damageValues.SourceWeapon
                 };
                 
-                attackData.SourceEntity.PostSelfEvent(416u, eventArgs);
+                attackData.SourceEntity.PostSelfEvent(DorvinoEvents.HasKilledOther, eventArgs);
             }
         }
     }

@@ -83,7 +83,7 @@ namespace dorvino.code.game.combat.datatypes
             state.CurrentAnimationName = animationName;
             // Playback speed is the move's time scale times attack speed, e.g. 1.2 × 1.5 plays at
             // 1.8.
-            sourceEntity.PostSelfEvent(601u, new AnimationChangingEventArgs
+            sourceEntity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs
             {
                 AnimationName = animationName,
                 Loop = loop,
@@ -95,9 +95,9 @@ namespace dorvino.code.game.combat.datatypes
         {
             base.OnUpdate();
 
-            // Polled every update under this script's key; when event 420 arrives, the active move
+            // Polled every update under this script's key; when event WeaponDestroyedByLikho arrives, the active move
             // of the source entity is force-cancelled.
-            Globals.Instance.Events.ProcessPersistentEvents(420u, UniqueID, OnWeaponDestroyed);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.WeaponDestroyedByLikho, UniqueID, OnWeaponDestroyed);
         }
 
         private void OnWeaponDestroyed(DorvinoEventArgs args)

@@ -271,11 +271,11 @@ namespace dorvino.code.game.combat.datatypes
             }
 
             // A failed hit-chance roll still remembers the target so the miss is not rerolled
-            // every frame, and posts event 709.
+            // every frame, and posts event ZaldezoAttackMiss.
             if(charStats != null && !dorvino.code.game.utils.MathHelpers.Chance01(charStats[Stat.HitChance]))
             {
                 collisionHitMemory.Remember(other);
-                dorvino.code.game.utils.Globals.Instance.Events.PostPersistentEvent(709u);
+                dorvino.code.game.utils.Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ZaldezoAttackMiss);
                 return false;
             }
 
@@ -372,11 +372,11 @@ namespace dorvino.code.game.combat.datatypes
 
         protected virtual void OnHitShield(Entity shieldOwner)
         {
-            shieldOwner.PostSelfEvent(419u);
+            shieldOwner.PostSelfEvent(DorvinoEvents.EnemyShieldHit);
 
             if (shieldOwner.HasTag("zaldezo"))
             {
-                Globals.Instance.Events.PostPersistentEvent(327u, new IvansShieldWasHitEventArgs
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.IvansShieldWasHit, new IvansShieldWasHitEventArgs
                 {
                     Attacker = AttackData.SourceEntity,
                     AttackData = AttackData
@@ -399,14 +399,14 @@ namespace dorvino.code.game.combat.datatypes
                     DirectionOfAttack = dirAttacked,
                     IsShieldImpact = true
                 };
-                Globals.Instance.Events.PostPersistentEvent(419u, ev);
-                Globals.Instance.Events.PostPersistentEvent(701u, ev);
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.EnemyShieldHit, ev);
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.EntityDamaged, ev);
             }
 
             // Weighted attacks nudge the shield holder back by a fixed 0.25 distance.
             if (damageValues.AttackWeight > 0)
             {
-                shieldOwner.PostSelfEvent(404u, new PushbackEventArgs
+                shieldOwner.PostSelfEvent(DorvinoEvents.PushbackEvent, new PushbackEventArgs
                 {
                     Distance = 0.25f,
                     PusherPosition = transform.position,
@@ -461,7 +461,7 @@ namespace dorvino.code.game.combat.datatypes
             if (source == null)
                 return;
 
-            source.PostSelfEvent(303u, new AttackResultEventArgs
+            source.PostSelfEvent(DorvinoEvents.AttackResult, new AttackResultEventArgs
             {
                 Result = result,
                 OwnerName = AttackData.SourceEntity.EntityName,

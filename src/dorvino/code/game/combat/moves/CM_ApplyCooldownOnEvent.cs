@@ -28,8 +28,8 @@ namespace dorvino.code.game.combat.moves
         void AddCooldown()
         {
             DorvinoBusSystem busSystem = Globals.Instance.Events;
-            // Event 411 is posted as persistent and carries this move's settings as its payload.
-            busSystem.PostPersistentEvent(411u, new CombatMoveEventArgs()
+            // Event TriggerCooldown is posted as persistent and carries this move's settings as its payload.
+            busSystem.PostPersistentEvent(DorvinoEvents.TriggerCooldown, new CombatMoveEventArgs()
             {
                 Settings = settings
             });

@@ -64,8 +64,8 @@ namespace dorvino.code.game.combat.moves
         public override void OnSourceEntityEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSourceEntityEvent(eventId, eventArgs);
-            // Event 401 switches the caster into its heal_stagger move.
-            if (eventId == 401u)
+            // Event Hit switches the caster into its heal_stagger move.
+            if (eventId == DorvinoEvents.Hit)
             {
                 cm.ExecuteCombatMove("Staggered", "heal_stagger");
             }

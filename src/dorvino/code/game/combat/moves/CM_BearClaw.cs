@@ -149,10 +149,10 @@ namespace dorvino.code.game.combat.moves
             else if (animationName == "bearclaw_end" && eventName == "Peak")
             {
                 // The target must still allow FocusedPushback at impact; otherwise the claw takes
-                // the durability and event-506 path.
+                // the durability and SpawnDamager event path.
                 if (targetEntity && targetState.HasAvailableState(LifecycleState.FocusedPushback))
                 {
-                    targetEntity.PostSelfEvent(404u, new PushbackEventArgs()
+                    targetEntity.PostSelfEvent(DorvinoEvents.PushbackEvent, new PushbackEventArgs()
                     {
                         Distance = LockedTargetPushDistance + oreEnhancement.DamageMods.PushbackDistanceBonus,
                         PusherPosition = targetEntity.transform.position,
@@ -162,7 +162,7 @@ namespace dorvino.code.game.combat.moves
                         PushbackType = PushbackType.Focused
                     });
                     DorvinoGame.CurrentGame.Achievements.ThrowEnemy();
-                    sourceEntity.PostSelfEvent(425u);
+                    sourceEntity.PostSelfEvent(DorvinoEvents.ZaldezoBearPawFocusPushedOther);
 
                     var buffHolder = targetEntity.GetComponent<BuffHolder>();
 
@@ -178,7 +178,7 @@ namespace dorvino.code.game.combat.moves
                 else
                 {
                     AdjustWeaponDurability();
-                    entity.PostSelfEvent(506u);
+                    entity.PostSelfEvent(DorvinoEvents.SpawnDamager);
                 }
             }
         }
@@ -230,8 +230,8 @@ namespace dorvino.code.game.combat.moves
             {
                 if (movementData.InputDirection != Vector2.zero || (DorvinoInput.GetCurrentDorvinoController(playerController) == dorvino.code.game.scriptableobjects.datatypes.SupportedController.Keyboard))
                 {
-                    // Event 508 is posted to the target each frame the aim is updated.
-                    targetEntity.PostSelfEvent(508u);
+                    // Event Targeted is posted to the target each frame the aim is updated.
+                    targetEntity.PostSelfEvent(DorvinoEvents.Targeted);
                     RotateDirectionIndicator(sourceEntity == targetEntity);
                 }
 
@@ -299,7 +299,7 @@ namespace dorvino.code.game.combat.moves
                     playerController.RemoveTargetingMode();
                 }
 
-                sourceEntity.PostSelfEvent(422u);
+                sourceEntity.PostSelfEvent(DorvinoEvents.ZaldezoBearPawAimingDone);
                 ChangeEntityAnimation("bearclaw_end", false);
             }
         }
@@ -365,7 +365,7 @@ namespace dorvino.code.game.combat.moves
         }
 
         /// <summary>
-        /// Checks up to 10 enemies overlapping the damager circle. Event 427 is posted once if any
+        /// Checks up to 10 enemies overlapping the damager circle. Event ZaldezoBearPawPushedOther is posted once if any
         /// of them is alive and can be pushed back.
         /// </summary>
         void AdjustWeaponDurability()
@@ -384,7 +384,7 @@ namespace dorvino.code.game.combat.moves
                         continue;
                     }
 
-                    sourceEntity.PostSelfEvent(427u);
+                    sourceEntity.PostSelfEvent(DorvinoEvents.ZaldezoBearPawPushedOther);
                     break;
                 }
             }

@@ -9,7 +9,7 @@ namespace dorvino.code.game.combat.moves
 {
     public class CM_Random_Teleport : CombatMoveScript
     {
-        private const uint MovementChangedEventId = 201;
+        private const uint MovementChangedEventId = DorvinoEvents.PositionChanged;
 
         public LayerMask CollisionLayer;
 

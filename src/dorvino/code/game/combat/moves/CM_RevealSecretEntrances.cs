@@ -1,3 +1,4 @@
+using dorvino.code.engine;
 using dorvino.code.game.combat.datatypes;
 using dorvino.code.game.utils;
 
@@ -5,8 +6,8 @@ namespace dorvino.code.game.combat.moves
 {
     public class CM_RevealSecretEntrances : CombatMoveScript
     {
-        private const uint SecretEntrancesRevealEventId = 845;
-        private const uint SecretEntrancesPreRevealEventId = 846;
+        private const uint SecretEntrancesRevealEventId = DorvinoEvents.RedrawMinimap;
+        private const uint SecretEntrancesPreRevealEventId = DorvinoEvents.RevealSecretRoomEntrances;
 
         [Strings.DorvinoProperty("dorvino.code.game.Strings+AnimationEvents.Values")]
         public string AnimantionEventForReveal;

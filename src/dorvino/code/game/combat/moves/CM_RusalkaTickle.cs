@@ -8,10 +8,10 @@ namespace dorvino.code.game.combat.moves
 {
     internal class CM_RusalkaTickle : CombatMoveScript
     {
-        private const uint FlashRequestedEventId = 332;
-        private const uint SourceHitEventId = 401;
-        private const uint CombatMoveStartedEventId = 503;
-        private const uint AnimationChangingEventId = 601;
+        private const uint FlashRequestedEventId = DorvinoEvents.FlashRequested;
+        private const uint SourceHitEventId = DorvinoEvents.Hit;
+        private const uint CombatMoveStartedEventId = DorvinoEvents.CombatMoveStarted;
+        private const uint AnimationChangingEventId = DorvinoEvents.AnimationChanging;
 
         /// <summary>
         /// Moves by the target that break the hold; names are matched exactly, spaces included.

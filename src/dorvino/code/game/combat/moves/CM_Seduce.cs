@@ -53,7 +53,7 @@ namespace dorvino.code.game.combat.moves
 
             var combatMoves = enemy.GetComponent<CombatMoves>();
             combatMoves.ForceCancelActiveMove(false);
-            enemy.PostSelfEvent(404, new PushbackEventArgs
+            enemy.PostSelfEvent(DorvinoEvents.PushbackEvent, new PushbackEventArgs
             {
                 Distance = Mathf.Max(distance - 2, 0.1f),
                 PusherPosition = state.CurrentTarget.position - dirAndDistance,
@@ -61,7 +61,7 @@ namespace dorvino.code.game.combat.moves
                 PusherWeight = weight
             });
             string animation = enemy.HasTag("zaldezo") ? "blushing" : "idle";
-            enemy.PostSelfEvent(601, new AnimationChangingEventArgs
+            enemy.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs
             {
                 AnimationName = animation,
                 Loop = true,
@@ -72,7 +72,7 @@ namespace dorvino.code.game.combat.moves
         void AddVFX(Entity entity)
         {
             DorvinoBusSystem bus = Globals.Instance.Events;
-            bus.PostPersistentEvent(409, new StatusEffectEventArgs
+            bus.PostPersistentEvent(DorvinoEvents.NewStatusEffect, new StatusEffectEventArgs
             {
                 Entity = entity,
                 Duration = 3.5f,

@@ -59,7 +59,7 @@ namespace dorvino.code.game.combat.moves
                 xnew = currentPoint.x * cos - currentPoint.y * sin;
                 ynew = currentPoint.y * cos + currentPoint.x * sin;
                 currentPoint = new Vector2(xnew, ynew);
-                entity.PostSelfEvent(506, 
+                entity.PostSelfEvent(DorvinoEvents.SpawnDamager, 
                     new SpawnDamagerEventArgs { AttackDirection = currentPoint });
                 projectilesLaunched++;
 

@@ -17,7 +17,7 @@ namespace dorvino.code.game.combat.moves
         {
             if (eventName == AnimationEvent)
             {
-                entity.PostSelfEvent(506);
+                entity.PostSelfEvent(DorvinoEvents.SpawnDamager);
             }
         }
     }
@@ -34,7 +34,7 @@ namespace dorvino.code.game.combat.moves
         {
             if (Animation == animationName && eventName == AnimationEvent)
             {
-                entity.PostSelfEvent(506);
+                entity.PostSelfEvent(DorvinoEvents.SpawnDamager);
             }
         }
     }

@@ -40,7 +40,7 @@ namespace dorvino.code.game.combat.moves
 
             if (elapsed <= 0)
             {
-                entity.PostSelfEvent(506);
+                entity.PostSelfEvent(DorvinoEvents.SpawnDamager);
                 projectilesLaunched++;
                 
                 // With an interval of zero, the next shot fires on the following frame, so there

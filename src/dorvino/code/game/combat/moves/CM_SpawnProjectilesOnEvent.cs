@@ -56,7 +56,7 @@ namespace dorvino.code.game.combat.moves
                 xnew = currentPoint.x * cos - currentPoint.y * sin;
                 ynew = currentPoint.y * cos + currentPoint.x * sin;
                 currentPoint = new Vector2(xnew, ynew);
-                entity.PostSelfEvent(506, new SpawnDamagerEventArgs { AttackDirection = currentPoint});
+                entity.PostSelfEvent(DorvinoEvents.SpawnDamager, new SpawnDamagerEventArgs { AttackDirection = currentPoint});
                 projectilesLaunched++;
 
                 elapsed = TimeBetweenProjectiles;

@@ -14,7 +14,7 @@ namespace dorvino.code.game.nodecanvas.condition_tasks
         {
             // The id is set before base.OnInit, which registers the handler that compares against
             // it.
-            eventIdToCheck = 401u;
+            eventIdToCheck = DorvinoEvents.Hit;
             return base.OnInit();
         }
     }

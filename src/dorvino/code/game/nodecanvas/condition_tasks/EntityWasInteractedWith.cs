@@ -25,14 +25,14 @@ namespace dorvino.code.game.nodecanvas.condition_tasks
         {
 
             // currently support getting hit or interacted with
-            if (eventId == 401u)
+            if (eventId == DorvinoEvents.Hit)
             {
                 HitResultsEventArgs e = eventArgs as HitResultsEventArgs;
                 // The attacker's id is saved so the tree can react to whoever hit the agent.
                 saveSourceIdAs.value = e.Attacker.Id;
                 YieldReturn(true);
             }
-            else if (eventId == 101u)
+            else if (eventId == DorvinoEvents.InteractedWith)
             {
                 InteractedWithEventArgs e = eventArgs as InteractedWithEventArgs;
                 saveSourceIdAs.value = e.SourceEntity.Id;

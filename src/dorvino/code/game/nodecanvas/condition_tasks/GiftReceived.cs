@@ -28,7 +28,7 @@ namespace dorvino.code.game.nodecanvas.condition_tasks
         protected void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             // if it's the event we care about..
-            if (eventId == 1102u)
+            if (eventId == DorvinoEvents.ItemReceived)
             {
                 ItemReceivedEventArgs e = eventArgs as ItemReceivedEventArgs;
                 // Any received item passes; CheckGiftReceived is the variant that filters by name

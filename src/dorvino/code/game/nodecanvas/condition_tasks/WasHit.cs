@@ -24,7 +24,7 @@ namespace dorvino.code.game.nodecanvas.condition_tasks
         protected void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
 
-            if (eventId == 401u)
+            if (eventId == DorvinoEvents.Hit)
             {
                 // The attacker's id is saved so the tree can target whoever hit the agent.
                 HitResultsEventArgs e = eventArgs as HitResultsEventArgs;

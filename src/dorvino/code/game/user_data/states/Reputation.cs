@@ -14,7 +14,7 @@ namespace dorvino.code.game.user_data.states
     /// </summary>
     public class Reputation
     {
-        private const uint ReputationChangedEventId = 316;
+        private const uint ReputationChangedEventId = DorvinoEvents.ReputationChanged;
         private const string NeutralPersonalityId = "neutral";
 
         private CharacterData characterData;

@@ -68,7 +68,7 @@ namespace dorvino.code.game.behaviours.dialogue.actors
         public void Update()
         {
             // Once the scene (gameplay) starts, play crow's land.
-            Globals.Instance.Events.ProcessPersistentEvents(16u, UniqueId, OnGameplayStart);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.GameplayStart, UniqueId, OnGameplayStart);
         }
 
         public override void Initialize()
@@ -149,7 +149,7 @@ namespace dorvino.code.game.behaviours.dialogue.actors
         // Event of the crow animation
         private void OnCrowEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if (eventId == 603u)
+            if (eventId == DorvinoEvents.AnimationEvent)
             {
                 AnimationEventArgs animationEvent = eventArgs as AnimationEventArgs;
 
@@ -167,7 +167,7 @@ namespace dorvino.code.game.behaviours.dialogue.actors
                         // Dialogue is only enabled once landing completes, so the player can't
                         // talk mid-animation.
                         CrowDialogueEncounter.SetActive(true);
-                        CrowEntity.PostSelfEvent(601u, new AnimationChangingEventArgs
+                        CrowEntity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs
                         {
                             AnimationName = "idle",
                             Loop = true,
@@ -238,7 +238,7 @@ namespace dorvino.code.game.behaviours.dialogue.actors
         // Start the animation of the crow with the animation name
         private void StartLandSequence()
         {
-            CrowEntity.PostSelfEvent(601u, new AnimationChangingEventArgs
+            CrowEntity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs
             {
                 AnimationName = "land_on_rock",
                 Loop = false,

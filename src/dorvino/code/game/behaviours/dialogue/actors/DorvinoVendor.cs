@@ -55,7 +55,7 @@ namespace dorvino.code.game.behaviours.dialogue.actors
                 Globals.Instance.TradeAnimationsStackController.GiftItem(item.Id, vendor.transform.position, EntityId, buyer.Id);
             }
 
-            Globals.Instance.Events.PostPersistentEvent(831u);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.StartTradeStackAnimation);
         }
 
         // Dynamic conversation vendor functions

@@ -12,20 +12,20 @@ namespace dorvino.code.game.behaviours.dialogue.actors
         public GameObject DissapearVFX;
 
         /// <summary>
-        /// Starts the delayed departure, signals anger with event 1409, returns the player to world
+        /// Starts the delayed departure, signals anger with event HenGuardianGotMad, returns the player to world
         /// mode and closes the dialogue.
         /// </summary>
         public void GetMad()
         {
             StartCoroutine(GoAway());
-            entity.PostSelfEvent(1409u, null);
+            entity.PostSelfEvent(DorvinoEvents.HenGuardianGotMad, null);
             PlayerMoveAndLock.TransitionToWorldMode();
             DialogueManager.StopConversation();
         }
 
         public void QuestComplete()
         {
-            entity.PostSelfEvent(1408u, null);
+            entity.PostSelfEvent(DorvinoEvents.ChickenReachedDestination, null);
         }
 
 

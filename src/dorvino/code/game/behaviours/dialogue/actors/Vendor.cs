@@ -73,9 +73,9 @@ namespace dorvino.code.game.behaviours.dialogue.actors
         public override void OnUpdate()
         {
             base.OnUpdate();
-            // Each frame this vendor takes its queued 1113 events and refreshes the dialogue
+            // Each frame this vendor takes its queued PricesChanged events and refreshes the dialogue
             // prices.
-            Globals.Instance.Events.ProcessPersistentEvents(1113u, UniqueID, OnPricesChanged);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.PricesChanged, UniqueID, OnPricesChanged);
         }
 
         protected void UpdatePrices()
@@ -211,11 +211,11 @@ namespace dorvino.code.game.behaviours.dialogue.actors
             {
                 case CurrencyType.Kopeks:
                     Globals.Instance.GameActions.ChangeGold(buyer, nrOfGouldenPiecesBought);
-                    DorvinoEventsHelper.PostEventS(809u);
+                    DorvinoEventsHelper.PostEventS(DorvinoEvents.ShakeCoinsUI);
                     break;
                 case CurrencyType.BodyParts:
                     Globals.Instance.GameActions.ChangeBodyParts(buyer, nrOfGouldenPiecesBought);
-                    DorvinoEventsHelper.PostEventS(809u);
+                    DorvinoEventsHelper.PostEventS(DorvinoEvents.ShakeCoinsUI);
                     break;
             }
             
