@@ -17,15 +17,13 @@ namespace dorvino.code.game.combat.datatypes
 
         public override void OnHammerHit(DMG_FlyingHammer hammer, Entity other, Vector2 direction)
         {
-            Entity entity = other;
-            uint pushedEventId = 404;
             PushbackEventArgs pushbackEventData = new PushbackEventArgs();
             pushbackEventData.Distance = PushbackDistance;
             pushbackEventData.PusherPosition = hammer.transform.position;
             pushbackEventData.PushbackCurve = Globals.Instance.GameFeelTweakables.PushbackCurve;
             // Needs a source entity with CharacterStats.
             pushbackEventData.PusherWeight = hammer.AttackData.SourceEntity.GetComponent<CharacterStats>()[Stat.Weight];
-            entity.PostSelfEvent(pushedEventId, pushbackEventData);
+            other.PostSelfEvent(DorvinoEvents.PushbackEvent, pushbackEventData);
         }
     }
 }
