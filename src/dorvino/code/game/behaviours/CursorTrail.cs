@@ -185,7 +185,7 @@ namespace dorvino.code.game.behaviours
                     pos.x = playerPos.x + dist * Mathf.Cos(angleTrail);
                     // The vertical part is scaled by 0.7 to flatten the circle for the isometric
                     // view.
-                    pos.y = playerPos.y + dist * Mathf.Sin(angleTrail) * 0.7f;
+                    pos.y = playerPos.y + dist * Mathf.Sin(angleTrail) * Constants.Isometric.IsometricVerticalRatio;
                     break;
             }
 

@@ -78,7 +78,7 @@ namespace dorvino.code.game.components
             // stays stopped.
             var speed = this.Facing * ((curveValue != 0) ? (curveValue + this.speedVariation) : 0);
             // Vertical speed is scaled to 70%; a speed of (0, 5) becomes (0, 3.5).
-            speed.y *= 0.7f;
+            speed.y *= Constants.Isometric.IsometricVerticalRatio;
 
             this.movementTime += DorvinoTime.GetElapsedGameTime(this.myEntity);
             this.DesiredSpeed = speed;

@@ -28,8 +28,7 @@ namespace dorvino.code.game.utils
 
         public static float IsometricDistanceHack(Vector2 a, Vector2 b)
         {
-            const float isometricVerticalRatio = 0.7f;
-            return IsometricDistanceHack(a, b, isometricVerticalRatio);
+            return IsometricDistanceHack(a, b, Constants.Isometric.IsometricVerticalRatio);
         }
 
         /// <summary>
@@ -79,10 +78,9 @@ namespace dorvino.code.game.utils
 
         public static float IsometricPointToLineSegmentHack(Vector2 Point, Vector2 SegmentStart, Vector2 SegmentEnd, bool segmentClamp = true)
         {
-            const float isometricVerticalRatio = 0.7f;
             var direction = PointToLineSegment(Point, SegmentStart, SegmentEnd, segmentClamp);
 
-            direction.y = direction.y / isometricVerticalRatio;
+            direction.y = direction.y / Constants.Isometric.IsometricVerticalRatio;
             return direction.magnitude;
         }
 
@@ -239,11 +237,10 @@ namespace dorvino.code.game.utils
 
         public static float GetIsometricRadius(float radius, Vector2 dir)
         {
-            const float ISOMETRIC_RATIO = 0.7f;
             // isometric correction
             var isometricRadius = radius;
             // With a unit dir, radius 10 along (0,1) becomes 7, while along (1,0) it stays 10.
-            isometricRadius -= radius * Mathf.Abs(dir.y) * (1.0f - ISOMETRIC_RATIO);
+            isometricRadius -= radius * Mathf.Abs(dir.y) * (1.0f - Constants.Isometric.IsometricVerticalRatio);
             return isometricRadius;
         }
 

@@ -341,9 +341,9 @@ namespace dorvino.code.game.combat.moves
             float angle = Mathf.Atan2(currentDirection.y, currentDirection.x) * Mathf.Rad2Deg;
             // The 60-degree X tilt lays the indicator onto the ground plane.
             PushbackIndicatorInstance.transform.rotation = Quaternion.Euler(60, 0, angle);
-            // The push direction's y is scaled by 0.7, presumably to match the view perspective.
+            // The push direction's y is scaled by 0.7 to match the view perspective.
             // For example, (0,1) becomes (0,0.7).
-            lastValidDirection = new Vector2(currentDirection.x, currentDirection.y * 0.7f);
+            lastValidDirection = new Vector2(currentDirection.x, currentDirection.y * Constants.Isometric.IsometricVerticalRatio);
 
             Debug.DrawLine(targetEntity.transform.position, (Vector2)targetEntity.transform.position + lastValidDirection, Color.cyan);
         }

@@ -247,7 +247,7 @@ namespace dorvino.code.game.combat.moves
             
             // Vertical component is scaled by 0.7 to flatten the aim for the isometric view; e.g.
             // (0, 10) becomes (0, 7).
-            lastValidDirection = new Vector2(desiredDirection.x, desiredDirection.y * 0.7f);;
+            lastValidDirection = new Vector2(desiredDirection.x, desiredDirection.y * Constants.Isometric.IsometricVerticalRatio);;
         }
 
         private void RotateDirectionIndicator()
