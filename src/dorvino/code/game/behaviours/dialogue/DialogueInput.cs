@@ -421,7 +421,7 @@ namespace dorvino.code.game.behaviours.dialogue
 				int indexClosest     = -1;
 				float angleDistance  = 180;
 				float angleMidButton = 0;
-				for (int i = 0; i < 4; i++)
+				for (int i = 0; i < DialogueChoices.NrChoices; i++)
 				{
 					if (choices.HasChoice(i) == false)
 						continue;
