@@ -17,7 +17,7 @@ public class ActiveChapterEndOnDeath : DorvinoBehaviour
     {
         base.OnSelfEvent(eventId, eventArgs);
 
-        if (eventId == (uint)DorvinoEvents.Destroyed)
+        if (eventId == DorvinoEvents.Destroyed)
         {
             // With UseCondition set, the flag must equal FlagValue exactly as a string.
             if (!UseCondition || (UseCondition && DorvinoGame.CurrentGame.Narrative.GetQuestFlag(QuestId, FlagId) == FlagValue))

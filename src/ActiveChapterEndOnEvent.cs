@@ -12,7 +12,7 @@ public class ActiveChapterEndOnEvent : DorvinoBehaviour
     {
         base.OnSelfEvent(eventId, eventArgs);
 
-        if (eventId == (uint)Event)
+        if (eventId == Event)
         {
             DorvinoGame.CurrentGame.Narrative.ActiveChapterEnd();
         }

@@ -45,7 +45,7 @@ public class AddPathfindingBlocker : DorvinoBehaviour
     {
         // Posted as persistent, so the obstacle's bounds still reach listeners that subscribe
         // later.
-        Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.UpdateGridForObject,
+        Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.UpdateGridForObject,
             new ObstacleColliderBoundsEventArgs {ColliderBounds = obstacleCollider.bounds});
     }
 }

@@ -61,7 +61,7 @@ public class CM_OozeBossSplit : CombatMoveScript
                 }
 
                 // Fires once per limb with the direction picked above.
-                entity.PostSelfEvent((uint)DorvinoEvents.SpawnDamager, new SpawnDamagerEventArgs
+                entity.PostSelfEvent(DorvinoEvents.SpawnDamager, new SpawnDamagerEventArgs
                 {
                     AttackDirection = targetDir.normalized,
                 });

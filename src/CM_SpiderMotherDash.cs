@@ -69,7 +69,7 @@ public class CM_SpiderMotherDash : CombatMoveScript
                 // time already divided by the speed multiplier.
                 damager.DamagerData.CircleLifetime = DashInAirTime;
 
-                entity.PostSelfEvent((uint)DorvinoEvents.SpawnDamager, null);
+                entity.PostSelfEvent(DorvinoEvents.SpawnDamager, null);
             }
         }
     }

@@ -53,7 +53,7 @@ public class CM_SplitLesserOoze : CombatMoveScript
 
                 // With no free sample, the projectile flies toward the centre at the damager's
                 // previous maximum distance.
-                entity.PostSelfEvent((uint)DorvinoEvents.SpawnDamager, new SpawnDamagerEventArgs() { AttackDirection = dir.normalized });
+                entity.PostSelfEvent(DorvinoEvents.SpawnDamager, new SpawnDamagerEventArgs() { AttackDirection = dir.normalized });
             }
         }
     }

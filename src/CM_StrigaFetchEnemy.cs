@@ -81,7 +81,7 @@ public class CM_StrigaFetchEnemy : CombatMoveScript
         if (enemyTemplate == null)
           return;
         DorvinoDebug.Log("Striga Fetched: " + enemyTemplate);
-        GameObject gameObject = enemyTemplate.Spawn((Transform) null, Vector3.zero);
+        GameObject gameObject = enemyTemplate.Spawn(null, Vector3.zero);
         // Parenting to the bone waits for end of frame; the components below are disabled right
         // away.
         this.StartCoroutine(this.AttachPostSpawn(gameObject));

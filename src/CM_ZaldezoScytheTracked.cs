@@ -47,7 +47,7 @@ public class CM_ZaldezoScytheTracked : CombatMoveScript
 				CurrentMoveWeapon = instanceData.weapon
 			};
 
-			sourceEntity.PostSelfEvent((uint)DorvinoEvents.CombatMoveRequested, moveEvtData);
+			sourceEntity.PostSelfEvent(DorvinoEvents.CombatMoveRequested, moveEvtData);
 		}
 	}
 }

@@ -36,7 +36,7 @@ public class CenterThreeElements : MonoBehaviour {
     void Update() {
         AdjustItems();
 
-        Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.KeyRemappingEvent, UniqueName, OnKeyRemappingEvent);
+        Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.KeyRemappingEvent, UniqueName, OnKeyRemappingEvent);
     }
 
     void OnKeyRemappingEvent(DorvinoEventArgs args) {

@@ -119,7 +119,7 @@ public class DMG_PickaxeDash : DamagerAttackScript
 
         // Reports a zero-damage shield impact to the attacker before the dash ends.
         if (AttackData != null && AttackData.SourceEntity != null)
-            AttackData.SourceEntity.PostSelfEvent((uint)DorvinoEvents.HasHitOther, new HitResultsEventArgs()
+            AttackData.SourceEntity.PostSelfEvent(DorvinoEvents.HasHitOther, new HitResultsEventArgs()
             {
                 Attacker = AttackData.SourceEntity,
                 Defender = owner,

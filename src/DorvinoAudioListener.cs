@@ -15,7 +15,7 @@ public class DorvinoAudioListener : MonoBehaviour
     }
     void Update()
     {
-        Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.NewPlayerSpawned, "dorvino_audio_listener", OnNewPlayerSpawned_cb);
+        Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.NewPlayerSpawned, "dorvino_audio_listener", OnNewPlayerSpawned_cb);
     }
 
     void LateUpdate()

@@ -28,12 +28,12 @@ public class GameplayIndicatorsManager : MonoBehaviour
         // Events are checked each frame under this manager's unique name; within one frame show
         // runs before hide.
         Globals.Instance.Events.ProcessPersistentEvents(
-            (uint)DorvinoEvents.ShowGameplayUI,
+            DorvinoEvents.ShowGameplayUI,
             UniqueName,
             OnShowGameplayUI_cb);
 
         Globals.Instance.Events.ProcessPersistentEvents(
-            (uint)DorvinoEvents.HideGameplayUI,
+            DorvinoEvents.HideGameplayUI,
             UniqueName,
             OnHideGameplayUI_cb);
     }

@@ -64,9 +64,9 @@ public class LeshyHand_L2_Behaviour : DorvinoBehaviour
         base.OnSelfEvent(eventId, eventArgs);
         switch (eventId)
         {
-            case (uint)DorvinoEvents.AnimationEvent: AnimationEventHandler(eventArgs); break;
-            case (uint)DorvinoEvents.Destroyed: EntityKilledEventHandler(eventArgs); break;
-            case (uint)DorvinoEvents.CombatMoveEnded: CombatMoveEndedEventHandler(eventArgs); break;
+            case DorvinoEvents.AnimationEvent: AnimationEventHandler(eventArgs); break;
+            case DorvinoEvents.Destroyed: EntityKilledEventHandler(eventArgs); break;
+            case DorvinoEvents.CombatMoveEnded: CombatMoveEndedEventHandler(eventArgs); break;
         }
     }
     private void EntityKilledEventHandler(DorvinoEventArgs eventArgs)
@@ -101,7 +101,7 @@ public class LeshyHand_L2_Behaviour : DorvinoBehaviour
         // The hand becomes active only once its spawn animation completes.
         if (animationArgs.AnimationName == "spawn" && animationArgs.AnimationEvent == "Complete")
         {
-            entity.PostSelfEvent((uint)DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs() { AnimationName = "idle", Loop = true, DoNothingIfSameAnimation = true });
+            entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs() { AnimationName = "idle", Loop = true, DoNothingIfSameAnimation = true });
 
             BehaviourTree.enabled = true;
             PathfinderCollider.enabled = true;

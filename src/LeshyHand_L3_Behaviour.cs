@@ -87,7 +87,7 @@ public class LeshyHand_L3_Behaviour : DorvinoBehaviour
         }
 
         // Sets leshyWasKilled so that revives stop after the boss dies.
-        Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.LeshyWasKilled, UniqueName, OnLeshyKilled);
+        Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.LeshyWasKilled, UniqueName, OnLeshyKilled);
     }
 
     protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
@@ -95,9 +95,9 @@ public class LeshyHand_L3_Behaviour : DorvinoBehaviour
         base.OnSelfEvent(eventId, eventArgs);
         switch (eventId)
         {
-            case (uint)DorvinoEvents.AnimationEvent: AnimationEventHandler(eventArgs); break;
-            case (uint)DorvinoEvents.CombatMoveEnded: CombatMoveEndedEventHandler(eventArgs); break;
-            case (uint)DorvinoEvents.Destroyed: EntityKilledEventHandler(eventArgs); break;
+            case DorvinoEvents.AnimationEvent: AnimationEventHandler(eventArgs); break;
+            case DorvinoEvents.CombatMoveEnded: CombatMoveEndedEventHandler(eventArgs); break;
+            case DorvinoEvents.Destroyed: EntityKilledEventHandler(eventArgs); break;
         }
     }
     private void EntityKilledEventHandler(DorvinoEventArgs eventArgs)
@@ -152,7 +152,7 @@ public class LeshyHand_L3_Behaviour : DorvinoBehaviour
             ArmDissapearedEventArgs eventArg = new ArmDissapearedEventArgs();
             eventArg.Entity = entity;
 
-            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.LeshyArmDissapeared, eventArg);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.LeshyArmDissapeared, eventArg);
         }
     }
     private void AnimationEventHandler(DorvinoEventArgs eventArgs)
@@ -161,7 +161,7 @@ public class LeshyHand_L3_Behaviour : DorvinoBehaviour
 
         if (animationArgs.AnimationName == "spawn" && animationArgs.AnimationEvent == "Complete")
         {
-            entity.PostSelfEvent((uint)DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs() { AnimationName = "idle", Loop = true, DoNothingIfSameAnimation = true });
+            entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs() { AnimationName = "idle", Loop = true, DoNothingIfSameAnimation = true });
 
             CollisionDetector.enabled = true;
             BehaviourTree.enabled = true;
@@ -182,7 +182,7 @@ public class LeshyHand_L3_Behaviour : DorvinoBehaviour
             ArmDissapearedEventArgs eventArg = new ArmDissapearedEventArgs();
             eventArg.Entity = entity;
 
-            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.LeshyArmDissapeared, eventArg);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.LeshyArmDissapeared, eventArg);
         }
     }
     public void UpdatepathfindingGridForLeshyHand()

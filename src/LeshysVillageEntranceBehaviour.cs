@@ -17,12 +17,12 @@ public class LeshysVillageEntranceBehaviour : MonoBehaviour, ITriggeredActor
         if (parameters[0].Contains("go_front_door"))
         {
             DialogueManager.StopConversation();
-            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.TransitionToAnotherRoom, new TransitionToAnotherRoomEventArgs() { Entity = playerEntity, SpawnPointName = "LeshysVillageFrontdoor", PortalUsed = (transform) });
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.TransitionToAnotherRoom, new TransitionToAnotherRoomEventArgs() { Entity = playerEntity, SpawnPointName = "LeshysVillageFrontdoor", PortalUsed = (transform) });
         }
         if (parameters[0].Contains("go_back_door"))
         {
             DialogueManager.StopConversation();
-            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.TransitionToAnotherRoom, new TransitionToAnotherRoomEventArgs() { Entity = playerEntity, SpawnPointName = "LeshysVillageBackdoor", PortalUsed = (transform) });
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.TransitionToAnotherRoom, new TransitionToAnotherRoomEventArgs() { Entity = playerEntity, SpawnPointName = "LeshysVillageBackdoor", PortalUsed = (transform) });
         }
     }
 }

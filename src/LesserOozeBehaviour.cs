@@ -78,15 +78,15 @@ public class LesserOozeBehaviour : DorvinoBehaviour
         CheckReuniteConditions();
         SpawnTrail();
 
-        Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.EntityKilled, UniqueName, HandleEntityKilledEvent_cb);
+        Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.EntityKilled, UniqueName, HandleEntityKilledEvent_cb);
     }
     protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
     {
         base.OnSelfEvent(eventId, eventArgs);
         switch (eventId)
         {
-            case (uint)DorvinoEvents.AnimationEvent: AnimationEventHandler(eventArgs); break;
-            case (uint)DorvinoEvents.Hit: HitEventHandler(eventArgs); break;
+            case DorvinoEvents.AnimationEvent: AnimationEventHandler(eventArgs); break;
+            case DorvinoEvents.Hit: HitEventHandler(eventArgs); break;
         }
     }
     private void AnimationEventHandler(DorvinoEventArgs eventArgs)
@@ -173,7 +173,7 @@ public class LesserOozeBehaviour : DorvinoBehaviour
 
         OozeReuniteEventArgs eventArg = new OozeReuniteEventArgs();
         eventArg.OozeEntity = entity;
-        Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.OozeReunite, eventArg);
+        Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.OozeReunite, eventArg);
 
         StartCoroutine(OozeBossReunite());
     }

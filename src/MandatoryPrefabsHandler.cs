@@ -181,7 +181,7 @@ public class MandatoryPrefabsHandler : MonoBehaviour
 		loadedPrefabIds.Add(instanceId);
 
 		// to make sure it's a child
-		GameObject obj = GameObject.Instantiate(dependency, this.transform) as GameObject;
+		GameObject obj = GameObject.Instantiate(dependency, this.transform);
 		// The instance keeps its prefab ID so that UnloadDependencies can release it and let the
 		// prefab load again.
 		instancePrefabMap.Add(obj, instanceId);

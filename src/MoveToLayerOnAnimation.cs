@@ -18,7 +18,7 @@ public class MoveToLayerOnAnimation : DorvinoBehaviour
 	{
 		base.OnSelfEvent(eventId, eventArgs);
 
-		if (eventId == (uint)DorvinoEvents.AnimationEvent)
+		if (eventId == DorvinoEvents.AnimationEvent)
 		{
 			OnAnimationEvent(eventArgs);
 		}

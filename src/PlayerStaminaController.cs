@@ -44,7 +44,7 @@ public class PlayerStaminaController : DorvinoBehaviour
 		base.OnSelfEvent (eventId, eventArgs);
 
 		switch (eventId) {
-		case (uint)DorvinoEvents.StaminaUsed:
+		case DorvinoEvents.StaminaUsed:
 			OnStaminaUsed (eventArgs);
 			break;
 		}

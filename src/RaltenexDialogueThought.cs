@@ -45,9 +45,9 @@ public class RaltenexDialogueThought : MonoBehaviour
 
     public void Update()
     {
-        dorvino.code.game.utils.Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.RaltenexDialogOptionsDeselected, UniqueName, RaltenexDialogOptionDeselected_cb);
-        dorvino.code.game.utils.Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.RaltenexDialogOptionsSelected, UniqueName, RaltenexDialogOptionSelected_cb);
-        dorvino.code.game.utils.Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.RaltenexDialogOptionsConfirmed, UniqueName, RaltenexDialogueOptionConfirmed_cb);
+        dorvino.code.game.utils.Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.RaltenexDialogOptionsDeselected, UniqueName, RaltenexDialogOptionDeselected_cb);
+        dorvino.code.game.utils.Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.RaltenexDialogOptionsSelected, UniqueName, RaltenexDialogOptionSelected_cb);
+        dorvino.code.game.utils.Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.RaltenexDialogOptionsConfirmed, UniqueName, RaltenexDialogueOptionConfirmed_cb);
 
         if (ThoughtBubble && RaltenexActiveArea && !conversationEnded)
         {

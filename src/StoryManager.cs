@@ -48,8 +48,8 @@ public class StoryManager : MonoBehaviour
         if (Globals.Instance)
         {
             // Events are polled every frame under a fixed name, and only once Globals exists.
-            Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.ChapterTransition, UniqueName, OnChapterTransition_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.PlayerDied, UniqueName, OnPlayerDeath_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ChapterTransition, UniqueName, OnChapterTransition_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.PlayerDied, UniqueName, OnPlayerDeath_cb);
         }
     }
 
@@ -702,7 +702,7 @@ public class StoryManager : MonoBehaviour
         // stays blocked on the death screen.
         if (doFallback)
         {
-            Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.RevivePlayersOnNextGameplayStart,
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.RevivePlayersOnNextGameplayStart,
                 new DeathReviveEventArgs
                 {
                     ReviveType = DeathReviveType.RevivedByMagic,
@@ -721,7 +721,7 @@ public class StoryManager : MonoBehaviour
                     DorvinoGame.CurrentGame.WorldFlags.UpdateOrCreateNewFlag(deathChoice.Choice.FlagID, deathChoice.Choice.FlagNewValue);
                 }
 
-                Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.RevivePlayersOnNextGameplayStart,
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.RevivePlayersOnNextGameplayStart,
                     new DeathReviveEventArgs
                     {
                         ReviveType = DeathReviveType.RevivedByMagic,
@@ -733,7 +733,7 @@ public class StoryManager : MonoBehaviour
             // Only the revive type is set here. The item and gold cost is not taken in this
             // method.
             case DeathOptionSubtype.PayACostOption:
-                Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.RevivePlayersOnNextGameplayStart,
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.RevivePlayersOnNextGameplayStart,
                     new DeathReviveEventArgs
                     {
                         ReviveType = DeathReviveType.RevivedAtACost,
@@ -768,7 +768,7 @@ public class StoryManager : MonoBehaviour
                         StartCoroutine(SpawnHelpers(deathChoice.Choice, playerEntity));
                     }
 
-                    Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.RevivePlayersOnNextGameplayStart,
+                    Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.RevivePlayersOnNextGameplayStart,
                         new DeathReviveEventArgs
                         {
                             ReviveType = DeathReviveType.RevivedByMagic,
@@ -777,7 +777,7 @@ public class StoryManager : MonoBehaviour
                 }
                 else
                 {
-                    Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.RevivePlayersOnNextGameplayStart,
+                    Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.RevivePlayersOnNextGameplayStart,
                         new DeathReviveEventArgs
                         {
                             ReviveType = DeathReviveType.RevivedByMagic,
@@ -822,8 +822,8 @@ public class StoryManager : MonoBehaviour
     {
         // These events are posted before the quest is moved to endgame, so the changes they
         // trigger happen before that chapter loads.
-        Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.CheatBrezhnevEnd, null);
-        Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.UpdateWeaponsDisplay, null);
+        Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.CheatBrezhnevEnd, null);
+        Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.UpdateWeaponsDisplay, null);
         DorvinoGame.CurrentGame.Narrative.SetQuestFlag("zaldezo_main_quest", "zaldezo_end", "early_dead");
         // The active chapter is closed before endgame becomes active, so the quest records the
         // earlier chapter as ended.
@@ -865,7 +865,7 @@ public class StoryManager : MonoBehaviour
 
         DorvinoGame.SaveCurrentGameData();
 
-        Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.RefreshCharmUI, null);
+        Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.RefreshCharmUI, null);
         DorvinoGame.Director.StartGameplay();
     }
 

@@ -48,8 +48,8 @@ public class TouchControlScaler : MonoBehaviour
         {        
             // Names are swapped. currentHeight holds the reference height in inches, 1536 / 264 ≈
             // 5.82, and referenceHeight holds this device's height in inches.
-            float currentHeight = (float)referenceHeightPx / referenceDPI;
-            float referenceHeight = (float)currentHeightPx / currentDPI;
+            float currentHeight = referenceHeightPx / referenceDPI;
+            float referenceHeight = currentHeightPx / currentDPI;
 
             // Example: a 1080 px side at 400 dpi is 2.7 in, so scale = 5.82 / 2.7 ≈ 2.16, capped
             // to 2.

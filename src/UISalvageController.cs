@@ -230,7 +230,7 @@ public class UISalvageController : InventoryDelegate, BreakdownConfirmationMenuD
         DorvinoBusSystem busSystem = Globals.Instance.Events;
         // Persistent completion events are polled every frame under UniqueName. OnInventoryChanged
         // runs from here, not from a direct subscription.
-        busSystem.ProcessPersistentEvents((uint)DorvinoEvents.InventoryChanged, UniqueName, OnInventoryChanged_cb);
+        busSystem.ProcessPersistentEvents(DorvinoEvents.InventoryChanged, UniqueName, OnInventoryChanged_cb);
     }
 #region Methods
 
@@ -1002,7 +1002,7 @@ public class UISalvageController : InventoryDelegate, BreakdownConfirmationMenuD
             ItemReceivedEventArgs e = new ItemReceivedEventArgs();
             e.EntityId = playerController.EntityId;
             e.ItemId = enhancementId;
-            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.ItemReceived, e);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ItemReceived, e);
         }
 
         itemsToBeRecovered.Clear();

@@ -39,7 +39,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 			// OnEnded unregisters it.
 			receiver.RegisterForEvents(OnReceiverEvent);
 			
-			Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.GiftProcessStarted, new GiftProcessStartedEventArgs
+			Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.GiftProcessStarted, new GiftProcessStartedEventArgs
 			{
 				Player = source.GetComponent<PlayerReference>(),
 				RecipientId = receiver.Id,
@@ -50,7 +50,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 		
 		void OnReceiverEvent(uint eventId, DorvinoEventArgs eventArgs)
 		{
-			if (eventId == (uint)DorvinoEvents.ItemReceived)
+			if (eventId == DorvinoEvents.ItemReceived)
 			{
 				// The event alone is not trusted; the command ends only when the stack is really
 				// at zero items.
@@ -77,7 +77,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 			{
 				// Polled every frame because the cancel arrives as a persistent event rather than
 				// a callback on the receiver.
-				Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.GiftProcessCanceled, "SequencerCommandOpenSellUi", OnGiftProcessCanceled);
+				Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.GiftProcessCanceled, "SequencerCommandOpenSellUi", OnGiftProcessCanceled);
 			}
 		}
 		

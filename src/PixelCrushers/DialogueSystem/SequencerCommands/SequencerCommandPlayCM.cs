@@ -42,7 +42,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 
 		public void OnSubjectEvent(uint eventId, DorvinoEventArgs eventArgs)
 		{
-			if (eventId != (uint)DorvinoEvents.CombatMoveEnded)
+			if (eventId != DorvinoEvents.CombatMoveEnded)
 			{
 				return;
 			}

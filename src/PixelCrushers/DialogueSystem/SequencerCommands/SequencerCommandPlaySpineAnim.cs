@@ -55,7 +55,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 
 		public void OnSubjectEvent(uint eventId, DorvinoEventArgs eventArgs)
 		{
-			if (eventId != (uint)DorvinoEvents.AnimationEvent)
+			if (eventId != DorvinoEvents.AnimationEvent)
 			{
 				return;
 			}

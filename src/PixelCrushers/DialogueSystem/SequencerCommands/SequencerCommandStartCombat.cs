@@ -41,7 +41,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 						{
 							// Cleans up death-related state such as loot before the enemy joins
 							// the combat.
-							entities[i].PostSelfEvent((uint)DorvinoEvents.FightActor); //remove loot etc
+							entities[i].PostSelfEvent(DorvinoEvents.FightActor); //remove loot etc
 							// Moves the enemy into the encounter when a CombatEncounter was found.
 							if (combatTrigger)
 								combatTrigger.MoveEnemy(entities[i].transform);

@@ -39,7 +39,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 			if (!string.IsNullOrEmpty(talisman))
 			{
 				Globals.Instance.TradeAnimationsStackController.GiftItem(talisman, trinketKid.transform.position, trinketKid.Id, player.Id, false);
-				Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.StartTradeStackAnimation);
+				Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.StartTradeStackAnimation);
 				var flagId = TalismanFlagPrefix + talisman;
 				// Flagged as bought_<itemId> under the trinket_kid quest, so the next call skips
 				// this talisman.

@@ -66,7 +66,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             // A delta of 0 posts no event. Negative values take body parts away.
             if (entity && bodyParts != 0)
             {
-                entity.PostSelfEvent((uint) DorvinoEvents.BodyPartsChanged,
+                entity.PostSelfEvent(DorvinoEvents.BodyPartsChanged,
                     new BodyPartsChangedEventArgs {BodyPartsDelta = bodyParts});
             }
 
@@ -123,7 +123,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             // A delta of 0 posts no event. Negative values take gold away.
             if (entity && amount != 0)
             {
-                entity.PostSelfEvent((uint) DorvinoEvents.CoinsChanged,
+                entity.PostSelfEvent(DorvinoEvents.CoinsChanged,
                     new CoinsChangedEventArgs {CoinsDelta = amount});
             }
             
@@ -166,7 +166,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
         public void Start()
         {
             float amount = GetParameterAsFloat(0, 0);
-            Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.AwardBadLuck, new QuantityEventArgs {Amount = amount});
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.AwardBadLuck, new QuantityEventArgs {Amount = amount});
             Stop();
         }
     }
@@ -244,7 +244,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
         /// </summary>
         public void OnSourceEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if(eventId!= (uint)DorvinoEvents.CombatMoveEnded)
+            if(eventId!= DorvinoEvents.CombatMoveEnded)
                 return;
 
             var castedArgs = eventArgs as CombatMoveEndedEventArgs;
@@ -350,7 +350,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             
             WeatherEffectsEventArgs args = new WeatherEffectsEventArgs();
             args.NewWeatherConditions = condition;
-            Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.StartWeatherEffect, args);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.StartWeatherEffect, args);
             
             Stop();
         }

@@ -48,7 +48,7 @@ namespace dorvino.code.game {
 
             // Cells whose template lacks UIAchievementCell are left unparented and are not shown
             // in the list.
-            GameObject newCell = Instantiate(CellTemplate) as GameObject;
+            GameObject newCell = Instantiate(CellTemplate);
             UIAchievementCell achievementCell = newCell.GetComponent<UIAchievementCell>();
             if (achievementCell == null) {
                 return;

@@ -219,7 +219,7 @@ namespace dorvino.code.game
         /// </summary>
         protected virtual void OnClose(ControllerAwarePrompt sender)
         {
-            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.CraftingCancelled, (DorvinoEventArgs)null);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.CraftingCancelled, null);
         }
 
         private void UpdateCurrentCell(UINavigationElementInventoryItem cell)

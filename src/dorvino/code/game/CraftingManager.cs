@@ -428,7 +428,7 @@ namespace dorvino.code.game
             // closeActionIsCancelled to false just before CloseMenu.
             if (closeActionIsCancelled)
             {
-                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.CraftingCancelled, (DorvinoEventArgs)null);
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.CraftingCancelled, null);
             }
         }
 

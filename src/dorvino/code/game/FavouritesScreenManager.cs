@@ -71,7 +71,7 @@ namespace dorvino.code.game
             // hidden.
             Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.FavouritesMenuOpen, UniqueName, DisplayFavourites_cb);
             Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.FavouritesMenuClose, UniqueName, CloseFavourites_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ControllerDisconnected, UniqueName, ControllerDisconnected_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ControllerDisconnected, UniqueName, ControllerDisconnected_cb);
             // Input is ignored until a display event has supplied a player controller.
             if (!isOnScreen || !playerController)
             {

@@ -245,9 +245,9 @@ namespace dorvino.code.game
         /// </summary>
         private void Update()
         {
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.HammerChanged, UniqueName, UpdateCurrentEquipment_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.SecondaryWeaponChanged, UniqueName, UpdateCurrentEquipment_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.MagicItemChanged, UniqueName, UpdateCurrentEquipment_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.HammerChanged, UniqueName, UpdateCurrentEquipment_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.SecondaryWeaponChanged, UniqueName, UpdateCurrentEquipment_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.MagicItemChanged, UniqueName, UpdateCurrentEquipment_cb);
         }
 
         /// <summary>
@@ -427,7 +427,7 @@ namespace dorvino.code.game
             
             // Weapons are passed as objects and magic items by ID, so exactly one of the two
             // fields is set in the posted event.
-            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.FavouritesMenuOpen, new FavouritesMenuEventArgs
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.FavouritesMenuOpen, new FavouritesMenuEventArgs
             {
                 InventoryMenuManager = this,
                 PlayerController = playerController,
@@ -546,7 +546,7 @@ namespace dorvino.code.game
                 return;
             }
 
-            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.ItemDrop, new ItemInventoryActionEventArgs
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ItemDrop, new ItemInventoryActionEventArgs
             {
                 Item = item,
                 EntityId = playerController.EntityId,

@@ -48,11 +48,11 @@ namespace dorvino.code.engine.ui {
             bool isActive = isZaldezoUIVisible && isBossHealthVisible && !DorvinoGame.MetaData.Settings.IsUIHidden;
             Canvas.gameObject.SetActive(isActive);
 
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ShowBossHealthBar, UniqueName, OnShowBossUI_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.HideBossHealthBar, UniqueName, OnHideBossUI_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.HideZaldezoUI, UniqueName, OnHideZaldezoUI_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ShowZaldezoUI, UniqueName, OnShowZaldezoUI_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.EntityKilled, UniqueName, OnEntityKilled_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ShowBossHealthBar, UniqueName, OnShowBossUI_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.HideBossHealthBar, UniqueName, OnHideBossUI_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.HideZaldezoUI, UniqueName, OnHideZaldezoUI_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ShowZaldezoUI, UniqueName, OnShowZaldezoUI_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.EntityKilled, UniqueName, OnEntityKilled_cb);
 
             UpdateHealthBars();
         }

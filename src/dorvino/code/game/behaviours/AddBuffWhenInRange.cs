@@ -49,7 +49,7 @@ namespace dorvino.code.game.behaviours {
                 // Set before posting so the death animation is requested only once.
                 deathTriggered = true;
 
-                entity.PostSelfEvent((uint)DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs {
+                entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs {
                     AnimationName = "death",
                     Loop = false
                 });
@@ -61,13 +61,13 @@ namespace dorvino.code.game.behaviours {
 
             // Switches from "appear" to a looping "idle" once the appear animation completes,
             // unless death already started.
-            if (!deathTriggered && eventId == (uint)DorvinoEvents.AnimationEvent) {
+            if (!deathTriggered && eventId == DorvinoEvents.AnimationEvent) {
 
                 // AnimationEvent is assumed to always carry AnimationEventArgs; any other type
                 // would throw on the next line.
                 var aArgs = eventArgs as AnimationEventArgs;
                 if (aArgs.AnimationName == "appear" && aArgs.AnimationEvent == "Complete") {
-                    entity.PostSelfEvent((uint)DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs {
+                    entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs {
                         AnimationName = "idle",
                         Loop = true
                     });

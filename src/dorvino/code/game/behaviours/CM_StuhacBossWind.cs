@@ -148,7 +148,7 @@ namespace dorvino.code.game.behaviours
 			}
 			if (VFXEntity)
 			{
-				VFXEntity.PostSelfEvent((uint)DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs
+				VFXEntity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs
 				{
 					AnimationName = "end",
 					Loop = false,

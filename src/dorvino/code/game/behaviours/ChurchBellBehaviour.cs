@@ -16,7 +16,7 @@ namespace dorvino.code.game.behaviours {
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs) {
             base.OnSelfEvent(eventId, eventArgs);
             // Other self events still reach the base handler above before this check.
-            if (eventId == (uint)DorvinoEvents.Hit) {
+            if (eventId == DorvinoEvents.Hit) {
                 // Play sound
                 DorvinoAudioHelper.TryPlaySoundWithID(BellSoundSoundID, this.gameObject, true, true);
                 // Award achievements

@@ -75,7 +75,7 @@ namespace dorvino.code.game.behaviours
                 return;
             }
 
-            ThrowEvent((uint)DorvinoEvents.SensorEnter, CreateEventArgs(other));
+            ThrowEvent(DorvinoEvents.SensorEnter, CreateEventArgs(other));
         }
 
         void OnTriggerExit2D(Collider2D other)
@@ -85,7 +85,7 @@ namespace dorvino.code.game.behaviours
                 return;
             }
 
-            ThrowEvent((uint)DorvinoEvents.SensorExit, CreateEventArgs(other));
+            ThrowEvent(DorvinoEvents.SensorExit, CreateEventArgs(other));
         }
 
         /// <summary>

@@ -50,7 +50,7 @@ namespace dorvino.code.game.behaviours
             // process the persistent event for this blocker alone.
             if (RaiseAfterLevelGenerated)
             {
-                Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.LevelGenerationCompleted, UniqueID, RaiseOnEvent);
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.LevelGenerationCompleted, UniqueID, RaiseOnEvent);
             }
         }
 
@@ -87,7 +87,7 @@ namespace dorvino.code.game.behaviours
                 myCollider.enabled = false;
 
                 //Send event that units need to be checked
-                Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.UpdateGridForObject, new ObstacleColliderBoundsEventArgs{ ColliderBounds = myCollider.bounds });
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.UpdateGridForObject, new ObstacleColliderBoundsEventArgs{ ColliderBounds = myCollider.bounds });
             }
 
             foreach(CombatBlockerVisuals childVisual in childVisuals)

@@ -51,7 +51,7 @@ namespace dorvino.code.game.behaviours
             if (isSkeletonAnimation)
             {
                 entity.PostSelfEvent(
-                    (uint)DorvinoEvents.AnimationChanging,
+                    DorvinoEvents.AnimationChanging,
                     new AnimationChangingEventArgs
                     {
                         AnimationName = "appear",
@@ -76,7 +76,7 @@ namespace dorvino.code.game.behaviours
                 // waits for the death Complete event.
                 mySkeleton.enabled = true;
                 entity.PostSelfEvent(
-                    (uint)DorvinoEvents.AnimationChanging,
+                    DorvinoEvents.AnimationChanging,
                     new AnimationChangingEventArgs
                     {
                         AnimationName = "death",
@@ -97,7 +97,7 @@ namespace dorvino.code.game.behaviours
             base.OnSelfEvent(eventId, eventArgs);
 
             // raise/lower visuals
-            if (eventId == (uint)DorvinoEvents.AnimationEvent)
+            if (eventId == DorvinoEvents.AnimationEvent)
             {
                 // Assumes every AnimationEvent carries AnimationEventArgs; another type makes
                 // eventParams null and throws.
@@ -124,7 +124,7 @@ namespace dorvino.code.game.behaviours
                     else
                     {
                         entity.PostSelfEvent(
-                            (uint)DorvinoEvents.AnimationChanging,
+                            DorvinoEvents.AnimationChanging,
                             new AnimationChangingEventArgs
                             {
                                 AnimationName = "idle",

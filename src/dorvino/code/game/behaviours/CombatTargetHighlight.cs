@@ -33,7 +33,7 @@ namespace dorvino.code.game.behaviours
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if (eventId == (uint)DorvinoEvents.Targeted)
+            if (eventId == DorvinoEvents.Targeted)
             {
                 EnableOutline();
             }

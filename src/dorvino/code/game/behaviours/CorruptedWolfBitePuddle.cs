@@ -62,7 +62,7 @@ namespace dorvino.code.game.behaviours
             if (!this.deathTriggered && timeLapse >= Duration)
             {
                 this.deathTriggered = true;
-                entity.PostSelfEvent((uint)DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs() { AnimationName = "death", Loop = false });
+                entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs() { AnimationName = "death", Loop = false });
             }
 
         }
@@ -73,12 +73,12 @@ namespace dorvino.code.game.behaviours
 
             // After death is triggered, an ending appear animation must not switch the puddle back
             // to idle.
-            if (this.deathTriggered == false && eventId == (uint)DorvinoEvents.AnimationEvent)
+            if (this.deathTriggered == false && eventId == DorvinoEvents.AnimationEvent)
             {
                 var info = eventArgs as AnimationEventArgs;
                 if (info.AnimationName == "appear" && info.AnimationEvent == "Complete")
                 {
-                    entity.PostSelfEvent((uint)DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs() { AnimationName = "idle", Loop = true });
+                    entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs() { AnimationName = "idle", Loop = true });
                 }
             }
         }

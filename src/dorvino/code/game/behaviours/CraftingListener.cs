@@ -30,7 +30,7 @@ namespace dorvino.code.game.behaviours
 
             // Uses a fixed name as its event cursor, so only one listener of this kind is expected
             // to consume craft events.
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.CraftWeapon, UniqueName, OnCraftWeapon_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.CraftWeapon, UniqueName, OnCraftWeapon_cb);
         }
 
         private void OnCraftWeapon(DorvinoEventArgs eventArgs)
@@ -41,7 +41,7 @@ namespace dorvino.code.game.behaviours
             weaponToBeCrafted = eventInfo.Weapon;
 
             // Force-cancels the current move so forging starts at once.
-            entity.PostSelfEvent((uint)DorvinoEvents.CombatMoveRequested, new ZaldezoCombatMoveChangingEventArgs()
+            entity.PostSelfEvent(DorvinoEvents.CombatMoveRequested, new ZaldezoCombatMoveChangingEventArgs()
             {
                 CombatMoveName = "ZaldezoForgeAnvil",
                 CombatMoveAction = "Undefined",
@@ -55,7 +55,7 @@ namespace dorvino.code.game.behaviours
 
             switch (eventId)
             {
-                case (uint)DorvinoEvents.CombatMoveEnded:
+                case DorvinoEvents.CombatMoveEnded:
                     CombatMoveEndedEventArgs eventInfo = eventArgs as CombatMoveEndedEventArgs;
                     // Other moves ending is ignored; only the anvil move completes the craft.
                     if (eventInfo.Name != "ZaldezoForgeAnvil") { return; }
@@ -84,7 +84,7 @@ namespace dorvino.code.game.behaviours
                 weaponToBeCrafted = null;
 
                 // Tells the event manager to re-read state now that the unlock flag has changed.
-                Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.CraftingDone);
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.CraftingDone);
             }
         }
     }

@@ -33,7 +33,7 @@ namespace dorvino.code.game.behaviours
 
             base.OnUpdate();
 
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.HideZaldezoUI, UniqueIdentifier, OnHideZaldezoUI_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.HideZaldezoUI, UniqueIdentifier, OnHideZaldezoUI_cb);
         }
 
         public void SetPlayerController(PlayerController playerController)

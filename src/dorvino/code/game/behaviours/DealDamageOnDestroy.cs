@@ -28,7 +28,7 @@ namespace dorvino.code.game.behaviours
         {
             base.OnSelfEvent(eventId, eventArgs);
 
-            if (eventId == (uint)DorvinoEvents.Destroyed)
+            if (eventId == DorvinoEvents.Destroyed)
             {
                 // This call returns a new array, so the preallocated buffer is replaced rather
                 // than reused.

@@ -25,10 +25,10 @@ namespace dorvino.code.game.behaviours
 
             switch (eventId)
             {
-                case (uint)DorvinoEvents.EnemyShieldHit:
+                case DorvinoEvents.EnemyShieldHit:
                     OnEnemyShieldHit(eventArgs);
                     break;
-                case (uint)DorvinoEvents.CombatMoveStarted:
+                case DorvinoEvents.CombatMoveStarted:
                     var finishArgs = eventArgs as CombatMoveEventArgs;
                     // The tag is removed when any move except Block and MinionTaunt starts, so it
                     // stays on through those two.
@@ -38,7 +38,7 @@ namespace dorvino.code.game.behaviours
                     }
                     break;
                 // Any move that ends adds the tag back.
-                case (uint)DorvinoEvents.CombatMoveEnded:
+                case DorvinoEvents.CombatMoveEnded:
                     if (!entity.HasTag("deflect"))
                     {
                         entity.AddTag("deflect");

@@ -21,7 +21,7 @@ namespace dorvino.code.game.behaviours
 
             switch (eventId)
             {
-                case (uint)DorvinoEvents.AnimationEvent:
+                case DorvinoEvents.AnimationEvent:
                     var animationInfo = eventArgs as AnimationEventArgs;
                     if (Animations.Contains(animationInfo.AnimationName) && animationInfo.AnimationEvent == "Complete")
                     {

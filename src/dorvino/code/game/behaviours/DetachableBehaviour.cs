@@ -23,7 +23,7 @@ namespace dorvino.code.game.behaviours
 
             switch (eventId)
             {
-                case (uint)DorvinoEvents.AnimationEvent:
+                case DorvinoEvents.AnimationEvent:
                     var animationInfo = eventArgs as AnimationEventArgs;
 
                     // After disarm has started, the next animation event of any kind finishes the

@@ -39,7 +39,7 @@ namespace dorvino.code.game.behaviours
 
             // Only this entity's own death reaches here, so the remaining fight members are
             // force-killed to let the encounter finish.
-            if (eventId == (uint)DorvinoEvents.Destroyed)
+            if (eventId == DorvinoEvents.Destroyed)
             {
                 //after leshy dies kill all remaining entities in the fight
                 Entity[] orcs = combatEncounter.GetComponentsInChildren<Entity>();
@@ -64,7 +64,7 @@ namespace dorvino.code.game.behaviours
         /// </summary>
         private void OnCombatEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if (eventId == (uint)DorvinoEvents.CombatEncounterCleared)
+            if (eventId == DorvinoEvents.CombatEncounterCleared)
             {
                 GoToCutscene();
             }
@@ -81,7 +81,7 @@ namespace dorvino.code.game.behaviours
                 ZaldezoCombatMoves zaldezoCombatMoves = playerEntity.GetComponent<ZaldezoCombatMoves>();
                 zaldezoCombatMoves.FlushBufferedMoves();
                 zaldezoCombatMoves.ForceCancelActiveMove(true);
-                playerEntity.PostSelfEvent((uint)DorvinoEvents.AttackStop);
+                playerEntity.PostSelfEvent(DorvinoEvents.AttackStop);
 
                 MovementData data = playerEntity.GetComponent<MovementData>();
                 data.StopMovement();
@@ -148,7 +148,7 @@ namespace dorvino.code.game.behaviours
 
                 // Persistent event, so listeners that poll later still see that the boss fight
                 // started.
-                Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.CombatEncounterStarted);
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.CombatEncounterStarted);
 
                 combatEncounter = DorvinoRoom.GetComponentInSameRoom<CombatEncounter>(this.transform);
                 if (combatEncounter)

@@ -41,7 +41,7 @@ namespace dorvino.code.game.behaviours
         {
             if (Globals.Instance)
             {
-                Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.PlayerDied, UniqueName, OnPlayerDeath_cb);
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.PlayerDied, UniqueName, OnPlayerDeath_cb);
             }
 
             // timelapse also advances at line 497 while idle, so both limits are reached at about
@@ -69,7 +69,7 @@ namespace dorvino.code.game.behaviours
             base.OnSelfEvent(eventId, eventArgs);
             switch (eventId)
             {
-                case (uint)DorvinoEvents.CombatMoveEnded:
+                case DorvinoEvents.CombatMoveEnded:
                     {
                         CombatMoveEndedEventArgs args = eventArgs as CombatMoveEndedEventArgs;
                         if (runningAway && args.Name == "Disappear")
@@ -81,7 +81,7 @@ namespace dorvino.code.game.behaviours
                             ObstacleColliderBoundsEventArgs eventArg = new ObstacleColliderBoundsEventArgs();
                             eventArg.ColliderBounds = PathfinderCollider.bounds;
 
-                            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.UpdateGridForObject, eventArg);
+                            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.UpdateGridForObject, eventArg);
                         }
                     }
                     break;

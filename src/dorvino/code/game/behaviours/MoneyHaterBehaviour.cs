@@ -21,7 +21,7 @@ namespace dorvino.code.game.behaviours
 			if (StartDialogueSysRoot)
 				StartDialogueSysRoot.SetActive(false);
 
-			entity.PostSelfEvent((uint)DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = "transition_to_combat", Loop = false, TimeScale = 1f, DoNothingIfSameAnimation = true });
+			entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = "transition_to_combat", Loop = false, TimeScale = 1f, DoNothingIfSameAnimation = true });
 			
 		}
 

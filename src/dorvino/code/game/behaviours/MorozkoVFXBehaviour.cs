@@ -23,7 +23,7 @@ namespace dorvino.code.game.behaviours
 				// DoNothingIfSameAnimation stops a running idle from restarting.
 				if (eventArgument.AnimationName == "start" && eventArgument.AnimationEvent == "Complete")
 				{
-					entity.PostSelfEvent((uint)DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = "idle", Loop = true, TimeScale = 1f, DoNothingIfSameAnimation = true });
+					entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = "idle", Loop = true, TimeScale = 1f, DoNothingIfSameAnimation = true });
 					return;
 				}
 			}

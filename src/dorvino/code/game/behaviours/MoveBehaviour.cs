@@ -79,7 +79,7 @@ namespace dorvino.code.game.behaviours
 		{
 			base.OnSelfEvent(eventId, eventArgs);
 
-			if (eventId == (uint)DorvinoEvents.PositionChanged)
+			if (eventId == DorvinoEvents.PositionChanged)
 			{
 				var charEventData = eventArgs as MovementChangedEventArgs;
 				movementData.ForceSetPosition(charEventData.Position);

@@ -73,7 +73,7 @@ namespace dorvino.code.game.behaviours
 		{
 			obstacleCollider.enabled = true;
 			UpdatePathfinding();
-			entity.PostSelfEvent((uint)DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = "idle", Loop = false });
+			entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = "idle", Loop = false });
 		}
 
 		/// <summary>
@@ -83,7 +83,7 @@ namespace dorvino.code.game.behaviours
 		{
 			Bounds lastBounds = obstacleCollider.bounds;
 			obstacleCollider.enabled = false;
-			Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.UpdateGridForObject,
+			Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.UpdateGridForObject,
 				new ObstacleColliderBoundsEventArgs {
 					ColliderBounds = lastBounds });
 		}
@@ -91,7 +91,7 @@ namespace dorvino.code.game.behaviours
 		void UpdatePathfinding()
 		{
 			// Pathfinding gets the collider bounds, so they must be current when this posts.
-			Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.UpdateGridForObject,
+			Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.UpdateGridForObject,
 				new ObstacleColliderBoundsEventArgs {
 					ColliderBounds = obstacleCollider.bounds });
 		}

@@ -23,7 +23,7 @@ namespace dorvino.code.game.behaviours
 		protected override void OnGlobalsLoaded()
 		{
 			base.OnGlobalsLoaded();
-			entity.PostSelfEvent((uint)DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = IdleAnim, Loop = true });
+			entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = IdleAnim, Loop = true });
 		}
 
 		protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
@@ -40,10 +40,10 @@ namespace dorvino.code.game.behaviours
 			// Expects interaction args; the picker's entity ID says who receives the item.
 			var interactedWithEventArgs = eventArgs as InteractedWithEventArgs;
 
-			entity.PostSelfEvent((uint)DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = CollectAnim, Loop = false });
+			entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = CollectAnim, Loop = false });
 
 			// The item event is persistent, so systems that read it later still see the pickup.
-			Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.ItemReceived,
+			Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ItemReceived,
 				new ItemReceivedEventArgs {	EntityId = interactedWithEventArgs.SourceEntity.Id, 
 											ItemId = ItemId });
 		}

@@ -56,7 +56,7 @@ namespace dorvino.code.game.behaviours {
             // Polled every frame; when gameplay starts again after a transition, the prompt and
             // player control are restored.
             Globals.Instance.Events.ProcessPersistentEvents(
-                (uint)DorvinoEvents.GameplayStart,
+                DorvinoEvents.GameplayStart,
                 UniqueName,
                 OnGameplayStart_cb
             );
@@ -88,7 +88,7 @@ namespace dorvino.code.game.behaviours {
             }
 
             // The ambush skips the chapter-end path entirely: no save, no story tick, no flags.
-            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.TransitionToAnotherRoom, new TransitionToAnotherRoomEventArgs
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.TransitionToAnotherRoom, new TransitionToAnotherRoomEventArgs
             {
                 Entity = entity,
                 SpawnPointName = "LikhoAmbushSpawnPoint"
@@ -99,7 +99,7 @@ namespace dorvino.code.game.behaviours {
             base.OnSelfEvent(eventId, eventArgs);
 
             switch (eventId) {
-                case (uint)DorvinoEvents.InteractedWith:
+                case DorvinoEvents.InteractedWith:
                     InteractedWithEventArgs args = eventArgs as InteractedWithEventArgs;
                     Entity entity = args.SourceEntity;
                     // Remembered so CancelTravel can re-enable this same controller later from the
@@ -112,7 +112,7 @@ namespace dorvino.code.game.behaviours {
                         // The null check only guards the thought bubble; CancelTravel still runs
                         // so the prompt comes back.
                         if (entity != null) {
-                            entity.PostSelfEvent((uint)DorvinoEvents.ThinkOutLoud, new ThinkOutLoudEventArgs {
+                            entity.PostSelfEvent(DorvinoEvents.ThinkOutLoud, new ThinkOutLoudEventArgs {
                                 TextKey = "Dialogue.Zaldezo.QuestNotFinished",
                                 ThinkerName = entity.EntityName,
                                 ThoughtOrigin = transform.position,
@@ -172,7 +172,7 @@ namespace dorvino.code.game.behaviours {
 
                     // The save is posted before HandleChapterEnd, so it records the state after
                     // the flag and chapter updates.
-                    Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.SaveGame, null);
+                    Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.SaveGame, null);
                     DorvinoGame.Stories.HandleChapterEnd(CrossroadsAction);
                     break;
             }

@@ -48,11 +48,11 @@ namespace dorvino.code.game.behaviours {
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs) {
             base.OnSelfEvent(eventId, eventArgs);
             switch (eventId) {
-                case (uint)DorvinoEvents.OreMined:
+                case DorvinoEvents.OreMined:
                     OreMinedHandler(eventArgs);
                     break;
 
-                case (uint)DorvinoEvents.InteractedWith:
+                case DorvinoEvents.InteractedWith:
                     OnInteractedWith(eventArgs);
                     break;
             }
@@ -84,7 +84,7 @@ namespace dorvino.code.game.behaviours {
                 // Without a pickaxe the prompt comes back only after TimeBetweenInteractions
                 // seconds, so the reaction can play first.
                 StartCoroutine(WaitForThinking());
-                entity.PostSelfEvent((uint)DorvinoEvents.SensorEnter, new SensorEventArgs {
+                entity.PostSelfEvent(DorvinoEvents.SensorEnter, new SensorEventArgs {
                     Tag = entity.Tags,
                     EntityId = entity.Id,
                     OtherEntityId = args.SourceEntity.Id,

@@ -25,7 +25,7 @@ namespace dorvino.code.game.behaviours {
 
             switch (eventId) {
                 //add and remove parry tags
-                case (uint)DorvinoEvents.CombatMoveStarted:
+                case DorvinoEvents.CombatMoveStarted:
                     CombatMoveEventArgs args = eventArgs as CombatMoveEventArgs;
                     // Blocking and taunting keep the shield up; any other move lowers it.
                     if (args.Settings.Name != "Block"
@@ -35,18 +35,18 @@ namespace dorvino.code.game.behaviours {
                     }
                     break;
 
-                case (uint)DorvinoEvents.CombatMoveEnded:
+                case DorvinoEvents.CombatMoveEnded:
                     if (!entity.HasTag("shield") && enabled) {
                         entity.AddTag("shield");
                     }
                     break;
 
-                case (uint)DorvinoEvents.EnemyShieldHit:
+                case DorvinoEvents.EnemyShieldHit:
                     OnEnemyShieldHit(eventArgs);
                     break;
 
                 //detect when an escudeiro is disarmed
-                case (uint)DorvinoEvents.AnimationEvent:
+                case DorvinoEvents.AnimationEvent:
                     AnimationEventArgs animArgs = eventArgs as AnimationEventArgs;
                     // Any animation event after a disarm has started finishes the disarm, in case
                     // the Complete event is missed.

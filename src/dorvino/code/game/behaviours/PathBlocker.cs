@@ -44,7 +44,7 @@ namespace dorvino.code.game.behaviours {
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs) {
             base.OnSelfEvent(eventId, eventArgs);
             switch (eventId) {
-                case (uint)DorvinoEvents.SkazkaPathRemoveBarrier:
+                case DorvinoEvents.SkazkaPathRemoveBarrier:
                     SkazkaPathRemoveBarrier(eventArgs);
                     break;
             }
@@ -52,7 +52,7 @@ namespace dorvino.code.game.behaviours {
 
         private void SkazkaPathRemoveBarrier(DorvinoEventArgs eventArgs) {
             foreach (Entity e in blockers) {
-                e.PostSelfEvent((uint)DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs() {
+                e.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs() {
                     AnimationName = "death",
                     Loop = false
                 });

@@ -51,14 +51,14 @@ namespace dorvino.code.game.behaviours {
 				var bus = Globals.Instance.Events;
 				// Each handler is stored in a field once so the same delegate instance is passed
 				// every frame rather than a fresh one per call.
-				bus.ProcessPersistentEvents ((uint)DorvinoEvents.RevivePlayersOnNextGameplayStart, uniqueName, HandlePlayersReviveRequest_cb);
+				bus.ProcessPersistentEvents (DorvinoEvents.RevivePlayersOnNextGameplayStart, uniqueName, HandlePlayersReviveRequest_cb);
 				// Revive only runs when the Gameplay event arrives after a revive request has been
 				// stored, so the revive request is kept in a flag until then.
-				bus.ProcessPersistentEvents ((uint)DorvinoEvents.GameplayStart, uniqueName, HandleGameplayStart_cb);
-				bus.ProcessPersistentEvents ((uint)DorvinoEvents.AwardXP, uniqueName, HandleXPGain_cb);
-				bus.ProcessPersistentEvents ((uint)DorvinoEvents.ResetXP, uniqueName, ResetXP_cb);
-				bus.ProcessPersistentEvents ((uint)DorvinoEvents.ResetBadLuck, uniqueName, ResetBadLuck_cb);
-				bus.ProcessPersistentEvents ((uint)DorvinoEvents.AwardBadLuck, uniqueName, HandleBadLuckGain_cb);
+				bus.ProcessPersistentEvents (DorvinoEvents.GameplayStart, uniqueName, HandleGameplayStart_cb);
+				bus.ProcessPersistentEvents (DorvinoEvents.AwardXP, uniqueName, HandleXPGain_cb);
+				bus.ProcessPersistentEvents (DorvinoEvents.ResetXP, uniqueName, ResetXP_cb);
+				bus.ProcessPersistentEvents (DorvinoEvents.ResetBadLuck, uniqueName, ResetBadLuck_cb);
+				bus.ProcessPersistentEvents (DorvinoEvents.AwardBadLuck, uniqueName, HandleBadLuckGain_cb);
 			}
 		}
 
@@ -67,15 +67,15 @@ namespace dorvino.code.game.behaviours {
             base.OnSelfEvent(eventId, eventArgs);
             switch (eventId)
             {
-                case (uint)DorvinoEvents.CoinsChanged:
+                case DorvinoEvents.CoinsChanged:
                     HandleCoinsChanged(eventArgs);
                     break;
 
-                case (uint)DorvinoEvents.AnimationEvent:
+                case DorvinoEvents.AnimationEvent:
                     HandleAnimationEvent(eventArgs);
                     break;
 
-                case (uint)DorvinoEvents.BodyPartsChanged:
+                case DorvinoEvents.BodyPartsChanged:
                     HandleBodyPartsChanged(eventArgs);
                     break;
             }
@@ -89,7 +89,7 @@ namespace dorvino.code.game.behaviours {
             // events on this entity are ignored.
             if (eventData.AnimationName == "death" && eventData.AnimationEvent == "Complete")
             {
-                Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.PlayerDied, 
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.PlayerDied, 
                     new PlayerRefEventArgs(){ Player = GetComponent<dorvino.code.game.gameplay.PlayerReference>() });
             }
         }
@@ -151,7 +151,7 @@ namespace dorvino.code.game.behaviours {
 				Globals.Instance.GameActions.ShowBodyPartsNotification(transform.position, reticulatedDelta);
 			}
 			// The visual update is posted even when nothing changed.
-			Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.ShakeCoinsUI);
+			Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ShakeCoinsUI);
 		}
 
 		private void HandleCoinsChanged(DorvinoEventArgs eventArgs)
@@ -177,7 +177,7 @@ namespace dorvino.code.game.behaviours {
 			{
 				Globals.Instance.GameActions.ShowKopekNotification(transform.position, reticulatedDelta);
 			}
-			Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.ShakeCoinsUI);
+			Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ShakeCoinsUI);
 		}
 
 		void HandleGameplayStart(DorvinoEventArgs args) {

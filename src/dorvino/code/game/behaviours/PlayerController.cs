@@ -89,13 +89,13 @@ namespace dorvino.code.game.behaviours
             base.OnSelfEvent(eventId, eventArgs);
             switch (eventId)
             {
-                case (uint)DorvinoEvents.HammerReturned:
+                case DorvinoEvents.HammerReturned:
                     HammerReturnedHandler(eventArgs);
                     break;
-                case (uint)DorvinoEvents.HammerReleased:
+                case DorvinoEvents.HammerReleased:
                     HammerReleasedHandler(eventArgs);
                     break;
-                case (uint)DorvinoEvents.HammerChanged:
+                case DorvinoEvents.HammerChanged:
                     HammerChangedHandler(eventArgs);
                     break;
             }
@@ -139,7 +139,7 @@ namespace dorvino.code.game.behaviours
 
         private void OnControllerDisconnected(ControllerStatusChangedEventArgs args)
         {
-            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.ControllerDisconnected);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ControllerDisconnected);
         }
 
         //Look for real input
@@ -455,11 +455,11 @@ namespace dorvino.code.game.behaviours
             }
             if (PlayerInput.GetButtonUp("Minimap") && !prevRequestSystemPause)
             {
-                Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.EnlargeMinimap);
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.EnlargeMinimap);
             }
             if (PlayerInput.GetButtonDown("QuickMenu"))
             {
-                Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.FavouritesMenuOpen, new FavouritesMenuEventArgs()
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.FavouritesMenuOpen, new FavouritesMenuEventArgs()
                 {
                     PlayerController = this,
                     FavoritesScreenType = FavoritesScreenType.FavoritesScreenTypeSelectItem
@@ -564,7 +564,7 @@ namespace dorvino.code.game.behaviours
                 // Incrementing this id lets PlayerSprint tell that a new combat button was pressed
                 // since the sprint began.
                 inputData.LastButtonPressedId = inputData.LastButtonPressedId + 1;
-                entity.PostSelfEvent((uint)DorvinoEvents.CombatMoveRequested, new ZaldezoCombatMoveChangingEventArgs
+                entity.PostSelfEvent(DorvinoEvents.CombatMoveRequested, new ZaldezoCombatMoveChangingEventArgs
                 {
                     CombatMoveAction = combatMove,
                     CombatMoveName = weaponAttackMove,

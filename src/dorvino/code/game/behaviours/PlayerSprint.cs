@@ -134,7 +134,7 @@ namespace dorvino.code.game.behaviours
 
             switch (eventId)
             {
-                case (uint)DorvinoEvents.CombatMoveEnded:
+                case DorvinoEvents.CombatMoveEnded:
 
                     var remoteArg = eventArgs as CombatMoveEndedEventArgs;
 

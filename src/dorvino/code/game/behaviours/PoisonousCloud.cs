@@ -35,7 +35,7 @@ namespace dorvino.code.game.behaviours
 
             // Send poison event
 
-            Globals.Instance.Events.PostPersistentEvent ((uint)DorvinoEvents.NewStatusEffect, new StatusEffectEventArgs () {
+            Globals.Instance.Events.PostPersistentEvent (DorvinoEvents.NewStatusEffect, new StatusEffectEventArgs () {
                 Duration = BuffLifeTime,
                 EffectName = "poisoned",
                 Entity = entity

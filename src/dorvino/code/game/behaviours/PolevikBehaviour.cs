@@ -72,7 +72,7 @@ namespace dorvino.code.game.behaviours
                 }
                 DialogueSysRoot.SetActive (false);
 
-                Globals.Instance.Events.PostPersistentEvent ((uint)DorvinoEvents.ShowBossHealthBar, new ShowBossHealthBarEventArgs () {
+                Globals.Instance.Events.PostPersistentEvent (DorvinoEvents.ShowBossHealthBar, new ShowBossHealthBarEventArgs () {
                     Entity = entity,
                     CharStats = GetComponent<CharacterStats>()
                 });

@@ -57,7 +57,7 @@ namespace dorvino.code.game.behaviours
 
             // After the boiling pitcher attack recovers, a stagger move always follows, giving the
             // player an opening.
-            if (eventId == (uint)DorvinoEvents.AnimationReachedRecoveryStart && cm != null && cm.ActiveCombatMove != null && cm.ActiveCombatMove.Settings.Name == "Poludnica Boiling Pitcher")
+            if (eventId == DorvinoEvents.AnimationReachedRecoveryStart && cm != null && cm.ActiveCombatMove != null && cm.ActiveCombatMove.Settings.Name == "Poludnica Boiling Pitcher")
             {
                 cm.ExecuteCombatMove("Stagger With Pitcher", "stagger_with_pitcher");
             }
@@ -91,7 +91,7 @@ namespace dorvino.code.game.behaviours
             }
             Dialogue.SetActive(false);
 
-            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.ShowBossHealthBar, new ShowBossHealthBarEventArgs()
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ShowBossHealthBar, new ShowBossHealthBarEventArgs()
             {
                 Entity = entity,
                 CharStats = GetComponent<CharacterStats>()

@@ -19,7 +19,7 @@ namespace dorvino.code.game.behaviours
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if (eventId == (uint)DorvinoEvents.AnimationEvent)
+            if (eventId == DorvinoEvents.AnimationEvent)
             {
                 AnimationEventArgs args = eventArgs as AnimationEventArgs;
                 // The damage is dealt only at the Peak event of the idle animation, matching the

@@ -25,7 +25,7 @@ namespace dorvino.code.game.behaviours
             base.OnSelfEvent (eventId, eventArgs);
 
             switch (eventId) {
-            case (uint)DorvinoEvents.InteractedWith:
+            case DorvinoEvents.InteractedWith:
                 InteractedWithEventArgs interactedWithEventArgs = eventArgs as InteractedWithEventArgs;
 
                 // Event TransitionToAnotherRoom asks for the room change, carrying this portal so arrival can be

@@ -49,7 +49,7 @@ namespace dorvino.code.game.behaviours {
             userInProximitySensor = true;
             wasTriggerd = true;
 
-            TargetEntity.PostSelfEvent ((uint)DorvinoEvents.InteractedWith, new InteractedWithEventArgs () {
+            TargetEntity.PostSelfEvent (DorvinoEvents.InteractedWith, new InteractedWithEventArgs () {
                 SourceEntity = subject
             });
         }
@@ -85,7 +85,7 @@ namespace dorvino.code.game.behaviours {
 
             // The persistent room-entry event is consumed under this UniqueId, once per room
             // entry.
-            Globals.Instance.Events.ProcessPersistentEvents ((uint)DorvinoEvents.PlayerEnteredRoom, UniqueId, OnPlayerEnteredRoom);
+            Globals.Instance.Events.ProcessPersistentEvents (DorvinoEvents.PlayerEnteredRoom, UniqueId, OnPlayerEnteredRoom);
         }
 
         void OnPlayerEnteredRoom (DorvinoEventArgs eventArgs)

@@ -37,8 +37,8 @@ namespace dorvino.code.game.behaviours
         {
             base.OnUpdate();
             // Both UI events restart the pulse curve from its beginning.
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ShowZaldezoUI, UniqueIdentifier, OnShowZaldezoUI);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.HideZaldezoUI, UniqueIdentifier, OnHideZaldezoUI);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ShowZaldezoUI, UniqueIdentifier, OnShowZaldezoUI);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.HideZaldezoUI, UniqueIdentifier, OnHideZaldezoUI);
             if (pulsatingAllowed == true)
             {
                 Pulsate();

@@ -58,9 +58,9 @@ namespace dorvino.code.game.behaviours
         {
             // Both the starting and the final footprint are posted with the same event, once each,
             // so the grid is updated for where the obstacle was and where it now is.
-            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.UpdateGridForObject,
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.UpdateGridForObject,
                 new ObstacleColliderBoundsEventArgs() { ColliderBounds = startingPositionBounds });
-            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.UpdateGridForObject,
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.UpdateGridForObject,
                 new ObstacleColliderBoundsEventArgs() { ColliderBounds = obstacleCollider.bounds });
         }
         

@@ -78,7 +78,7 @@ namespace dorvino.code.game.behaviours
             
             if (Globals.Instance)
             {
-                Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.LevelGenerationCompleted, UniqueName, OnLevelLoaded);
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.LevelGenerationCompleted, UniqueName, OnLevelLoaded);
             }
         }
         

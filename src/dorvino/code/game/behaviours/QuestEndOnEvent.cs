@@ -21,7 +21,7 @@ namespace dorvino.code.game.behaviours
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if (eventId == (uint)Event)
+            if (eventId == Event)
             {
                 if (Check.EvaluateAll(Checks))
                 {

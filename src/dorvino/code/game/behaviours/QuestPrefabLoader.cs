@@ -80,7 +80,7 @@ namespace dorvino.code.game.behaviours
             
             if (Globals.Instance)
             {
-                Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.LevelGenerationCompleted, UniqueName, OnLevelLoaded_cb);
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.LevelGenerationCompleted, UniqueName, OnLevelLoaded_cb);
             }
         }
 
@@ -122,7 +122,7 @@ namespace dorvino.code.game.behaviours
         {
             if (CheckOnInteractedWith)
             {
-                if(eventId == (uint)DorvinoEvents.InteractedWith)
+                if(eventId == DorvinoEvents.InteractedWith)
                 {
                     CheckAndLoad();
 

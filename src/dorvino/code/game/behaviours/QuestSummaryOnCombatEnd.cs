@@ -20,7 +20,7 @@ namespace dorvino.code.game.behaviours
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if (eventId == (uint)DorvinoEvents.CombatEncounterCleared)
+            if (eventId == DorvinoEvents.CombatEncounterCleared)
             {
                 var qs = DorvinoGame.CurrentGame.Narrative.GetQuestState(QuestId);
                 // Overwrites only when allowed, or when the quest has no state or no summary yet.

@@ -16,7 +16,7 @@ namespace dorvino.code.game.behaviours
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if (eventId == (uint)DorvinoEvents.Destroyed)//we never want to use the death event for NPCs, as death animations are slow 
+            if (eventId == DorvinoEvents.Destroyed)//we never want to use the death event for NPCs, as death animations are slow 
             {
                 DorvinoGame.CurrentGame.Narrative.SetQuestSummary(QuestId, SummaryId);
                 

@@ -43,7 +43,7 @@ namespace dorvino.code.game.behaviours
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if (eventId == (uint)DorvinoEvents.Destroyed)
+            if (eventId == DorvinoEvents.Destroyed)
             {
                 var proCamera = GetProCamera();
 

@@ -12,9 +12,9 @@ namespace dorvino.code.game.behaviours
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if (eventId == (uint)DorvinoEvents.Destroyed)
+            if (eventId == DorvinoEvents.Destroyed)
             {
-                barrierRoot.PostSelfEvent((uint)DorvinoEvents.SkazkaPathRemoveBarrier, null);
+                barrierRoot.PostSelfEvent(DorvinoEvents.SkazkaPathRemoveBarrier, null);
             }
         }
     }

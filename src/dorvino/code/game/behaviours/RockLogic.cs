@@ -12,7 +12,7 @@ namespace dorvino.code.game.behaviours
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if (eventId == (uint)DorvinoEvents.Destroyed)
+            if (eventId == DorvinoEvents.Destroyed)
             {
                 OnDestroyed(eventArgs);
             }
@@ -25,7 +25,7 @@ namespace dorvino.code.game.behaviours
             // Reads the collider bounds after recycling, so the position must still be the rock's
             // final one.
             var box = GetComponent<BoxCollider2D>();
-            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.UpdateGridForObject, new ObstacleColliderBoundsEventArgs() { ColliderBounds = box.bounds });
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.UpdateGridForObject, new ObstacleColliderBoundsEventArgs() { ColliderBounds = box.bounds });
         }
     }
 }

@@ -26,7 +26,7 @@ namespace dorvino.code.game.behaviours
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if (eventId == (uint)DorvinoEvents.InteractedWith)
+            if (eventId == DorvinoEvents.InteractedWith)
             {
                 UnlockRune();
             }

@@ -70,7 +70,7 @@ namespace dorvino.code.game.behaviours
                 }
             }
 
-            if (eventId == (uint)DorvinoEvents.AnimationEvent)
+            if (eventId == DorvinoEvents.AnimationEvent)
             {
                 // Assumes animation events always come with AnimationEventArgs.
                 AnimationEventArgs aea = (eventArgs as AnimationEventArgs);
@@ -95,7 +95,7 @@ namespace dorvino.code.game.behaviours
         /// </summary>
         private void TransformationDone()
         {
-            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.ShowBossHealthBar,
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ShowBossHealthBar,
                 new ShowBossHealthBarEventArgs()
                 {
                     Entity = entity,

@@ -16,7 +16,7 @@ namespace dorvino.code.game.behaviours
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             base.OnSelfEvent(eventId, eventArgs);
-            if (eventId == (uint)Event)
+            if (eventId == Event)
             {
                 // Only an exactly empty string selects world flags. A null QuestId takes the quest
                 // branch.

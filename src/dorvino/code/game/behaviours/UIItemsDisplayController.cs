@@ -66,14 +66,14 @@ namespace dorvino.code.game.behaviours
         private void Update()
         {
             // Events are polled each frame under UniqueName rather than subscribed to.
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ApplicationLanguageChanged, UniqueName, UpdateItemIndicatorsSprites_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.UpdateItemsUIDisplay, UniqueName, UpdateItemIndicatorsSprites_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ShowZaldezoUI, UniqueName, OnShowZaldezoUI_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.HideZaldezoUI, UniqueName, OnHideZaldezoUI_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.GoToCutscene, UniqueName, OnHideZaldezoUI_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.DialogueUIWasHidden, UniqueName, ShowItemDisplay_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.MagicItemUseDisabled, UniqueName, MagicItemDisabled_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.MagicItemUseEnabled, UniqueName, MagicItemEnabled_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ApplicationLanguageChanged, UniqueName, UpdateItemIndicatorsSprites_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.UpdateItemsUIDisplay, UniqueName, UpdateItemIndicatorsSprites_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ShowZaldezoUI, UniqueName, OnShowZaldezoUI_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.HideZaldezoUI, UniqueName, OnHideZaldezoUI_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.GoToCutscene, UniqueName, OnHideZaldezoUI_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.DialogueUIWasHidden, UniqueName, ShowItemDisplay_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.MagicItemUseDisabled, UniqueName, MagicItemDisabled_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.MagicItemUseEnabled, UniqueName, MagicItemEnabled_cb);
         }
 
         private void OnHideZaldezoUI(DorvinoEventArgs eventArgs)

@@ -32,7 +32,7 @@ namespace dorvino.code.game.buffs
 
         private void OnEntityEvents(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if (eventId == (uint)DorvinoEvents.HookHit)
+            if (eventId == DorvinoEvents.HookHit)
             {
                 // The roll happens before the target check, so a roll can be used up on a
                 // non-enemy target.

@@ -46,7 +46,7 @@ namespace dorvino.code.game.buffs
             {
                 // Parry hits are polled each update from the persistent event queue instead of
                 // arriving as buff events.
-                Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ParryEffect, uniqueName, HandleParryEvent);
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ParryEffect, uniqueName, HandleParryEvent);
             }
         }
 

@@ -48,7 +48,7 @@ namespace dorvino.code.game.buffs
         private void OnEntityEvents(uint eventId, DorvinoEventArgs eventArgs)
         {
             // Going underground only counts when the active move matches TargetCombatMove.
-            if (eventId == (uint)DorvinoEvents.Underground && cm.ActiveCombatMove.Settings.Name == TargetCombatMove)
+            if (eventId == DorvinoEvents.Underground && cm.ActiveCombatMove.Settings.Name == TargetCombatMove)
             {
                 isUnderground = true;
                 // Seeds the last position so the first update does not measure distance from a
@@ -57,7 +57,7 @@ namespace dorvino.code.game.buffs
             }
 
             // Leaving underground is accepted whatever move is active.
-            if (eventId == (uint)DorvinoEvents.Underground)
+            if (eventId == DorvinoEvents.Underground)
             {
                 isUnderground = false;
             }

@@ -52,7 +52,7 @@ namespace dorvino.code.game.buffs
 
             if (eventId == BuffEvent.Update)
             {
-                Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ItemBought, UniqueId, OnItemBought);
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ItemBought, UniqueId, OnItemBought);
             }
         }
 
@@ -91,7 +91,7 @@ namespace dorvino.code.game.buffs
             }
 
             // Posted on every check, even when nothing changed.
-            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.PricesChanged);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.PricesChanged);
         }
     }
 }

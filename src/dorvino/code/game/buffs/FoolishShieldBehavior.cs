@@ -46,7 +46,7 @@ namespace dorvino.code.game.buffs
             {
                 // Parry events are pulled once per tick instead of being pushed, so a parry is
                 // only handled while this buff is ticking.
-                Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ParryEffect, uniqueName,
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ParryEffect, uniqueName,
                     HandleParryEvent);
             }
         }
@@ -79,7 +79,7 @@ namespace dorvino.code.game.buffs
                         Entity entity = args.Target.GetComponent<Entity>();
                         if (entity != null)
                         {
-                            entity.PostSelfEvent((uint) DorvinoEvents.StunnedEvent, new StunnedEventArgs()
+                            entity.PostSelfEvent(DorvinoEvents.StunnedEvent, new StunnedEventArgs()
                             {
                                 Duration = StunDuration,
                             });

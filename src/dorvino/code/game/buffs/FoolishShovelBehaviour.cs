@@ -134,7 +134,7 @@ namespace dorvino.code.game.buffs
         private GameObject SpawnDamager()
         {
             // The "Circular" damager is parented to the buff target, so it follows the character.
-            DamagerID prefab = Globals.Content.Damagers.GetById("Circular") as DamagerID;
+            DamagerID prefab = Globals.Content.Damagers.GetById("Circular");
             DamagerID instance = prefab.Spawn<DamagerID>(buffTarget.transform);
             instance.transform.position = transform.position;
             DamagerAttackScript script = instance.GetComponent<DamagerAttackScript>();

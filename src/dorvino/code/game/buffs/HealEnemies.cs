@@ -54,7 +54,7 @@ namespace dorvino.code.game.buffs
                         // Example: MaxWillpower 200 and percent 0.1 give 20 points, spread over
                         // HealthRegenerationRate seconds.
                         float maxEffectValue = stats[Stat.MaxWillpower] * HealthRegenerationPercent;
-                        entity.PostSelfEvent((uint)DorvinoEvents.EntityHealthRegeneration, new HealthRegenerationEventArgs()
+                        entity.PostSelfEvent(DorvinoEvents.EntityHealthRegeneration, new HealthRegenerationEventArgs()
                         {
                             HealthRegenerated = maxEffectValue,
                             Duration = HealthRegenerationRate,

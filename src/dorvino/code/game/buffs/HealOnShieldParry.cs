@@ -39,7 +39,7 @@ namespace dorvino.code.game.buffs
             {
                 // Parries are pulled on tick under this buff's own key, so they are only seen
                 // while the buff ticks.
-                Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ParryEffect, uniqueName,
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ParryEffect, uniqueName,
                     HandleParryEvent);
             }
         }

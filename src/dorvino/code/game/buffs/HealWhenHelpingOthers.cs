@@ -31,7 +31,7 @@ namespace dorvino.code.game.buffs
             {
                 // The help events are pulled on tick under this buff's key, and each one calls
                 // OnHelpedOthers once.
-                Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.HelpedOthers, UniqueId, OnHelpedOthers);
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.HelpedOthers, UniqueId, OnHelpedOthers);
             }
 
             // Hit results are not passed on to the base handler.

@@ -40,7 +40,7 @@ namespace dorvino.code.game.buffs
                     healAmount = Amount;
                 }
                 
-                buffTarget.PostSelfEvent((uint) DorvinoEvents.EntityHealthRegeneration, new HealthRegenerationEventArgs()
+                buffTarget.PostSelfEvent(DorvinoEvents.EntityHealthRegeneration, new HealthRegenerationEventArgs()
                 {
                     HealthRegenerated = healAmount,
                     Duration = 0.1f,

@@ -24,7 +24,7 @@ namespace dorvino.code.game.buffs
             // ChanceToHeal uses a 0–100 scale, unlike the 0–1 chances in other buffs.
             if (BuffEvent.HasKilledOther == eventId && MathHelpers.Chance100(ChanceToHeal))
             {
-                buffTarget.PostSelfEvent((uint) DorvinoEvents.EntityHealthRegeneration, new HealthRegenerationEventArgs()
+                buffTarget.PostSelfEvent(DorvinoEvents.EntityHealthRegeneration, new HealthRegenerationEventArgs()
                 {
                     HealthRegenerated = HealAmount,
                     Duration = 0.1f,

@@ -48,7 +48,7 @@ namespace dorvino.code.game.buffs
         {
             // The values are written on every activation of the target move, so they land on the
             // move instance that is active at that moment.
-            if (eventId == (uint)DorvinoEvents.CombatMoveStarted)
+            if (eventId == DorvinoEvents.CombatMoveStarted)
             {
 
                 DorvinoEventArgs dorvinoEventArgs1 = eventArgs;

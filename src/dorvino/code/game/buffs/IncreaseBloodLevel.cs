@@ -23,7 +23,7 @@ namespace dorvino.code.game.buffs
             BloodSpillIntensityEventArgs eventArgs = new BloodSpillIntensityEventArgs();
             eventArgs.BloodSpillIntensity = BloodSpillBonus;
             // The event is posted as persistent on the global bus, not on the target entity.
-            dorvinoBusSystem.PostPersistentEvent((uint)eventId, eventArgs);
+            dorvinoBusSystem.PostPersistentEvent(eventId, eventArgs);
         }
 
         public override void OnRemoved(Entity buffTarget)
@@ -34,7 +34,7 @@ namespace dorvino.code.game.buffs
             uint eventId = DorvinoEvents.BloodSpillIntensity;
             BloodSpillIntensityEventArgs eventArgs = new BloodSpillIntensityEventArgs();
             eventArgs.BloodSpillIntensity = -BloodSpillBonus;
-            dorvinoBusSystem.PostPersistentEvent((uint)eventId, eventArgs);
+            dorvinoBusSystem.PostPersistentEvent(eventId, eventArgs);
         }
     }
 }

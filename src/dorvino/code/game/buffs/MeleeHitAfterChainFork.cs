@@ -26,7 +26,7 @@ namespace dorvino.code.game.buffs
         {
 			// The target of the latest hook command is remembered, because later animation events
 			// rely on it.
-			if (eventId == (uint)DorvinoEvents.HookHit) {
+			if (eventId == DorvinoEvents.HookHit) {
 
                 DorvinoEventArgs dorvinoEventArgs1 = eventArgs;
                 HookHitEventArgs  hookHitEventArgs = dorvinoEventArgs1 as HookHitEventArgs;
@@ -34,7 +34,7 @@ namespace dorvino.code.game.buffs
             }
             // The check uses Unity's bool test, so a destroyed target is skipped. Only targets
             // tagged "enemy" count.
-            if (eventId == (uint)(DorvinoEvents.AnimationEvent) && hookTarget
+            if (eventId == DorvinoEvents.AnimationEvent && hookTarget
                 && hookTarget.HasTag("enemy"))
             {
 
@@ -51,7 +51,7 @@ namespace dorvino.code.game.buffs
                     // current move.
                     if (enemyStats[Stat.Weight] > playerStats[Stat.Weight])
                     {
-                        buffTarget.PostSelfEvent((uint)DorvinoEvents.CombatMoveRequested, new ZaldezoCombatMoveChangingEventArgs()
+                        buffTarget.PostSelfEvent(DorvinoEvents.CombatMoveRequested, new ZaldezoCombatMoveChangingEventArgs()
                         {
                             CombatMoveName = "ZaldezoMeleeInstant3",
                             CombatMoveAction = "Melee",

@@ -47,7 +47,7 @@ namespace dorvino.code.game.buffs
         {
             // The base time scale is set when the target move starts. It is reset to 1 when that
             // move ends, not back to any earlier value.
-            if (eventId == (uint)DorvinoEvents.CombatMoveStarted)
+            if (eventId == DorvinoEvents.CombatMoveStarted)
             {
                 var castEventArgs = eventArgs as CombatMoveEventArgs;
                 if (castEventArgs.Settings.Name == TargetCombatMove)
@@ -56,7 +56,7 @@ namespace dorvino.code.game.buffs
                     targetMoveActive = true;
                 }
             }
-            if (eventId == (uint)DorvinoEvents.CombatMoveEnded)
+            if (eventId == DorvinoEvents.CombatMoveEnded)
             {
                 var castEventArgs = eventArgs as CombatMoveEndedEventArgs;
                 // The ended event carries the move name directly, not settings.

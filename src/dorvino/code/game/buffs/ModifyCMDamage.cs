@@ -37,7 +37,7 @@ namespace dorvino.code.game.buffs
 
         private void OnEntityEvents(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if (eventId == (uint)DorvinoEvents.CombatMoveStarted)
+            if (eventId == DorvinoEvents.CombatMoveStarted)
             {
                 var castEventArgs = eventArgs as CombatMoveEventArgs;
                 // Nothing changes when the target has no CombatMoves component.

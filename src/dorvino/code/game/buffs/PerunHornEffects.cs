@@ -63,7 +63,7 @@ namespace dorvino.code.game.buffs
             };
 
             // Posts the weather that was stored on apply, undoing the rain.
-            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.StartWeatherEffect, weatherEffectsEventArgs);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.StartWeatherEffect, weatherEffectsEventArgs);
         }
 
         Transform CheckAreaAroundZaldezo(Entity buffTarget)
@@ -102,7 +102,7 @@ namespace dorvino.code.game.buffs
             };
 
             // Rain is posted as a persistent global event when the buff is applied.
-            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.StartWeatherEffect, weatherEffectsEventArgs);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.StartWeatherEffect, weatherEffectsEventArgs);
         }
     }
 }

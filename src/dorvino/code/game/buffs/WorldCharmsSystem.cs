@@ -60,10 +60,10 @@ namespace dorvino.code.game.buffs
                 DorvinoGame.Director.OnChapterEnd += OnChapterEnd;
             }
 
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.EntitySpawned, UniqueName, EntitySpawned_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.AddWorldCharm, UniqueName, OnWorldCharmAdded_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.GameplayStart, UniqueName, GameplayStart_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.LevelGenerationCompleted, UniqueName, LevelLoaded_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.EntitySpawned, UniqueName, EntitySpawned_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.AddWorldCharm, UniqueName, OnWorldCharmAdded_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.GameplayStart, UniqueName, GameplayStart_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.LevelGenerationCompleted, UniqueName, LevelLoaded_cb);
         }
 
         private void LevelLoaded(DorvinoEventArgs eventArgs)

@@ -194,7 +194,7 @@ namespace dorvino.code.game.combat
 
             triggeredCombatStart = true;
 
-            Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.CombatEncounterStarted, null);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.CombatEncounterStarted, null);
 
             if (blockerArena != null)
             {
@@ -341,9 +341,9 @@ namespace dorvino.code.game.combat
             }
 
             Globals.Instance.Soundtrack.StopCombatMusic();
-            Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.CombatEncounterCleared, new RoomRefEventArgs {room = room});
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.CombatEncounterCleared, new RoomRefEventArgs {room = room});
             
-            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.FrameFreeze,
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.FrameFreeze,
                 new FrameFreezeEventArgs
                 {
                     Duration = 1.0f,
@@ -354,7 +354,7 @@ namespace dorvino.code.game.combat
                 ChangeDialogueStatus(true);
             }
 
-            entity.PostSelfEvent((uint) DorvinoEvents.CombatEncounterCleared, null);
+            entity.PostSelfEvent(DorvinoEvents.CombatEncounterCleared, null);
 
             if (setFlagOnCombatEnd)
             {
@@ -467,7 +467,7 @@ namespace dorvino.code.game.combat
             {
                 // Kill events are read using this object's name as the key, so encounters need
                 // unique names to keep their own kill streams.
-                Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.EntityKilled, gameObject.name, OnEntityKilled);
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.EntityKilled, gameObject.name, OnEntityKilled);
             }
         }
 

@@ -47,7 +47,7 @@ namespace dorvino.code.game.combat
             UpdateCooldowns();
             // Cooldown triggers go through the shared event key "combat_moves", not the entity's
             // own events.
-            Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.TriggerCooldown, "combat_moves", OnTriggerCooldown_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.TriggerCooldown, "combat_moves", OnTriggerCooldown_cb);
         }
 
         private void OnTriggerCooldown(DorvinoEventArgs eventArgs)
@@ -62,13 +62,13 @@ namespace dorvino.code.game.combat
 
             switch (eventId)
             {
-                case (uint) DorvinoEvents.CombatMoveRequested:
+                case DorvinoEvents.CombatMoveRequested:
                     OnCombatMoveRequested(eventArgs);
                     break;
-                case (uint) DorvinoEvents.AnimationReachedRecoveryStart:
+                case DorvinoEvents.AnimationReachedRecoveryStart:
                     OnRecoveryStart(eventArgs);
                     break;
-                case (uint) DorvinoEvents.AnimationEvent:
+                case DorvinoEvents.AnimationEvent:
                     OnAnimationEvent(eventArgs);
                     break;
                 default:
@@ -80,7 +80,7 @@ namespace dorvino.code.game.combat
         private void OnSourceEntityEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             // On death, buffered moves are dropped and the active move ends without playing idle.
-            if (eventId == (uint) DorvinoEvents.Destroyed)
+            if (eventId == DorvinoEvents.Destroyed)
             {
                 FlushBufferedMoves();
                 ForceCancelActiveMove(false);

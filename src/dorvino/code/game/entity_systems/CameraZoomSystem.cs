@@ -18,7 +18,7 @@ namespace dorvino.code.game.entity_systems
         protected override void OnUpdate()
         {
             base.OnUpdate();
-            Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.EntityDamaged, UniqueIdentifier, OnEntityDamaged);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.EntityDamaged, UniqueIdentifier, OnEntityDamaged);
         }
 
         private void OnEntityDamaged(DorvinoEventArgs eventArgs)

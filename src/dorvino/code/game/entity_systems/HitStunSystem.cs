@@ -144,7 +144,7 @@ namespace dorvino.code.game.entity_systems
                 // and frame 9 ramps up.
                 if (currentFrame < nrFrames * FadeInEnd)
                 {
-                    float newLerpValue = Mathf.Lerp(1f, MinTimeScale, ((float)currentFrame / (nrFrames * FadeInEnd)));
+                    float newLerpValue = Mathf.Lerp(1f, MinTimeScale, (currentFrame / (nrFrames * FadeInEnd)));
                     targetEntity.TimeScaleMultiplier = newLerpValue;
                 }
                 else

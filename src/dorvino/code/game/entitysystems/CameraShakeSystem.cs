@@ -31,8 +31,8 @@ namespace dorvino.code.game.entitysystems
             base.OnUpdate();
             // The identifier lets the bus track what this system has already consumed from each
             // persistent event.
-            Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.EntityDamaged, UniqueIdentifier, EntityDamaged_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.ShakeCameraCustom, UniqueIdentifier, CustomShake_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.EntityDamaged, UniqueIdentifier, EntityDamaged_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ShakeCameraCustom, UniqueIdentifier, CustomShake_cb);
         }
 
         /// <summary>
@@ -126,7 +126,7 @@ namespace dorvino.code.game.entitysystems
             
             // The actual camera movement is left to whichever listener handles SHAKE_CAMERA.
             Globals.Instance.Events.PostPersistentEvent(
-                (uint) DorvinoEvents.ShakeCamera,
+                 DorvinoEvents.ShakeCamera,
                 new ShakeCameraEventArgs { ShakeParams = shakeParams }
             );
         }

@@ -32,7 +32,7 @@ namespace dorvino.code.game.entitysystems
         protected override void OnUpdate()
         {
             base.OnUpdate();
-            Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.EntitySpawned, UniqueName, OnEntitySpawned);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.EntitySpawned, UniqueName, OnEntitySpawned);
         }
 
         private void OnEntitySpawned(DorvinoEventArgs eventArgs)

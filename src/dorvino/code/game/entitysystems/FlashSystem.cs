@@ -39,9 +39,9 @@ namespace dorvino.code.game.entitysystems
         protected override void OnUpdate()
         {
             base.OnUpdate();
-            Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.EntityDamaged, UniqueName, EntityDamaged_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.FlashRequested, UniqueName, FlashRequested_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.PowershotReady, UniqueName, OnPowershotReady_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.EntityDamaged, UniqueName, EntityDamaged_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.FlashRequested, UniqueName, FlashRequested_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.PowershotReady, UniqueName, OnPowershotReady_cb);
         }
 
         private void OnPowershotReady(DorvinoEventArgs eventArgs)

@@ -40,9 +40,9 @@ namespace dorvino.code.game.entitysystems
         protected override void OnUpdate()
         {
             base.OnUpdate();
-            Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.CombatEncounterCleared, UniqueIdentifier, OnCombatEncounterCleared_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.EntityDamaged, UniqueIdentifier, OnEntityDamaged_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint) DorvinoEvents.FrameFreeze, UniqueIdentifier, OnFrameFreeze_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.CombatEncounterCleared, UniqueIdentifier, OnCombatEncounterCleared_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.EntityDamaged, UniqueIdentifier, OnEntityDamaged_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.FrameFreeze, UniqueIdentifier, OnFrameFreeze_cb);
             
             // Runs after the events, so a slowdown requested this frame starts counting in the
             // same update.

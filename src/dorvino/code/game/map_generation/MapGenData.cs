@@ -169,7 +169,7 @@ namespace dorvino.code.game.map_generation
 
         public override string ToString()
         {
-            return string.Format("RoomPool({0})", (object)this.Count);
+            return string.Format("RoomPool({0})", this.Count);
         }
     }
     

@@ -240,7 +240,7 @@ namespace dorvino.code.game.map_generation
                         // missingCriticalRooms; for example, weights 1 and 1 with 3 missing ask
                         // for 2 each.
                         var numRoomsToSpawn =
-                            Mathf.CeilToInt(((float) candidateFiller.Weight / (float) maxWeight) * missingCriticalRooms);
+                            Mathf.CeilToInt((candidateFiller.Weight / (float) maxWeight) * missingCriticalRooms);
                         // Counts rooms, not quests, so a multi-room quest can overshoot the
                         // target.
                         while (numRoomsToSpawn > 0)

@@ -30,7 +30,7 @@ namespace dorvino.code.game.nodecanvas{
             // Registration is done on every execute, not once in init.
             entity.RegisterForEvents(OnEntityEvent);
             timer = PlayDuration.value;
-            entity.PostSelfEvent((uint)DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs()
+            entity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs()
             {
                 AnimationName = AnimationName,
                 Loop = finishAfter == FinishAfter.Time
@@ -53,7 +53,7 @@ namespace dorvino.code.game.nodecanvas{
 
         private void OnEntityEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if (eventId != (uint)DorvinoEvents.AnimationEvent)
+            if (eventId != DorvinoEvents.AnimationEvent)
             {
                 return;
             }

@@ -39,13 +39,13 @@ namespace dorvino.code.game.pathfinding
         protected override void OnUpdate()
         {
             Globals.Instance.Events.ProcessPersistentEvents(
-                (uint)DorvinoEvents.LevelGenerationCompleted,
+                DorvinoEvents.LevelGenerationCompleted,
                 "PathFinderSystem",
                 CreateAllGrids_cb);
 
 
             Globals.Instance.Events.ProcessPersistentEvents(
-                (uint)DorvinoEvents.UpdateGridForObject,
+                DorvinoEvents.UpdateGridForObject,
                 "PathFinderSystem", 
                 UpdateGridForObject_cb);
         }

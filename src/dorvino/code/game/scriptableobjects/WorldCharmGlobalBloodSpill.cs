@@ -20,7 +20,7 @@ namespace dorvino.code.game.scriptableobjects
         public override void OnPreprocessEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
 
-            if(eventId == (uint)DorvinoEvents.EntityDamaged)
+            if(eventId == DorvinoEvents.EntityDamaged)
             {
                 HitResultsEventArgs hitArgs = eventArgs as HitResultsEventArgs;
                 // The cast result is used without a check, so this assumes HitSuccess always

@@ -29,7 +29,7 @@ namespace dorvino.code.game.ui
 
         void Update()
         {
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ReputationChanged, UniqueName,
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ReputationChanged, UniqueName,
                 HandleReputationChange);
         }
 

@@ -39,9 +39,9 @@ namespace dorvino.code.game.ui
 
         void Update()
         {
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.RefreshCharmUI, UniqueName, RefreshCharmUI_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.PresentCharmStack, UniqueName, PresentCharmStack_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.NewPlayerSpawned, UniqueName, OnNewPlayerSpawned_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.RefreshCharmUI, UniqueName, RefreshCharmUI_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.PresentCharmStack, UniqueName, PresentCharmStack_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.NewPlayerSpawned, UniqueName, OnNewPlayerSpawned_cb);
 
             UpdateCharmsUI();
         }

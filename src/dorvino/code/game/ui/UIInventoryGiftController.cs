@@ -111,9 +111,9 @@ using TMPro;
                 // Events are polled every frame by UniqueName instead of pushed, so the screen
                 // only reacts while this component is enabled and Update runs.
                 DorvinoBusSystem events = Globals.Instance.Events;
-                events.ProcessPersistentEvents((uint) DorvinoEvents.GiftProcessStarted, UniqueName,
+                events.ProcessPersistentEvents(DorvinoEvents.GiftProcessStarted, UniqueName,
                     OnGiftProcessStarted_cb);
-                events.ProcessPersistentEvents((uint) DorvinoEvents.InventoryChanged, UniqueName,
+                events.ProcessPersistentEvents(DorvinoEvents.InventoryChanged, UniqueName,
                     OnInventoryChanged_cb);
             }
             
@@ -225,7 +225,7 @@ using TMPro;
 
                 // CanceledByUser is only ever set to true here, on the close path, not when an
                 // item is given.
-                Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.GiftProcessCanceled,
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.GiftProcessCanceled,
                     new GiftProcessClosedEventArgs
                     {
                         CanceledByUser = true,
@@ -235,7 +235,7 @@ using TMPro;
                 // OnGift instead.
                 if (screenType != TradeScreenType.InventoryScreenTypeTrade)
                 {
-                    Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.HideGiftUI, null);
+                    Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.HideGiftUI, null);
                 }
             }
 
@@ -256,7 +256,7 @@ using TMPro;
                 if (selectedItem == null) return;
 
                 Globals.Instance.GameActions.AddGiftItemToQueue(playerController.EntityId, CurrentSelectionID, GiftTargetId);
-                Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.StartTradeStackAnimation, null);
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.StartTradeStackAnimation, null);
 
                 // In gift mode the screen stays open so more items can be given; only a sale
                 // closes it.
@@ -266,7 +266,7 @@ using TMPro;
                 }
                 
                 ExecuteCloseScreen();
-                Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.HideGiftUI, null);
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.HideGiftUI, null);
             }
 
             public void OnBuyBackClicked()

@@ -44,8 +44,8 @@ namespace dorvino.code.game.ui
                 UpdateMagicItemDisplay();
             }
 
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ShowZaldezoUI, UniqueName, UpdateMagicItem_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.UpdateItemsUIDisplay, UniqueName, UpdateMagicItem_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ShowZaldezoUI, UniqueName, UpdateMagicItem_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.UpdateItemsUIDisplay, UniqueName, UpdateMagicItem_cb);
         }
 
         private void UpdateMagicItem(DorvinoEventArgs eventArgs)

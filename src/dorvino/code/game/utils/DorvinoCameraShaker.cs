@@ -104,7 +104,7 @@ namespace dorvino.code.game.utils
         void Update()
         {
             if (Globals.Instance)
-                Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ShakeCamera, UniqueName, OnShakeCamera_cb);
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ShakeCamera, UniqueName, OnShakeCamera_cb);
             
             if (!isRunning)
             {

@@ -54,9 +54,9 @@ namespace dorvino.code.engine.ui.menus {
 
             Canvas.gameObject.SetActive(isActive);
             
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.HideZaldezoUI, UniqueName, OnHideZaldezoUI_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ShowZaldezoUI, UniqueName, OnShowZaldezoUI_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.CoinsAndBodyPartsUI, UniqueName, HandleBodyPartsUIEvent_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.HideZaldezoUI, UniqueName, OnHideZaldezoUI_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ShowZaldezoUI, UniqueName, OnShowZaldezoUI_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.CoinsAndBodyPartsUI, UniqueName, HandleBodyPartsUIEvent_cb);
 
             // Any mismatch with the player's count restarts a fade in, once per frame, until the
             // counter catches up.

@@ -68,9 +68,9 @@ namespace dorvino.code.engine.ui.menus
             bool displayCanvas = this.ZaldezoUIIsOnScreen && !DorvinoGame.MetaData.Settings.IsUIHidden;
             Canvas.gameObject.SetActive(displayCanvas);
 
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.HideZaldezoUI, UniqueName, OnHideZaldezoUI_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ShowZaldezoUI, UniqueName, OnShowZaldezoUI_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.CoinsAndBodyPartsUI, UniqueName, HandleCoinsUiEvent_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.HideZaldezoUI, UniqueName, OnHideZaldezoUI_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ShowZaldezoUI, UniqueName, OnShowZaldezoUI_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.CoinsAndBodyPartsUI, UniqueName, HandleCoinsUiEvent_cb);
 
             // Any gap between drawn and real coins brings the display back in, so a pickup is seen
             // even after the timed fade.

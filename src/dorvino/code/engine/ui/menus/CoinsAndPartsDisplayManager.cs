@@ -68,10 +68,10 @@ namespace dorvino.code.engine.ui.menus
                 this.Canvas.enabled = displayCanvas;
             }
 
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.HideZaldezoUI, UniqueName, OnHideZaldezoUI_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ShowZaldezoUI, UniqueName, OnShowZaldezoUI_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ResetCoinsDisplay, UniqueName, OnResetCoinsDisplay_cb);
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.CoinsAndBodyPartsUI, UniqueName, HandleCoinsAndBodyPartsUIEvent_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.HideZaldezoUI, UniqueName, OnHideZaldezoUI_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ShowZaldezoUI, UniqueName, OnShowZaldezoUI_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ResetCoinsDisplay, UniqueName, OnResetCoinsDisplay_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.CoinsAndBodyPartsUI, UniqueName, HandleCoinsAndBodyPartsUIEvent_cb);
 
             // Either count differing from the player's totals brings the display back in.
             if (ZaldezoUIIsOnScreen && currentBodyParts != DorvinoGame.CurrentGame.Player.NrOfBodyParts || (ZaldezoUIIsOnScreen && currentCoins != DorvinoGame.CurrentGame.Player.NrOfCoins))

@@ -192,7 +192,7 @@ namespace dorvino.code.engine.ui.menus
 
         public void UpdateControlsForPC()
         {
-            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.KeyRemappingEvent);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.KeyRemappingEvent);
         }
     }
 }

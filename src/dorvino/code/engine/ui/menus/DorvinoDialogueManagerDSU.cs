@@ -29,7 +29,7 @@ namespace dorvino.code.engine.UI.menus
             // Globals may not exist yet, in which case events wait for a later frame.
             if (Globals.Instance)
             {
-                Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.StartDialogueConversation, UniqueName, this.OnStartConversation_cb);
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.StartDialogueConversation, UniqueName, this.OnStartConversation_cb);
             }
         }
 

@@ -431,7 +431,7 @@ namespace dorvino.code.engine.UI.menus
             // next line only when none of them were still typing.
             for (int i = 0, capacity = conversationUIElements.subtitlePanels.Length; i < capacity; i++)
             {
-                StandardUISubtitlePanel p = conversationUIElements.subtitlePanels[i] as StandardUISubtitlePanel;
+                StandardUISubtitlePanel p = conversationUIElements.subtitlePanels[i];
 
                 if (p is SpeechBubbleSubtitlePanel)
                 {

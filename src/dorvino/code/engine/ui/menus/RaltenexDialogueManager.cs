@@ -23,7 +23,7 @@ namespace dorvino.code.engine.UI.menus
 
         public void StartRaltenexDialogue(RaltenexDialogueData dialogueData, PlayerController playerController)
         {
-            dorvino.code.game.utils.Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.StartRaltenexDialog, null);
+            dorvino.code.game.utils.Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.StartRaltenexDialog, null);
 
             this.dialogueData = dialogueData;
             currentDialogueResult = new RaltenexDialogueResults();
@@ -62,7 +62,7 @@ namespace dorvino.code.engine.UI.menus
 
             // The conversation is not started here; DorvinoDialogueManagerDSU picks up this event in
             // its own Update.
-            dorvino.code.game.utils.Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.StartDialogueConversation, args);
+            dorvino.code.game.utils.Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.StartDialogueConversation, args);
         }
 
         private void Raltenex_conversationEnded(Transform t)

@@ -32,7 +32,7 @@ namespace dorvino.code.engine.ui.menus
             HandleBlinkEvent_cb = HandleBlinkEvent;
             // Plays the idle animation at once if the level changed from the default level 1.
             if(UpdateIcon())
-                BadLuckPlayback.PostSelfEvent((uint)DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = idleLevel, Loop = true, DoNothingIfSameAnimation = true });
+                BadLuckPlayback.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = idleLevel, Loop = true, DoNothingIfSameAnimation = true });
         }
 
         public override void OnDestroy()
@@ -48,7 +48,7 @@ namespace dorvino.code.engine.ui.menus
 
         void Update()
         {
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.BadLuckChanged, UniqueName, HandleBlinkEvent_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.BadLuckChanged, UniqueName, HandleBlinkEvent_cb);
             var trueCurrentValue = zaldezoStats ? zaldezoStats.BadLuckRatio : 0f;
             // Exact float comparison: the easing below snaps to the target so this stops firing
             // once reached.
@@ -72,7 +72,7 @@ namespace dorvino.code.engine.ui.menus
                 }
 
                 if (UpdateIcon())
-                    BadLuckPlayback.PostSelfEvent((uint)DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = idleLevel, Loop = true, DoNothingIfSameAnimation = true });
+                    BadLuckPlayback.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = idleLevel, Loop = true, DoNothingIfSameAnimation = true });
             }
         }
 
@@ -144,14 +144,14 @@ namespace dorvino.code.engine.ui.menus
 
         private void OnEntityEvents(uint eventId, DorvinoEventArgs eventArgs)
         {
-            if (eventId == (uint)DorvinoEvents.AnimationEvent)
+            if (eventId == DorvinoEvents.AnimationEvent)
             {
                 var args = eventArgs as AnimationEventArgs;
                 // After any blink animation completes, the current idle loop resumes.
                 if (args.AnimationName == "blink_level0" || args.AnimationName == "blink_level1" || args.AnimationName == "blink_level2" || args.AnimationName == "blink_level3")
                 {
                     if (args.AnimationEvent == "Complete")
-                        BadLuckPlayback.PostSelfEvent((uint)DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = idleLevel, Loop = true, DoNothingIfSameAnimation = true });
+                        BadLuckPlayback.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = idleLevel, Loop = true, DoNothingIfSameAnimation = true });
                 }
             }
         }
@@ -161,7 +161,7 @@ namespace dorvino.code.engine.ui.menus
             // Assumes SetStats has been called; it dereferences zaldezoStats without a check.
             if(zaldezoStats.BadLuckRatio != 1.0f)
             { 
-            BadLuckPlayback.PostSelfEvent((uint)DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = blinkLevel, Loop = true, DoNothingIfSameAnimation = true });
+            BadLuckPlayback.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs { AnimationName = blinkLevel, Loop = true, DoNothingIfSameAnimation = true });
             DorvinoAudioHelper.TryPlaySoundWithID("event:/ui/gain_bad_luck");
             }
         }

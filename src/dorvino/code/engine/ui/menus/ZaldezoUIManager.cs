@@ -42,11 +42,11 @@ namespace dorvino.code.engine.ui.menus {
 
         this.Canvas.gameObject.SetActive(displayCanvas);
 
-        Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.HideZaldezoUI,
+        Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.HideZaldezoUI,
         UniqueName,
         this.OnHideUI_cb);
 
-        Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.ShowZaldezoUI,
+        Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.ShowZaldezoUI,
           UniqueName,
           this.OnShowUI_cb);
       }
@@ -66,8 +66,8 @@ namespace dorvino.code.engine.ui.menus {
         // The show event is expected to carry UIRequestedEventArgs with the player controller.
         this.playerController = uiArgs.PlayerController;
 
-        Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.ClearWillpowerBarAnimation);
-        Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.UpdateItemsUIDisplay);
+        Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ClearWillpowerBarAnimation);
+        Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.UpdateItemsUIDisplay);
 
         UpdateUI();
       }

@@ -41,7 +41,7 @@ namespace dorvino.code.game.behaviours.dialogue
                     FinishedSetupEventHandler handler2 = (FinishedSetupEventHandler)System.Delegate.Combine(OnFinishedSetupEvent, value);
                     handler1 = System.Threading.Interlocked.CompareExchange<FinishedSetupEventHandler>(
                         ref _OnFinishedSetupEvent, handler2, OnFinishedSetupEvent);
-                } while ((object)handler1 != (object)OnFinishedSetupEvent);
+                } while (handler1 != (object)OnFinishedSetupEvent);
             }
             remove
             {
@@ -53,7 +53,7 @@ namespace dorvino.code.game.behaviours.dialogue
                     FinishedSetupEventHandler handler2 = (FinishedSetupEventHandler)System.Delegate.Remove(OnFinishedSetupEvent, value);
                     handler1 = System.Threading.Interlocked.CompareExchange<FinishedSetupEventHandler>(
                         ref _OnFinishedSetupEvent, handler2, OnFinishedSetupEvent);
-                } while ((object)handler1 != (object)OnFinishedSetupEvent);
+                } while (handler1 != (object)OnFinishedSetupEvent);
             }
         }
 

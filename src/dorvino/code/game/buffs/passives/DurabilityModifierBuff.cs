@@ -30,7 +30,7 @@ namespace dorvino.code.game.buffs.passives
             // Globals may not exist yet while the object updates, so polling waits for it.
             if (Globals.Instance)
             {
-                Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.CraftWeapon, UniqueName, OnCraftWeapon);
+                Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.CraftWeapon, UniqueName, OnCraftWeapon);
             }
         }
 

@@ -27,10 +27,10 @@ namespace dorvino.code.game.buffs.passives
             // Characters without an Afraid state get no fear, status icon or VFX.
             if (state && state.HasAvailableState(LifecycleState.Afraid))
             {
-                buffTarget.PostSelfEvent((uint)DorvinoEvents.FearedEvent, new FearedEventArgs { Enabled = true, Duration = buffDuration, Entity = buffTarget });
+                buffTarget.PostSelfEvent(DorvinoEvents.FearedEvent, new FearedEventArgs { Enabled = true, Duration = buffDuration, Entity = buffTarget });
                 // The instance id is the source, so the removal later clears only this buff's
                 // status effect.
-                Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.NewStatusEffect, new StatusEffectEventArgs { Duration = buffDuration, Entity = buffTarget, EffectName = EffectName, SourceID = this.GetInstanceID() });
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.NewStatusEffect, new StatusEffectEventArgs { Duration = buffDuration, Entity = buffTarget, EffectName = EffectName, SourceID = this.GetInstanceID() });
 
 
                 foreach (var item in VFX)
@@ -50,8 +50,8 @@ namespace dorvino.code.game.buffs.passives
             // Checked again on removal so the disable event matches what was enabled.
             if (state && state.HasAvailableState(LifecycleState.Afraid))
             {
-                buffTarget.PostSelfEvent((uint)DorvinoEvents.FearedEvent, new FearedEventArgs { Enabled = false });
-                Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.RemoveStatusEffect, new RemoveStatusEffectEventArgs { Entity = buffTarget, EffectName = EffectName, SourceID = this.GetInstanceID() });
+                buffTarget.PostSelfEvent(DorvinoEvents.FearedEvent, new FearedEventArgs { Enabled = false });
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.RemoveStatusEffect, new RemoveStatusEffectEventArgs { Entity = buffTarget, EffectName = EffectName, SourceID = this.GetInstanceID() });
 
             }
         }

@@ -83,7 +83,7 @@ namespace dorvino.code.game.buffs.passives
                     // A time scale of 0 halts the entity's own animation and timing. It is reset
                     // to 1 on removal or on death.
                     buffTarget.TimeScaleMultiplier = 0;
-                    Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.NewStatusEffect,
+                    Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.NewStatusEffect,
                         new StatusEffectEventArgs()
                         {
                             Duration = buffDuration,
@@ -113,7 +113,7 @@ namespace dorvino.code.game.buffs.passives
                     pathFinder.enabled = pathFinderState;
                 }
             
-                Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.RemoveStatusEffect,
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.RemoveStatusEffect,
                     new RemoveStatusEffectEventArgs() 
                     {
                         Entity = buffTarget,

@@ -74,7 +74,7 @@ namespace dorvino.code.game.buffs.passives
                 buffTarget.gameObject.layer = LayerMask.NameToLayer("Player");
             }
             
-            Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.NewStatusEffect,
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.NewStatusEffect,
                 new StatusEffectEventArgs()
                 {
                     Duration = buffDuration,
@@ -102,7 +102,7 @@ namespace dorvino.code.game.buffs.passives
             bb.SetValue("target_layer", targetLayer);
             buffTarget.gameObject.layer = LayerMask.NameToLayer("Enemy");
             
-            Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.RemoveStatusEffect,
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.RemoveStatusEffect,
                 new RemoveStatusEffectEventArgs()
                 {
                     Entity = buffTarget,

@@ -23,7 +23,7 @@ namespace dorvino.code.game.buffs.passives
                     this.elapsedTime += DorvinoTime.GetElapsedGameTime(buffTarget);
                     if (this.elapsedTime >= this.StunInterval)
                     {
-                        buffTarget.PostSelfEvent((uint)DorvinoEvents.StunnedEvent, new StunnedEventArgs()
+                        buffTarget.PostSelfEvent(DorvinoEvents.StunnedEvent, new StunnedEventArgs()
                         {
                             Duration = this.Duration,
                         });

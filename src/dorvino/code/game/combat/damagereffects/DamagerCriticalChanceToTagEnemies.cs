@@ -29,7 +29,7 @@ namespace dorvino.code.game.combat.damagereffects
                 // Chance grows with the player's righteous reputation, e.g. reputation 5 with
                 // increment 1 adds 5.
                 var righteousData = DorvinoGame.CurrentGame.Player.Reputation.GetReputationData("righteous");
-                var righteousChance = ((float)righteousData.Value) * RighteousChanceIncrement;
+                var righteousChance = righteousData.Value * RighteousChanceIncrement;
                 
                 // Changes the damager's crit chance rather than this hit's values, so it only
                 // counts if it runs before damage is resolved.

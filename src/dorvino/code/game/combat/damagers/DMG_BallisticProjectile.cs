@@ -82,7 +82,7 @@ namespace dorvino.code.game.combat.damagers
 
         private void ChangeProjectileAnimation(string newAnimation, bool loop)
         {
-            entity.PostSelfEvent((uint)DorvinoEvents.AnimationChanging,
+            entity.PostSelfEvent(DorvinoEvents.AnimationChanging,
                 new AnimationChangingEventArgs { AnimationName = newAnimation, Loop = loop });
         }
 
@@ -320,7 +320,7 @@ namespace dorvino.code.game.combat.damagers
             
             if (HasSplash)
             {
-                entity.PostSelfEvent((uint) DorvinoEvents.AnimationChanging,
+                entity.PostSelfEvent(DorvinoEvents.AnimationChanging,
                     new AnimationChangingEventArgs { AnimationName = SplashAnimation, Loop = false });
             }
             else

@@ -147,7 +147,7 @@ namespace dorvino.code.game.combat.damagers
             // taken before it moves.
             if (distance < PickupDistance)
             {
-                Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.BreadDroped, new BreadDropedEventArgs()
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.BreadDroped, new BreadDropedEventArgs()
                 {
                     BreadEntity = entity
                 });

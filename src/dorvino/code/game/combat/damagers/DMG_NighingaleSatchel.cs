@@ -68,7 +68,7 @@ namespace dorvino.code.game.combat.damagers
 
             isDuringSplash = true;
 
-            entity.PostSelfEvent((uint)DorvinoEvents.AnimationChanging,
+            entity.PostSelfEvent(DorvinoEvents.AnimationChanging,
                 new AnimationChangingEventArgs { AnimationName = "death", Loop = false });
             TryApplyBuff();
         }

@@ -31,7 +31,7 @@ namespace dorvino.code.game.combat.damagers
 
             if (HasSplash)
             {
-                entity.PostSelfEvent((uint)DorvinoEvents.AnimationChanging,
+                entity.PostSelfEvent(DorvinoEvents.AnimationChanging,
                     new AnimationChangingEventArgs { AnimationName = SplashAnimation, Loop = false });
             }
             else

@@ -96,7 +96,7 @@ namespace dorvino.code.game.combat.damagers
         private void KillProjectile()
         {
             projectileIsDying = true;
-            entity.PostSelfEvent((uint)DorvinoEvents.AnimationChanging,
+            entity.PostSelfEvent(DorvinoEvents.AnimationChanging,
                 new AnimationChangingEventArgs { AnimationName = "death", Loop = false });
         }
 
@@ -119,7 +119,7 @@ namespace dorvino.code.game.combat.damagers
             ProjectileShadow.SetActive(false);
 
             //death anim 
-            entity.PostSelfEvent((uint)DorvinoEvents.AnimationChanging,
+            entity.PostSelfEvent(DorvinoEvents.AnimationChanging,
                 new AnimationChangingEventArgs { AnimationName = "death", Loop = false });
         }
     }

@@ -57,7 +57,7 @@ namespace dorvino.code.game.combat.moves
             base.OnUpdate();
 
             // Posted on every update while the move is active, not once.
-            sourceEntity.PostSelfEvent(DorvinoEvents.GrapplingHookActivated, (DorvinoEventArgs)null);
+            sourceEntity.PostSelfEvent(DorvinoEvents.GrapplingHookActivated, null);
 
             bool secondaryIsPressed = inputData.SecondaryIsPressed;
 
@@ -82,8 +82,8 @@ namespace dorvino.code.game.combat.moves
                     movementData.LookAtEnabled = false;
                     hookShot = true;
                     sourceEntity.GetComponent<PlayerController>().EnableCursorTrail(false);
-                    sourceEntity.PostSelfEvent(DorvinoEvents.StateEnded, (DorvinoEventArgs)null);
-                    entity.PostSelfEvent(DorvinoEvents.ZaldezoHookReleased, (DorvinoEventArgs)null);
+                    sourceEntity.PostSelfEvent(DorvinoEvents.StateEnded, null);
+                    entity.PostSelfEvent(DorvinoEvents.ZaldezoHookReleased, null);
                 }
             }
         }

@@ -58,7 +58,7 @@ namespace dorvino.code.game.combat.moves
 				// animation.
 				if (currentSneeze <= Sneeze)
 				{
-					entity.PostSelfEvent((uint)DorvinoEvents.SpawnDamager);
+					entity.PostSelfEvent(DorvinoEvents.SpawnDamager);
 				}
 				else
 				{

@@ -22,7 +22,7 @@ namespace dorvino.code.game.combat.moves
 
 		private void OnSpearLaunchEvent(uint eventId, DorvinoEventArgs eventArgs)
 		{
-			if (eventId != (uint)DorvinoEvents.AnimationEvent)
+			if (eventId != DorvinoEvents.AnimationEvent)
 			{
 				return;
 			}

@@ -65,7 +65,7 @@ namespace dorvino.code.game.combat.moves
                             // the skin change overwrites it, and the target is killed only after
                             // its position and type have been read.
                             SpawnEquipedWeapon();
-                            sourceEntity.PostSelfEvent((uint)DorvinoEvents.PositionChanged, new MovementChangedEventArgs { Position = targetWeapon.transform.position });
+                            sourceEntity.PostSelfEvent(DorvinoEvents.PositionChanged, new MovementChangedEventArgs { Position = targetWeapon.transform.position });
                             ChangeKsocheiSkin();
                             targetWeapon.GetComponent<CharacterStats>().ForceKillEnemy();
                             var animToChange = animationName == "teleport_start" ? "teleport_end" : "near_death_teleport_end";

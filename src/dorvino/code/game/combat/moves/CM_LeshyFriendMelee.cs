@@ -57,7 +57,7 @@ namespace dorvino.code.game.combat.moves
                         // stored at move start; without a target the previous offset is reused.
                         damager.DamagerData.Offset = state.CurrentTarget.transform.position - sourceEntity.transform.position;
                     }
-                    entity.PostSelfEvent((uint)DorvinoEvents.SpawnDamager, null);
+                    entity.PostSelfEvent(DorvinoEvents.SpawnDamager, null);
                 }
                 
             }

@@ -62,7 +62,7 @@ namespace dorvino.code.game.combat.moves
                     Damager damager = GetComponent<Damager>();
                     // Damage lands at the locked hit target, not at the player's current position.
                     damager.DamagerData.Offset = leshy.HitTarget.transform.position - sourceEntity.transform.position;
-                    entity.PostSelfEvent((uint)DorvinoEvents.SpawnDamager, null);
+                    entity.PostSelfEvent(DorvinoEvents.SpawnDamager, null);
                 }
                 
             }

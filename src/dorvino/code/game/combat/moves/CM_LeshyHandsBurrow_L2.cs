@@ -61,7 +61,7 @@ namespace dorvino.code.game.combat.moves
             base.OnUpdate();
 
             // Polls persistent kill events every frame under a fixed name.
-            Globals.Instance.Events.ProcessPersistentEvents((uint)DorvinoEvents.EntityKilled, UniqueName, OnLeshyArmKilled_cb);
+            Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.EntityKilled, UniqueName, OnLeshyArmKilled_cb);
         }
 
         public void ArmKilled(DorvinoEventArgs eventArgs)

@@ -35,7 +35,7 @@ namespace dorvino.code.game.combat.moves
         {
             if(eventName == AnimationEvent)
             {
-                Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.ShakeCameraCustom, new CameraShakeEventArgs { Type = ShakeType.Large });
+                Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ShakeCameraCustom, new CameraShakeEventArgs { Type = ShakeType.Large });
 
                 // Only the first count slots are scanned; slots from earlier casts are not
                 // cleared, so anything past count is ignored.

@@ -16,7 +16,7 @@ namespace dorvino.code.game.combat.moves
             // never seen jumping; this requires a current target at that moment.
             if (animationName == "disappear" && eventName == "Complete")
             {
-                sourceEntity.PostSelfEvent((uint)DorvinoEvents.PositionChanged, new MovementChangedEventArgs{ Position = state.CurrentTarget.transform.position });                
+                sourceEntity.PostSelfEvent(DorvinoEvents.PositionChanged, new MovementChangedEventArgs{ Position = state.CurrentTarget.transform.position });                
                 ChangeEntityAnimation("ambush");
             }
         }

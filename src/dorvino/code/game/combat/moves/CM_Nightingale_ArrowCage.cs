@@ -86,7 +86,7 @@ namespace dorvino.code.game.combat.moves
             // animation.
             yield return new WaitForSeconds(2f);
             
-            sourceEntity.PostSelfEvent((uint)DorvinoEvents.PositionChanged, 
+            sourceEntity.PostSelfEvent(DorvinoEvents.PositionChanged, 
                 new MovementChangedEventArgs{Position = state.CurrentTarget != null ? state.CurrentTarget.position : sourceEntity.transform.position});
             
             ChangeEntityAnimation("land");

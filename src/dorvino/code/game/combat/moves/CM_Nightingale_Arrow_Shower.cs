@@ -68,7 +68,7 @@ namespace dorvino.code.game.combat.moves
             yield return new WaitForSeconds(2f);
             
             // Lands on the target's current position, or stays in place when there is no target.
-            sourceEntity.PostSelfEvent((uint)DorvinoEvents.PositionChanged, 
+            sourceEntity.PostSelfEvent(DorvinoEvents.PositionChanged, 
                 new MovementChangedEventArgs{Position = state.CurrentTarget != null ? state.CurrentTarget.position : sourceEntity.transform.position});
             
             ChangeEntityAnimation("land");

@@ -40,7 +40,7 @@ namespace dorvino.code.game.combat.moves
             base.OnSourceEntityEvent(eventId, eventArgs);
 
             // Any hit registered on the boss during this move breaks it into the Staggered move.
-            if (eventId == (uint) DorvinoEvents.Hit)
+            if (eventId == DorvinoEvents.Hit)
             {
                 CombatMoves nocnitsaCombatMoves = sourceEntity.GetComponent<CombatMoves>();
                 nocnitsaCombatMoves.ExecuteCombatMove("Staggered", "stagger");

@@ -229,7 +229,7 @@ namespace dorvino.code.game.combat.moves
             // Destroyed events are handled every frame under this move's unique name, so the
             // target's death can end the grab.
             Globals.Instance.Events.ProcessPersistentEvents(
-            (uint)DorvinoEvents.EntityKilled, UniqueName, OnEntityKilled_cb);
+            DorvinoEvents.EntityKilled, UniqueName, OnEntityKilled_cb);
         }
 
         private void DrainStamina()

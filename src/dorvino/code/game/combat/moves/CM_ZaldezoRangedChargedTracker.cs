@@ -70,7 +70,7 @@ namespace dorvino.code.game.combat.moves
 				ForceCancelCurrentMove = true,
 			};
 
-			sourceEntity.PostSelfEvent((uint)DorvinoEvents.CombatMoveRequested, moveEvtData);
+			sourceEntity.PostSelfEvent(DorvinoEvents.CombatMoveRequested, moveEvtData);
 		}
 	}
 }

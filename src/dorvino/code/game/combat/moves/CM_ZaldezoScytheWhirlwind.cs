@@ -85,7 +85,7 @@ namespace dorvino.code.game.combat.moves
 				if (timelapse > TimeBetweenDamagers)
 				{
 					timelapse = 0;
-					entity.PostSelfEvent((uint)DorvinoEvents.SpawnDamager);
+					entity.PostSelfEvent(DorvinoEvents.SpawnDamager);
 				}
 			}
 		}

@@ -97,7 +97,7 @@ namespace dorvino.code.game.combat.moves
 				Enabled = shouldEnter,
 			};
 
-			sourceEntity.PostSelfEvent((uint)DorvinoEvents.Underground, evtData);
+			sourceEntity.PostSelfEvent(DorvinoEvents.Underground, evtData);
 
 			if (shouldEnter)
 			{

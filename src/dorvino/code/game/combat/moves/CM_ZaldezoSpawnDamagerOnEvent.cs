@@ -25,7 +25,7 @@ namespace dorvino.code.game.combat.moves
 
 				if (numObjects == 1)
 				{
-					entity.PostSelfEvent((uint)DorvinoEvents.SpawnDamager);
+					entity.PostSelfEvent(DorvinoEvents.SpawnDamager);
 					return;
 				}
 
@@ -47,7 +47,7 @@ namespace dorvino.code.game.combat.moves
 				for (int i = 0; i < numObjects; i++)
 				{
 					var ve = new SpawnDamagerEventArgs() { AttackDirection = shootDirection };
-					entity.PostSelfEvent((uint)DorvinoEvents.SpawnDamager, ve);
+					entity.PostSelfEvent(DorvinoEvents.SpawnDamager, ve);
 
 					shootDirection = shootDirection.Rotate(AngleBetweenShots);
 				}

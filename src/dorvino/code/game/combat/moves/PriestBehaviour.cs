@@ -95,7 +95,7 @@ namespace dorvino.code.game.combat.moves
 
 				entity.MovementEnable(true);
 
-				Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.ShowBossHealthBar, new ShowBossHealthBarEventArgs { Entity = this.entity, CharStats = this.GetComponent<behaviours.CharacterStats>() });
+				Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.ShowBossHealthBar, new ShowBossHealthBarEventArgs { Entity = this.entity, CharStats = this.GetComponent<behaviours.CharacterStats>() });
 
 				// Movement is enabled both before and after the health-bar event; both calls run.
 				entity.MovementEnable(true);
@@ -169,7 +169,7 @@ namespace dorvino.code.game.combat.moves
 
 			// On death: close the chapter, set the quest flag, kill remaining frost minions, then
 			// award achievements.
-			if (eventId == (uint)DorvinoEvents.Destroyed)
+			if (eventId == DorvinoEvents.Destroyed)
 			{
 				ActiveChapterEnd();
 

@@ -84,7 +84,7 @@ namespace dorvino.code.game.nodecanvas.actiontasks{
         protected void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
 
-            if (eventId == (uint)DorvinoEvents.Hit)
+            if (eventId == DorvinoEvents.Hit)
             {
 
                 HitResultsEventArgs args = eventArgs as HitResultsEventArgs;

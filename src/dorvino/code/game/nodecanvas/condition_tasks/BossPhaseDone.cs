@@ -34,7 +34,7 @@ namespace dorvino.code.game.nodecanvas.condition_tasks
             // True while the fraction of health lost exceeds the phase fraction reached. Example:
             // MaxBossPhase 3, BossPhase 1, HealthRatio 0.5 gives 1/3 < 0.5, so true; the second
             // test stops it at the last phase.
-            return (float)likhoBehaviour.BossPhase / (float)MaxBossPhase.value < 1f - stats.HealthRatio && likhoBehaviour.BossPhase < MaxBossPhase.value;
+            return likhoBehaviour.BossPhase / (float)MaxBossPhase.value < 1f - stats.HealthRatio && likhoBehaviour.BossPhase < MaxBossPhase.value;
         }
     }
 }

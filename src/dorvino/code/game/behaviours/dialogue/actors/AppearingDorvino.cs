@@ -35,7 +35,7 @@ namespace dorvino.code.game.behaviours.dialogue.actors
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs)
         {
             // The base handler is not called here.
-            if (eventId == (uint)DorvinoEvents.AnimationEvent)
+            if (eventId == DorvinoEvents.AnimationEvent)
             {
                 var info = eventArgs as AnimationEventArgs;
                 if (info.AnimationName == "appear" && info.AnimationEvent == "Complete")

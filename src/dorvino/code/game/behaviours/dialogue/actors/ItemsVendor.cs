@@ -151,8 +151,8 @@ namespace dorvino.code.game.behaviours.dialogue.actors
             Globals.Instance.TradeAnimationsStackController.GiftItem(sellableId, offsetPosition, EntityId, playerEntity.Id, false);
             // A null SellableId marks the slot as sold; UpdateItemPreviews then hides its sprite.
             itemsForSale[index].SellableId = null;
-            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.PricesChanged, null);
-            Globals.Instance.Events.PostPersistentEvent((uint)DorvinoEvents.StartTradeStackAnimation, null);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.PricesChanged, null);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.StartTradeStackAnimation, null);
         }
 
         public void UpdateItemPreviews()

@@ -86,7 +86,7 @@ namespace dorvino.code.game.behaviours.dialogue.actors {
             base.OnUpdate();
             if (Globals.Instance) {
                 Globals.Instance.Events.ProcessPersistentEvents(
-                    (uint)DorvinoEvents.OvenTeleport,
+                    DorvinoEvents.OvenTeleport,
                     ovenId,
                     OnTeleport_cb
                     );
@@ -155,7 +155,7 @@ namespace dorvino.code.game.behaviours.dialogue.actors {
 
         [ContextMenu("Test Destroyed")]
         private void TransitionToDestroyed() {
-            ovenEntity.PostSelfEvent((uint)DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs {
+            ovenEntity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs {
                 AnimationName = transition_destroyed,
                 TimeScale = 1.0f
             });
@@ -164,7 +164,7 @@ namespace dorvino.code.game.behaviours.dialogue.actors {
         }
 
         private void SetDestroyed() {
-            ovenEntity.PostSelfEvent((uint)DorvinoEvents.QueueAnimation, new AnimationChangingEventArgs {
+            ovenEntity.PostSelfEvent(DorvinoEvents.QueueAnimation, new AnimationChangingEventArgs {
                 AnimationName = idle_destroyed,
                 Loop = true,
                 TimeScale = 1.0f
@@ -178,7 +178,7 @@ namespace dorvino.code.game.behaviours.dialogue.actors {
 
         [ContextMenu("Test Fix")]
         private void TransitionToFixed() {
-            ovenEntity.PostSelfEvent((uint)DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs {
+            ovenEntity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs {
                 AnimationName = transition_repaired,
                 TimeScale = 1.0f
             });
@@ -187,7 +187,7 @@ namespace dorvino.code.game.behaviours.dialogue.actors {
         }
 
         private void SetFixed() {
-            ovenEntity.PostSelfEvent((uint)DorvinoEvents.QueueAnimation, new AnimationChangingEventArgs {
+            ovenEntity.PostSelfEvent(DorvinoEvents.QueueAnimation, new AnimationChangingEventArgs {
                 AnimationName = idle_repaired,
                 Loop = true,
                 TimeScale = 1.0f
@@ -203,7 +203,7 @@ namespace dorvino.code.game.behaviours.dialogue.actors {
 
         [ContextMenu("Test Set Neutral")]
         private void SetNeutral() {
-            ovenEntity.PostSelfEvent((uint)DorvinoEvents.QueueAnimation, new AnimationChangingEventArgs {
+            ovenEntity.PostSelfEvent(DorvinoEvents.QueueAnimation, new AnimationChangingEventArgs {
                 AnimationName = idle,
                 Loop = true,
                 TimeScale = 1.0f
@@ -224,7 +224,7 @@ namespace dorvino.code.game.behaviours.dialogue.actors {
             base.OnSelfEvent(eventId, eventArgs);
 
             switch (eventId) {
-                case (uint)DorvinoEvents.SensorEnter:
+                case DorvinoEvents.SensorEnter:
                     // A fixed oven loaded from save becomes a beacon the first time the hero comes
                     // near.
                     if (ovenFixed && !ovenIsBeacon) {
@@ -252,13 +252,13 @@ namespace dorvino.code.game.behaviours.dialogue.actors {
             // Each beacon raises the level count once, guarded by ovenIsBeacon on the sensor path.
             DialogueLua.SetVariable("OvenBeaconsInLevel", beaconsInLevel + 1);
 
-            ovenEntity.PostSelfEvent((uint)DorvinoEvents.QueueAnimation, new AnimationChangingEventArgs {
+            ovenEntity.PostSelfEvent(DorvinoEvents.QueueAnimation, new AnimationChangingEventArgs {
                 AnimationName = flare,
                 Loop = false,
                 TimeScale = 1.0f
             });
 
-            ovenEntity.PostSelfEvent((uint)DorvinoEvents.QueueAnimation, new AnimationChangingEventArgs {
+            ovenEntity.PostSelfEvent(DorvinoEvents.QueueAnimation, new AnimationChangingEventArgs {
                 AnimationName = idle_repaired,
                 Loop = true,
                 TimeScale = 1.0f
@@ -268,7 +268,7 @@ namespace dorvino.code.game.behaviours.dialogue.actors {
         private void Teleport(string teleportOvenId) {
             PlayOvenCutscene();
             TryToRest();
-            Globals.Instance.Events.PostPersistentEvent((uint) DorvinoEvents.OvenTeleport, new OvenTeleportArgs {
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.OvenTeleport, new OvenTeleportArgs {
                 ovenId = teleportOvenId
             });
         }

@@ -91,7 +91,7 @@ namespace dorvino.code.game.behaviours.dialogue.actors
             {
            
                 Globals.Instance.Events.ProcessPersistentEvents(
-                        (uint)DorvinoEvents.CombatEncounterCleared,
+                        DorvinoEvents.CombatEncounterCleared,
                         "rebel_bandits",
                         LastEnemyKilled_cb);
 
