@@ -27,7 +27,7 @@ namespace Rewired
         public ControllerHelper controllers { get; }
 
         // The controller that host-set values are credited to: the player's first joystick, else the keyboard.
-        internal Controller virtualSource => controllers.joystickCount > 0 ? (Controller)controllers.Joysticks[0] : ReInput.KeyboardDevice;
+        internal Controller virtualSource => controllers.joystickCount > 0 ? controllers.Joysticks[0] : ReInput.KeyboardDevice;
 
         public bool GetButton(string actionName)
         {

@@ -482,7 +482,7 @@ namespace Dorvino.Tests
             EngineLoop.RunFrames(2);
 
             Assert.Equal(dodges ? new[] { "Dodge" } : new string[0], requested);
-            Assert.Equal(dodges ? 1u : 0u, (uint)hero.GetComponent<InputData>().LastButtonPressedId);
+            Assert.Equal(dodges ? 1u : 0u, hero.GetComponent<InputData>().LastButtonPressedId);
         }
     }
 }
