@@ -34,10 +34,10 @@ public class CM_StrigaFetchEnemy : CombatMoveScript
     strigaStats = sourceEntity.GetComponent<CharacterStats>();
     // The boss cannot be hurt while fetching; both end and cancel clear this flag.
     strigaStats.GodMode = true;
-    BuffHolder component = sourceEntity.GetComponent<BuffHolder>();
+    BuffHolder buffHolder = sourceEntity.GetComponent<BuffHolder>();
     // All active buffs are stripped when the fetch starts.
-    if (component)
-      component.RemoveAllActiveBuffs();
+    if (buffHolder)
+      buffHolder.RemoveAllActiveBuffs();
   }
 
   public override void OnCombatMoveEnd()
@@ -81,21 +81,21 @@ public class CM_StrigaFetchEnemy : CombatMoveScript
         if (enemyTemplate == null)
           return;
         DorvinoDebug.Log("Striga Fetched: " + enemyTemplate);
-        GameObject gameObject = enemyTemplate.Spawn(null, Vector3.zero);
+        GameObject fetchedEnemy = enemyTemplate.Spawn(null, Vector3.zero);
         // Parenting to the bone waits for end of frame; the components below are disabled right
         // away.
-        this.StartCoroutine(this.AttachPostSpawn(gameObject));
-        this.fetchedEnemyEntity = gameObject.GetComponent<Entity>();
-        this.fetchedEnemyBehaviourTree = gameObject.GetComponent<BehaviourTreeOwner>();
-        this.fetchedEnemyCharState = gameObject.GetComponent<CharacterState>();
-        this.fetchedEnemyPathfindingBehaviour = gameObject.GetComponent<PathfinderBehaviour>();
-        this.fetchedEnemyAnimPlayback = gameObject.GetComponent<dorvino.code.game.behaviours.AnimationPlayback>();
-        EntityDeath component = gameObject.GetComponent<EntityDeath>();
-        if (component)
+        this.StartCoroutine(this.AttachPostSpawn(fetchedEnemy));
+        this.fetchedEnemyEntity = fetchedEnemy.GetComponent<Entity>();
+        this.fetchedEnemyBehaviourTree = fetchedEnemy.GetComponent<BehaviourTreeOwner>();
+        this.fetchedEnemyCharState = fetchedEnemy.GetComponent<CharacterState>();
+        this.fetchedEnemyPathfindingBehaviour = fetchedEnemy.GetComponent<PathfinderBehaviour>();
+        this.fetchedEnemyAnimPlayback = fetchedEnemy.GetComponent<dorvino.code.game.behaviours.AnimationPlayback>();
+        EntityDeath entityDeath = fetchedEnemy.GetComponent<EntityDeath>();
+        if (entityDeath)
         {
           // A fetched helper gives no XP and drops no loot when killed.
-          component.AwardXP = false;
-          component.DropLoot = null;
+          entityDeath.AwardXP = false;
+          entityDeath.DropLoot = null;
         }
         // Animation, movement, colliders, AI and pathfinding stay off while carried so it neither
         // acts nor gets hit.
@@ -130,8 +130,8 @@ public class CM_StrigaFetchEnemy : CombatMoveScript
       {
         fetchedEnemyEntity.MovementEnable(true);
         fetchedEnemyEntity.CollidersEnable(true);
-        foreach (SkinRandomizer component in fetchedEnemyEntity.GetComponents<SkinRandomizer>())
-          component.ApplySavedSkin();
+        foreach (SkinRandomizer skinRandomizer in fetchedEnemyEntity.GetComponents<SkinRandomizer>())
+          skinRandomizer.ApplySavedSkin();
         // Moved under the boss's parent at release, so it no longer follows the bone.
         fetchedEnemyEntity.transform.parent = sourceEntity.transform.parent;
       }

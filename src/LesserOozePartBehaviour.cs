@@ -71,7 +71,7 @@ public class LesserOozePartBehaviour : DorvinoBehaviour
 		// Set before the move so repeated reunite events in later frames do not restart the
 		// recall.
 		this.isReuniting = true;
-		CombatMoves component = base.GetComponent<CombatMoves>();
-		component.ExecuteCombatMove("OozePartDissapear", "recall", default(LayerMask), null, true, false);
+		CombatMoves combatMoves = base.GetComponent<CombatMoves>();
+		combatMoves.ExecuteCombatMove("OozePartDissapear", "recall", default(LayerMask), null, true, false);
 	}
 }

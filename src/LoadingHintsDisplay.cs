@@ -33,12 +33,12 @@ public class LoadingHintsDisplay : MonoBehaviour
 	{
 		if (this.hintsText)
 		{
-			Loc component = this.hintsText.GetComponent<Loc>();
-			if (component)
+			Loc localize = this.hintsText.GetComponent<Loc>();
+			if (localize)
 			{
-				// With an I2 Localize component the key is treated as a term; otherwise the raw
+				// With an I2 Localize localize the key is treated as a term; otherwise the raw
 				// key is shown.
-				component.SetTerm(textKey);
+				localize.SetTerm(textKey);
 				return;
 			}
 			this.hintsText.text = textKey;
@@ -47,10 +47,10 @@ public class LoadingHintsDisplay : MonoBehaviour
 
 	private string GetRandomHint()
 	{
-		int num = Random.Range(0, this.HintsCount);
+		int hintNumber = Random.Range(0, this.HintsCount);
 		// Key is zero-padded to three digits: 7 gives "loadinghint.hint_007". HintsCount 0 always
 		// yields 000.
-		return string.Format(LoadingHintsDisplay.LOCALIZED_RESOURCE_NAME, num);
+		return string.Format(LoadingHintsDisplay.LOCALIZED_RESOURCE_NAME, hintNumber);
 	}
 
 	private System.Collections.IEnumerator StartCrossFade()

@@ -12,22 +12,22 @@ public class MilitiaVSBandits : MonoBehaviour
 	{
 		if (Input.GetKeyUp(KeyCode.Alpha1))
 		{
-			Vector3 position = this.MilitiaSpawn.transform.position + (Vector3)Random.insideUnitCircle * 2f;
+			Vector3 militiaPosition = this.MilitiaSpawn.transform.position + (Vector3)Random.insideUnitCircle * 2f;
 			// Random.Range with ints excludes the top, so every list entry can be picked; an empty
 			// list throws.
-			int index = Random.Range(0, this.Militia.Count);
-			GameObject gameObject = Object.Instantiate<GameObject>(this.Militia[index], position, Quaternion.identity);
-			SkeletonAnimation component = gameObject.GetComponent<SkeletonAnimation>();
+			int militiaIndex = Random.Range(0, this.Militia.Count);
+			GameObject militiaman = Object.Instantiate<GameObject>(this.Militia[militiaIndex], militiaPosition, Quaternion.identity);
+			SkeletonAnimation militiaSkeleton = militiaman.GetComponent<SkeletonAnimation>();
 			// Tint tells the two sides apart; prefabs need a SkeletonAnimation.
-			component.skeleton.SetColor(this.MilitaColor);
+			militiaSkeleton.skeleton.SetColor(this.MilitaColor);
 		}
 		if (Input.GetKeyUp(KeyCode.Alpha2))
 		{
-			Vector3 position2 = this.BanditsSpawn.transform.position + (Vector3)Random.insideUnitCircle * 2f;
-			int index2 = Random.Range(0, this.Bandits.Count);
-			GameObject gameObject2 = Object.Instantiate<GameObject>(this.Bandits[index2], position2, Quaternion.identity);
-			SkeletonAnimation component2 = gameObject2.GetComponent<SkeletonAnimation>();
-			component2.skeleton.SetColor(this.BanditsColor);
+			Vector3 banditPosition = this.BanditsSpawn.transform.position + (Vector3)Random.insideUnitCircle * 2f;
+			int banditIndex = Random.Range(0, this.Bandits.Count);
+			GameObject bandit = Object.Instantiate<GameObject>(this.Bandits[banditIndex], banditPosition, Quaternion.identity);
+			SkeletonAnimation banditSkeleton = bandit.GetComponent<SkeletonAnimation>();
+			banditSkeleton.skeleton.SetColor(this.BanditsColor);
 		}
 	}
 

@@ -56,11 +56,11 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
         public void Start()
         {
             Transform subject = base.GetSubject(0, null);
-            Entity component = subject.GetComponent<Entity>();
+            Entity subjectEntity = subject.GetComponent<Entity>();
             string item = base.GetParameter(1, null);
             if ((DorvinoGame.CurrentGame.Player.Inventory.EquippedMagicItem == null) || (DorvinoGame.CurrentGame.Player.Inventory.EquippedMagicItem != item))
             {
-                DorvinoGame.CurrentGame.Player.Inventory.EquipMagicItem(component, item);
+                DorvinoGame.CurrentGame.Player.Inventory.EquipMagicItem(subjectEntity, item);
             }
             base.Stop();
         }
@@ -75,12 +75,12 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
         public void Start()
         {
             Transform subject = base.GetSubject(0, null);
-            Entity component = subject.GetComponent<Entity>();
+            Entity subjectEntity = subject.GetComponent<Entity>();
             string itemId = base.GetParameter(1, null);
             if ((DorvinoGame.CurrentGame.Player.Inventory.EquippedTool == null) || (DorvinoGame.CurrentGame.Player.Inventory.EquippedTool.Id != itemId))
             {
                 Weapon tool = DorvinoGame.CurrentGame.Player.Inventory.GetTool(itemId);
-                DorvinoGame.CurrentGame.Player.Inventory.EquipWeapon(component, tool);
+                DorvinoGame.CurrentGame.Player.Inventory.EquipWeapon(subjectEntity, tool);
             }
             base.Stop();
         }
@@ -320,7 +320,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             // The subject is dereferenced for GetComponent before the null check below, so a
             // missing subject throws before that check is reached.
             Transform subject = base.GetSubject(0, null);
-            Entity component = subject.GetComponent<Entity>();
+            Entity subjectEntity = subject.GetComponent<Entity>();
             string parameter = base.GetParameter(1, null);
             if ((subject == null) || string.IsNullOrEmpty(parameter))
             {
@@ -333,7 +333,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
                 base.Stop();
                 DialogueManager.StopConversation();
                 Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.TransitionToAnotherRoom, new TransitionToAnotherRoomEventArgs { 
-                    Entity = component,
+                    Entity = subjectEntity,
                     SpawnPointName = parameter
                 });
             }
@@ -704,8 +704,8 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             GiftProcessClosedEventArgs args = eventArgs as GiftProcessClosedEventArgs;
             if (args.CanceledByUser)
             {
-                int num = Globals.Instance.TradeAnimationsStackController.ItemsInStack();
-                DialogueLua.SetVariable("no_of_gifts", num);
+                int itemsInStack = Globals.Instance.TradeAnimationsStackController.ItemsInStack();
+                DialogueLua.SetVariable("no_of_gifts", itemsInStack);
                 base.EndCommand();
             }
         }
@@ -727,8 +727,8 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
         {
             if (eventId == DorvinoEvents.ItemReceived)
             {
-                int num = Globals.Instance.TradeAnimationsStackController.ItemsInStack();
-                if (Globals.Instance && (num == 0))
+                int itemsInStack = Globals.Instance.TradeAnimationsStackController.ItemsInStack();
+                if (Globals.Instance && (itemsInStack == 0))
                 {
                     base.EndCommand();
                 }

@@ -29,10 +29,10 @@ namespace dorvino.code.game.behaviours {
 				hits = new Collider2D[10];
 			}
 
-			int num = Physics2D.OverlapCircleNonAlloc(this.transform.position, CollisionRadius, hits, CollisionLayers);
+			int hitCount = Physics2D.OverlapCircleNonAlloc(this.transform.position, CollisionRadius, hits, CollisionLayers);
 
-			if (num > 0) {
-				for (int i = 0; i < num; i++) {
+			if (hitCount > 0) {
+				for (int i = 0; i < hitCount; i++) {
 					Collider2D hit = hits[i];
 					if (hit) {
 						var hitEntity = hit.GetComponent<Entity>();

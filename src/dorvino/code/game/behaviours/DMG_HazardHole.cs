@@ -36,14 +36,14 @@ namespace dorvino.code.game.behaviours
         private void CheckCollisions()
         {
             DorvinoDebug.DrawCircle(transform.position, colliderRadius, Color.green);
-             var num = Physics2D.OverlapCircleNonAlloc(transform.position, colliderRadius, hits, AttackData.TargetMask);
-            if (num == 0)
+             var hitCount = Physics2D.OverlapCircleNonAlloc(transform.position, colliderRadius, hits, AttackData.TargetMask);
+            if (hitCount == 0)
             {
                 return;
             }
 
             // Iterates only the entries filled this frame.
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < hitCount; i++)
             {
                 var otherCollider = hits[i];
                 if (IsValidColliderHit(otherCollider, out Entity other))

@@ -91,16 +91,16 @@ namespace dorvino.code.game.behaviours
 				this.currentBuffIndex = -1;
 			}
 			this.currentBuffIndex++;
-			foreach (object obj in base.transform.Find("enemies"))
+			foreach (object child in base.transform.Find("enemies"))
 			{
-				Transform transform = (Transform)obj;
-				Entity component = transform.GetComponent<Entity>();
-				BuffHolder component2 = transform.GetComponent<BuffHolder>();
-				if (component2 != null && component2.Entity.HasTag("enemy") && !component2.Entity.IsDead)
+				Transform enemy = (Transform)child;
+				Entity entity = enemy.GetComponent<Entity>();
+				BuffHolder buffHolder = enemy.GetComponent<BuffHolder>();
+				if (buffHolder != null && buffHolder.Entity.HasTag("enemy") && !buffHolder.Entity.IsDead)
 				{
-					this.LikhoMarker.Spawn(transform);
+					this.LikhoMarker.Spawn(enemy);
 					// Every living enemy gets the same buff on each curse.
-					component2.AddBuff(this.BuffList[this.currentBuffIndex], null, 0f);
+					buffHolder.AddBuff(this.BuffList[this.currentBuffIndex], null, 0f);
 				}
 			}
 			this.isDuringLikhoCall = false;
@@ -130,12 +130,12 @@ namespace dorvino.code.game.behaviours
 
 		private bool EnemiesStillAlive()
 		{
-			foreach (object obj in base.transform.Find("enemies"))
+			foreach (object child in base.transform.Find("enemies"))
 			{
-				Transform transform = (Transform)obj;
-				Entity component = transform.GetComponent<Entity>();
-				BuffHolder component2 = transform.GetComponent<BuffHolder>();
-				if (component2 != null && component2.Entity.HasTag("enemy") && !component2.Entity.IsDead)
+				Transform enemy = (Transform)child;
+				Entity entity = enemy.GetComponent<Entity>();
+				BuffHolder buffHolder = enemy.GetComponent<BuffHolder>();
+				if (buffHolder != null && buffHolder.Entity.HasTag("enemy") && !buffHolder.Entity.IsDead)
 				{
 					return true;
 				}

@@ -49,14 +49,14 @@ namespace dorvino.code.game.behaviours
 				// seconds.
 				if (Vector2.Distance(this.initialPos, base.transform.position) > this.CloudDistance || this.timelapse > this.CloudTimer)
 				{
-					GameObject gameObject = this.PoisonCloud.Spawn(base.transform.position);
+					GameObject cloud = this.PoisonCloud.Spawn(base.transform.position);
 					this.initialPos = base.transform.position;
 					this.timelapse = 0f;
-					PoisonousCloud component = gameObject.GetComponent<PoisonousCloud>();
-					if (component)
+					PoisonousCloud poisonousCloud = cloud.GetComponent<PoisonousCloud>();
+					if (poisonousCloud)
 					{
 						// The cloud learns its source entity.
-						component.SetCloudSource(this.entity);
+						poisonousCloud.SetCloudSource(this.entity);
 					}
 				}
 				this.timelapse += DorvinoTime.GetElapsedGameTime(this.entity);
@@ -78,12 +78,12 @@ namespace dorvino.code.game.behaviours
 				{
 					if (entity != this.entity)
 					{
-						CharacterStats component = entity.GetComponent<CharacterStats>();
-						if (component)
+						CharacterStats enemyStats = entity.GetComponent<CharacterStats>();
+						if (enemyStats)
 						{
 							// combatEncounter is set only by the fight trigger, so this expects
 							// the fight to have started.
-							component.ForceKillEnemy();
+							enemyStats.ForceKillEnemy();
 						}
 					}
 				}
@@ -108,22 +108,22 @@ namespace dorvino.code.game.behaviours
 		public void IncreaseDamageLevel()
 		{
 			this.BossPhase++;
-			SkeletonAnimation component = base.GetComponent<SkeletonAnimation>();
+			SkeletonAnimation skeletonAnimation = base.GetComponent<SkeletonAnimation>();
 			// The phase is incremented first; starting from 1, the first call shows damage_level2.
 			// Phases past 3 fall back to damage_level1.
 			switch (this.BossPhase)
 			{
 			case 1:
-				component.skeleton.SetSkin("damage_level1");
+				skeletonAnimation.skeleton.SetSkin("damage_level1");
 				return;
 			case 2:
-				component.skeleton.SetSkin("damage_level2");
+				skeletonAnimation.skeleton.SetSkin("damage_level2");
 				return;
 			case 3:
-				component.skeleton.SetSkin("damage_level3");
+				skeletonAnimation.skeleton.SetSkin("damage_level3");
 				return;
 			default:
-				component.skeleton.SetSkin("damage_level1");
+				skeletonAnimation.skeleton.SetSkin("damage_level1");
 				return;
 			}
 		}

@@ -123,14 +123,14 @@ namespace dorvino.code.game.behaviours
 			Entity entity = Globals.Instance.CurentGameState.GetPlayer(0).Entity;
 			if (entity)
 			{
-				ZaldezoCombatMoves component = entity.GetComponent<ZaldezoCombatMoves>();
+				ZaldezoCombatMoves combatMoves = entity.GetComponent<ZaldezoCombatMoves>();
 				// Buffered and active player moves are cleared so no attack carries into the
 				// cutscene.
-				component.FlushBufferedMoves();
-				component.ForceCancelActiveMove(true);
+				combatMoves.FlushBufferedMoves();
+				combatMoves.ForceCancelActiveMove(true);
 				entity.PostSelfEvent(DorvinoEvents.HammerReturned, null);
-				MovementData component2 = entity.GetComponent<MovementData>();
-				component2.StopMovement();
+				MovementData movementData = entity.GetComponent<MovementData>();
+				movementData.StopMovement();
 			}
 			if (string.IsNullOrEmpty(this.EndingCutsceneId))
 			{

@@ -49,17 +49,17 @@ namespace dorvino.code.game.behaviours
 
 		private void LoseHealth(Entity zaldezo, float modifier)
 		{
-			CharacterStats component = zaldezo.GetComponent<CharacterStats>();
+			CharacterStats zaldezoStats = zaldezo.GetComponent<CharacterStats>();
 			// Damage is a fraction of maximum willpower; at 0.5 with 200 max willpower, 100
 			// damage.
-			float amount = component[Stat.MaxWillpower] * modifier;
+			float amount = zaldezoStats[Stat.MaxWillpower] * modifier;
 			CombatRules.DealPureDamage(zaldezo, amount, default(Vector2), default(Vector2), false, false, false, "MagicWell");
 		}
 
 		private void RecoverHealth(Entity zaldezo, float modifier)
 		{
-			CharacterStats component = zaldezo.GetComponent<CharacterStats>();
-			float healthRegenerated = component[Stat.MaxWillpower] * modifier;
+			CharacterStats zaldezoStats = zaldezo.GetComponent<CharacterStats>();
+			float healthRegenerated = zaldezoStats[Stat.MaxWillpower] * modifier;
 			// Healing is posted as regeneration over one second rather than applied at once.
 			zaldezo.PostSelfEvent(DorvinoEvents.EntityHealthRegeneration, new HealthRegenerationEventArgs
 			{
@@ -70,21 +70,21 @@ namespace dorvino.code.game.behaviours
 
 		private void SpawnVFX(Entity entity, GameObject vfxPrefab, Color? tint = null)
 		{
-			GameObject gameObject = GameObjectExtensions.SpawnAsVFX(vfxPrefab, entity.transform, true);
+			GameObject vfx = GameObjectExtensions.SpawnAsVFX(vfxPrefab, entity.transform, true);
 			if (tint != null)
 			{
 				// The tint expects the VFX to carry a SkeletonAnimation.
-				gameObject.GetComponent<SkeletonAnimation>().skeleton.SetColor(tint.Value);
+				vfx.GetComponent<SkeletonAnimation>().skeleton.SetColor(tint.Value);
 			}
 		}
 
 		private void BurnItem()
 		{
-			GameObject gameObject = this.FireVFXPrefab.Spawn();
+			GameObject fire = this.FireVFXPrefab.Spawn();
 			// Placed relative to the parent, so the fire sits beside the well, not under it.
-			gameObject.transform.localScale = new Vector3(0.03f, 0.03f, 1f);
-			gameObject.transform.SetParent(base.transform.parent);
-			gameObject.transform.localPosition = new Vector3(0.05f, 0.2f, 0f);
+			fire.transform.localScale = new Vector3(0.03f, 0.03f, 1f);
+			fire.transform.SetParent(base.transform.parent);
+			fire.transform.localPosition = new Vector3(0.05f, 0.2f, 0f);
 		}
 
 		public float HealthGain = 0.5f;

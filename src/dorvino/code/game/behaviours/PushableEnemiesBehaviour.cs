@@ -68,13 +68,13 @@ namespace dorvino.code.game.behaviours
             // sliding body.
             DamagerID prefab = Globals.Content.Damagers.GetById("Circular");
             this.dmgGO = prefab.Spawn<DamagerID>(this.transform, Vector2.zero);
-            DamagerAttackScript component = this.dmgGO.GetComponent<DamagerAttackScript>();
-            Damager component2 = base.GetComponent<Damager>();
-            // Attack values come from this object's own Damager component, which is why
+            DamagerAttackScript attackScript = this.dmgGO.GetComponent<DamagerAttackScript>();
+            Damager damager = base.GetComponent<Damager>();
+            // Attack values come from this object's own Damager attackScript, which is why
             // RequireComponent adds one.
-            AttackValues attackValues = CombatRules.ComputeAttackValues(this.entity, component2, null);
-            component.SetProperties(component2.DamagerData, attackValues, default(CombatMoveInstanceData), 1f);
-            component.Configure(this.entity, new CombatMoveData(), Vector2.zero, this.TargetMask);
+            AttackValues attackValues = CombatRules.ComputeAttackValues(this.entity, damager, null);
+            attackScript.SetProperties(damager.DamagerData, attackValues, default(CombatMoveInstanceData), 1f);
+            attackScript.Configure(this.entity, new CombatMoveData(), Vector2.zero, this.TargetMask);
         }
     }
 }

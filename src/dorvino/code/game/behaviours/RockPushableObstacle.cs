@@ -32,12 +32,12 @@ namespace dorvino.code.game.behaviours
         {
             DamagerID prefab = Globals.Content.Damagers.GetById("Circular");
             this.dmgGO = prefab.Spawn<DamagerID>(this.transform, Vector2.zero);
-            DamagerAttackScript component = this.dmgGO.GetComponent<DamagerAttackScript>();
-            // Uses a Damager component on the same object, which this class does not require.
-            Damager component2 = base.GetComponent<Damager>();
-            AttackValues attackValues = CombatRules.ComputeAttackValues(this.entity, component2, null);
-            component.SetProperties(component2.DamagerData, attackValues, default(CombatMoveInstanceData), 1f);
-            component.Configure(this.entity, new CombatMoveData(), Vector2.zero, this.TargetMask);
+            DamagerAttackScript attackScript = this.dmgGO.GetComponent<DamagerAttackScript>();
+            // Uses a Damager attackScript on the same object, which this class does not require.
+            Damager damager = base.GetComponent<Damager>();
+            AttackValues attackValues = CombatRules.ComputeAttackValues(this.entity, damager, null);
+            attackScript.SetProperties(damager.DamagerData, attackValues, default(CombatMoveInstanceData), 1f);
+            attackScript.Configure(this.entity, new CombatMoveData(), Vector2.zero, this.TargetMask);
         }
     }
 }

@@ -53,24 +53,24 @@ namespace dorvino.code.game.utils
             // ends give 0/0 and a NaN result.
             float segmentMagnitude = (segmentDirection.x * segmentDirection.x + segmentDirection.y * segmentDirection.y);
 
-            // num is the position along the segment, 0 at SegmentStart and 1 at SegmentEnd. For
-            // segment (0,0)-(2,0) and point (1,1), num is 0.5 and the result is (0,-1).
-            float num = (direction.x * segmentDirection.x + direction.y * segmentDirection.y) / segmentMagnitude;
+            // segmentFraction is the position along the segment, 0 at SegmentStart and 1 at SegmentEnd. For
+            // segment (0,0)-(2,0) and point (1,1), segmentFraction is 0.5 and the result is (0,-1).
+            float segmentFraction = (direction.x * segmentDirection.x + direction.y * segmentDirection.y) / segmentMagnitude;
 
             if (segmentClamp)
             {
                 // Force P on the closest possible point on the segment
-                if (num < 0)
+                if (segmentFraction < 0)
                 {
-                    num = 0;
+                    segmentFraction = 0;
                 }
-                else if (num > 1)
+                else if (segmentFraction > 1)
                 {
-                    num = 1;
+                    segmentFraction = 1;
                 }
             }
 
-            Vector2 newPoint = SegmentStart + segmentDirection * num;
+            Vector2 newPoint = SegmentStart + segmentDirection * segmentFraction;
 
             // The vector points from Point to the closest point, not the reverse.
             return newPoint - Point;

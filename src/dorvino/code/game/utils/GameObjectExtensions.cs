@@ -33,19 +33,19 @@ namespace dorvino.code.game.utils
 
             // The effect spawns at the parent's current position, so parentTransform must not be
             // null even when setParent is false.
-            GameObject gameObject = ObjectPoolExtensions.Spawn(prefab, parentTransform.position);
+            GameObject vfx = ObjectPoolExtensions.Spawn(prefab, parentTransform.position);
 
             if (setParent)
-                gameObject.transform.SetParent(parentTransform, worldPositionStays: true);
+                vfx.transform.SetParent(parentTransform, worldPositionStays: true);
 
-            var isoObj = gameObject.GetComponent<IsometricObject>();
+            var isoObj = vfx.GetComponent<IsometricObject>();
 
             if (isoObj)
             {
                 isoObj.Target = parentTransform;
             }
 
-            return gameObject;
+            return vfx;
         }
     }
 }

@@ -151,8 +151,8 @@ namespace dorvino.code.engine.ui.menus
                         this.hideCanvasTimelapse = 0.0f;
                         // Closes half the remaining gap per step, at least 1: from 0 to 10 the
                         // steps read 5, 7, 8, 9, 10.
-                        int num = (DorvinoGame.CurrentGame.Player.NrOfCoins - currentCoins) / 2;
-                        currentCoins += Math.Max(num, 1);
+                        int halfGap = (DorvinoGame.CurrentGame.Player.NrOfCoins - currentCoins) / 2;
+                        currentCoins += Math.Max(halfGap, 1);
                     }
                     else if (currentCoins > DorvinoGame.CurrentGame.Player.NrOfCoins)
                     {

@@ -200,27 +200,27 @@ namespace dorvino.code.engine.ui.menus
                         hideCanvasTimelapse = 0.0f;
                         // Each step closes a quarter of the gap, at least 1: from 0 to 20 the
                         // steps read 5, 8, 11, 13, 15 and so on.
-                        int num = DorvinoGame.CurrentGame.Player.NrOfBodyParts - this.currentBodyParts;
-                        this.currentBodyParts += Math.Max(num / 4, 1);
+                        int gap = DorvinoGame.CurrentGame.Player.NrOfBodyParts - this.currentBodyParts;
+                        this.currentBodyParts += Math.Max(gap / 4, 1);
                     }
                     else if (this.currentBodyParts > DorvinoGame.CurrentGame.Player.NrOfBodyParts)
                     {
                         hideCanvasTimelapse = 0.0f;
-                        int num = this.currentBodyParts - DorvinoGame.CurrentGame.Player.NrOfBodyParts;
-                        this.currentBodyParts -= Math.Max(num / 4, 1);
+                        int gap = this.currentBodyParts - DorvinoGame.CurrentGame.Player.NrOfBodyParts;
+                        this.currentBodyParts -= Math.Max(gap / 4, 1);
                     }
 
                     if (currentCoins < DorvinoGame.CurrentGame.Player.NrOfCoins)
                     {
                         hideCanvasTimelapse = 0.0f;
-                        int num = DorvinoGame.CurrentGame.Player.NrOfCoins - currentCoins;
-                        currentCoins += Math.Max(num / 4, 1);
+                        int gap = DorvinoGame.CurrentGame.Player.NrOfCoins - currentCoins;
+                        currentCoins += Math.Max(gap / 4, 1);
                     }
                     else if (currentCoins > DorvinoGame.CurrentGame.Player.NrOfCoins)
                     {
                         hideCanvasTimelapse = 0.0f;
-                        int num = currentCoins - DorvinoGame.CurrentGame.Player.NrOfCoins;
-                        currentCoins -= Math.Max(num / 4, 1);
+                        int gap = currentCoins - DorvinoGame.CurrentGame.Player.NrOfCoins;
+                        currentCoins -= Math.Max(gap / 4, 1);
                     }
 
                     UpdateDisplayStrings();

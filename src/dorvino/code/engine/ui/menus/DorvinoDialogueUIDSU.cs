@@ -241,7 +241,7 @@ namespace dorvino.code.engine.UI.menus
             {
                 return;
             }
-            int num = 0;
+            int choiceSlot = 0;
             for (int i = 0; i < responses.Length; i++)
             {
                 Response response = responses[i];
@@ -297,7 +297,7 @@ namespace dorvino.code.engine.UI.menus
                 // flag is true. Otherwise it is shown, even if disabled.
                 if ((!hideIfDisabled || enabled) && !hideIfFlagTrue)
                 {
-                    currentDialogueChoices.SetChoice(num, formattedText.text, enabled, playerController, personalityName, cost, costIcon, badLuck, guid);
+                    currentDialogueChoices.SetChoice(choiceSlot, formattedText.text, enabled, playerController, personalityName, cost, costIcon, badLuck, guid);
                     if (badLuck > 0)
                     {
                         // The hint fires once for each costly choice that is shown.
@@ -305,9 +305,9 @@ namespace dorvino.code.engine.UI.menus
                     }
                    
                     responsesArray.Add(resp);
-                    // num counts only the shown choices, so slot numbers stay contiguous when some
+                    // choiceSlot counts only the shown choices, so slot numbers stay contiguous when some
                     // responses are hidden.
-                    num++;
+                    choiceSlot++;
                 }
             }
 

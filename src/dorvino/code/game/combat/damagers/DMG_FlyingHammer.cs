@@ -294,20 +294,20 @@ namespace dorvino.code.game.combat.damagers {
     }
 
     GameObject GetHammerTrail(Weapon currentWeapon, bool powershot) {
-      GameObject obj = new GameObject("trail_root");
+      GameObject trailRoot = new GameObject("trail_root");
       foreach (string enhancementId in currentWeapon.Data.ForgedEnhancements) {
         EnhancementDefinition _enhancement = Globals.Content.Enhancements.GetById(enhancementId);
         // The powershot visuals win when present; otherwise the normal trail of each forged
         // enhancement is spawned under one root.
         if (_enhancement && powershot != false && _enhancement.WeaponPowershotTrailVisuals != null) {
-          _enhancement.WeaponPowershotTrailVisuals.Spawn(obj.transform);
+          _enhancement.WeaponPowershotTrailVisuals.Spawn(trailRoot.transform);
         }
         else if (_enhancement && _enhancement.WeaponTrailVisuals != null) {
-          _enhancement.WeaponTrailVisuals.Spawn(obj.transform);
+          _enhancement.WeaponTrailVisuals.Spawn(trailRoot.transform);
         }
       }
 
-      return obj;
+      return trailRoot;
     }
 
     string GetRegularTrailVFX(Weapon weapon) {

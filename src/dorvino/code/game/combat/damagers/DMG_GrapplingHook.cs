@@ -455,8 +455,8 @@ namespace dorvino.code.game.combat.damagers
             if (distanceToPlayer < 0.6f)
             {
                 var mask = 1 << AttackData.SourceEntity.gameObject.layer;
-                var num = Physics2D.OverlapCircleNonAlloc(GetColliderCenter(), CatchDistance, hits, mask);
-                if (num > 0)
+                var hitCount = Physics2D.OverlapCircleNonAlloc(GetColliderCenter(), CatchDistance, hits, mask);
+                if (hitCount > 0)
                 {
                     CatchHook();
                     return;

@@ -102,8 +102,8 @@ namespace dorvino.code.game.combat.damagers
 
                 // Only the entity named "Zaldezo" inside the splash radius gets the debuff; at most
                 // ten colliders are checked.
-                var num = Physics2D.OverlapCircleNonAlloc(transform.position, EffectCollisionRadius, effectHits, CollisionLayers);
-                if (num > 0)
+                var hitCount = Physics2D.OverlapCircleNonAlloc(transform.position, EffectCollisionRadius, effectHits, CollisionLayers);
+                if (hitCount > 0)
                 {
                     foreach (var otherCollider in effectHits)
                     {

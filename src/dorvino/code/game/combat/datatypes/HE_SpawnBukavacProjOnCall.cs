@@ -45,8 +45,8 @@ namespace dorvino.code.game.combat.datatypes
             DamagerID damagerData = Globals.Content.Damagers.GetById("BukavacGutsProjectile");
             var damager = dorvino.code.game.utils.ObjectPoolExtensions.Spawn<DamagerID>(damagerData, hammer.transform.position);
             damager.transform.position = hammer.transform.position;
-            var component = damager.GetComponent<DMG_BallisticProjectile>();
-            component.CollisionLayers = TargetLayer;
+            var projectile = damager.GetComponent<DMG_BallisticProjectile>();
+            projectile.CollisionLayers = TargetLayer;
 
             // A throwaway damager carries the spread settings, so one shared projectile asset can
             // be tuned per upgrade.
@@ -70,8 +70,8 @@ namespace dorvino.code.game.combat.datatypes
 
             // SetProperties runs before Configure, so the projectile holds its spread and damage
             // values before it is given its owner and targets.
-            component.SetProperties(tmpDamager.DamagerData, attackValues, default(CombatMoveInstanceData), 1);
-            component.Configure(hammer.AttackData.SourceEntity, new CombatMoveData(), Vector2.zero, TargetLayer, null);
+            projectile.SetProperties(tmpDamager.DamagerData, attackValues, default(CombatMoveInstanceData), 1);
+            projectile.Configure(hammer.AttackData.SourceEntity, new CombatMoveData(), Vector2.zero, TargetLayer, null);
         }
 
 

@@ -57,14 +57,14 @@ namespace dorvino.code.game.combat.moves
         }
         private DorvinoRoom GetCurrentRoom()
         {
-            Transform transform;
+            Transform ancestor;
             // Walks up the hierarchy and returns the nearest parent that has a DorvinoRoom.
-            for (transform = this.transform.parent; transform != null; transform = transform.parent)
+            for (ancestor = this.transform.parent; ancestor != null; ancestor = ancestor.parent)
             {
-                DorvinoRoom component;
-                if ((component = transform.GetComponent<DorvinoRoom>()) != null)
+                DorvinoRoom room;
+                if ((room = ancestor.GetComponent<DorvinoRoom>()) != null)
                 {
-                    return component;
+                    return room;
                 }
             }
 

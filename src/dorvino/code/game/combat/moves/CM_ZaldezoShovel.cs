@@ -178,14 +178,14 @@ namespace dorvino.code.game.combat.moves
 
 			// At most 10 colliders are collected; the loop below checks only the slots
 			// filled by this call.
-			var num = Physics2D.OverlapCircleNonAlloc(sourceEntity.transform.position, DiggingRadius, hits, DiggingLayerMask);
+			var hitCount = Physics2D.OverlapCircleNonAlloc(sourceEntity.transform.position, DiggingRadius, hits, DiggingLayerMask);
 
-			if (num == 0)
+			if (hitCount == 0)
 			{
 				return null;
 			}
 
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < hitCount; i++)
 			{
 				var hit = hits[i];
 				if (hit == null)
