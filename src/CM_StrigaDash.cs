@@ -62,14 +62,13 @@ public class CM_StrigaDash : CombatMoveScript
 
   public override void OnCombatMoveEnd()
   {
-    MovementData movementData = md;
-    Vector2 vector2;
+    Vector2 facing;
     // A backward dash ends facing opposite its travel direction, toward where the target was.
     if (this.DashDirection != DashDirection.DashDirectionBackward)
-      vector2 = dashDirection;
+      facing = dashDirection;
     else
-      vector2 = -dashDirection;
-    movementData.Facing = vector2;
+      facing = -dashDirection;
+    md.Facing = facing;
     ap.AllowFaceUpdate = true;
   }
 }

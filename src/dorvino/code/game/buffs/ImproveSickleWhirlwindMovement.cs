@@ -51,8 +51,7 @@ namespace dorvino.code.game.buffs
             if (eventId == DorvinoEvents.CombatMoveStarted)
             {
 
-                DorvinoEventArgs dorvinoEventArgs1 = eventArgs;
-                CombatMoveEventArgs combatMoveEventArgs = dorvinoEventArgs1 as CombatMoveEventArgs;
+                CombatMoveEventArgs combatMoveEventArgs = eventArgs as CombatMoveEventArgs;
                 if (combatMoveEventArgs.Settings.Name == TargetCombatMove)
                 {
                     zaldezoCM.ActiveCombatMove.Settings.Speed.Curve = NewAnimationCurve;

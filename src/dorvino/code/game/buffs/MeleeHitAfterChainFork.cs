@@ -28,8 +28,7 @@ namespace dorvino.code.game.buffs
 			// rely on it.
 			if (eventId == DorvinoEvents.HookHit) {
 
-                DorvinoEventArgs dorvinoEventArgs1 = eventArgs;
-                HookHitEventArgs  hookHitEventArgs = dorvinoEventArgs1 as HookHitEventArgs;
+                HookHitEventArgs  hookHitEventArgs = eventArgs as HookHitEventArgs;
                 hookTarget = hookHitEventArgs.Target;
             }
             // The check uses Unity's bool test, so a destroyed target is skipped. Only targets
@@ -38,8 +37,7 @@ namespace dorvino.code.game.buffs
                 && hookTarget.HasTag("enemy"))
             {
 
-                DorvinoEventArgs dorvinoEventArgs1 = eventArgs;
-                AnimationEventArgs animationEventArgs = dorvinoEventArgs1 as AnimationEventArgs;
+                AnimationEventArgs animationEventArgs = eventArgs as AnimationEventArgs;
                 // This runs at the input-buffering event near the end of the hook throw animation.
                 if (animationEventArgs.AnimationName == "hook_throw_end" && animationEventArgs.AnimationEvent == "InputBuffering")
                 {
