@@ -1,5 +1,5 @@
 // Plays the start example (examples/Start) up to the main menu for the progress tests (saves,
-// inventory, trade, reputation), with the parts of the real scenes and assets that those jobs use
+// inventory, trade, reputation), with the parts of the real scenes and assets that those tests use
 // and the example leaves out: the items, weapons and personalities of the content library, the world
 // item prefab, the notifications system, and the player prefab's PlayerCharacter, BuffHolder and tag.
 using System;

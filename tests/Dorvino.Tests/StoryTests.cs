@@ -45,7 +45,7 @@ namespace Dorvino.Tests
             CultureInfo.CurrentCulture = culture;
         }
 
-        // Job: screens and menus. Two menus open over each other through the bus's add-menu event,
+        // Screens and menus. Two menus open over each other through the bus's add-menu event,
         // the covered one is hidden and comes back when the top one is removed, and the player's
         // Menu button closes the last one.
         [Fact]
@@ -113,7 +113,7 @@ namespace Dorvino.Tests
             Assert.Equal("options_menu", ScreenManagementGlobals.ScreenStack.CurrentShownScreen().Name);
         }
 
-        // Job: key remapping. The remapping screen opened from the controls screen shows the
+        // Key remapping. The remapping screen opened from the controls screen shows the
         // start's default keys; Dodge clicked and Left Shift pressed binds it, closing saves it, and
         // after a restart on the same data Left Shift dodges in play before the screen is opened,
         // Space does not, and the screen shows it.
@@ -191,7 +191,7 @@ namespace Dorvino.Tests
             Assert.Equal(0, ScreenManagementGlobals.ScreenStack.Count);
         }
 
-        // Job: dialogue. An NPC conversation started as a DialogueEncounter starts it: the line
+        // Dialogue. An NPC conversation started as a DialogueEncounter starts it: the line
         // waits for the continue button, the player's pick goes through the game's choice wheel,
         // its Lua script, personality tag and sequencer command change the game, and the game
         // returns to gameplay when the conversation ends.
@@ -247,7 +247,7 @@ namespace Dorvino.Tests
             Assert.Equal(GameDirectorState.Gameplay, DorvinoGame.Director.State);
         }
 
-        // Job: story and chapters. Leaving a finished chapter through an exit that shows chapter
+        // Story and chapters. Leaving a finished chapter through an exit that shows chapter
         // selection builds one Raltenex choice per next chapter, runs it through the game's
         // dialogue UI, and the picked chapter becomes the active one and the next level.
         [Fact]
@@ -391,7 +391,7 @@ namespace Dorvino.Tests
             Assert.Equal(offered, string.Join(" ", choices.Choices.Select(c => ((DeathChoiceData)c.Data).Choice.DeathOptionSubtype)));
         }
 
-        // Job: crafting. The forge screen opens through the add-menu event; a blueprint, an ore, an
+        // Crafting. The forge screen opens through the add-menu event; a blueprint, an ore, an
         // enhancement and a rune go into their slots, the Craft button asks for confirmation, and
         // crafting takes the ore and the enhancement (the rune stays), asks for the weapon with the
         // forge's own effects and closes the screen without a cancel.
@@ -476,7 +476,7 @@ namespace Dorvino.Tests
             Assert.Equal(!crafting.RuneCell_3.IsLocked, crafting.ResultsScreen.activeSelf);
         }
 
-        // Job: localization. Picking another language in the options relocalizes the texts on
+        // Localization. Picking another language in the options relocalizes the texts on
         // screen, the strings the game looks up (with that language's typography) and the
         // Dialogue System, and the choice is saved with the settings.
         [Fact]
@@ -585,7 +585,7 @@ namespace Dorvino.Tests
             Assert.Equal(scene, DorvinoGame.CurrentGame.MapTransition.CurrentScene);
         }
 
-        // Job: audio. The audio manager drives the music bus from the settings, ducks it while a
+        // Audio. The audio manager drives the music bus from the settings, ducks it while a
         // dialogue is open, and the strongest music override (a cutscene mutes) wins until it is
         // removed; the SFX bus follows its setting.
         [Fact]
