@@ -78,7 +78,7 @@ namespace Dorvino.Tests
             yes.onClick.Invoke();
             Assert.True(quitChosen);
 
-            DorvinoEventsHelper.PostEventS(802u, new UIRequestedEventArgs { MenuName = "confirm_quit_menu" });
+            DorvinoEventsHelper.PostEventS(DorvinoEvents.RemoveMenu, new UIRequestedEventArgs { MenuName = "confirm_quit_menu" });
             EngineLoop.RunFrame();
             Assert.False(quit.Menu.gameObject.activeSelf);
             Assert.True(options.Menu.gameObject.activeSelf);
@@ -183,7 +183,7 @@ namespace Dorvino.Tests
             DorvinoEventsHelper.PostAddMenuEvent(pc, "controller_button_layout_menu");
             EngineLoop.RunFrame();
 
-            DorvinoEventsHelper.PostEventS(847u);
+            DorvinoEventsHelper.PostEventS(DorvinoEvents.SilentlyCloseAllMenus);
             EngineLoop.RunFrames(2);
 
             Assert.False(controls.Menu.gameObject.activeSelf);
