@@ -123,7 +123,7 @@ namespace dorvino.code.game.behaviours {
                 return;
             }
 
-            //SW-1132: Blocking dialogues would increase bad luck
+            // Blocking dialogues would increase bad luck
             if (DialogueManager.isConversationActive) {
                 return;
             }

@@ -219,7 +219,7 @@ namespace dorvino.code.game.behaviours
         }
 
         /// <summary>
-        /// Job: Update Zaldezo direction of movement.
+        /// Updates Zaldezo's direction of movement.
         /// </summary>
         private void TryUpdateFacingFromCursor()
         {
