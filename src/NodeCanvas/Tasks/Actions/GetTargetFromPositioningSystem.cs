@@ -31,9 +31,9 @@ namespace NodeCanvas.Tasks.Actions
 			dorvino.code.game.entitysystems.PositionFilters filters = dorvino.code.game.entitysystems.PositionFilters.Undefined;
             // Combines the selected flags with bitwise OR; an empty list leaves the filter
             // Undefined.
-            foreach (var positionFilters in Filters)
+            foreach (var filter in Filters)
             {
-                filters |= positionFilters;
+                filters |= filter;
             }
             if (targetGO.value != null)
             {

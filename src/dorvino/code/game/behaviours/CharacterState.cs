@@ -242,8 +242,8 @@ namespace dorvino.code.game.behaviours
         {
 			if (!HasAvailableState(LifecycleState.Afraid))
 				return;
-			var em = eventArgs as FearedEventArgs;
-			if (em.Enabled)
+			var fearedArgs = eventArgs as FearedEventArgs;
+			if (fearedArgs.Enabled)
 			{
 				AddStates(LifecycleState.Afraid);
 			}
@@ -1012,11 +1012,11 @@ namespace dorvino.code.game.behaviours
 
 		void OnCollisionEnter2D(Collision2D collision)
         {
-			var go = collision.transform.GetComponent<Entity>();
-			if (!go) return;
+			var collidedEntity = collision.transform.GetComponent<Entity>();
+			if (!collidedEntity) return;
 			entity.PostSelfEvent(DorvinoEvents.CollisionEvent, new CollisionEventArgs()
 			{
-				CollidedWith = go
+				CollidedWith = collidedEntity
 			});
 		}
 	}

@@ -51,7 +51,6 @@ namespace dorvino.code.game.behaviours
 
         public void Disarm()
         {
-            var combatMoves = this.GetComponent<CombatMoves>();
             var blackboard = this.GetComponent<NodeCanvas.Framework.Blackboard>();
             var targetMask = blackboard.GetValue<LayerMask>("target_layer");
 

@@ -59,8 +59,8 @@ namespace dorvino.code.game.behaviours
                 hatchingPods[i].gameObject.layer = LayerMask.NameToLayer("Enemy");
                 var bt = hatchingPods[i].GetComponent<BehaviourTreeOwner>();
                 bt.enabled = true;
-                var splud = hatchingPods[i].GetComponent<SpawnOnDeath>();
-                splud.ClonesNumber = this.hatchedCreaturesPerPod;
+                var spawnOnDeath = hatchingPods[i].GetComponent<SpawnOnDeath>();
+                spawnOnDeath.ClonesNumber = this.hatchedCreaturesPerPod;
             }
             for (int i = 0; i < sporePods.Count; i++)
             {

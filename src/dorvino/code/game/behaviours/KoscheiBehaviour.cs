@@ -194,7 +194,6 @@ namespace dorvino.code.game.behaviours
 
         private void OnHitHandler(DorvinoEventArgs eventArgs)
         {
-            HitResultsEventArgs hitResultEventArgs = eventArgs as HitResultsEventArgs;
             KoscheiShieldBehaviour.ShieldHit();
         }
 

@@ -42,13 +42,13 @@ namespace dorvino.code.game.behaviours
             if (eventId == DorvinoEvents.Destroyed)
             {
                 //after leshy dies kill all remaining entities in the fight
-                Entity[] orcs = combatEncounter.GetComponentsInChildren<Entity>();
-                foreach (Entity orc in orcs)
+                Entity[] fightEntities = combatEncounter.GetComponentsInChildren<Entity>();
+                foreach (Entity fightEntity in fightEntities)
                 {
                     // Skips the boss itself, which is already dead.
-                    if (orc != entity)
+                    if (fightEntity != entity)
                     {
-                        CharacterStats stats = orc.GetComponent<CharacterStats>();
+                        CharacterStats stats = fightEntity.GetComponent<CharacterStats>();
                         if (stats)
                         {
                             stats.ForceKillEnemy();

@@ -91,10 +91,8 @@ namespace dorvino.code.game.behaviours
 				this.currentBuffIndex = -1;
 			}
 			this.currentBuffIndex++;
-			foreach (object child in base.transform.Find("enemies"))
+			foreach (Transform enemy in base.transform.Find("enemies"))
 			{
-				Transform enemy = (Transform)child;
-				Entity entity = enemy.GetComponent<Entity>();
 				BuffHolder buffHolder = enemy.GetComponent<BuffHolder>();
 				if (buffHolder != null && buffHolder.Entity.HasTag("enemy") && !buffHolder.Entity.IsDead)
 				{
@@ -108,7 +106,6 @@ namespace dorvino.code.game.behaviours
 
 		private void OnEntityKilledOrKnockedOut(DorvinoEventArgs eventArgs)
 		{
-			EntityKilledEventArgs entityKilledEventArgs = eventArgs as EntityKilledEventArgs;
 			if (this.CombatEncounter.IsDuringCombat && this.EnemiesStillAlive())
 			{
 				this.TriggerLikhoBuff();
@@ -130,10 +127,8 @@ namespace dorvino.code.game.behaviours
 
 		private bool EnemiesStillAlive()
 		{
-			foreach (object child in base.transform.Find("enemies"))
+			foreach (Transform enemy in base.transform.Find("enemies"))
 			{
-				Transform enemy = (Transform)child;
-				Entity entity = enemy.GetComponent<Entity>();
 				BuffHolder buffHolder = enemy.GetComponent<BuffHolder>();
 				if (buffHolder != null && buffHolder.Entity.HasTag("enemy") && !buffHolder.Entity.IsDead)
 				{

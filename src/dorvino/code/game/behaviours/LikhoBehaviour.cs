@@ -74,11 +74,11 @@ namespace dorvino.code.game.behaviours
 			if (eventId == DorvinoEvents.Destroyed)
 			{
 				// Event Destroyed kills every other entity in the encounter; the boss itself is skipped.
-				foreach (Entity entity in this.combatEncounter.GetComponentsInChildren<Entity>())
+				foreach (Entity encounterEntity in this.combatEncounter.GetComponentsInChildren<Entity>())
 				{
-					if (entity != this.entity)
+					if (encounterEntity != this.entity)
 					{
-						CharacterStats enemyStats = entity.GetComponent<CharacterStats>();
+						CharacterStats enemyStats = encounterEntity.GetComponent<CharacterStats>();
 						if (enemyStats)
 						{
 							// combatEncounter is set only by the fight trigger, so this expects

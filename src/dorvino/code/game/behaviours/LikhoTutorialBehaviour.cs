@@ -120,16 +120,16 @@ namespace dorvino.code.game.behaviours
 			// Cleared first so Update and hit events do not call this again.
 			this.combatStarted = false;
 			this.DisableLickho();
-			Entity entity = Globals.Instance.CurentGameState.GetPlayer(0).Entity;
-			if (entity)
+			Entity player = Globals.Instance.CurentGameState.GetPlayer(0).Entity;
+			if (player)
 			{
-				ZaldezoCombatMoves combatMoves = entity.GetComponent<ZaldezoCombatMoves>();
+				ZaldezoCombatMoves combatMoves = player.GetComponent<ZaldezoCombatMoves>();
 				// Buffered and active player moves are cleared so no attack carries into the
 				// cutscene.
 				combatMoves.FlushBufferedMoves();
 				combatMoves.ForceCancelActiveMove(true);
-				entity.PostSelfEvent(DorvinoEvents.HammerReturned, null);
-				MovementData movementData = entity.GetComponent<MovementData>();
+				player.PostSelfEvent(DorvinoEvents.HammerReturned, null);
+				MovementData movementData = player.GetComponent<MovementData>();
 				movementData.StopMovement();
 			}
 			if (string.IsNullOrEmpty(this.EndingCutsceneId))

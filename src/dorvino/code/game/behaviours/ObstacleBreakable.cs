@@ -81,10 +81,9 @@ namespace dorvino.code.game.behaviours
                 return;
             }
 
-            var hitArgs = args;
 
             // Only a hit that actually deals damage with the matching weapon forces the kill.
-            if (args.DamageGiven > 0 && stats && hitArgs.WeaponUsed == WeaponVulnerability)
+            if (args.DamageGiven > 0 && stats && args.WeaponUsed == WeaponVulnerability)
             {
                 stats.ForceKillEnemy();
             }

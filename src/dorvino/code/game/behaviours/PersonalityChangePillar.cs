@@ -30,8 +30,8 @@ namespace dorvino.code.game.behaviours {
                     Globals.Instance.GameActions.ShowNotification(transform.position, PersonalityID+EventID+Score.ToString()+Description);
                     if (BadLuckAwardAward != 0) {
                         // Bad luck always goes to player 0, whoever used the pillar.
-                        var men = Globals.Instance.CurentGameState.GetPlayer(0).GetComponent<CharacterStats>();
-                        men.IncreaseBadLuck(BadLuckAwardAward, "Undefined");
+                        var playerStats = Globals.Instance.CurentGameState.GetPlayer(0).GetComponent<CharacterStats>();
+                        playerStats.IncreaseBadLuck(BadLuckAwardAward, "Undefined");
                     }
                     if (XPAward != 0) {
                         // XP is posted as a persistent event so it is handled on the next

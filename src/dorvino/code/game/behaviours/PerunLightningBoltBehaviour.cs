@@ -32,10 +32,10 @@ namespace dorvino.code.game.behaviours {
         void SpawnDamager() {
             // Spawns a fresh "Circular" damager on each peak at the bolt's position, parented
             // under this transform.
-            DamagerID needle_id = Globals.Content.Damagers.GetById("Circular");
-            DamagerID needle = needle_id.Spawn(transform);
-            needle.transform.position = transform.position;
-            DamagerAttackScript da = needle.GetComponent<DamagerAttackScript>();
+            DamagerID circularDamager = Globals.Content.Damagers.GetById("Circular");
+            DamagerID damager = circularDamager.Spawn(transform);
+            damager.transform.position = transform.position;
+            DamagerAttackScript da = damager.GetComponent<DamagerAttackScript>();
 
             Damager dataHolder = GetComponent<Damager>();
 

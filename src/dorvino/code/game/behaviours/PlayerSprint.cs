@@ -136,11 +136,11 @@ namespace dorvino.code.game.behaviours
             {
                 case DorvinoEvents.CombatMoveEnded:
 
-                    var remoteArg = eventArgs as CombatMoveEndedEventArgs;
+                    var endedArgs = eventArgs as CombatMoveEndedEventArgs;
 
                     // A sprint can only begin when a dodge ends with dodge still held and stamina
                     // above zero.
-                    if (remoteArg.Name == "ZaldezoDodge") 
+                    if (endedArgs.Name == "ZaldezoDodge") 
                     {
                         if (inputData.DodgeIsPressed && !isDuringSprint && characterStats.CurrentStamina > 0) {
                             // The current button id is saved so that a later combat press ends the

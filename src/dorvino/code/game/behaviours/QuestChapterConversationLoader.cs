@@ -101,7 +101,6 @@ namespace dorvino.code.game.behaviours
             }
             
             
-            string conversationToSpawn = FallbackConversationId;
             
             QuestState qsState = DorvinoGame.CurrentGame.Narrative.GetQuestState(QuestId);
             if (qsState != null)

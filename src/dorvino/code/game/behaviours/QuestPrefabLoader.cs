@@ -237,12 +237,12 @@ namespace dorvino.code.game.behaviours
         {
             bool hasChanged = false;
             //first, navmesh controlled characters
-            MovementData nko = trans.GetComponent<MovementData>();
-            if (nko != null)
+            MovementData movementData = trans.GetComponent<MovementData>();
+            if (movementData != null)
             {
                  // To fix selene, because she has an extra child transform on top holding the movement script
-                nko = trans.GetComponentInChildren<MovementData>();
-                nko.Facing = DesiredFacing;
+                movementData = trans.GetComponentInChildren<MovementData>();
+                movementData.Facing = DesiredFacing;
                 hasChanged = true;
             }
             //second, cut-scene NPCs

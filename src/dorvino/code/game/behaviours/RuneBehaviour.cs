@@ -55,8 +55,8 @@ namespace dorvino.code.game.behaviours
         {
             // The upper bound of Range is exclusive for ints, so the index always falls within the
             // list.
-            int id = UnityEngine.Random.Range(0, availableRunes.Count);
-            string runeId = availableRunes[id].name;
+            int index = UnityEngine.Random.Range(0, availableRunes.Count);
+            string runeId = availableRunes[index].name;
             StartCoroutine(BeginUnlockSequence(runeId));
             
         }

@@ -38,8 +38,8 @@ namespace dorvino.code.game.behaviours
                     // The hurtbox is turned off before the escape, so hits during the escape
                     // cannot land.
                     IsHurtboxDisabled = true;
-                    CombatMoves combatMove_cm = entity.GetComponent<CombatMoves>();
-                    combatMove_cm.ExecuteCombatMove(
+                    CombatMoves combatMoves = entity.GetComponent<CombatMoves>();
+                    combatMoves.ExecuteCombatMove(
                         combatMoveName: "SamovilaEscape",
                         startingAnimation: "escape",
                         1 << LayerMask.NameToLayer("Enemy"));

@@ -45,8 +45,6 @@ namespace dorvino.code.game.behaviours
             {
                 var xPosDistance = Mathf.Abs(coll.transform.position.x - roomBounds.center.x);
                 var yPosDistance = Mathf.Abs(coll.transform.position.y - roomBounds.center.y);
-                var xDistance = Mathf.Abs(roomBounds.size.x / 2);            
-                var yDistance = Mathf.Abs(roomBounds.size.y / 2);
                 
                 // The radius reaches the nearest room edge along whichever axis is farther from
                 // the center. Example: a room 20 wide with the object 7 off center in x gives a

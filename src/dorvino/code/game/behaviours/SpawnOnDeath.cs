@@ -44,8 +44,8 @@ namespace dorvino.code.game.behaviours
                     clone.transform.SetParent(transform.parent);
                     if (isOozePart)
                     {
-                        CombatMoves combatMove_cm = clone.GetComponent<CombatMoves>();
-                        combatMove_cm.ExecuteCombatMove(
+                        CombatMoves combatMoves = clone.GetComponent<CombatMoves>();
+                        combatMoves.ExecuteCombatMove(
                             combatMoveName: "StandardAppear",
                             startingAnimation: "rise",
                             0);

@@ -21,7 +21,6 @@ namespace dorvino.code.game.behaviours
 
     private void Start()
     {
-      SkeletonAnimation sa = GetComponent<SkeletonAnimation>();
 
       if (DorvinoGame.CurrentGame != null && DorvinoGame.CurrentGame.MapTransition != null && DorvinoGame.CurrentGame.MapTransition.CurrentMapData != null)
       {

@@ -127,12 +127,12 @@ namespace dorvino.code.game.behaviours
             Collider2D[] hits = Physics2D.OverlapCircleAll(this.transform.position, CollisionRadius, TargetMask);
             foreach(var hit in hits)
             {
-                CharacterStats tc = hit.GetComponent<CharacterStats>();
+                CharacterStats targetStats = hit.GetComponent<CharacterStats>();
                 // Skips the barrel's own stats so it does not damage itself before being
                 // destroyed.
-                if(tc != null && tc != this.tntStats)
+                if(targetStats != null && targetStats != this.tntStats)
                 {
-                    CombatRules.DealPureDamage(tc.Entity, this.TNTDamage, Vector2.zero, Vector2.zero, false, false, false, "TNT");
+                    CombatRules.DealPureDamage(targetStats.Entity, this.TNTDamage, Vector2.zero, Vector2.zero, false, false, false, "TNT");
                 }
             }
 

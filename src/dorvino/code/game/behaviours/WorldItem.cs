@@ -52,9 +52,9 @@ namespace dorvino.code.game.behaviours {
             if (ItemSprite == null) {
                 // Falls back to a child named "item_sprite" when no renderer was assigned in the
                 // inspector.
-                var transform = this.transform.FindDeepChild("item_sprite");
-                if (transform != null) {
-                    ItemSprite = transform.GetComponent<SpriteRenderer>();
+                var itemSpriteTransform = this.transform.FindDeepChild("item_sprite");
+                if (itemSpriteTransform != null) {
+                    ItemSprite = itemSpriteTransform.GetComponent<SpriteRenderer>();
                 }
             }
 
@@ -211,12 +211,11 @@ namespace dorvino.code.game.behaviours {
             transform.position = args.Source;
             
             var recipient = Globals.Instance.EntityStore.GetEntityFromId(args.DestinationEntityId);
-            var tf = recipient.transform;
             var animationTime = skeleton.skeleton.Data.FindAnimation(Animations.WorldItemGive).duration;
             // The animation plays at GiftingTimeScale, so the real duration is longer. For
             // example, a 1 s clip at 0.5 scale takes 2 s, and the move tween is matched to it.
             animationTime /= GiftingTimeScale;
-            var tweener = transform.DOMove(tf.position, animationTime);
+            var tweener = transform.DOMove(recipient.transform.position, animationTime);
             tweener.SetEase(GiftingEase);
             // Flips the skeleton so the item faces the recipient, checked once at the start of the
             // flight.

@@ -274,16 +274,16 @@ namespace dorvino.code.game.behaviours.dialogue
 			else
 			{
 				selectPrompt.DOKill();
-				Tweener t = selectPrompt.DOScale(0, 0.4f);
-				t.SetEase(Ease.InBack);
-				t.SetDelay(delay);
+				Tweener promptTween = selectPrompt.DOScale(0, 0.4f);
+				promptTween.SetEase(Ease.InBack);
+				promptTween.SetDelay(delay);
 
 				if (leaveChoice)
 				{
 					leaveChoice.DOKill();
-					Tweener t2 = leaveChoice.DOScale(0, 0.4f);
-					t2.SetEase(Ease.InBack);
-					t2.SetDelay(delay);
+					Tweener leaveTween = leaveChoice.DOScale(0, 0.4f);
+					leaveTween.SetEase(Ease.InBack);
+					leaveTween.SetDelay(delay);
 				}
 			}
 			hidden = true;
@@ -331,8 +331,8 @@ namespace dorvino.code.game.behaviours.dialogue
 				choiceFrames[i].Deselect();
 			}
 			selectPrompt.DOKill();
-			Tweener t2 = selectPrompt.DOScale(1, 0.4f);
-			t2.SetEase(Ease.OutBack);
+			Tweener promptTween = selectPrompt.DOScale(1, 0.4f);
+			promptTween.SetEase(Ease.OutBack);
 
 			if (leaveChoice)
 			{

@@ -153,7 +153,7 @@ namespace dorvino.code.game.behaviours.dialogue {
             return trasformToReturn;
         }
 
-        void Dialogue_conversationEnd (Transform transform)
+        void Dialogue_conversationEnd (Transform actor)
         {
             DialogueManager.instance.conversationEnded -= Dialogue_conversationEnd;
             if (PreserveConversationState)

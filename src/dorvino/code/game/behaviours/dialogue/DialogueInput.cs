@@ -95,11 +95,11 @@ namespace dorvino.code.game.behaviours.dialogue
 
 			// Angles are measured from this transform to each button's parent, so buttons must be
 			// placed before GetReferences runs.
-			Vector3 meAtan = transform.position;
+			Vector3 origin = transform.position;
             foreach (DialogueChoiceFrame choice in Choices)
 			{
 				Vector3 buttonPosition = choice.transform.parent.position;
-				Vector3 betweenVector = buttonPosition - meAtan;
+				Vector3 betweenVector = buttonPosition - origin;
 
 				betweenVector = betweenVector.normalized;
 				// Adding 360 keeps every raw angle positive, e.g. a button straight below gives
@@ -419,7 +419,7 @@ namespace dorvino.code.game.behaviours.dialogue
 			{
 				// compute the closest button to our current angle
 				int indexClosest     = -1;
-				float angleDistance  = 180;
+				float closestAngleDistance  = 180;
 				float angleMidButton = 0;
 				for (int i = 0; i < DialogueChoices.NrChoices; i++)
 				{
@@ -429,12 +429,12 @@ namespace dorvino.code.game.behaviours.dialogue
 					// Four 45-degree slots centred on 67.5, 22.5, -22.5 and -67.5, top to bottom;
 					// these fixed values, not the computed angles, drive the stick.
 					float angleMid      = 90f - i * 45f - 22.5f;
-					float angleDistance2 = Mathf.Abs(angleMid - axisAtan);
+					float choiceAngleDistance = Mathf.Abs(angleMid - axisAtan);
 
-					if (angleDistance2 < angleDistance)
+					if (choiceAngleDistance < closestAngleDistance)
 					{
 						indexClosest  = i;
-						angleDistance = angleDistance2;
+						closestAngleDistance = choiceAngleDistance;
 						angleMidButton = angleMid;
 					}
 				}
@@ -483,8 +483,7 @@ namespace dorvino.code.game.behaviours.dialogue
 
             UpdateAvatar(selectedChoice.AvatarId);
 			
-			int id = 1802;
-			Globals.Instance.Events.PostPersistentEvent((uint) id, new RaltenexDialogOptionsSelectedEventArgs() {ChoiseIndex = index});
+			Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.RaltenexDialogOptionsSelected, new RaltenexDialogOptionsSelectedEventArgs() {ChoiseIndex = index});
 			
 			// Set hover text if the hover container is available.
 			if (HoverTextContainer != null)

@@ -33,27 +33,27 @@ namespace dorvino.code.game.behaviours.dialogue
         {
             add
             {
-                FinishedSetupEventHandler OnFinishedSetupEvent;
-                FinishedSetupEventHandler handler1 = _OnFinishedSetupEvent;
+                FinishedSetupEventHandler expected;
+                FinishedSetupEventHandler current = _OnFinishedSetupEvent;
                 do
                 {
-                    OnFinishedSetupEvent = handler1;
-                    FinishedSetupEventHandler handler2 = (FinishedSetupEventHandler)System.Delegate.Combine(OnFinishedSetupEvent, value);
-                    handler1 = System.Threading.Interlocked.CompareExchange<FinishedSetupEventHandler>(
-                        ref _OnFinishedSetupEvent, handler2, OnFinishedSetupEvent);
-                } while (handler1 != (object)OnFinishedSetupEvent);
+                    expected = current;
+                    FinishedSetupEventHandler updated = (FinishedSetupEventHandler)System.Delegate.Combine(expected, value);
+                    current = System.Threading.Interlocked.CompareExchange<FinishedSetupEventHandler>(
+                        ref _OnFinishedSetupEvent, updated, expected);
+                } while (current != (object)expected);
             }
             remove
             {
-                FinishedSetupEventHandler OnFinishedSetupEvent;
-                FinishedSetupEventHandler handler1 = _OnFinishedSetupEvent;
+                FinishedSetupEventHandler expected;
+                FinishedSetupEventHandler current = _OnFinishedSetupEvent;
                 do
                 {
-                    OnFinishedSetupEvent = handler1;
-                    FinishedSetupEventHandler handler2 = (FinishedSetupEventHandler)System.Delegate.Remove(OnFinishedSetupEvent, value);
-                    handler1 = System.Threading.Interlocked.CompareExchange<FinishedSetupEventHandler>(
-                        ref _OnFinishedSetupEvent, handler2, OnFinishedSetupEvent);
-                } while (handler1 != (object)OnFinishedSetupEvent);
+                    expected = current;
+                    FinishedSetupEventHandler updated = (FinishedSetupEventHandler)System.Delegate.Remove(expected, value);
+                    current = System.Threading.Interlocked.CompareExchange<FinishedSetupEventHandler>(
+                        ref _OnFinishedSetupEvent, updated, expected);
+                } while (current != (object)expected);
             }
         }
 

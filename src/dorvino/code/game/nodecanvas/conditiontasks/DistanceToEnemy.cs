@@ -31,10 +31,10 @@ namespace dorvino.code.game.nodecanvas.conditiontasks
                 return false;
             }
 
-            var v = Vector3.Distance(agent.position, enemy.transform.position);
+            var distanceToEnemy = Vector3.Distance(agent.position, enemy.transform.position);
             // floatingPoint is the tolerance used by the comparison, kept between 0 and 0.1 by the
             // slider.
-            return OperationTools.Compare(v, distance.value, checkType, floatingPoint);
+            return OperationTools.Compare(distanceToEnemy, distance.value, checkType, floatingPoint);
         }
     }
 }

@@ -35,11 +35,11 @@ namespace dorvino.code.game.nodecanvas.conditiontasks
 
                 // Only the horizontal side is compared. Mathf.Sign returns 1 for 0, so a zero
                 // facing or offset counts as the positive side.
-                float side1 = Mathf.Sign(toEnemy.x);
-                float side2 = Mathf.Sign(facingDirection.x);
+                float agentSide = Mathf.Sign(toEnemy.x);
+                float facingSide = Mathf.Sign(facingDirection.x);
 
                 // Any one player facing the agent is enough.
-                if (side1 == side2)
+                if (agentSide == facingSide)
                 {
                     return true;
                 }

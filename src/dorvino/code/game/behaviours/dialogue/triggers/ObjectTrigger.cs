@@ -37,9 +37,9 @@ namespace dorvino.code.game.behaviours.dialogue.triggers
             Collider2D c = null;
             string function = parameters[0];
 
-            if (Functions.TryGetValue(function, out var value))
+            if (Functions.TryGetValue(function, out var functionIndex))
             {
-                switch (value)
+                switch (functionIndex)
                 {
                     case 0:
                         // show child
