@@ -442,7 +442,7 @@ namespace Dorvino.Tests
             Assert.Equal(new[] { "rune_perun" }, weapon.ForgedRunes);
             Assert.Equal(forgeEffects, string.Join(",", weapon.BuffEnhancements));
             Assert.False(crafting.Menu.gameObject.activeSelf);
-            Assert.DoesNotContain(posted, p => p.id == 838u);
+            Assert.DoesNotContain(posted, p => p.id == DorvinoEvents.CraftingCancelled);
         }
 
         // The forge's extra slots open with the anvil upgrade flags: an enhancement slot with its

@@ -541,8 +541,8 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
         }
 
         /// <summary>
-        /// Either 0x345 or 0x346 ends the command, since both lead to HandleForgingDone. Unlike the
-        /// other screens, there is no Globals.Instance check here.
+        /// Either CraftingDone or CraftingCancelled ends the command, since both lead to
+        /// HandleForgingDone. Unlike the other screens, there is no Globals.Instance check here.
         /// </summary>
         protected override void OnUpdate()
         {

@@ -356,9 +356,9 @@ namespace dorvino.code.game
             index = (index >= 0) ? index : (totalLength - 1);
 
             // Skips every mode except the ones not listed here, so cycling left only lands on tabs
-            // such as talismans; index 10 is skipped as well. If every value were in this list the
+            // such as talismans; runes are skipped as well. If every value were in this list the
             // loop would never end, so at least one mode must stay reachable.
-            while (index == (int)InventoryMode.InventoryModeAllItems || index == (int)InventoryMode.InventoryModeHammers || index == (int)InventoryMode.InventoryModeCrafting || index == (int)InventoryMode.InventoryModeMagicItems || index == (int)InventoryMode.InventoryModeTools || index == 10)
+            while (index == (int)InventoryMode.InventoryModeAllItems || index == (int)InventoryMode.InventoryModeHammers || index == (int)InventoryMode.InventoryModeCrafting || index == (int)InventoryMode.InventoryModeMagicItems || index == (int)InventoryMode.InventoryModeTools || index == (int)InventoryMode.InventoryModeRunes)
             {
                 index--;
                 index = (index >= 0) ? index : (totalLength - 1);
@@ -378,7 +378,7 @@ namespace dorvino.code.game
 
             // Must skip the same set as ChangeTabToLeft or left and right cycling reach different
             // tabs. If all modes were excluded this loop would spin forever.
-            while (index == (int)InventoryMode.InventoryModeAllItems || index == (int)InventoryMode.InventoryModeHammers || index == (int)InventoryMode.InventoryModeTools || index == (int)InventoryMode.InventoryModeMagicItems || index == (int)InventoryMode.InventoryModeCrafting || index == 10)
+            while (index == (int)InventoryMode.InventoryModeAllItems || index == (int)InventoryMode.InventoryModeHammers || index == (int)InventoryMode.InventoryModeTools || index == (int)InventoryMode.InventoryModeMagicItems || index == (int)InventoryMode.InventoryModeCrafting || index == (int)InventoryMode.InventoryModeRunes)
             {
                 index++;
                 index = (index >= totalLength) ? 0 : index;

@@ -85,8 +85,8 @@ namespace dorvino.code.game.components
             {
                 // Each choice posts one of a pair of persistent events, so the interface state is
                 // set explicitly either way.
-                Globals.Instance.Events.PostPersistentEvent(ShowMinimap ? 822u : 823u, null);
-                Globals.Instance.Events.PostPersistentEvent(ShowZaldezoUIGameplayElements ? 834u : 835u, null);
+                Globals.Instance.Events.PostPersistentEvent(ShowMinimap ? DorvinoEvents.ShowMinimap : DorvinoEvents.HideMinimap, null);
+                Globals.Instance.Events.PostPersistentEvent(ShowZaldezoUIGameplayElements ? DorvinoEvents.ShowGameplayUI : DorvinoEvents.HideGameplayUI, null);
 
                 var charStats = otherEntity.GetComponent<CharacterStats>();
                 if (charStats != null && RestoreWillpower)

@@ -452,13 +452,12 @@ using TMPro;
                 // the search at modes - 1.
                 index = index >= 0 ? index : modes - 1;
                 
-                // The tab cycle only stops on the enum values 1, 4, 5 and 6; every other value is
-                // skipped, with a wrap at both ends. This relies on the InventoryMode numbering,
-                // so reordering or inserting enum members changes which tabs are reachable.
-                while (index != 1 //magic items tab
-                       && index != 4 //crafting tab
-                       && index != 5 //talismans tab
-                       && index != 6) //all items tab
+                // The tab cycle only stops on the magic items, crafting, talismans and all gift
+                // items tabs; every other value is skipped, with a wrap at both ends.
+                while (index != (int)InventoryMode.InventoryModeMagicItems
+                       && index != (int)InventoryMode.InventoryModeCrafting
+                       && index != (int)InventoryMode.InventoryModeTalismans
+                       && index != (int)InventoryMode.InventoryModeAllGiftItems)
                 {
                     index--;
                     index = index >= 0 ? index : modes - 1;
@@ -479,10 +478,10 @@ using TMPro;
                 // starts.
                 index = index >= modes ? 0 : index;
                 
-                while (index != 1 //magic items tab
-                       && index != 4 //crafting tab
-                       && index != 5 //talismans tab
-                       && index != 6) //all items tab
+                while (index != (int)InventoryMode.InventoryModeMagicItems
+                       && index != (int)InventoryMode.InventoryModeCrafting
+                       && index != (int)InventoryMode.InventoryModeTalismans
+                       && index != (int)InventoryMode.InventoryModeAllGiftItems)
                 {
                     index++;
                     index = index >= modes ? 0 : index;

@@ -91,8 +91,7 @@ namespace dorvino.code.game.utils {
 		// Update is called once per frame
 		void Update() {
 			if(Globals.Instance != null) {
-				// Persistent events are polled every frame under this room's unique key; the
-				// numeric ids are event types.
+				// Persistent events are polled every frame under this room's unique key.
 				Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.SecretRoomPortalFound, UniqueName, SecretRoomDiscovered_cb);
 				Globals.Instance.Events.ProcessPersistentEvents(DorvinoEvents.TransitionToAnotherRoom, UniqueName, StorePortal_cb);
 			}

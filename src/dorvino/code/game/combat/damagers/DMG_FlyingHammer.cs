@@ -78,7 +78,7 @@ namespace dorvino.code.game.combat.damagers {
       inputData = AttackData.SourceEntity.GetComponent<InputData>();
       // The first flight aims along the attack direction with the outgoing speed curve; extensions
       // are initialised only after this objective exists.
-      state.SetObjective(AttackData.Direction, hammerConfig.BaseSpeed, hammerConfig.OutgoingSpeedCurve, 0, damageValues);
+      state.SetObjective(AttackData.Direction, hammerConfig.BaseSpeed, hammerConfig.OutgoingSpeedCurve, DefaultHammerObjectivePriority, damageValues);
       foreach (var hammerExtension in Extensions) {
         hammerExtension.OnInit(this);
       }
@@ -231,13 +231,13 @@ namespace dorvino.code.game.combat.damagers {
       // Hitting a target during the return leaves the return objective in place; only an outgoing
       // hammer continues on its curve.
       if (!State.IsReturningToOwner) {
-        state.TryCarryOn(hammerConfig.OutgoingSpeedCurve, 0);
+        state.TryCarryOn(hammerConfig.OutgoingSpeedCurve, DefaultHammerObjectivePriority);
       }
     }
 
     public void ReturnToPlayer() {
       isReleased = true;
-      state.SetObjective(AttackData.SourceEntity.transform, hammerConfig.BaseSpeed, hammerConfig.ReturnSpeedCurve, 0,
+      state.SetObjective(AttackData.SourceEntity.transform, hammerConfig.BaseSpeed, hammerConfig.ReturnSpeedCurve, DefaultHammerObjectivePriority,
         damageValues, true);
       // Memory is cleared and then refilled with everything currently overlapping, so turning
       // around does not instantly re-hit targets it is touching.

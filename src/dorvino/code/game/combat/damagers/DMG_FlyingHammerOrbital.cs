@@ -71,10 +71,9 @@ namespace dorvino.code.game.combat.damagers {
       // adds no step.
       float newAngle = originAngle + (state.CurrentSpeed != 0 ? flightDir / state.CurrentSpeed : 0f);
       // The vertical axis is shortened to 0.7 to draw an isometric ellipse.
-      float vDistFactor = 0.7f;
       Vector2 destination = new Vector2() {
         x = Mathf.Cos(newAngle) * radius,
-        y = Mathf.Sin(newAngle) * radius * vDistFactor
+        y = Mathf.Sin(newAngle) * radius * Constants.Isometric.IsometricVerticalRatio
       };
       destination += (Vector2)params_position;
     }
