@@ -256,9 +256,9 @@ namespace DorvinoScreenManagement
             // Low priority favours a smooth frame rate while the level streams in over loading
             // speed.
             UnityEngine.Application.backgroundLoadingPriority = ThreadPriority.Low;
-            AssetBundleLoadOperation asyncThingy = AssetBundleManager.LoadLevelAsync(sceneName, sceneName, false, true);
+            AssetBundleLoadOperation loadOperation = AssetBundleManager.LoadLevelAsync(sceneName, sceneName, false, true);
 
-            while (!asyncThingy.IsDone())
+            while (!loadOperation.IsDone())
             {
                 yield return null;
             }

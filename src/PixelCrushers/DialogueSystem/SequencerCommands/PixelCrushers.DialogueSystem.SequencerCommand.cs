@@ -136,18 +136,18 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
                 }
                 else
                 {
-                    DorvinoRoom componentInParent = subject.GetComponentInParent<DorvinoRoom>();
-                    if (componentInParent == null)
+                    DorvinoRoom room = subject.GetComponentInParent<DorvinoRoom>();
+                    if (room == null)
                     {
                         Debug.LogError("MoveActorParentToItemWithTag: missing room");
                     }
                     else
                     {
-                        Entity[] componentsInChildren = componentInParent.GetComponentsInChildren<Entity>();
+                        Entity[] roomEntities = room.GetComponentsInChildren<Entity>();
                         Transform destination = null;
                         // The loop does not break, so when several entities in the room carry the
                         // tag, the last one found wins.
-                        foreach (Entity entity in componentsInChildren)
+                        foreach (Entity entity in roomEntities)
                         {
                             if (entity.HasTag(tag))
                             {
@@ -160,8 +160,8 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
                         }
                         else
                         {
-                            bool parameterAsBool = base.GetParameterAsBool(2, false);
-                            Transform parent = parameterAsBool ? subject.parent : subject;
+                            bool moveParent = base.GetParameterAsBool(2, false);
+                            Transform parent = moveParent ? subject.parent : subject;
                             if (parent == null)
                             {
                                 Debug.LogError("MoveActorParentToItemWithTag: missing subject parent");
@@ -172,16 +172,16 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
                                 // move, so it stays put when the moved transform is its ancestor.
                                 // It is then put back under its old parent afterwards.
                                 Transform encounterParent = null;
-                                DialogueEncounter componentInChildren = componentInParent.GetComponentInChildren<DialogueEncounter>();
-                                if (componentInChildren != null)
+                                DialogueEncounter encounter = room.GetComponentInChildren<DialogueEncounter>();
+                                if (encounter != null)
                                 {
-                                    encounterParent = componentInChildren.transform.parent;
-                                    componentInChildren.transform.parent = componentInParent.transform;
+                                    encounterParent = encounter.transform.parent;
+                                    encounter.transform.parent = room.transform;
                                 }
                                 parent.position = destination.position;
                                 if (encounterParent != null)
                                 {
-                                    componentInChildren.transform.parent = encounterParent;
+                                    encounter.transform.parent = encounterParent;
                                 }
                                 // EndCommand is reached only on success. Every error branch above
                                 // just logs and returns, so on bad input the command keeps running
@@ -283,8 +283,8 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             // Parameter 2 is a '+'-separated tag list, e.g. "food+rare" becomes ["food", "rare"].
             // A missing parameter throws here.
             this.tags = base.GetParameter(2, null).Split(new char[] { '+' });
-            List<Item> source = Globals.Content.Items.GetItemsWithTags(new TagList(this.tags), null).ToList<Item>();
-            if (source.Count<Item>() == 0)
+            List<Item> items = Globals.Content.Items.GetItemsWithTags(new TagList(this.tags), null).ToList<Item>();
+            if (items.Count<Item>() == 0)
             {
                 base.Stop();
             }
@@ -292,9 +292,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             {
                 // The pick is weighted by SpawnProbability: with weights 1 and 3, the second item
                 // is chosen about three times in four.
-                Func<Item, int> keySelector = x => x.SpawnProbability;
-                System.Func<int, int, int> func = new System.Func<int, int, int>(UnityEngine.Random.Range);
-                Item item = source.RandomWeightedElement<Item>(keySelector, func);
+                Item item = items.RandomWeightedElement(x => x.SpawnProbability, UnityEngine.Random.Range);
                 if (item == null)
                 {
                     base.Stop();
@@ -321,8 +319,8 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             // missing subject throws before that check is reached.
             Transform subject = base.GetSubject(0, null);
             Entity subjectEntity = subject.GetComponent<Entity>();
-            string parameter = base.GetParameter(1, null);
-            if ((subject == null) || string.IsNullOrEmpty(parameter))
+            string spawnPointName = base.GetParameter(1, null);
+            if ((subject == null) || string.IsNullOrEmpty(spawnPointName))
             {
                 base.Stop();
             }
@@ -334,7 +332,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
                 DialogueManager.StopConversation();
                 Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.TransitionToAnotherRoom, new TransitionToAnotherRoomEventArgs { 
                     Entity = subjectEntity,
-                    SpawnPointName = parameter
+                    SpawnPointName = spawnPointName
                 });
             }
         }
@@ -351,14 +349,14 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             // Parameter 0 is a chapter name and parameter 1 a chapter sequence name, both
             // defaulting to "village". Only the literal "village" takes the go-to-village path;
             // any other value ends the chapter with the named sequence.
-            string parameter = base.GetParameter(0, "village");
+            string chapterName = base.GetParameter(0, "village");
             string chapterSequenceName = base.GetParameter(1, "village");
             // The conversation is stopped before the chapter ends, so the chapter-end handling
             // does not run under an active dialogue.
             DialogueManager.StopConversation();
-            if (parameter != "village")
+            if (chapterName != "village")
             {
-                DorvinoGame.Stories.HandleChapterEnd(parameter, chapterSequenceName);
+                DorvinoGame.Stories.HandleChapterEnd(chapterName, chapterSequenceName);
             }
             else
             {
@@ -396,8 +394,8 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             // and an Entity on the subject; a missing one throws. The prompt is disabled as well
             // as the entity, so no interaction prompt remains for the hidden actor.
             Transform subject = base.GetSubject(0, null);
-            InteractionPrompt componentInChildren = subject.parent.GetComponentInChildren<InteractionPrompt>(true);
-            componentInChildren.enabled = false;
+            InteractionPrompt prompt = subject.parent.GetComponentInChildren<InteractionPrompt>(true);
+            prompt.enabled = false;
             subject.GetComponent<Entity>().DisableEntity();
             base.Stop();
         }
@@ -413,8 +411,8 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
         {
             // Parameter 1 (default false) fades the subject's parent instead of the subject.
             Transform subject = base.GetSubject(0, null);
-            bool parameterAsBool = base.GetParameterAsBool(1, false);
-            subject = parameterAsBool ? subject.parent : subject;
+            bool fadeParent = base.GetParameterAsBool(1, false);
+            subject = fadeParent ? subject.parent : subject;
             if (Globals.Instance)
             {
                 // Unlike FadeToBlack, Stop() is called at once, so the conversation goes on while

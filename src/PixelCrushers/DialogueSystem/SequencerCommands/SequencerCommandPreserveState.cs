@@ -19,8 +19,8 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 		/// </summary>
 		public void Start()
 		{
-			Transform teleportFrom = GetSubject(0);
-			DialogueEncounter encounter = teleportFrom.parent.GetComponentInChildren<DialogueEncounter>();
+			Transform subject = GetSubject(0);
+			DialogueEncounter encounter = subject.parent.GetComponentInChildren<DialogueEncounter>();
 			encounter.PreserveConversationState = true;	
 			Stop();
 		}

@@ -14,8 +14,8 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 
 		public void Start()
 		{
-			Transform item = GetSubject(0);
-			Entity receiver = item.GetComponent<Entity>();
+			Transform subject = GetSubject(0);
+			Entity receiver = subject.GetComponent<Entity>();
 			var itemId = GetParameter(1);
 			var amount = GetParameterAsInt(2,  1);
 

@@ -41,10 +41,9 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 				return;
 			}
 
-			Vector2 orientation = Vector2.right;
 			// Sign returns 1 when the difference is 0, so a target at the same x gives a facing to
 			// the right.
-			Vector2 npcOrientation = orientation * Mathf.Sign(target.position.x - source.position.x);
+			Vector2 npcOrientation = Vector2.right * Mathf.Sign(target.position.x - source.position.x);
 			var npcMovement = source.GetComponent<MovementData>();
 			if (npcMovement != null)
 			{

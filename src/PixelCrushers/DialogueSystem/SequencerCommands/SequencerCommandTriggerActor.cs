@@ -14,14 +14,14 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 
 		public void Start()
 		{
-			var teleport = GetSubject(0);
-			var triggerableActor = teleport.GetComponent(typeof(ITriggeredActor)) as ITriggeredActor;
+			var subject = GetSubject(0);
+			var triggerableActor = subject.GetComponent(typeof(ITriggeredActor)) as ITriggeredActor;
 			// Everything after the subject parameter, split on commas; parameters are not trimmed.
 			var parameters = GetParameters().Split(',').Skip(1).ToArray();
 			if (triggerableActor == null)
 			{
 				// Searches children only when the subject itself has no ITriggeredActor.
-				triggerableActor = teleport.GetComponentInChildren(typeof(ITriggeredActor)) as ITriggeredActor;
+				triggerableActor = subject.GetComponentInChildren(typeof(ITriggeredActor)) as ITriggeredActor;
 			}
 			if (triggerableActor != null)
 			{

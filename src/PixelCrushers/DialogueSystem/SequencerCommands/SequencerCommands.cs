@@ -366,15 +366,15 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 
         public void Start()
         {
-            var searched = GetSubject(0);
-            var enemyEntity = searched.GetComponent<Entity>();
+            var enemy = GetSubject(0);
+            var enemyEntity = enemy.GetComponent<Entity>();
             
             var friend = GetSubject(1);
             var friendEntity = friend.GetComponent<Entity>();
 
             var buff = Globals.Content.Buffs.GetById(BUFF_FRIENDLY_ID);
 
-            var buffHolder = searched.GetComponent<BuffHolder>();
+            var buffHolder = enemy.GetComponent<BuffHolder>();
 
             buffHolder.AddAndCustomizeBuff(buff, customize: (Buff buff)=>
             {
@@ -445,12 +445,12 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
         public void Start()
         {
             Transform owner = GetSubject(0);
-            var child = GetParameter(1);
+            var childName = GetParameter(1);
 
             // The item is looked up among the siblings of the owner, under the owner's parent.
-            var subject = owner.parent.Find(child);
+            var item = owner.parent.Find(childName);
 
-            Object.Destroy(subject.gameObject);
+            Object.Destroy(item.gameObject);
             
             Stop();
         }
@@ -592,8 +592,8 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             Vector2 delta = new Vector2(UnityEngine.Random.Range(-1, 1), -1);
             // A custom offset is used only when both parameters 3 and 4 are given. float.Parse
             // uses the current culture.
-            Vector2 delta2 = (randomDeltaX != null && randomDeltaY != null) ? new Vector2(float.Parse(randomDeltaX), float.Parse(randomDeltaY)) : delta; 
-            Vector2 target = (Vector2) subject.position + delta2;
+            Vector2 dropOffset = (randomDeltaX != null && randomDeltaY != null) ? new Vector2(float.Parse(randomDeltaX), float.Parse(randomDeltaY)) : delta; 
+            Vector2 target = (Vector2) subject.position + dropOffset;
 
             Globals.Instance.GameActions.SpawnItem(selectedItem.Id, target, "drop");
             

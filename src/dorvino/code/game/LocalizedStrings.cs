@@ -54,20 +54,18 @@ namespace dorvino.code.game
 
             if (LocalizationManager.CurrentLanguageCode == "ja" && localTranslation != null)
             {
-                var missing_zwsp = localTranslation;
                 // Text already containing a zero-width space is treated as already prepared and
                 // left unchanged.
-                if (!missing_zwsp.Contains("\u200B"))
+                if (!localTranslation.Contains("\u200B"))
                 {
-                    localTranslation = LocalizationManager.ApplyJAFix(missing_zwsp);
+                    localTranslation = LocalizationManager.ApplyJAFix(localTranslation);
                 }
             }
 
             if(localTranslation != null && (LocalizationManager.CurrentLanguageCode == "zh-TW" || LocalizationManager.CurrentLanguageCode == "zh-CN"))
             {
-                var missing_zwsp = localTranslation;
                 // Chinese text gets the same fix as Japanese, with no check for zero-width spaces.
-                localTranslation = LocalizationManager.ApplyJAFix(missing_zwsp);
+                localTranslation = LocalizationManager.ApplyJAFix(localTranslation);
             }
 
             if (LocalizationManager.CurrentLanguageCode == "fr")
@@ -109,17 +107,15 @@ namespace dorvino.code.game
 
             if (LocalizationManager.CurrentLanguageCode == "ja" && localTranslation != null)
             {
-                var missing_zwsp = localTranslation;
-                if (!missing_zwsp.Contains("\u200B"))
+                if (!localTranslation.Contains("\u200B"))
                 {
-                    localTranslation = LocalizationManager.ApplyJAFix(missing_zwsp);
+                    localTranslation = LocalizationManager.ApplyJAFix(localTranslation);
                 }
             }
 
             if (localTranslation != null && (LocalizationManager.CurrentLanguageCode == "zh-TW" || LocalizationManager.CurrentLanguageCode == "zh-CN"))
             {
-                var missing_zwsp = localTranslation;
-                localTranslation = LocalizationManager.ApplyJAFix(missing_zwsp);
+                localTranslation = LocalizationManager.ApplyJAFix(localTranslation);
             }
 
             if (LocalizationManager.CurrentLanguageCode == "fr")

@@ -805,8 +805,8 @@ namespace dorvino.code.game.map_generation
                 }
 
                 float size = collider.size.x;
-                Vector2 pos2 = pos - Vector2.one * size * 0.5f;
-                MapGridHelpers.WorldToGridComputed(bounds, pos2, out int colX, out int rowZ);
+                Vector2 lowerLeft = pos - Vector2.one * size * 0.5f;
+                MapGridHelpers.WorldToGridComputed(bounds, lowerLeft, out int colX, out int rowZ);
     
                 // A box counts as out of bounds when its lower-left grid cell, or the far end of
                 // its span, falls outside the layout grid.

@@ -258,8 +258,7 @@ namespace dorvino.code.game.map_generation
                     int destY = posY + y;
                     if (destX > 0 && destY > 0 && destX < SizeX && destY < SizeY)
                     {
-                        var val = replaceEmptyWith;
-                        this[destX, destY] = val;
+                        this[destX, destY] = replaceEmptyWith;
                     }
                 }
             }

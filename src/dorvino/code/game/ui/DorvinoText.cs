@@ -23,8 +23,7 @@ namespace dorvino.code.game.ui
             var i2Localize = gameObject.AddComponent<I2.Loc.Localize>();
             i2Localize.Term = StringKey;
 
-            var entityComponent = this.entity;
-            DestroyImmediate(entityComponent);
+            DestroyImmediate(this.entity);
             DestroyImmediate(this);
         }
 

@@ -235,8 +235,8 @@ namespace dorvino.code.game.ui {
             if (itemsData.Count < NumberOfVisibleItems) {
                 // Short lists are padded to NumberOfVisibleItems so the slot spacing matches a
                 // full view.
-                int u = NumberOfVisibleItems-itemsData.Count;
-                for (int i = 0; i < u; i++) { 
+                int emptySlotCount = NumberOfVisibleItems-itemsData.Count;
+                for (int i = 0; i < emptySlotCount; i++) { 
                     CreateEmptyItemSlot(leftPos);
                     leftPos += rTransform.rect.width + itemPadding;
                 }

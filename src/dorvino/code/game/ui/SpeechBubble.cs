@@ -52,10 +52,10 @@ namespace dorvino.code.game.ui {
 
             // 60 is held back from MaxWidth. With MaxWidth 300, text is capped at 240 wide;
             // shorter text keeps its preferred width.
-            bool b1 = ttW <= MaxWidth - 60;
+            bool fitsMaxWidth = ttW <= MaxWidth - 60;
 
-            bubbleText.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, b1 ? ttW : MaxWidth - 60);
-            ((RectTransform)bubbleFrameVLG.transform).SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, b1 ? ttW : MaxWidth - 60);
+            bubbleText.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, fitsMaxWidth ? ttW : MaxWidth - 60);
+            ((RectTransform)bubbleFrameVLG.transform).SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, fitsMaxWidth ? ttW : MaxWidth - 60);
 
         }
 
@@ -134,10 +134,10 @@ namespace dorvino.code.game.ui {
         }
 
         void EaseGO(GameObject go, float time, float targetScale, float overshoot, Ease ease, float delay = 0f) {
-            Tween tmp = go.transform.DOScale(targetScale, time);
-            tmp.easeOvershootOrAmplitude = overshoot;
-            tmp.SetEase(ease);
-            tmp.SetDelay(delay);
+            Tween scaleTween = go.transform.DOScale(targetScale, time);
+            scaleTween.easeOvershootOrAmplitude = overshoot;
+            scaleTween.SetEase(ease);
+            scaleTween.SetDelay(delay);
         }
 
         /// <summary>

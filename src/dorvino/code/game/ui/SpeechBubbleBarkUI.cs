@@ -50,10 +50,10 @@ namespace dorvino.code.game.ui {
         }
 
         void EaseGO(GameObject go, float time, float targetScale, float overshoot, Ease ease, float delay = 0f) {
-            Tween tmp = go.transform.DOScale(targetScale, time);
-            tmp.easeOvershootOrAmplitude = overshoot;
-            tmp.SetEase(ease);
-            tmp.SetDelay(delay);
+            Tween scaleTween = go.transform.DOScale(targetScale, time);
+            scaleTween.easeOvershootOrAmplitude = overshoot;
+            scaleTween.SetEase(ease);
+            scaleTween.SetDelay(delay);
         }
     }
 }

@@ -87,17 +87,17 @@ internal static class IEnumerableExtensions
         }
 
         var selectedIndex = randomFunc(0, total);
-        int loop = 0;
+        int runningWeight = 0;
         for (int i = 0; i < array.Length; i++)
         {
             var weight = weightFunc(array[i]);
             if (weight == 0)
                 continue;
 
-            loop += weight;
+            runningWeight += weight;
             // Returns the first slot whose running total exceeds the draw; a zero weight is
             // skipped so it can never be chosen.
-            if (loop > selectedIndex)
+            if (runningWeight > selectedIndex)
             {
                 return i;
             }
@@ -117,11 +117,11 @@ internal static class IEnumerableExtensions
         // As with RandomWeightedIndex, the draw is compared with >, so zero-weight items are not
         // skipped here but can never match a draw.
         var selected = randomFunc(0, total);
-        int loop = 0;
+        int runningWeight = 0;
         foreach (var item in enumerable)
         {
-            loop += weightFunc(item);
-            if (loop > selected)
+            runningWeight += weightFunc(item);
+            if (runningWeight > selected)
             {
                 ret = item;
                 break;

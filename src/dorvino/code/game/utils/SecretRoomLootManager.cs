@@ -193,13 +193,13 @@ namespace dorvino.code.game.utils {
 
 		private void CheckPerks() {
 			// Perk drops are added on top of the main loot whenever the quest flag reads "active".
-			string perkStatus = DorvinoGame.CurrentGame.Narrative.GetQuestFlag("secret_perk_treasure", "perk_status");
-			if(perkStatus == "active") {
+			string treasurePerkStatus = DorvinoGame.CurrentGame.Narrative.GetQuestFlag("secret_perk_treasure", "perk_status");
+			if(treasurePerkStatus == "active") {
 				secretTreasurePerkDrop.DropItems(scatteredSpawnLocation.position);
 			}
 
-			string perkStatus2 = DorvinoGame.CurrentGame.Narrative.GetQuestFlag("secret_perk_flight", "perk_status");
-			if(perkStatus2 == "active") {
+			string flightPerkStatus = DorvinoGame.CurrentGame.Narrative.GetQuestFlag("secret_perk_flight", "perk_status");
+			if(flightPerkStatus == "active") {
 				secretFlightPerkDrop.DropItems(scatteredSpawnLocation.position);
 			}
 		}

@@ -256,9 +256,9 @@ namespace dorvino.code.engine.ui.menus
             var navigation_controllers = GetComponentsInChildren<UINavigationController>(true);
             if(navigation_controllers == null) {return; }
 
-            foreach(var component in navigation_controllers)
+            foreach(var navigationController in navigation_controllers)
             {
-                component.UpdatePlayerController(controller);
+                navigationController.UpdatePlayerController(controller);
             }           
         }
     }

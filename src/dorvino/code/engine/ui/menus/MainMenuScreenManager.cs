@@ -186,11 +186,11 @@ namespace dorvino.code.engine.ui.menus
 
             // The button's localisation term is reset to "resume" on every add, so a label
             // switched to "start" on an earlier first menu does not stay.
-            var yourString = PlayGameButton.GetComponent<I2.Loc.Localize>();
+            var playButtonLocalize = PlayGameButton.GetComponent<I2.Loc.Localize>();
 
-            if (yourString != null)
+            if (playButtonLocalize != null)
             {
-                yourString.Term = "MainMenu.ResumeGame";
+                playButtonLocalize.Term = "MainMenu.ResumeGame";
             }
 
             // If the event args are not UIRequestedEventArgs, isFirstMenu keeps its value from the
@@ -205,9 +205,9 @@ namespace dorvino.code.engine.ui.menus
             {
                 // "Start" only shows on the first menu of a save that was never started; every
                 // other case reads "resume".
-                if (!game.utils.DorvinoGame.CurrentGame.WasEverStarted && yourString != null)
+                if (!game.utils.DorvinoGame.CurrentGame.WasEverStarted && playButtonLocalize != null)
                 {
-                    yourString.Term = "MainMenu.StartGame";
+                    playButtonLocalize.Term = "MainMenu.StartGame";
                 }
 
                 game.utils.DorvinoGame.Director.EnterMenuMode(PostProcType.ThroneRoom, "UI Map");

@@ -85,10 +85,10 @@ namespace dorvino.code.engine.ui.menus
         {
             if(zaldezoStats == null)
                 return false;
-            var bad = zaldezoStats.BadLuckRatio;
+            var badLuckRatio = zaldezoStats.BadLuckRatio;
             var luckStat = zaldezoStats.CurrentBadLuck;
 
-            if(bad >= 1.0f)
+            if(badLuckRatio >= 1.0f)
             {
                 // Level 4 leaves blinkLevel unchanged; HandleBlinkEvent also skips blinking at a
                 // ratio of exactly 1.
@@ -99,7 +99,7 @@ namespace dorvino.code.engine.ui.menus
                     return true;
                 }
             }
-            else if(bad >= 0.66f)
+            else if(badLuckRatio >= 0.66f)
             {
                 if(idleLevel != "idle_level3")
                 {
@@ -109,7 +109,7 @@ namespace dorvino.code.engine.ui.menus
                     return true;
                 }
             }
-            else if(bad >= 0.33f)
+            else if(badLuckRatio >= 0.33f)
             {
                 if(idleLevel != "idle_level2")
                 {
@@ -119,7 +119,7 @@ namespace dorvino.code.engine.ui.menus
                     return true;
                 }
             }
-            else if(bad > 0f || luckStat > 0f)
+            else if(badLuckRatio > 0f || luckStat > 0f)
             {
                 if(idleLevel != "idle_level1")
                 {

@@ -345,13 +345,13 @@ namespace dorvino.code.game.user_data.data
                 return false;
             }
 
-            var objugh = obj as WeaponData;
-            if (objugh == null)
+            var other = obj as WeaponData;
+            if (other == null)
             {
                 return false;
             }
 
-            return UniqueId.Equals(objugh.UniqueId);
+            return UniqueId.Equals(other.UniqueId);
         }
 
         public override int GetHashCode()

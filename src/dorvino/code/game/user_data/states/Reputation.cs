@@ -67,15 +67,15 @@ namespace dorvino.code.game.user_data.states
         {
             if (target != null)
             {
-                var effects = target.GetComponent<CharacterStats>();
-                if (effects != null)
+                var stats = target.GetComponent<CharacterStats>();
+                if (stats != null)
                 {
                     // Cost can be -2 for the dominant personality; only a positive cost is
                     // applied, so a negative one has no effect here.
                     float badLuckIncrease = ComputeCostOfChoice(id);
                     if (badLuckIncrease > 0)
                     {
-                        effects.IncreaseBadLuck(badLuckIncrease, "Undefined");
+                        stats.IncreaseBadLuck(badLuckIncrease, "Undefined");
                     }
                 }
             }
