@@ -89,7 +89,7 @@ public class CM_SporePodReplicate : CombatMoveScript
         }
 
         Collider2D[] hitData = new Collider2D[10];
-        int nuOfCollider = Physics2D.OverlapCircleNonAlloc(potentialPodPosition, 1f, hitData, EnemyLayer);
+        Physics2D.OverlapCircleNonAlloc(potentialPodPosition, 1f, hitData, EnemyLayer);
 
         foreach (var hit in hitData)
         {
@@ -111,22 +111,22 @@ public class CM_SporePodReplicate : CombatMoveScript
     private void SpawnDamager(float distance, Vector2 direction)
     {
         var damager = GetComponent<Damager>();
-        var parent = GetComponent<CombatMove>();
+        var combatMove = GetComponent<CombatMove>();
 
-        var damagerID = dorvino.code.game.utils.Globals.Content.Damagers.GetById(damager.DamagerName);
+        var damagerPrefab = dorvino.code.game.utils.Globals.Content.Damagers.GetById(damager.DamagerName);
         var facing = sourceEntity.GetComponent<MovementData>().Facing.x >= 0;
         Vector3 offsetLocation = new Vector3(sourceEntity.transform.position.x, sourceEntity.transform.position.y, sourceEntity.transform.position.z);
 
-        var spawnedDamager = damagerID.Spawn(offsetLocation);
-        var replicateResult = spawnedDamager.GetComponent<DMG_SporePodReplicateProjectile>();
-        replicateResult.CollisionLayers = LineOfSightLayer;
+        var spawnedDamager = damagerPrefab.Spawn(offsetLocation);
+        var projectile = spawnedDamager.GetComponent<DMG_SporePodReplicateProjectile>();
+        projectile.CollisionLayers = LineOfSightLayer;
 
         // Sets the range on the shared Damager so the projectile stops at the chosen spot.
         damager.DamagerData.BallisticProjectileMaxDistance = distance;
 
-        var attack = CombatRules.ComputeAttackValues(sourceEntity, damager);
-        replicateResult.SetProperties(damager.DamagerData, attack, default(CombatMoveInstanceData), 1f);
-        replicateResult.Configure(sourceEntity, parent.Settings, direction, LineOfSightLayer, null);
+        var attackValues = CombatRules.ComputeAttackValues(sourceEntity, damager);
+        projectile.SetProperties(damager.DamagerData, attackValues, default(CombatMoveInstanceData), 1f);
+        projectile.Configure(sourceEntity, combatMove.Settings, direction, LineOfSightLayer, null);
     }
 
     private DorvinoRoom GetCurrentRoom()
@@ -145,8 +145,6 @@ public class CM_SporePodReplicate : CombatMoveScript
 
     private bool CheckIfTargetIsInRoom(Vector2 potentialPodPosition)
     {
-        var check = false;
-
         var hatchingRoom = GetHatchingRoom();
 
         // A hatching room takes priority, and its box collider sets the bounds.
@@ -174,7 +172,7 @@ public class CM_SporePodReplicate : CombatMoveScript
         // With no room at all, every position is rejected.
         if (dorvinoRoom == null)
         {
-            return check;
+            return false;
         }
 
         float minRoomPositionX = dorvinoRoom.transform.position.x - (dorvinoRoom.Size.x * 0.95f / 2);

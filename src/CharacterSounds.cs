@@ -95,12 +95,12 @@ public class CharacterSounds : DorvinoBehaviour
 
         if (eventId == DorvinoEvents.AnimationEvent)
         {
-            var animListener = eventArgs as AnimationEventArgs;
-            var animName = animListener.AnimationName;
-            var Event = animListener.AnimationEvent;
+            var animationArgs = eventArgs as AnimationEventArgs;
+            var animName = animationArgs.AnimationName;
+            var eventName = animationArgs.AnimationEvent;
 
 
-            switch (Event)
+            switch (eventName)
             {
                 case "Footstep":
                     TryPlayCharacterSound("footstep");
@@ -120,7 +120,7 @@ public class CharacterSounds : DorvinoBehaviour
             {
                 // The one-shot list must hold lowercase keys such as "attack_hit", built as
                 // animation name, underscore, event name.
-                var targetEvent = animName + "_" + Event;
+                var targetEvent = animName + "_" + eventName;
                 targetEvent = targetEvent.ToLower();
                 if (oneShotEvents.Contains(targetEvent))
                 {

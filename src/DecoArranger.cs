@@ -37,7 +37,7 @@ public class DecoArranger : MonoBehaviour
 	    
 	    // Taken before any reparenting, so moving sprites does not change this list.
 	    SpriteRenderer[] spriteRenderers = oldDeco.GetComponentsInChildren<SpriteRenderer>();
-		int spruceCount = 0;
+		int movedCount = 0;
 	    for (int i = 0; i < spriteRenderers.Length; i++)
 	    {
 		    string layer = spriteRenderers[i].sortingLayerName;
@@ -50,7 +50,7 @@ public class DecoArranger : MonoBehaviour
 			    //Removing the old isometric objects
 			    if (spriteRenderers[i].GetComponent<IsometricObject>())
 				    DestroyImmediate(spriteRenderers[i].GetComponent<IsometricObject>());
-				spruceCount++;
+				movedCount++;
 			    continue;
 		    }
 		    if(layer == "GroundDecals")
@@ -59,20 +59,20 @@ public class DecoArranger : MonoBehaviour
 			    //Removing the old isometric objects
 			    if (spriteRenderers[i].GetComponent<IsometricObject>())
 				    DestroyImmediate(spriteRenderers[i].GetComponent<IsometricObject>());
-				spruceCount++;
+				movedCount++;
 			    continue;
 		    }
 		    if(layer == "Default")
 		    {
 				spriteRenderers[i].transform.parent = defaultDeco;
-				spruceCount++;
+				movedCount++;
 			    continue;
 		    }
 		    
 				// Sprites on other layers stay under oldDeco and are only logged.
 				Debug.Log($"Sprite {spriteRenderers[i]} from {room.name} has layer {layer}");
 	    }
-	    Debug.Log($"Succesfully moved {spruceCount} sprites from {room.name}");
+	    Debug.Log($"Succesfully moved {movedCount} sprites from {room.name}");
 	    // The old container, with whatever is left in it, is kept under the new deco.
 	    oldDeco.parent = deco.transform;
 	    

@@ -42,15 +42,15 @@ public class InventoryCellPool : MonoBehaviour
 
     int CountObjects()
     {
-        int i = 0;
-        i += DorvinoGame.CurrentGame.Player.Inventory.Hammers.Count;
-        i += DorvinoGame.CurrentGame.Player.Inventory.Tools.Count;
-        i += DorvinoGame.CurrentGame.Player.Inventory.GetInventoryItems(Globals.Content, dorvino.code.game.items.Item.ItemType.Magic).Count;
-        i += DorvinoGame.CurrentGame.Player.Inventory.GetInventoryItems(Globals.Content, dorvino.code.game.items.Item.ItemType.Talisman).Count;
-        i += DorvinoGame.CurrentGame.Player.Inventory.GetInventoryItems(Globals.Content, dorvino.code.game.items.Item.ItemType.Ore).Count;
+        int count = 0;
+        count += DorvinoGame.CurrentGame.Player.Inventory.Hammers.Count;
+        count += DorvinoGame.CurrentGame.Player.Inventory.Tools.Count;
+        count += DorvinoGame.CurrentGame.Player.Inventory.GetInventoryItems(Globals.Content, dorvino.code.game.items.Item.ItemType.Magic).Count;
+        count += DorvinoGame.CurrentGame.Player.Inventory.GetInventoryItems(Globals.Content, dorvino.code.game.items.Item.ItemType.Talisman).Count;
+        count += DorvinoGame.CurrentGame.Player.Inventory.GetInventoryItems(Globals.Content, dorvino.code.game.items.Item.ItemType.Ore).Count;
         // Halved, so a player holding 40 such items adds 20 cells above the minimum pool.
-        i /= 2;
-        return i;
+        count /= 2;
+        return count;
     }
 
     IEnumerator StockInventory()
@@ -62,7 +62,7 @@ public class InventoryCellPool : MonoBehaviour
         // next stocking pass.
         while (holder.childCount < poolCount)
         {
-            GameObject newCell = Instantiate(inventoryCell, holder);
+            Instantiate(inventoryCell, holder);
             // Spreads instantiation over frames with pauses of 0.01 to 0.1 seconds.
             float randWait = UnityEngine.Random.Range(0.01f, 0.1f);
             yield return new WaitForSeconds(randWait);

@@ -615,10 +615,10 @@ public class InventoryTableViewManager : TableViewManager
         DelegateManager.PlaceholderCellSelected();
     }
 
-    private void RuneCellSelected(UINavigationElementInventoryItem cell, string toolID)
+    private void RuneCellSelected(UINavigationElementInventoryItem cell, string runeID)
     {
         UpdateCell(cell);
-        CurrentSelectionID = toolID;
+        CurrentSelectionID = runeID;
         DelegateManager.RuneCellSelected(cell);
     }
 

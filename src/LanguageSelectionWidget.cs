@@ -66,8 +66,7 @@ public class LanguageSelectionWidget : SelectionWithArrowsWidget
     private void FixForArabic() {
         // When the current language is right to left, the shown text is reordered for display.
         if (LocalizedStrings.IsRTL()){
-            var fix = LocalizationManager.ApplyRTLfix(CurrentSelectionText.text);
-            CurrentSelectionText.text = fix;
+            CurrentSelectionText.text = LocalizationManager.ApplyRTLfix(CurrentSelectionText.text);
         }
     }
 }

@@ -71,7 +71,6 @@ public class LeshyHand_L2_Behaviour : DorvinoBehaviour
     }
     private void EntityKilledEventHandler(DorvinoEventArgs eventArgs)
     {
-        EntityKilledEventArgs args = eventArgs as EntityKilledEventArgs;
 
         // A dead hand stops steering and no longer blocks pathfinding; clearing Target stops the
         // teleport check until a target is assigned again.

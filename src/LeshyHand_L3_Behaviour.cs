@@ -102,7 +102,6 @@ public class LeshyHand_L3_Behaviour : DorvinoBehaviour
     }
     private void EntityKilledEventHandler(DorvinoEventArgs eventArgs)
     {
-        EntityKilledEventArgs args = eventArgs as EntityKilledEventArgs;
 
         PathfinderCollider.enabled = false;
         UpdatepathfindingGridForLeshyHand();

@@ -244,19 +244,19 @@ public class MandatoryPrefabsHandler : MonoBehaviour
 							var newSlimDependencies = new List<GameObject>();
 							if (originalHandler.SlimDependencies != null)
 							{
-								foreach (var go1 in originalHandler.SlimDependencies)
+								foreach (var slimDependency in originalHandler.SlimDependencies)
 								{
-									newSlimDependencies.Add(go1);
+									newSlimDependencies.Add(slimDependency);
 								}
 							}
 
 							if (childMandtoryPrefabsHandler.SlimDependencies != null)
 							{
-								foreach (var go2 in childMandtoryPrefabsHandler.SlimDependencies)
+								foreach (var childSlimDependency in childMandtoryPrefabsHandler.SlimDependencies)
 								{
-									if (!newSlimDependencies.Contains(go2))
+									if (!newSlimDependencies.Contains(childSlimDependency))
 									{
-										newSlimDependencies.Add(go2);
+										newSlimDependencies.Add(childSlimDependency);
 									}
 								}
 							}

@@ -37,10 +37,10 @@ public class RaltenexDialogInput : DialogueInput
         {
             // An unchanged index after a move means the selection was already at the edge, which
             // triggers a page change.
-            int prevPlayerIndex = GetCurrentIndex();
-            int playerIndex = ChangeSelection(-1);
+            int previousChoiceIndex = GetCurrentIndex();
+            int choiceIndex = ChangeSelection(-1);
 
-            if (prevPlayerIndex == playerIndex)
+            if (previousChoiceIndex == choiceIndex)
             {
                 if (raltenexConversation.CurrentPage > 0)
                 {
@@ -54,10 +54,10 @@ public class RaltenexDialogInput : DialogueInput
 
         if (playerController.PlayerInput.GetButtonDown("MenuRight"))
         {
-            int prevPlayerIndex = GetCurrentIndex();
-            int playerIndex = ChangeSelection(1);
+            int previousChoiceIndex = GetCurrentIndex();
+            int choiceIndex = ChangeSelection(1);
 
-            if (prevPlayerIndex == playerIndex)
+            if (previousChoiceIndex == choiceIndex)
             {
                 if (raltenexConversation.CurrentPage < raltenexConversation.MaxPages - 1)
                 {

@@ -17,11 +17,11 @@ public class SpiderMotherEvade : CombatAction
 
         // Only changes the move if the active combat move carries CM_SpiderMotherEvade; otherwise
         // nothing is set.
-        var sh = combatMoves.ActiveCombatMove.GetComponent<CM_SpiderMotherEvade>();
+        var evadeMove = combatMoves.ActiveCombatMove.GetComponent<CM_SpiderMotherEvade>();
 
-        if(sh)
+        if(evadeMove)
         {
-            sh.UseDashLocation = UseDashLocationAsTarget;
+            evadeMove.UseDashLocation = UseDashLocationAsTarget;
         }
     }
 }

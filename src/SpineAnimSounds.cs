@@ -67,12 +67,12 @@ public class SpineAnimSounds : MonoBehaviour
 
   private void animation_Event(TrackEntry trackEntry, Spine.Event e)
   {
-    string animationTriggered = e.Data.name;
+    string eventName = e.Data.name;
     // Only Spine events listed in triggerEvents play a sound, one shot each, and these are not
     // tracked for stopping.
-    if (triggerEvents.Contains(animationTriggered))
+    if (triggerEvents.Contains(eventName))
     {
-      TryPlaySound(animationTriggered);
+      TryPlaySound(eventName);
     }
   }
 

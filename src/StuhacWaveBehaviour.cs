@@ -27,18 +27,18 @@ public class StuhacWaveBehaviour : DorvinoBehaviour
             // Any animation's Peak event triggers the damager, not one specific animation.
             if(animEvent.AnimationEvent == "Peak")
             {
-                var damagerPresset = Globals.Content.Damagers.GetById("Circular");
+                var damagerPrefab = Globals.Content.Damagers.GetById("Circular");
 
-                var damager = damagerPresset.Spawn(transform);
+                var damager = damagerPrefab.Spawn(transform);
                 damager.transform.position = transform.position;
 
                 var damagerScript = damager.GetComponent<DamagerAttackScript>();
 
-                var damagerState = GetComponent<Damager>();
+                var damagerTemplate = GetComponent<Damager>();
 
-                var attackValues = CombatRules.ComputeAttackValues(SourceEntity, damagerState);
+                var attackValues = CombatRules.ComputeAttackValues(SourceEntity, damagerTemplate);
 
-                damagerScript.SetProperties(damagerState.DamagerData, attackValues, new(),1);
+                damagerScript.SetProperties(damagerTemplate.DamagerData, attackValues, new(),1);
 
                 damagerScript.Configure(SourceEntity, new(), UnityEngine.Vector2.zero, TargetLayer);
             }

@@ -46,14 +46,13 @@ public class TouchControlScaler : MonoBehaviour
 
         if (currentDPI != 0)
         {        
-            // Names are swapped. currentHeight holds the reference height in inches, 1536 / 264 ≈
-            // 5.82, and referenceHeight holds this device's height in inches.
-            float currentHeight = referenceHeightPx / referenceDPI;
-            float referenceHeight = currentHeightPx / currentDPI;
+            // The reference height in inches is 1536 / 264 ≈ 5.82.
+            float referenceHeightInches = referenceHeightPx / referenceDPI;
+            float currentHeightInches = currentHeightPx / currentDPI;
 
             // Example: a 1080 px side at 400 dpi is 2.7 in, so scale = 5.82 / 2.7 ≈ 2.16, capped
             // to 2.
-            float scale = Mathf.Min(currentHeight / referenceHeight, maxScale);
+            float scale = Mathf.Min(referenceHeightInches / currentHeightInches, maxScale);
 
             if (printReport)
             {

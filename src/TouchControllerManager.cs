@@ -371,7 +371,6 @@ public class TouchControllerManager : MonoBehaviour
     /// </summary>
     public void OnRemoveMenu(DorvinoEventArgs eventArgs)
     {
-        UIRequestedEventArgs args = eventArgs as UIRequestedEventArgs;
         continueButtonControlState.RestoreForceHide();
         skipButtonControlState.RestoreForceHide();
         backButtonControlState.RestoreForceHide();
@@ -554,7 +553,6 @@ public class TouchControllerManager : MonoBehaviour
     /// </summary>
     public void OnAddMenu(DorvinoEventArgs eventArgs)
     {
-        UIRequestedEventArgs args = eventArgs as UIRequestedEventArgs;
         continueButtonControlState.forceHide = true;
         skipButtonControlState.forceHide = true;
         backButtonControlState.forceHide = true;
@@ -820,7 +818,6 @@ public class TouchControllerManager : MonoBehaviour
     /// </summary>
     void OnMagicItemChanged(DorvinoEventArgs eventArgs)
     {
-        MagicItemChangedEventArgs args = eventArgs as MagicItemChangedEventArgs;
 
         Sprite newSprite = nothingEquippedSprite;
         if (!String.IsNullOrEmpty(DorvinoGame.CurrentGame.Player.Inventory.EquippedMagicItem))

@@ -323,8 +323,8 @@ public class UIControllsMapperPC : DorvinoShowHideScreenManager
             {
                 if (cell.ActionElementMapId == data.conflicts[i].elementMapId)
                 {
-                    var val = data.conflicts[i];
-                    val.controllerMap.DeleteElementMap(data.conflicts[i].elementMapId);
+                    var conflict = data.conflicts[i];
+                    conflict.controllerMap.DeleteElementMap(data.conflicts[i].elementMapId);
                 }
             }
         }

@@ -102,8 +102,8 @@ public class UIInventoryNavigationController : UINavigationController
             // The last row is ceil(Count / NumberOfItemsPerLine) - 1, so a partly filled final
             // row is reachable by moving down. With 12 elements and 5 per line, rows 0, 1 and 2
             // (elements 10 and 11) are reachable.
-            float number = UIElements.Count / (float) NumberOfItemsPerLine;
-            yIndex = Mathf.Clamp(yIndex, 0, Mathf.CeilToInt(number) - 1);
+            float rowCount = UIElements.Count / (float) NumberOfItemsPerLine;
+            yIndex = Mathf.Clamp(yIndex, 0, Mathf.CeilToInt(rowCount) - 1);
             currentIndex = (yIndex*NumberOfItemsPerLine) + xIndex;
             ValidateIndex();
             isFound = UIElements[currentIndex].isInteractable;

@@ -68,11 +68,11 @@ public class UINavigationElementBlueprints : UINavigationElement
         CurrentSubcategoryIndex = 0;
     }
 
-    private void HideShowButtonAtIndex(int buttonInex, bool shouldHide)
+    private void HideShowButtonAtIndex(int buttonIndex, bool shouldHide)
     {
-        Image selection = BlueprintsButtons[buttonInex].GetComponent<Image>();
+        Image buttonImage = BlueprintsButtons[buttonIndex].GetComponent<Image>();
         // Only alpha changes, so each button keeps its own tint.
-        selection.color = new Color(selection.color.r, selection.color.g, selection.color.b, shouldHide ? 0 : 1);
+        buttonImage.color = new Color(buttonImage.color.r, buttonImage.color.g, buttonImage.color.b, shouldHide ? 0 : 1);
     }
 
     /// <summary>

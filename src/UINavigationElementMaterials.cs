@@ -77,9 +77,9 @@ public class UINavigationElementMaterials : UINavigationElement
         CurrentSubcategoryIndex = 0;
     }
     
-    private void HideShowButtonAtIndex(int buttonInex, bool shouldHide)
+    private void HideShowButtonAtIndex(int buttonIndex, bool shouldHide)
     {
-        var buttonImage = MaterialsButtons[buttonInex].GetComponent<Image>();
+        var buttonImage = MaterialsButtons[buttonIndex].GetComponent<Image>();
         buttonImage.color = new Color(buttonImage.color.r, buttonImage.color.g, 
             buttonImage.color.b, shouldHide ? 0f : 1f);
     }

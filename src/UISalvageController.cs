@@ -860,22 +860,20 @@ public class UISalvageController : InventoryDelegate, BreakdownConfirmationMenuD
 
         foreach (var item in RepairCost)
         {
-            var itemData = item;
 
             GameObject go = CostTypePrefab.Spawn(RepairCostRoot.transform);
             CraftingSlotCostCell cell = go.GetComponent<CraftingSlotCostCell>();
-            cell.CostThumbnail.sprite = Globals.Instance.CostIconData.GetIconForID(itemData.CostIconID);
-            cell.CostText.text = itemData.CostValue.ToString();
+            cell.CostThumbnail.sprite = Globals.Instance.CostIconData.GetIconForID(item.CostIconID);
+            cell.CostText.text = item.CostValue.ToString();
         }
 
         foreach (var item in SalvageCost)
         {
-            var itemData = item;
 
             GameObject go = CostTypePrefab.Spawn(SalvageCostRoot.transform);
             CraftingSlotCostCell cell = go.GetComponent<CraftingSlotCostCell>();
-            cell.CostThumbnail.sprite = Globals.Instance.CostIconData.GetIconForID(itemData.CostIconID);
-            cell.CostText.text = itemData.CostValue.ToString();
+            cell.CostThumbnail.sprite = Globals.Instance.CostIconData.GetIconForID(item.CostIconID);
+            cell.CostText.text = item.CostValue.ToString();
         }
     }
 
