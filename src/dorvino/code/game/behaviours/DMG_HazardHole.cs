@@ -54,9 +54,9 @@ namespace dorvino.code.game.behaviours
                     {
                         continue;
                     }
-                    GetPointOfContactAndDirection(other, out Vector2 pointOfContact, out Vector2 direction, AttackData.TargetMask);
+                    GetPointOfContactAndDirection(other, out Vector2 hitDirection, out Vector2 pointOfContact, AttackData.TargetMask);
                     AttackValues processedDamageValues = CombatRules.ComputeDamageValues(Damage, DamagerEffects);
-                    CombatRules.ResolveAttackDamage(entity, other, processedDamageValues, pointOfContact, direction, false, false);
+                    CombatRules.ResolveAttackDamage(entity, other, processedDamageValues, hitDirection, pointOfContact, false, false);
                 }
             }
         }

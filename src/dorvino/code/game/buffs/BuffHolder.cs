@@ -36,8 +36,8 @@ namespace dorvino.code.game.buffs {
 
         protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs) {
             if (eventId == DorvinoEvents.CollisionEvent) {
-                var senArgs = eventArgs as CollisionEventArgs;
-                var other = senArgs.CollidedWith;
+                var collisionArgs = eventArgs as CollisionEventArgs;
+                var other = collisionArgs.CollidedWith;
                 // Touching an enemy raises both HasTouchedOther and HasTouchedAnything, in that
                 // order.
                 if (other.HasTag("enemy")) {
@@ -68,9 +68,9 @@ namespace dorvino.code.game.buffs {
                 }
             }
             else if (eventId == DorvinoEvents.BadLuckChanged) {
-                var hitArgs = eventArgs as QuantityEventArgs;
+                var badLuckArgs = eventArgs as QuantityEventArgs;
                 // An Amount of zero is reported as a decrease.
-                if (hitArgs.Amount > 0) {
+                if (badLuckArgs.Amount > 0) {
                     foreach (var buffRecord in activeBuffs) {
                         buffRecord.buffObject.OnEvent(BuffEvent.BadLuckIncreased, entity);
                     }
@@ -199,10 +199,10 @@ namespace dorvino.code.game.buffs {
         /// </summary>
         public Buff AddBuff(Buff buffToAdd, string sourceId = null, float lifeTime = 0.0f) {
             // Make sure we don't apply all instances at the same time, its a bit useless.
-            var queue = queuedBuffs.Find(x => x.buffObject.Id == buffToAdd.Id);
-            // A queued non-single-instance buff still falls through, so stacking buffs can queue
+            var queuedRecord = queuedBuffs.Find(x => x.buffObject.Id == buffToAdd.Id);
+            // A queued non-single-instance buff still falls through, so stacking buffs can queuedRecord
             // several copies in one frame.
-            if (queue != null && buffToAdd.SingleInstanceBuff) {
+            if (queuedRecord != null && buffToAdd.SingleInstanceBuff) {
                 // Already added, don't spam it.
                 return null;
             }

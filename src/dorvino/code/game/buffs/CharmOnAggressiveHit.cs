@@ -27,11 +27,11 @@ namespace dorvino.code.game.buffs {
 
         public override void OnBuffEvent(BuffEvent eventId, Entity buffTarget, Entity other = null, HitResultsEventArgs hitResults = null) {
             if(eventId == BuffEvent.HasHitOther && other != null && hitResults != null && hitResults.IsMelee) {
-                var charm = DorvinoGame.CurrentGame.Player.Reputation.GetReputationData("aggressive");
+                var aggressiveReputation = DorvinoGame.CurrentGame.Player.Reputation.GetReputationData("aggressive");
                 // Each "aggressive" point adds the increment. For example, 5 points × 0.01 + 0.1
                 // gives 0.15. The clamp keeps the chance at or above the base and at most
                 // MaxChanceValue.
-                var chanceValue = charm.Value * ChanceIncrementPerAggressive;
+                var chanceValue = aggressiveReputation.Value * ChanceIncrementPerAggressive;
                 var chance = Mathf.Clamp(ChanceForCharm + chanceValue, ChanceForCharm, MaxChanceValue);
 
                 if (MathHelpers.Chance01(chance)) {

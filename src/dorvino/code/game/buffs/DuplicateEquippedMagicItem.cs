@@ -14,9 +14,9 @@ namespace dorvino.code.game.buffs
             base.OnApply(buffTarget, buffDuration);
 
             // The player's equipped magic item is used whatever the buff target is.
-            string EquipedPassiveItem = DorvinoGame.CurrentGame.Player.Inventory.EquippedMagicItem;
+            string equippedMagicItem = DorvinoGame.CurrentGame.Player.Inventory.EquippedMagicItem;
             // Adds another copy of the equipped item to the target.
-            Globals.Instance.GameActions.AddItem(buffTarget, EquipedPassiveItem, 0);
+            Globals.Instance.GameActions.AddItem(buffTarget, equippedMagicItem, 0);
         }
     }
 }

@@ -140,10 +140,10 @@ namespace dorvino.code.game.buffs
             DamagerAttackScript script = instance.GetComponent<DamagerAttackScript>();
             // Damage values come from a Damager component on this same object, which must be
             // present.
-            Damager templateMode = base.GetComponent<Damager>();
+            Damager damagerTemplate = base.GetComponent<Damager>();
             
-            AttackValues attack = CombatRules.ComputeAttackValues(this.buffTarget, templateMode);
-            script.SetProperties(templateMode.DamagerData, attack, new CombatMoveInstanceData(), 1);
+            AttackValues attack = CombatRules.ComputeAttackValues(this.buffTarget, damagerTemplate);
+            script.SetProperties(damagerTemplate.DamagerData, attack, new CombatMoveInstanceData(), 1);
             script.Configure(this.buffTarget, new CombatMoveData(), Vector2.zero, TargetLayer);
             
             

@@ -68,10 +68,10 @@ namespace dorvino.code.game.buffs
 
         Transform CheckAreaAroundZaldezo(Entity buffTarget)
         {
-            int results = Physics2D.OverlapCircleNonAlloc(buffTarget.transform.position, this.TargetSearchRadius, hits, this.CollisionLayer);
-            if (results > 0)
+            int hitCount = Physics2D.OverlapCircleNonAlloc(buffTarget.transform.position, this.TargetSearchRadius, hits, this.CollisionLayer);
+            if (hitCount > 0)
             {
-                for (int i = 0; i < results; i++)
+                for (int i = 0; i < hitCount; i++)
                 {
                     if (hits[i] == null)
                     {

@@ -52,8 +52,8 @@ namespace dorvino.code.game.buffs
                 return;
             }
 
-            var settings = (eventArgs as CombatMoveEventArgs);
-            if (settings.Settings.IsMagicItem)
+            var args = (eventArgs as CombatMoveEventArgs);
+            if (args.Settings.IsMagicItem)
             {
                 Collider2D[] colliders = Physics2D.OverlapCircleAll(buffTarget.transform.position, EffectRadius, CollisionLayer);
 

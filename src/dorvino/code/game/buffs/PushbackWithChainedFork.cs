@@ -41,8 +41,8 @@ namespace dorvino.code.game.buffs
             // buffs.
             if (eventId == DorvinoEvents.CombatMoveStarted)
             {
-                var settings = (eventArgs as CombatMoveEventArgs);
-                if (settings.Settings.Name == TargetCombatMove && cm)
+                var args = (eventArgs as CombatMoveEventArgs);
+                if (args.Settings.Name == TargetCombatMove && cm)
                 {
                     // ActiveCombatMove is taken to be the move that just started and to carry a
                     // CM_GrapplingHook. The settings are written onto that live instance, so they

@@ -45,20 +45,20 @@ namespace dorvino.code.game.buffs
 
         protected void SpawnDamager(Entity buffTarget, Entity other)
         {
-            var sword = Globals.Content.Damagers.GetById("Circular");
-            var autorWasterProjectileInstanceID = sword.Spawn(other.transform.position);
+            var damagerPrefab = Globals.Content.Damagers.GetById("Circular");
+            var damagerInstance = damagerPrefab.Spawn(other.transform.position);
 
-            var damagerScript = autorWasterProjectileInstanceID.GetComponent<DamagerAttackScript>();
+            var damagerScript = damagerInstance.GetComponent<DamagerAttackScript>();
             
             // The damage data comes from a Damager on this same object, so the prefab must carry
             // one.
-            var damagerData = GetComponent<Damager>();
+            var damagerTemplate = GetComponent<Damager>();
 
-            var attackValues = CombatRules.ComputeAttackValues(buffTarget, damagerData, null);
+            var attackValues = CombatRules.ComputeAttackValues(buffTarget, damagerTemplate, null);
 
             // Attack values are computed from the buff holder, so the explosion scales with that
             // character's stats.
-            damagerScript.SetProperties(damagerData.DamagerData, attackValues, default, 1);
+            damagerScript.SetProperties(damagerTemplate.DamagerData, attackValues, default, 1);
             damagerScript.Configure(buffTarget, new CombatMoveData(), Vector2.zero, TargetMask, null);
         }
     }

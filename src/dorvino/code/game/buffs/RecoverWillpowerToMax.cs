@@ -46,8 +46,8 @@ namespace dorvino.code.game.buffs
             if (stats == null || buffTarget == null)
                 return;
 
-            var settings = (eventArgs as CombatMoveEventArgs);
-            if (settings.Settings.IsMagicItem)
+            var args = (eventArgs as CombatMoveEventArgs);
+            if (args.Settings.IsMagicItem)
             {
                 // Restoring the gap between max and current fills willpower exactly. For example,
                 // with max 5 and current 2, 3 is restored.

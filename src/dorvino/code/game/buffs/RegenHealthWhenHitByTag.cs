@@ -16,12 +16,12 @@ namespace dorvino.code.game.buffs {
         public override void OnBuffEvent(BuffEvent eventId, Entity buffTarget, Entity other = null, HitResultsEventArgs hitResults = null) {
 
             if(eventId == BuffEvent.WasHit && other != null && other.HasAllTags(FilterTagList) && hitResults != null) {
-                CharacterStats state = buffTarget.GetComponent<CharacterStats>();
+                CharacterStats stats = buffTarget.GetComponent<CharacterStats>();
                 // No recovery at zero willpower, so this cannot revive a depleted target.
-                if (state.CurrentWillpower > 0) {
+                if (stats.CurrentWillpower > 0) {
                     // 0.25 of 40 damage taken restores 10.
                     float amountToRestore = PercentOfDamageToRestore * hitResults.DamageTaken;
-                    state.RecoverWillpower(amountToRestore);
+                    stats.RecoverWillpower(amountToRestore);
                 }
             }
 

@@ -81,9 +81,9 @@ namespace dorvino.code.game.buffs
                 bh.AddAndCustomizeBuff(FriendlyBuff, (Buff buff) =>
                 {
 
-                    FriendlyBuff f = buff.GetComponent<FriendlyBuff>();
+                    FriendlyBuff friendlyBuff = buff.GetComponent<FriendlyBuff>();
 
-                    f.Leader = buffTarget;
+                    friendlyBuff.Leader = buffTarget;
 
                     // The friendly buff's lifetime is overwritten even when Lifetime is 0 or less.
                     buff.Lifetime = Lifetime;

@@ -90,15 +90,15 @@ namespace dorvino.code.game.buffs
             // Spawned once, at the holder's position at the moment the move starts.
             dmgGO = dmg.Spawn(buffTarget.transform.position);
 
-            var inst = dmgGO.GetComponent<DamagerAttackScript>();
-            var emp = GetComponent<Damager>();
+            var attackScript = dmgGO.GetComponent<DamagerAttackScript>();
+            var damagerTemplate = GetComponent<Damager>();
             // Attack values come from the holder's stats combined with the Damager component
             // required on this object.
-            var attackData = CombatRules.ComputeAttackValues(buffTarget, emp);
+            var attackData = CombatRules.ComputeAttackValues(buffTarget, damagerTemplate);
 
-            inst.SetProperties(emp.DamagerData, attackData, default(CombatMoveInstanceData), 1f);
+            attackScript.SetProperties(damagerTemplate.DamagerData, attackData, default(CombatMoveInstanceData), 1f);
 
-            inst.Configure(buffTarget, new CombatMoveData(), Vector2.zero, TargetLayer);
+            attackScript.Configure(buffTarget, new CombatMoveData(), Vector2.zero, TargetLayer);
         }
     }
 }

@@ -28,13 +28,13 @@ namespace dorvino.code.game.buffs
                 // The current speed is computed before this mod is added, so the cap is based on
                 // speed without this buff.
                 stats.ComputeStat(Stat.Speed);
-                float currentLeaderSpeed = stats.GetComputedStat(Stat.Speed);
+                float currentSpeed = stats.GetComputedStat(Stat.Speed);
 
-                if(currentLeaderSpeed * Multiplier + Bonus > MaxSpeedValue)
+                if(currentSpeed * Multiplier + Bonus > MaxSpeedValue)
                 {
                     // For example, speed 10, Multiplier 1.5, Bonus 2, cap 14: 10 × 1.5 + 2 = 17
                     // exceeds 14, so the multiplier becomes (14 − 2) / 10 = 1.2.
-                    multiplier = (MaxSpeedValue - Bonus) / currentLeaderSpeed;
+                    multiplier = (MaxSpeedValue - Bonus) / currentSpeed;
                 }
             }
 

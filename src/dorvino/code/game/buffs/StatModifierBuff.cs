@@ -24,30 +24,30 @@ namespace dorvino.code.game.buffs
                 return;
             }
 
-            CharacterStats state = buffTarget.GetComponent<CharacterStats>();
-            state.AddStatMod(RuntimeUniqueId, AppliesTo, Multiplier, Bonus);
+            CharacterStats stats = buffTarget.GetComponent<CharacterStats>();
+            stats.AddStatMod(RuntimeUniqueId, AppliesTo, Multiplier, Bonus);
 
             // The stat and MaxWillpower are recomputed first so the heal sees the raised maximum;
             // e.g. max 120 with current 90 heals 30, and nothing is healed when current is already
             // at or above max.
             if (ApplyHeal)
             {
-                state.ComputeStat(AppliesTo);
-                state.ComputeStat(Stat.MaxWillpower);
-                float maxWillpower = state[Stat.MaxWillpower];
-                float healthDiff = maxWillpower - state.CurrentWillpower;
+                stats.ComputeStat(AppliesTo);
+                stats.ComputeStat(Stat.MaxWillpower);
+                float maxWillpower = stats[Stat.MaxWillpower];
+                float healthDiff = maxWillpower - stats.CurrentWillpower;
 
                 if (healthDiff > 0)
                 {
-                    state.HealUp(healthDiff, false, false);
+                    stats.HealUp(healthDiff, false, false);
                 }
             }
         }
 
         public override void OnRemoved(Entity buffTarget)
         {
-            CharacterStats state = buffTarget.GetComponent<CharacterStats>();
-            state.RemoveStatMod(RuntimeUniqueId);
+            CharacterStats stats = buffTarget.GetComponent<CharacterStats>();
+            stats.RemoveStatMod(RuntimeUniqueId);
             base.OnRemoved(buffTarget);
 
         }

@@ -34,12 +34,12 @@ namespace dorvino.code.game.buffs
 
                 timelapse = Duration;
                 isDuringEffect = true;
-                CharacterStats state = buffTarget.GetComponent<CharacterStats>();
-                if (state)
+                CharacterStats stats = buffTarget.GetComponent<CharacterStats>();
+                if (stats)
                 {
                     // Re-adding with the same RuntimeUniqueId happens on every repeated trigger;
                     // the timer below removes it once.
-                    state.AddStatMod(RuntimeUniqueId, AppliesTo, Multiplier, Bonus);
+                    stats.AddStatMod(RuntimeUniqueId, AppliesTo, Multiplier, Bonus);
                 }
                 
             }
@@ -55,8 +55,8 @@ namespace dorvino.code.game.buffs
                     if (timelapse <= 0)
                     {
                         isDuringEffect = false;
-                        CharacterStats state = buffTarget.GetComponent<CharacterStats>();
-                        state.RemoveStatMod(RuntimeUniqueId);
+                        CharacterStats stats = buffTarget.GetComponent<CharacterStats>();
+                        stats.RemoveStatMod(RuntimeUniqueId);
                     }
                 }
             }  
@@ -71,8 +71,8 @@ namespace dorvino.code.game.buffs
         {
             // Also runs when the effect already ran out, so RemoveStatMod is called for a key that
             // may no longer be present.
-            CharacterStats state = buffTarget.GetComponent<CharacterStats>();
-            state.RemoveStatMod(RuntimeUniqueId);
+            CharacterStats stats = buffTarget.GetComponent<CharacterStats>();
+            stats.RemoveStatMod(RuntimeUniqueId);
             base.OnRemoved(buffTarget);
         }
     }

@@ -108,9 +108,9 @@ namespace dorvino.code.game.buffs
             // The cast gives null for other argument types, and the loop would then pass null to
             // every charm's OnEvent.
             EntityRefEventArgs entityEventArgs = eventArgs as EntityRefEventArgs;
-            foreach (var urn in ActiveCharms)
+            foreach (var charm in ActiveCharms)
             {
-                urn.OnEvent(BuffEvent.EntitySpawned, entityEventArgs.entity, null);
+                charm.OnEvent(BuffEvent.EntitySpawned, entityEventArgs.entity, null);
             }
         }
 

@@ -18,10 +18,10 @@ namespace dorvino.code.game.buffs
 
                     if(other != null && other.HasTag("unclean"))
                     {
-                        CharacterStats otherState = other.GetComponent<CharacterStats>();
-                        if(otherState)
+                        CharacterStats otherStats = other.GetComponent<CharacterStats>();
+                        if(otherStats)
                         {
-                            GameActions.AwardXP(buffTarget.transform.position, otherState[Stat.XPValue] * XPMultiplier);
+                            GameActions.AwardXP(buffTarget.transform.position, otherStats[Stat.XPValue] * XPMultiplier);
                         }
                     }
                     break;

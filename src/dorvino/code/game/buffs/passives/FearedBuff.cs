@@ -33,11 +33,11 @@ namespace dorvino.code.game.buffs.passives
                 Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.NewStatusEffect, new StatusEffectEventArgs { Duration = buffDuration, Entity = buffTarget, EffectName = EffectName, SourceID = this.GetInstanceID() });
 
 
-                foreach (var item in VFX)
+                foreach (var vfx in VFX)
                 {
                     // Spawned under the target's transform for every entry in VFX; a null list
                     // stops the apply.
-                    item.Spawn(buffTarget.transform);
+                    vfx.Spawn(buffTarget.transform);
                 }
             }
         }

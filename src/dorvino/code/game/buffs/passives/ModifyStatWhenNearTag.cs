@@ -97,10 +97,10 @@ namespace dorvino.code.game.buffs.passives
 
             // At most 10 colliders are returned. A tagged entity beyond the first ten found is not
             // seen.
-            int results = Physics2D.OverlapCircleNonAlloc(buffTarget.transform.position, ClosenessRange, hits, TargetLayer);
-            if (results > 0)
+            int hitCount = Physics2D.OverlapCircleNonAlloc(buffTarget.transform.position, ClosenessRange, hits, TargetLayer);
+            if (hitCount > 0)
             {
-                for (int i = 0; i < results; i++)
+                for (int i = 0; i < hitCount; i++)
                 {
                     var hit = hits[i];
                     // Empty slots are skipped, as are colliders without an Entity.

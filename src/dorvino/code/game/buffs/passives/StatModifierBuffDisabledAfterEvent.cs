@@ -15,16 +15,16 @@ namespace dorvino.code.game.buffs.passives
         {
             base.OnApply(buffTarget, buffDuration);
 
-            CharacterStats state = buffTarget.GetComponent<CharacterStats>();
+            CharacterStats stats = buffTarget.GetComponent<CharacterStats>();
             // The key RuntimeUniqueId must match the removal in OnRemoved, or the modifier
             // outlives the buff.
-            state.AddStatMod(RuntimeUniqueId, AppliesTo, Multiplier, Bonus);
+            stats.AddStatMod(RuntimeUniqueId, AppliesTo, Multiplier, Bonus);
         }
 
         public override void OnRemoved(Entity buffTarget)
         {
-            CharacterStats state = buffTarget.GetComponent<CharacterStats>();
-            state.RemoveStatMod(RuntimeUniqueId);
+            CharacterStats stats = buffTarget.GetComponent<CharacterStats>();
+            stats.RemoveStatMod(RuntimeUniqueId);
             base.OnRemoved(buffTarget);
         }
     }

@@ -147,9 +147,9 @@ namespace dorvino.code.game.combat.damagereffects
         {
             var lightningSegment = LightningArc.Spawn(destination);
 
-            var totalDistance = source - destination;
-            float distancePrev = totalDistance.magnitude;
-            Vector3 dirNorm = totalDistance.normalized;
+            var offset = source - destination;
+            float distance = offset.magnitude;
+            Vector3 dirNorm = offset.normalized;
             float zrotation = Mathf.Atan2(dirNorm.y,dirNorm.x);
 
             zrotation *= Mathf.Rad2Deg;
@@ -157,7 +157,7 @@ namespace dorvino.code.game.combat.damagereffects
             lightningSegment.transform.rotation = Quaternion.AngleAxis(zrotation, Vector3.forward);
             // Scale is half the distance, so the arc prefab is assumed to span two units at scale
             // 1.
-            lightningSegment.transform.localScale = new Vector3(distancePrev/2f, 1, 1);
+            lightningSegment.transform.localScale = new Vector3(distance/2f, 1, 1);
 
         }
     }

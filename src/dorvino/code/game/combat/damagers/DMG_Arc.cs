@@ -198,8 +198,8 @@ namespace dorvino.code.game.combat.damagers
                 {
                     if (IsValidColliderHit(hits[j], out Entity owner))
                     {
-                        GetPointOfContactAndDirection(owner, out Vector2 impactPoint, out Vector2 damageHitDirection, AttackData.TargetMask);
-                        OnHit(owner, impactPoint);
+                        GetPointOfContactAndDirection(owner, out Vector2 hitDirection, out Vector2 pointOfContact, AttackData.TargetMask);
+                        OnHit(owner, hitDirection);
                         // Each ray damages at most its first valid entity, then stops reading
                         // hits.
                         break;

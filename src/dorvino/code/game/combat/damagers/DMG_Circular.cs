@@ -150,8 +150,8 @@ namespace dorvino.code.game.combat.damagers {
         }
 
         if (IsValidColliderHit(hit, out Entity hitEntity)) {
-          GetPointOfContactAndDirection(hitEntity, out var pointOfContact, out var direction, AttackData.TargetMask);
-          OnHit(hitEntity, pointOfContact);
+          GetPointOfContactAndDirection(hitEntity, out var hitDirection, out var pointOfContact, AttackData.TargetMask);
+          OnHit(hitEntity, hitDirection);
         }
       }
     }

@@ -296,14 +296,14 @@ namespace dorvino.code.game.combat.damagers {
     GameObject GetHammerTrail(Weapon currentWeapon, bool powershot) {
       GameObject trailRoot = new GameObject("trail_root");
       foreach (string enhancementId in currentWeapon.Data.ForgedEnhancements) {
-        EnhancementDefinition _enhancement = Globals.Content.Enhancements.GetById(enhancementId);
+        EnhancementDefinition enhancement = Globals.Content.Enhancements.GetById(enhancementId);
         // The powershot visuals win when present; otherwise the normal trail of each forged
         // enhancement is spawned under one root.
-        if (_enhancement && powershot != false && _enhancement.WeaponPowershotTrailVisuals != null) {
-          _enhancement.WeaponPowershotTrailVisuals.Spawn(trailRoot.transform);
+        if (enhancement && powershot != false && enhancement.WeaponPowershotTrailVisuals != null) {
+          enhancement.WeaponPowershotTrailVisuals.Spawn(trailRoot.transform);
         }
-        else if (_enhancement && _enhancement.WeaponTrailVisuals != null) {
-          _enhancement.WeaponTrailVisuals.Spawn(trailRoot.transform);
+        else if (enhancement && enhancement.WeaponTrailVisuals != null) {
+          enhancement.WeaponTrailVisuals.Spawn(trailRoot.transform);
         }
       }
 

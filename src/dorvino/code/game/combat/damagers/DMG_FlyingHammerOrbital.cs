@@ -54,12 +54,12 @@ namespace dorvino.code.game.combat.damagers {
     }
 
     void HandleOrbitMovement() {
-      Vector3 params_position = AttackData.SourceEntity.transform.position;
+      Vector3 sourcePosition = AttackData.SourceEntity.transform.position;
 
       float originAngle = 0;
       if (state.CurrentSpeed != 0) {
         Vector3 displacement =
-          transform.position - params_position;
+          transform.position - sourcePosition;
 
         originAngle = Mathf.Atan2(displacement.y, displacement.x);
       }
@@ -75,7 +75,7 @@ namespace dorvino.code.game.combat.damagers {
         x = Mathf.Cos(newAngle) * radius,
         y = Mathf.Sin(newAngle) * radius * Constants.Isometric.IsometricVerticalRatio
       };
-      destination += (Vector2)params_position;
+      destination += (Vector2)sourcePosition;
     }
   }
 }

@@ -75,12 +75,12 @@ namespace dorvino.code.game.combat.damagers
 
         private void TryApplyBuff()
         {
-            var newTargets = DorvinoPhysics.GetClosestEnemy(this.transform, Radius, CollisionLayer);
+            var closestEnemy = DorvinoPhysics.GetClosestEnemy(this.transform, Radius, CollisionLayer);
             // Only one target, the closest enemy, is buffed; nothing happens when there is none or
             // no buff is set.
-            if (newTargets && BuffToBeApplied)
+            if (closestEnemy && BuffToBeApplied)
             {
-                var buffHolder = newTargets.GetComponent<BuffHolder>();
+                var buffHolder = closestEnemy.GetComponent<BuffHolder>();
                 buffHolder.AddBuff(BuffToBeApplied);
             }
         }

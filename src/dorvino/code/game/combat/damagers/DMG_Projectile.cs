@@ -95,9 +95,9 @@ namespace dorvino.code.game.combat.damagers
                 var hit = hits[i];
                 if (IsValidColliderHit(hit, out var entity))
                 {
-                    GetPointOfContactAndDirection(entity, out var bounceLocation, out var bounceDirection,
+                    GetPointOfContactAndDirection(entity, out var hitDirection, out var pointOfContact,
                         AttackData.TargetMask | ExtraAffectedLayers);
-                    OnHit(entity, bounceLocation);
+                    OnHit(entity, hitDirection);
                 }
             }
         }

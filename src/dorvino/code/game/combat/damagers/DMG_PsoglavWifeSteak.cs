@@ -110,10 +110,10 @@ namespace dorvino.code.game.combat.damagers
             if (projectileCollider != null)
                 projectileCollider.enabled = false;
 
-            var newTargets = other.GetComponent<BuffHolder>();
-            if (newTargets)
+            var buffHolder = other.GetComponent<BuffHolder>();
+            if (buffHolder)
             {
-                newTargets.AddBuff(BuffToBeApplied);
+                buffHolder.AddBuff(BuffToBeApplied);
             }
 
             ProjectileShadow.SetActive(false);

@@ -61,8 +61,8 @@ namespace dorvino.code.game.combat.damagers
                         continue;
                     }
 
-                    GetPointOfContactAndDirection(entity, out var bounceLocation, out var bounceDirection, AttackData.TargetMask);
-                    OnHit(entity, bounceLocation);
+                    GetPointOfContactAndDirection(entity, out var hitDirection, out var pointOfContact, AttackData.TargetMask);
+                    OnHit(entity, hitDirection);
                 }
             }
         }

@@ -188,8 +188,8 @@ namespace dorvino.code.game.combat.datatypes
                 // move stays committed to its facing.
                 if (Settings.AutoAim && !State.PassedRecoveryStart)
                 {
-                    Vector3 targetDirection = State.CurrentTarget.position;
-                    Vector3 direction = targetDirection -  sourceEntity.transform.position;
+                    Vector3 targetPosition = State.CurrentTarget.position;
+                    Vector3 direction = targetPosition -  sourceEntity.transform.position;
 
                     movementData.InputDirection = direction.normalized;
                     movementData.ComputeFacing(false);
@@ -521,7 +521,7 @@ namespace dorvino.code.game.combat.datatypes
             CombatMoves targetMoves = target.GetComponent<CombatMoves>();
             targetMoves.ForceCancelActiveMove(true);
 
-            CharacterStats sourceCharacterStats = target.GetComponent<CharacterStats>();
+            CharacterStats targetStats = target.GetComponent<CharacterStats>();
 
             // The parrier is pushed 0.5 away from the target, weighted by the target's weight
             // stat; the target is then pushed 2 and stunned for 2 seconds.
@@ -531,10 +531,10 @@ namespace dorvino.code.game.combat.datatypes
                     Distance = 0.5f,
                     PusherPosition = target.position,
                     PushbackCurve = Globals.Instance.GameFeelTweakables.PushbackOnAttackedCurve,
-                    PusherWeight = sourceCharacterStats[Stat.Weight]
+                    PusherWeight = targetStats[Stat.Weight]
                 });
 
-            CharacterStats characterStats = source.GetComponent<CharacterStats>();
+            CharacterStats sourceStats = source.GetComponent<CharacterStats>();
 
             Entity targetEntity = target.GetComponent<Entity>();
             targetEntity.PostSelfEvent(DorvinoEvents.PushbackEvent,
@@ -543,7 +543,7 @@ namespace dorvino.code.game.combat.datatypes
                     Distance = 2f,
                     PusherPosition = source.transform.position,
                     PushbackCurve = Globals.Instance.GameFeelTweakables.PushbackOnAttackedCurve,
-                    PusherWeight = characterStats[Stat.Weight]
+                    PusherWeight = sourceStats[Stat.Weight]
                 });
 
             targetEntity.PostSelfEvent(DorvinoEvents.StunnedEvent,
@@ -633,8 +633,8 @@ namespace dorvino.code.game.combat.datatypes
                     return;
                 }
 
-                var collider = State.CurrentTarget.GetComponent<Entity>();
-                collider.PostSelfEvent(DorvinoEvents.Targeted);
+                var targetEntity = State.CurrentTarget.GetComponent<Entity>();
+                targetEntity.PostSelfEvent(DorvinoEvents.Targeted);
             }
         }
 

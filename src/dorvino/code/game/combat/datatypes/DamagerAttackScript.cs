@@ -144,9 +144,9 @@ namespace dorvino.code.game.combat.datatypes
             // destroyed after the hit in OnHit.
             DamagerOnHitEffects onHitEffects = ScriptableObject.CreateInstance<DamagerOnHitEffects>();
 
-            foreach (OnHitEffects og in damageValues.OnHitEffects)
+            foreach (OnHitEffects hitEffects in damageValues.OnHitEffects)
             {
-                onHitEffects.OnHitEffects.Combine(og);
+                onHitEffects.OnHitEffects.Combine(hitEffects);
             }
 
             this.damagerEffects.Add(onHitEffects);
@@ -326,8 +326,8 @@ namespace dorvino.code.game.combat.datatypes
                 // Despite the name this is an angle in degrees between the target's facing and the
                 // direction to the damager; below the configured limit the hit counts as in front
                 // of the guard.
-                float dot = Vector2.Angle(dirAttacked.normalized, otherMovement.Facing.normalized);
-                if (dot < this.AttackData.CombatMoveSettings.ShieldDeflectionAngles)
+                float angle = Vector2.Angle(dirAttacked.normalized, otherMovement.Facing.normalized);
+                if (angle < this.AttackData.CombatMoveSettings.ShieldDeflectionAngles)
                 {
                     OnHitShield(other);
                     collisionHitMemory.Remember(other);
@@ -345,8 +345,8 @@ namespace dorvino.code.game.combat.datatypes
                 Vector3 dirAttacked = (transform.position - other.transform.position);
                 MovementData otherMovement = other.GetComponent<MovementData>();
 
-                float dot = Vector2.Angle(dirAttacked.normalized, otherMovement.Facing.normalized);
-                if (dot < this.AttackData.CombatMoveSettings.ShieldDeflectionAngles)
+                float angle = Vector2.Angle(dirAttacked.normalized, otherMovement.Facing.normalized);
+                if (angle < this.AttackData.CombatMoveSettings.ShieldDeflectionAngles)
                 {
                     OnHitShield(other);
                     collisionHitMemory.Remember(other);

@@ -42,8 +42,8 @@ namespace dorvino.code.game.combat.datatypes
 
         private void SpawnDamager(DMG_FlyingHammer hammer)
         {
-            DamagerID damagerData = Globals.Content.Damagers.GetById("BukavacGutsProjectile");
-            var damager = dorvino.code.game.utils.ObjectPoolExtensions.Spawn<DamagerID>(damagerData, hammer.transform.position);
+            DamagerID damagerPrefab = Globals.Content.Damagers.GetById("BukavacGutsProjectile");
+            var damager = dorvino.code.game.utils.ObjectPoolExtensions.Spawn<DamagerID>(damagerPrefab, hammer.transform.position);
             damager.transform.position = hammer.transform.position;
             var projectile = damager.GetComponent<DMG_BallisticProjectile>();
             projectile.CollisionLayers = TargetLayer;

@@ -35,11 +35,11 @@ namespace dorvino.code.game.combat.datatypes
         {
             // When SpawnOnReturn is false, the trail stops while the hammer flies back to its
             // owner.
-            var check = SpawnOnReturn ? true : !hammer.State.IsReturningToOwner;
+            var canSpawn = SpawnOnReturn ? true : !hammer.State.IsReturningToOwner;
             perHammer.TryGetValue(hammer, out currentPos);
             if (Vector2.Distance(currentPos, hammer.transform.position) >= DistanceBetweenSpawns)
             {
-                if (check)
+                if (canSpawn)
                 {
                     // The anchor moves only when something spawns, so the distance on the way back
                     // keeps growing from the last spawn point.

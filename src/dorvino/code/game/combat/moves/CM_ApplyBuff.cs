@@ -42,10 +42,10 @@ namespace dorvino.code.game.combat.moves
                 {
                     foreach (Collider2D target in targets)
                     {
-                        BuffHolder buff = target.GetComponent<BuffHolder>();
-                        if (buff)
+                        BuffHolder buffHolder = target.GetComponent<BuffHolder>();
+                        if (buffHolder)
                         {
-                            buff.AddBuff(Buff);
+                            buffHolder.AddBuff(Buff);
                         }
                     }
                 }

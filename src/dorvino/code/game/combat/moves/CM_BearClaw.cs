@@ -371,13 +371,13 @@ namespace dorvino.code.game.combat.moves
         void AdjustWeaponDurability()
         {
             var damager = GetComponent<Damager>();
-            RaycastHit2D[] behind = new RaycastHit2D[10];
-            Physics2D.CircleCastNonAlloc(sourceEntity.transform.position, damager.DamagerData.CircleRadius, Vector2.zero, behind, Mathf.Infinity, 1 << LayerMask.NameToLayer("Enemy"));
-            foreach (var diction in behind)
+            RaycastHit2D[] hits = new RaycastHit2D[10];
+            Physics2D.CircleCastNonAlloc(sourceEntity.transform.position, damager.DamagerData.CircleRadius, Vector2.zero, hits, Mathf.Infinity, 1 << LayerMask.NameToLayer("Enemy"));
+            foreach (var hit in hits)
             {
-                if (diction.transform != null)
+                if (hit.transform != null)
                 {
-                    var state = diction.transform.GetComponent<CharacterState>();
+                    var state = hit.transform.GetComponent<CharacterState>();
 
                     if (state == null || state.Entity.IsDead || !state.HasAvailableState(LifecycleState.PushedBack))
                     {

@@ -58,9 +58,9 @@ namespace dorvino.code.game.combat.moves
             }
 
             Vector2 targetPos = state.CurrentTarget.transform.position;
-            Vector2 randomOffset = targetPos+RandomTargetOffset();
-            GameObject prefab = Lighning.Spawn(randomOffset);
-            PerunLightningBoltBehaviour lightning = prefab.GetComponent<PerunLightningBoltBehaviour>();
+            Vector2 strikePosition = targetPos+RandomTargetOffset();
+            GameObject boltInstance = Lighning.Spawn(strikePosition);
+            PerunLightningBoltBehaviour lightning = boltInstance.GetComponent<PerunLightningBoltBehaviour>();
             lightning.SourceEntity = sourceEntity;
 
         }

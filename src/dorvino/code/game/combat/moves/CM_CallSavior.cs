@@ -76,33 +76,33 @@ namespace dorvino.code.game.combat.moves {
                 return true;
             }
 
-            Vector3 directionUp = new Vector3(1, 1, 0).normalized;
-            collisions = Physics2D.OverlapCircleAll(sourceEntity.transform.position + directionUp * DistanceFromSource,
+            Vector3 directionUpRight = new Vector3(1, 1, 0).normalized;
+            collisions = Physics2D.OverlapCircleAll(sourceEntity.transform.position + directionUpRight * DistanceFromSource,
                 0.5f, SpanwPositionCollisionLayer);
             if (collisions.Length == 0) {
-                destination = sourceEntity.transform.position + directionUp * DistanceFromSource;
+                destination = sourceEntity.transform.position + directionUpRight * DistanceFromSource;
                 return true;
             }
-            Vector3 directionDown = new Vector3(1, -1, 0).normalized;
-            collisions = Physics2D.OverlapCircleAll(sourceEntity.transform.position + directionDown * DistanceFromSource,
+            Vector3 directionDownRight = new Vector3(1, -1, 0).normalized;
+            collisions = Physics2D.OverlapCircleAll(sourceEntity.transform.position + directionDownRight * DistanceFromSource,
                 0.5f, SpanwPositionCollisionLayer);
             if (collisions.Length == 0) {
-                destination = sourceEntity.transform.position + directionDown * DistanceFromSource;
+                destination = sourceEntity.transform.position + directionDownRight * DistanceFromSource;
                 return true;
             }
-            Vector3 directionLeft = new Vector3(-1, 1, 0).normalized;
-            collisions = Physics2D.OverlapCircleAll(sourceEntity.transform.position + directionLeft * DistanceFromSource,
+            Vector3 directionUpLeft = new Vector3(-1, 1, 0).normalized;
+            collisions = Physics2D.OverlapCircleAll(sourceEntity.transform.position + directionUpLeft * DistanceFromSource,
                 0.5f, SpanwPositionCollisionLayer);
             if (collisions.Length == 0) {
-                destination = sourceEntity.transform.position + directionLeft * DistanceFromSource;
+                destination = sourceEntity.transform.position + directionUpLeft * DistanceFromSource;
                 return true;
             }
             
-            Vector3 directionRight = new Vector3(-1, -1, 0).normalized;
-            collisions = Physics2D.OverlapCircleAll(sourceEntity.transform.position + directionRight * DistanceFromSource,
+            Vector3 directionDownLeft = new Vector3(-1, -1, 0).normalized;
+            collisions = Physics2D.OverlapCircleAll(sourceEntity.transform.position + directionDownLeft * DistanceFromSource,
                 0.5f, SpanwPositionCollisionLayer);
             if (collisions.Length == 0) {
-                destination = sourceEntity.transform.position + directionRight * DistanceFromSource;
+                destination = sourceEntity.transform.position + directionDownLeft * DistanceFromSource;
                 return true;
             }
 

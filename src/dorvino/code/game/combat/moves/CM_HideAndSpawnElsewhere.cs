@@ -35,8 +35,8 @@ namespace dorvino.code.game.combat.moves
             // which messes up the weapon view offset hack for dynamic cameras
             if (animationName == "hide" && eventName == "Start")
             {
-                var cm = GetProCamera();
-                cm.RemoveCameraTarget(sourceEntity.transform);
+                var proCamera = GetProCamera();
+                proCamera.RemoveCameraTarget(sourceEntity.transform);
             }
         }
                 
@@ -53,10 +53,10 @@ namespace dorvino.code.game.combat.moves
         }
         void Unhide()
         {
-            var cm = GetProCamera();
+            var proCamera = GetProCamera();
             // The camera target is restored before the move, so the camera follows the entity to
             // its new puddle.
-            cm.AddCameraTarget(sourceEntity.transform);
+            proCamera.AddCameraTarget(sourceEntity.transform);
 
             hidden = false;
 

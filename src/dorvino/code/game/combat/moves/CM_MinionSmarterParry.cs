@@ -68,8 +68,8 @@ namespace dorvino.code.game.combat.moves
                     if (possibleDamager == null) continue;
 
                     // Only attacks whose source is tagged as the player keep the parry alive.
-                    var ivaniaTarget = possibleDamager.SourceEntity.HasTag("zaldezo");
-                    if (!ivaniaTarget) continue;
+                    var firedByZaldezo = possibleDamager.SourceEntity.HasTag("zaldezo");
+                    if (!firedByZaldezo) continue;
                     
                     possibleDamagerWasSeen = true;
                     possibleDamagerTransform = hit.transform;

@@ -148,7 +148,7 @@ namespace dorvino.code.game.combat.moves
         {
             base.OnUpdate();
 
-            bool aPressed = inputData.SecondaryIsPressed;
+            bool secondaryIsPressed = inputData.SecondaryIsPressed;
 
             if (isInTargetingMode)
             {
@@ -170,7 +170,7 @@ namespace dorvino.code.game.combat.moves
 
             // Runs before the aiming code below, so on release the direction is fixed in the same
             // frame through EndLoop.
-            if (!aPressed || (aPressed && inputData.LastButtonPressedId != buttonId))
+            if (!secondaryIsPressed || (secondaryIsPressed && inputData.LastButtonPressedId != buttonId))
             {
                 EndLoop();
             }

@@ -103,14 +103,14 @@ namespace dorvino.code.game.combat.moves
                 // measured from this point.
                 Vector3 LightRayShadowSpawnPosition = new Vector2(poludnicaBehaviour.MirrorBeamRoot.transform.position.x, sourceEntity.transform.position.y);
                 LightRayShadowInstance = LightRayShadow.Spawn(LightRayShadowSpawnPosition);
-                var evnt = LightRayShadowInstance.GetComponent<Entity>();
+                var shadowEntity = LightRayShadowInstance.GetComponent<Entity>();
                 // Both ray objects play "idle" at the move's time scale so their animations end
                 // with the sweep.
-                evnt.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs() {AnimationName = "idle", Loop = false, TimeScale = currentCMTimescale});
+                shadowEntity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs() {AnimationName = "idle", Loop = false, TimeScale = currentCMTimescale});
                 
                 LightRayInstance = LighRay.Spawn();
-                var evnt2 = LightRayInstance.GetComponent<Entity>();
-                evnt2.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs() {AnimationName = "idle", Loop = false, TimeScale = currentCMTimescale});
+                var rayEntity = LightRayInstance.GetComponent<Entity>();
+                rayEntity.PostSelfEvent(DorvinoEvents.AnimationChanging, new AnimationChangingEventArgs() {AnimationName = "idle", Loop = false, TimeScale = currentCMTimescale});
                 // The ray follows the mirror root as it moves.
                 LightRayInstance.transform.parent = poludnicaBehaviour.MirrorBeamRoot.transform;
                 LightRayInstance.transform.localPosition = Vector2.zero;

@@ -46,8 +46,8 @@ namespace dorvino.code.game.combat.moves
             damagerScript.TargetCreature = creatureToRevive;
             damagerScript.spawnParent = SpawnParent;
 
-            var damager = spawnedDamager.GetComponent<DamagerAttackScript>();
-            var parent = GetComponent<Damager>();
+            var attackScript = spawnedDamager.GetComponent<DamagerAttackScript>();
+            var damagerTemplate = GetComponent<Damager>();
 
             var offsetX = creatureToRevive.HasTag("corrupted_wolf") ? WolfOffsetX : 0;
             offsetX = creatureToRevive.HasTag("corrupted_boar") ? BoarOffsetX : offsetX;
@@ -63,12 +63,12 @@ namespace dorvino.code.game.combat.moves
 
             var attackDirection = (Vector2)(TargetCreature.transform.position + offsetLocation - sourceEntity.transform.position).normalized;
 
-            parent.DamagerData.BallisticProjectileMaxDistance = Vector2.Distance(TargetCreature.transform.position + offsetLocation, sourceEntity.transform.position);
+            damagerTemplate.DamagerData.BallisticProjectileMaxDistance = Vector2.Distance(TargetCreature.transform.position + offsetLocation, sourceEntity.transform.position);
 
-            var attack = CombatRules.ComputeAttackValues(entity, parent);
-            damager.SetProperties(parent.DamagerData, attack, default(CombatMoveInstanceData), 1f);
+            var attack = CombatRules.ComputeAttackValues(entity, damagerTemplate);
+            attackScript.SetProperties(damagerTemplate.DamagerData, attack, default(CombatMoveInstanceData), 1f);
             // This uses a new CombatMoveData instead of this move's settings.
-            damager.Configure(sourceEntity, new CombatMoveData(), attackDirection, TargetLayer, TargetCreature.transform);
+            attackScript.Configure(sourceEntity, new CombatMoveData(), attackDirection, TargetLayer, TargetCreature.transform);
         }
     }
 }

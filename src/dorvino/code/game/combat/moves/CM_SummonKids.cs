@@ -23,11 +23,11 @@ namespace dorvino.code.game.combat.moves
 		{
 			base.OnCombatMoveStart();
 			kidsPositions = new List<Vector2>();
-			foreach (Transform pos in sourceEntity.transform)
+			foreach (Transform child in sourceEntity.transform)
 			{
-				if (pos.name == "kid_pos")
+				if (child.name == "kid_pos")
 				{
-					kidsPositions.Add(pos.transform.position);
+					kidsPositions.Add(child.transform.position);
 				}
 			}
 		}

@@ -43,8 +43,8 @@ namespace dorvino.code.game.combat.moves
 			base.OnDamagerPostConfig(damager);
 
 			// Assumes every damager from this move is a ballistic projectile.
-			var dmgTrow = damager as DMG_BallisticProjectile;
-			dmgTrow.SetupInitialFlightData();
+			var projectile = damager as DMG_BallisticProjectile;
+			projectile.SetupInitialFlightData();
 			grenadeLaunched = true;
 			indicator.Recycle();
 		}

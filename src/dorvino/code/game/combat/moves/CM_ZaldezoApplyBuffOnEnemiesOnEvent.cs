@@ -28,12 +28,12 @@ namespace dorvino.code.game.combat.moves
             if (eventName != EventName)
                 return;
             
-            var crosses = DorvinoPhysics.GetAllEnemies(sourceEntity.transform, Radius, EnemyLayer, out int nrHits);
+            var hits = DorvinoPhysics.GetAllEnemies(sourceEntity.transform, Radius, EnemyLayer, out int nrHits);
 
             // The cap applies in the order the physics query returns results, not by distance.
             for (int i = 0; i < nrHits && i < NrOfEnemies; i++)
             {
-                var hit = crosses[i];
+                var hit = hits[i];
                 var buffHolder = hit.GetComponent<BuffHolder>();
                 // Entities without a BuffHolder are skipped, but they still count toward
                 // NrOfEnemies.

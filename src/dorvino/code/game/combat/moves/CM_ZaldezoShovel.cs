@@ -113,11 +113,11 @@ namespace dorvino.code.game.combat.moves
 
 		private void CancelEnemiesAttacks()
 		{
-			int allEnemies;
+			int enemyCount;
 			int detectionRange = 10;
-			var hits = DorvinoPhysics.GetAllEnemies(sourceEntity.transform, detectionRange, (int)targetMask, out allEnemies);
+			var hits = DorvinoPhysics.GetAllEnemies(sourceEntity.transform, detectionRange, (int)targetMask, out enemyCount);
 
-			for (int i = 0; i < allEnemies; i++)
+			for (int i = 0; i < enemyCount; i++)
 			{
 				var target = hits[i];
 				var enemyMoves = target.GetComponent<CombatMoves>();

@@ -37,8 +37,8 @@ namespace dorvino.code.game.combat.moves
 				}
 				else
 				{
-					var input = sourceEntity.GetComponent<MovementData>();
-					shootDirection = input.Facing;
+					var sourceMovement = sourceEntity.GetComponent<MovementData>();
+					shootDirection = sourceMovement.Facing;
 				}
 
 				// starting rotate point

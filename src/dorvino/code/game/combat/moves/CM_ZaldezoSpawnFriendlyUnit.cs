@@ -42,17 +42,17 @@ namespace dorvino.code.game.combat.moves
 
 		private void SpawnFriend()
 		{
-			int allEnemies;
+			int hitCount;
 
-			var hits = DorvinoPhysics.GetAllEnemies(sourceEntity.transform, OtherFriendSearchRadius, 1 << LayerMask.NameToLayer("Player"), out allEnemies);
-			for (int i = 0; i < allEnemies; i++)
+			var hits = DorvinoPhysics.GetAllEnemies(sourceEntity.transform, OtherFriendSearchRadius, 1 << LayerMask.NameToLayer("Player"), out hitCount);
+			for (int i = 0; i < hitCount; i++)
 			{
 				var target = hits[i];
-				var enemyState = target.GetComponent<CharacterStats>();
+				var targetStats = target.GetComponent<CharacterStats>();
 
-				if (enemyState && enemyState.Entity.HasTag("friend"))
+				if (targetStats && targetStats.Entity.HasTag("friend"))
 				{
-					enemyState.ForceKillEnemy();
+					targetStats.ForceKillEnemy();
 				}
 			}
 
