@@ -18,23 +18,19 @@ namespace dorvino.code.game.buffs
         {
             base.OnApply(buffTarget, buffDuration);
 
-            DorvinoBusSystem dorvinoBusSystem = Globals.Instance.Events;
-            uint eventId = DorvinoEvents.BloodSpillIntensity;
             BloodSpillIntensityEventArgs eventArgs = new BloodSpillIntensityEventArgs();
             eventArgs.BloodSpillIntensity = BloodSpillBonus;
             // The event is posted as persistent on the global bus, not on the target entity.
-            dorvinoBusSystem.PostPersistentEvent(eventId, eventArgs);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.BloodSpillIntensity, eventArgs);
         }
 
         public override void OnRemoved(Entity buffTarget)
         {
             base.OnRemoved(buffTarget);
 
-            DorvinoBusSystem dorvinoBusSystem = Globals.Instance.Events;
-            uint eventId = DorvinoEvents.BloodSpillIntensity;
             BloodSpillIntensityEventArgs eventArgs = new BloodSpillIntensityEventArgs();
             eventArgs.BloodSpillIntensity = -BloodSpillBonus;
-            dorvinoBusSystem.PostPersistentEvent(eventId, eventArgs);
+            Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.BloodSpillIntensity, eventArgs);
         }
     }
 }
