@@ -1,8 +1,8 @@
 namespace dorvino.code.game
 {
     /// <summary>
-    /// Which items an inventory table shows. The tab cycling code relies on the numbers: magic
-    /// items 1, crafting 4, talismans 5, all gift items 6, runes 10.
+    /// Which items an inventory table shows. The tab cycling code steps through the members in
+    /// this order and skips the ones a screen does not offer.
     /// </summary>
     public enum InventoryMode
     {
