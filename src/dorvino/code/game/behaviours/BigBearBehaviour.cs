@@ -37,8 +37,8 @@ namespace dorvino.code.game.behaviours {
 		protected override void OnSelfEvent(uint eventId, DorvinoEventArgs eventArgs) {
 			base.OnSelfEvent(eventId, eventArgs);
 
-			// This runs on every post-hit event, not only on death, and kills all listed minions.
-			// Entries that are destroyed or null are not skipped here.
+			// When the boss is destroyed, all listed minions are killed. Entries that are destroyed
+			// or null are not skipped here.
 			if (eventId == DorvinoEvents.Destroyed)
 			{
 				OnDestroyedHandler(eventArgs);
