@@ -80,10 +80,8 @@ public class CorruptedBanditBehaviour : DorvinoBehaviour
         damager.DamagerData.CircleGrowStyle = CircularDamagerStyle.GrowToRadius;
         damager.DamagerData.RadiusScaleVariation = OnDeathExplosiontRadiusScale;
         damager.DamagerData.CircleRadius = OnDeathExplosiontRadius;
-        // CircleLifetime and CircleGrowDuration are assigned crosswise here; swapping them changes
-        // the explosion timing.
-        damager.DamagerData.CircleLifetime = CircleGrowDuration;
-        damager.DamagerData.CircleGrowDuration = CircleLifetime;
+        damager.DamagerData.CircleLifetime = CircleLifetime;
+        damager.DamagerData.CircleGrowDuration = CircleGrowDuration;
         // These writes go to this bandit's own Damager data, which the explosion script then
         // receives.
         damager.DamagerData.DestroyAfterGrowth = true;

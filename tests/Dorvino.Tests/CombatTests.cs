@@ -7,11 +7,17 @@ using dorvino.code.game;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.buffs;
 using dorvino.code.game.combat;
+using dorvino.code.game.combat.damagereffects;
 using dorvino.code.game.combat.datatypes;
+using dorvino.code.game.combat.moves;
+using dorvino.code.game.components.attackdata;
 using dorvino.code.game.components;
 using dorvino.code.game.gameplay;
+using dorvino.code.game.scriptableobjects;
 using dorvino.code.game.user_data.data;
 using dorvino.code.game.utils;
+using Spine;
+using Spine.Unity;
 using UnityEngine;
 using Xunit;
 
@@ -224,14 +230,7 @@ namespace Dorvino.Tests
         public void CombatMoveSpawnsItsDamagerOnTheHitEventAndTheDamagerWoundsTheEnemyInReach()
         {
             CombatFixture.CombatPack();
-            CombatFixture.World(null, "combat");
-            Assert.True(EngineLoop.RunUntil(() => Globals.Content.IsContentLoaded(), 60));
-            LayerMask.SetLayerName(9, "Enemy");
-            CharacterStats bandit = CombatFixture.Swordsman("bandit");
-            CharacterStats wolf = CombatFixture.Fighter("wolf", 1, 1, 0, "enemy", typeof(CircleCollider2D));
-            wolf.gameObject.layer = 9;
-            wolf.transform.position = new Vector3(1f, 0f, 0f);
-            EngineLoop.RunFrame();
+            var (bandit, wolf) = SwordsmanAndWolf(1f);
             CombatMoves moves = bandit.GetComponent<CombatMoves>();
             var banditHeard = Listen(bandit);
             var wolfHeard = Listen(wolf);
@@ -250,6 +249,125 @@ namespace Dorvino.Tests
             Assert.True(moves.IsCombatMoveInCooldown("Slash"));
             moves.ExecuteCombatMove("Slash", "attack", 1 << 9);
             Assert.False(moves.HasActiveMove());
+        }
+
+        // A move that ends before its own finish puts back what it changed on its fighter: hiding gives back the
+        // pushback states, and the debuff's chant takes away its area indicator.
+        [Theory]
+        [InlineData("Hide")]
+        [InlineData("Debuff")]
+        public void MoveCutShortPutsBackWhatItChanged(string move)
+        {
+            ContentLibraryPack pack = CombatFixture.CombatPack();
+            GameObject area = EngineLoop.Prefab(new GameObject("debuff_area"));
+            area.AddComponent<MeshRenderer>();
+            MovePrefab(pack, "Hide", "CM_Hide");
+            ((CM_Debuff)MovePrefab(pack, "Debuff", "CM_Debuff")).VFXEffectArea = area;
+            CombatFixture.World(null, "combat");
+            Assert.True(EngineLoop.RunUntil(() => Globals.Content.IsContentLoaded(), 60));
+            CharacterStats bandit = CombatFixture.Swordsman("bandit");
+            CharacterState state = bandit.GetComponent<CharacterState>();
+            LifecycleState pushback = LifecycleState.PushedBack | LifecycleState.FocusedPushback;
+            state.AvailableStates |= pushback;
+            EngineLoop.RunFrame();
+            CombatMoves moves = bandit.GetComponent<CombatMoves>();
+
+            moves.ExecuteCombatMove(move, "attack");
+            EngineLoop.RunFrames(2);
+            Assert.Equal(move == "Hide", !state.HasAvailableState(pushback));
+            Assert.Equal(move == "Debuff", Children(bandit.transform).Count == 1);
+            moves.ForceCancelActiveMove();
+            EngineLoop.RunFrame();
+
+            Assert.True(state.HasAvailableState(pushback));
+            Assert.Empty(Children(bandit.transform));
+        }
+
+        // The area attack lands its damager where the target stood when the move began, also when the move has no
+        // area mark to show: the wolf 3 units away is hit.
+        [Fact]
+        public void AreaMoveLandsItsDamagerOnTheTarget()
+        {
+            ContentLibraryPack pack = CombatFixture.CombatPack();
+            var splash = (CM_VodnikAOE)MovePrefab(pack, "Splash", "CM_VodnikAOE");
+            splash.AnimationEvent = "hit";
+            Damager data = CombatFixture.Add<Damager>(splash.gameObject);
+            data.DamagerName = "slash_circle";
+            data.DamagerData.CircleRadius = 1.5f;
+            data.DamagerData.CircleLifetime = 0.2f;
+            data.DamagerData.DestroyAfterGrowth = false;
+            var (bandit, wolf) = SwordsmanAndWolf(3f);
+            CombatMoves moves = bandit.GetComponent<CombatMoves>();
+
+            moves.ExecuteCombatMove("Splash", "attack", 1 << 9, wolf.transform);
+            EngineLoop.RunUntil(() => !moves.HasActiveMove(), 120);
+
+            Assert.Equal(45f, wolf.CurrentWillpower);
+        }
+
+        // The corrupted bandit's death leaves an explosion (the circular damager) that grows for the bandit's
+        // grow duration, 0.6 s, and then goes, whatever its lifetime (0.1 s) says.
+        [Fact]
+        public void CorruptedBanditDeathExplosionLastsItsGrowDuration()
+        {
+            ContentLibraryPack pack = CombatFixture.CombatPack();
+            pack.Damagers.Items.Add(new LibraryItem { Id = "Circular", AssetPath = "Assets/Combat/slash_circle.prefab" });
+            CombatFixture.World(null, "combat");
+            Assert.True(EngineLoop.RunUntil(() => Globals.Content.IsContentLoaded(), 60));
+            SkeletonData skeleton = new SkeletonData { name = "corrupted_bandit" };
+            skeleton.AddAnimation("idle", 1f);
+            skeleton.AddAnimation("death", 0.2f);
+            GameObject go = new GameObject("corrupted_bandit");
+            go.SetActive(false);
+            CombatFixture.Add<Entity>(go);
+            CharacterStats bandit = CombatFixture.Add<CharacterStats>(go);
+            CombatFixture.Add<SkeletonAnimation>(go).skeletonDataAsset = SkeletonDataAsset.CreateRuntimeInstance(skeleton);
+            CombatFixture.Add<MovementData>(go);
+            CombatFixture.Add<CharacterState>(go);
+            CombatFixture.Add<AnimationPlayback>(go);
+            CombatFixture.Add<Damager>(go);
+            var corrupted = CombatFixture.Add<CorruptedBanditBehaviour>(go);
+            corrupted.CircleLifetime = 0.1f;
+            corrupted.CircleGrowDuration = 0.6f;
+            go.SetActive(true);
+            EngineLoop.RunFrame();
+
+            bandit.ForceKillEnemy();
+            Assert.True(EngineLoop.RunUntil(() => Explosions() == 1, 60)); // after the death animation and 0.1 s
+            EngineLoop.RunFrames(18); // 0.3 s on, past the lifetime
+            int growing = Explosions();
+            EngineLoop.RunFrames(24); // 0.7 s on, past the grow duration
+
+            Assert.Equal((1, 0), (growing, Explosions()));
+        }
+
+        private static int Explosions() => UnityEngine.Object.FindObjectsOfType<DamagerAttackScript>().Length;
+
+        // The combat pack loaded, a swordsman, and a wolf on the Enemy layer the given distance to his right.
+        private static (CharacterStats bandit, CharacterStats wolf) SwordsmanAndWolf(float wolfX)
+        {
+            CombatFixture.World(null, "combat");
+            Assert.True(EngineLoop.RunUntil(() => Globals.Content.IsContentLoaded(), 60));
+            LayerMask.SetLayerName(9, "Enemy");
+            CharacterStats bandit = CombatFixture.Swordsman("bandit");
+            CharacterStats wolf = CombatFixture.Fighter("wolf", 1, 1, 0, "enemy", typeof(CircleCollider2D));
+            wolf.gameObject.layer = 9;
+            wolf.transform.position = new Vector3(wolfX, 0f, 0f);
+            EngineLoop.RunFrame();
+            return (bandit, wolf);
+        }
+
+        // A move prefab of the content pack, as the combat pack holds its moves: one move script, no target needed.
+        private static CombatMoveScript MovePrefab(ContentLibraryPack pack, string id, string script)
+        {
+            GameObject prefab = EngineLoop.Prefab(new GameObject(id.ToLowerInvariant()));
+            var moveScript = (CombatMoveScript)CombatFixture.Add(prefab, typeof(CombatMove).Assembly.GetType("dorvino.code.game.combat.moves." + script, true));
+            CombatMove move = CombatFixture.Add<CombatMove>(prefab);
+            move.Settings.Name = id;
+            move.Settings.NeedsTarget = false;
+            Resources.Register("combat/" + prefab.name, move);
+            pack.CombatMoves.Items.Add(new LibraryItem { Id = id, AssetPath = "Assets/Combat/" + prefab.name + ".prefab" });
+            return moveScript;
         }
 
         // ---- (2) CharacterStats ----
@@ -502,6 +620,52 @@ namespace Dorvino.Tests
             Assert.Equal(!removed, holder.HasBuff("rage"));
             Assert.Equal(removed ? 15f : 25f, bandit[Stat.Damage]);
             Assert.Equal(removed, rage == null);
+        }
+
+        // A buff that raises damage by its holder's standing (being unlucky; 10 points of righteous reputation)
+        // takes the raise with it when it ends.
+        [Theory]
+        [InlineData("StatModifiedWhenUnlucky", "Bonus", 10f)]
+        [InlineData("RighteousChanceToAvoidDamage", "IncrementPerRighteous", 1f)]
+        public void BuffRaisingAStatByTheHoldersStandingTakesTheRaiseWithIt(string effect, string field, float value)
+        {
+            CombatFixture.World();
+            CharacterStats zaldezo = CombatFixture.Fighter("zaldezo", 2, 1, 0, "", typeof(PlayerReference), typeof(BuffHolder));
+            BuffHolder holder = zaldezo.GetComponent<BuffHolder>();
+            EngineLoop.RunFrame();
+            zaldezo.IncreaseBadLuck(100f);
+            DorvinoGame.CurrentGame.Player.Reputation.GetReputationData("righteous").Value = 10;
+            holder.AddBuff(CombatFixture.BuffPrefab("blessing", 0f, effect, "AppliesTo", Stat.Damage, field, value));
+            EngineLoop.RunFrames(2);
+            float raised = zaldezo[Stat.Damage];
+
+            holder.RemoveBuff("blessing");
+            EngineLoop.RunFrames(2);
+
+            Assert.Equal((25f, 15f), (raised, zaldezo[Stat.Damage]));
+        }
+
+        // The luck restoring hit effect is one asset shared by every attack that holds it; each hit lowers the bad
+        // luck of the attacker at hand, here the player after a bandit used it first.
+        [Fact]
+        public void LuckRestoringHitLowersTheBadLuckOfTheAttackerAtHand()
+        {
+            CombatFixture.World();
+            CharacterStats bandit = CombatFixture.Fighter("bandit", 2, 1, 0);
+            CharacterStats zaldezo = CombatFixture.Fighter("zaldezo", 1, 1, 0, "", typeof(PlayerReference));
+            EngineLoop.RunFrame();
+            zaldezo.IncreaseBadLuck(10f);
+            float before = DorvinoGame.CurrentGame.Player.BadLuck;
+            var effect = ScriptableObject.CreateInstance<DamagerReduceBadLuckOnHitOther>();
+
+            foreach (var (attacker, target) in new[] { (bandit, zaldezo), (zaldezo, bandit) })
+            {
+                AttackData attack = attacker.gameObject.AddComponent<AttackData>();
+                attack.SourceEntity = attacker.Entity;
+                effect.Apply(target.Entity, attack, Vector2.right, new AttackValues(), null);
+            }
+
+            Assert.Equal(before - 1f, DorvinoGame.CurrentGame.Player.BadLuck);
         }
 
         // ---- (4) the object pool ----

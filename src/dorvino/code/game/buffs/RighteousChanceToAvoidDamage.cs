@@ -25,5 +25,10 @@ namespace dorvino.code.game.buffs {
             // does not follow later reputation changes.
             entityStats.AddStatMod(RuntimeUniqueId, AppliesTo, 1, value);
         }
+
+        public override void OnRemoved(global::dorvino.code.engine.Entity buffTarget) {
+            buffTarget.GetComponent<CharacterStats>().RemoveStatMod(RuntimeUniqueId);
+            base.OnRemoved(buffTarget);
+        }
     }
 }

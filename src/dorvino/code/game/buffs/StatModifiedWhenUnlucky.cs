@@ -43,5 +43,16 @@ namespace dorvino.code.game.buffs
             }
             base.OnBuffEvent(eventId, buffTarget, other);
         }
+
+        public override void OnRemoved(Entity buffTarget)
+        {
+            base.OnRemoved(buffTarget);
+            // A modifier still in place when the buff ends goes with it.
+            if (bonusAdded)
+            {
+                bonusAdded = false;
+                stats.RemoveStatMod(RuntimeUniqueId);
+            }
+        }
     }
 }

@@ -15,8 +15,7 @@ namespace dorvino.code.game.combat.damagereffects
     public class DamagerReduceBadLuckOnHitOther : DamagerEffect
     {
         /// <summary>
-        /// Stats are cached after the first lookup on this asset, so they stay tied to the first
-        /// attacker that used it.
+        /// The current attacker's stats; the asset is shared by every attack that uses it.
         /// </summary>
         CharacterStats state;
 
@@ -28,8 +27,7 @@ namespace dorvino.code.game.combat.damagereffects
                                    AttackValues damageValues,
                                    DamagerAttackScript damager)
         {
-            if (state == null)
-                state = attackData.SourceEntity.GetComponent<CharacterStats>();
+            state = attackData.SourceEntity.GetComponent<CharacterStats>();
 
             // The amount is the same on every hit, whether or not it was a critical.
             state.DecreaseBadLuck(LuckRestored, false);

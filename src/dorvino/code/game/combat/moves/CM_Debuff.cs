@@ -52,6 +52,12 @@ namespace dorvino.code.game.combat.moves {
             }
         }
 
+        public override void OnCombatMoveEnd() {
+            base.OnCombatMoveEnd();
+            // A move that ends before the chant peak removes the indicator here.
+            Destroy(RadiusVFXInstance);
+        }
+
         public void Update() {
             AdjustAreaVFXSize();
         }

@@ -28,8 +28,8 @@ namespace dorvino.code.game.combat.moves
             hidden = false;
 
             charState = sourceEntity.GetComponent<CharacterState>();
-            // Pushback states are disabled while hiding; Unhide is the only place here that
-            // restores them.
+            // Pushback states are disabled while hiding; Unhide restores them, and so does the end
+            // of a move that ends before it.
             charState.RemoveFromAvailableStates(LifecycleState.PushedBack, LifecycleState.FocusedPushback);
         }
 
@@ -60,6 +60,15 @@ namespace dorvino.code.game.combat.moves
                 Unhide();
                 // Clearing the flag stops Unhide from running again on later frames.
                 hidden = false;
+            }
+        }
+
+        public override void OnCombatMoveEnd()
+        {
+            base.OnCombatMoveEnd();
+            if (charState != null)
+            {
+                charState.AddToAvailableStates(LifecycleState.PushedBack, LifecycleState.FocusedPushback);
             }
         }
 

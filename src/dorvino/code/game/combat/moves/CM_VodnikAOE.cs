@@ -21,9 +21,9 @@ namespace dorvino.code.game.combat.moves
         public override void OnCombatMoveStart()
         {
             base.OnCombatMoveStart();
+            initialTargetPosition = GetComponent<CombatMove>().State.CurrentTarget.transform.position;
             if(VFXEffectArea)
             {
-                initialTargetPosition = GetComponent<CombatMove>().State.CurrentTarget.transform.position;
                 this.RadiusVFXInstance = VFXEffectArea.Spawn(transform, initialTargetPosition);
             }
         }
