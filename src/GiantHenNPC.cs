@@ -52,8 +52,6 @@ public class GiantHenNPC : DorvinoBehaviour
 
         Globals.Instance.GameActions.ChangeReputation(attacker, "aggressive", 1);
 
-        // The guardian is found only when rage starts, so ReachedTarget completes the guardian
-        // quest only if rage happened first.
         Guardian = FindObjectOfType<GiantHenGuardian>();
         if (Guardian)
         {
@@ -89,6 +87,9 @@ public class GiantHenNPC : DorvinoBehaviour
 
     public void MoveOutOfTheWay()
     {
+        // Found here, while the guardian who asked for this is still there, so ReachedTarget can
+        // complete its quest.
+        Guardian = FindObjectOfType<GiantHenGuardian>();
         GetComponent<PathfinderBehaviour>().enabled = true;
 
         // The golden egg drops only once per world. Later calls drop a gold bag instead.

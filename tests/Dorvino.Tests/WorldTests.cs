@@ -19,6 +19,9 @@ using NodeCanvas.BehaviourTrees;
 using NodeCanvas.Framework;
 using ParadoxNotion;
 using Rewired;
+using Spine;
+using Spine.Unity;
+using dorvino.code.game.behaviours.dialogue.actors;
 using dorvino.code.game.gameplay;
 using dorvino.code.game.combat;
 using dorvino.code.game.combat.datatypes;
@@ -170,6 +173,20 @@ namespace Dorvino.Tests
             return box;
         }
 
+        // The same wall as a rock prefab holds it, spawned from its pool into a room that stands 10 units right.
+        private static BoxCollider2D Rock()
+        {
+            GameObject prefab = EngineLoop.Prefab(new GameObject("rock"));
+            prefab.layer = LayerMask.NameToLayer("EnvironmentBox");
+            prefab.AddComponent<BoxCollider2D>().size = new Vector2(1, 8);
+            CombatFixture.Add<Entity>(prefab);
+            CombatFixture.Add(prefab, typeof(PathfinderBehaviour).Assembly.GetType("dorvino.code.game.behaviours.RockLogic", true));
+            prefab.CreatePool(1);
+            GameObject room = new GameObject("room");
+            room.transform.position = new Vector3(10, 0, 0);
+            return prefab.Spawn(room.transform, new Vector3(-10, 0, 0)).GetComponent<BoxCollider2D>();
+        }
+
         // An entity that follows paths, with the components its path follower requires.
         private static void Mover(GameObject go)
         {
@@ -218,12 +235,15 @@ namespace Dorvino.Tests
         }
 
         // When an obstacle goes away and the game posts its bounds, the pathfinding system rescans that
-        // area, and the next path (after the repath delay) goes straight through it.
-        [Fact]
-        public void RemovedObstacleFreesThePathAfterGridUpdate()
+        // area, and the next path (after the repath delay) goes straight through it. A rock of a room
+        // does this itself when it is destroyed, and goes back to its pool.
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void RemovedObstacleFreesThePathAfterGridUpdate(bool rock)
         {
             PathfindingLevel();
-            BoxCollider2D wall = Wall("EnvironmentBox");
+            BoxCollider2D wall = rock ? Rock() : Wall("EnvironmentBox");
             var paths = new List<Path>();
             PathfinderBehaviour walker = Walker(new Vector2(-5, 0), paths);
             EngineLoop.RunFrames(2);
@@ -231,13 +251,80 @@ namespace Dorvino.Tests
             EngineLoop.RunFrames(2);
             Assert.Contains(paths.Last().vectorPath, p => Mathf.Abs(p.y) > 4);
 
-            Bounds bounds = wall.bounds;
-            wall.enabled = false;
-            DorvinoEventsHelper.UpdatePathfindingGrid(bounds);
+            if (rock)
+            {
+                wall.GetComponent<Entity>().PostSelfEvent(DorvinoEvents.Destroyed);
+            }
+            else
+            {
+                Bounds bounds = wall.bounds;
+                wall.enabled = false;
+                DorvinoEventsHelper.UpdatePathfindingGrid(bounds);
+            }
             EngineLoop.RunUntil(() => paths.Count > 1, 200);
 
             Assert.Equal(2, paths.Count);
             Assert.All(paths.Last().vectorPath, p => Assert.True(Mathf.Abs(p.y) < 1f));
+        }
+
+        // A flyer heads straight for the object it follows, wherever that object has gone since it was set.
+        [Fact]
+        public void FlyerHeadsForWhereItsTargetObjectIsNow()
+        {
+            WorldFixture.Globals();
+            GameObject crow = new GameObject("crow");
+            CombatFixture.Add<Entity>(crow);
+            CombatFixture.Add<Seeker>(crow);
+            CombatFixture.Add<MovementData>(crow);
+            CombatFixture.Add<CharacterState>(crow);
+            var flyer = (PathfinderBehaviour)CombatFixture.Add(crow, typeof(PathfinderBehaviour).Assembly.GetType("dorvino.code.game.behaviours.PathfinderFlyingBehaviour", true));
+            GameObject hero = new GameObject("hero");
+            hero.transform.position = new Vector3(3, 0, 0);
+            EngineLoop.RunFrame();
+
+            flyer.PathfindingObjectTarget = hero;
+            hero.transform.position = new Vector3(0, 3, 0);
+            EngineLoop.RunFrame();
+
+            Assert.Equal(Vector2.up, crow.GetComponent<MovementData>().InputDirection);
+        }
+
+        // The giant hen that its guardian sends aside gets up, walks to its spot (here the one it sits on), sits
+        // there and tells the guardian, whose quest is then done.
+        [Fact]
+        public void HenSentAsideByItsGuardianCompletesTheGuardiansQuest()
+        {
+            PathfindingLevel();
+            GameObject worldItem = EngineLoop.Prefab(new GameObject("world_item"));
+            CombatFixture.Add<Entity>(worldItem);
+            dorvino.code.game.utils.Globals.Content.Items.WorldItemTemplate = worldItem;
+            GameObject guardian = new GameObject("guardian");
+            CombatFixture.Add<Entity>(guardian);
+            CombatFixture.Add<GiantHenGuardian>(guardian);
+            var guardianHeard = new List<uint>();
+            guardian.GetComponent<Entity>().RegisterForEvents((id, args) => guardianHeard.Add(id));
+            GameObject hen = new GameObject("giant_hen");
+            hen.SetActive(false);
+            hen.transform.position = new Vector3(-5, 0, 0);
+            Mover(hen);
+            hen.AddComponent<CircleCollider2D>();
+            SkeletonData skeleton = new SkeletonData { name = "giant_hen" };
+            foreach (string animation in new[] { "idle", "sitting_on_ground", "sitting_idle", "getting_on_feet" })
+            {
+                skeleton.AddAnimation(animation, 0.5f);
+            }
+            CombatFixture.Add<SkeletonAnimation>(hen).skeletonDataAsset = SkeletonDataAsset.CreateRuntimeInstance(skeleton);
+            CombatFixture.Add<AnimationPlayback>(hen);
+            CombatFixture.Add<GiantHen>(hen);
+            CombatFixture.Add<GiantHenNPC>(hen).HenDestination = new GameObject("hen_spot");
+            hen.GetComponent<GiantHenNPC>().HenDestination.transform.position = hen.transform.position;
+            hen.SetActive(true);
+            EngineLoop.RunFrames(2);
+
+            guardian.GetComponent<GiantHenGuardian>().Trigger("move_chicken");
+            EngineLoop.RunUntil(() => guardianHeard.Contains(DorvinoEvents.ChickenReachedDestination), 120);
+
+            Assert.Contains(DorvinoEvents.ChickenReachedDestination, guardianHeard);
         }
 
         // With no grid for the level (nothing announced it), the path request fails: the enemy gets no

@@ -76,12 +76,11 @@ namespace dorvino.code.game.behaviours
                         {
                             // The obstacle event tells pathfinding that the area this hand covered
                             // is free again.
-                            gameObject.Recycle();
-
                             ObstacleColliderBoundsEventArgs eventArg = new ObstacleColliderBoundsEventArgs();
                             eventArg.ColliderBounds = PathfinderCollider.bounds;
 
                             Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.UpdateGridForObject, eventArg);
+                            gameObject.Recycle();
                         }
                     }
                     break;

@@ -6,9 +6,8 @@ using dorvino.code.game.utils;
 
 namespace dorvino.code.game.behaviours {
     /// <summary>
-    /// Flies straight at the target position and never asks for a path, so obstacles are not
-    /// avoided. The base OnUpdate is not called, which means pathfinderTargetPosition is not
-    /// refreshed from a followed object here.
+    /// Flies straight at the target position, read each frame from a followed object, and never
+    /// asks for a path, so obstacles are not avoided.
     /// </summary>
     class PathfinderFlyingBehaviour : PathfinderBehaviour {
 
@@ -20,6 +19,9 @@ namespace dorvino.code.game.behaviours {
             }
 
             if (hasTarget) {
+                if (pathfinderTargetObject != null) {
+                    pathfinderTargetPosition = pathfinderTargetObject.transform.position;
+                }
                 Vector2 curPos = transform.position;
                 Vector2 dir = pathfinderTargetPosition - curPos;
                 //If we are not close to the target

@@ -20,12 +20,10 @@ namespace dorvino.code.game.behaviours
 
         private void OnDestroyed(DorvinoEventArgs eventArgs)
         {
-            this.gameObject.Recycle();
-            
-            // Reads the collider bounds after recycling, so the position must still be the rock's
-            // final one.
+            // Reads the collider bounds before recycling, while the rock still stands in its room.
             var box = GetComponent<BoxCollider2D>();
             Globals.Instance.Events.PostPersistentEvent(DorvinoEvents.UpdateGridForObject, new ObstacleColliderBoundsEventArgs() { ColliderBounds = box.bounds });
+            this.gameObject.Recycle();
         }
     }
 }
