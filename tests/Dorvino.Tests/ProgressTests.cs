@@ -438,6 +438,7 @@ namespace Dorvino.Tests
             Assert.Equal(Status.Success, status);
             var reputation = DorvinoGame.CurrentGame.Player.Reputation;
             Assert.Equal(3, reputation.GetReputationData("aggressive").Value);
+            Assert.Equal("aggressive", reputation.GetTopReputationId()); // the only score leads
             var changed = (ReputationChangedEventArgs)scene.Posted.Single(p => p.id == DorvinoEvents.ReputationChanged).args;
             Assert.Same(player, changed.Target);
             Assert.Equal("aggressive", changed.PersonalityID);

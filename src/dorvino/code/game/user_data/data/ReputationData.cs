@@ -71,8 +71,8 @@ namespace dorvino.code.game.user_data.data
         }
 
         /// <summary>
-        /// Returns null for an empty list, or when every later entry compares equal to the first,
-        /// so there is no clear leader.
+        /// Returns null for an empty list, or when several entries all compare equal to the first,
+        /// so there is no clear leader; a single entry leads.
         /// </summary>
         public ReputationEntry GetTopReputation()
         {
@@ -100,7 +100,7 @@ namespace dorvino.code.game.user_data.data
                 allZero &= compareResult == 0;
             }
 
-            if (allZero)
+            if (allZero && ReputationScores.Count > 1)
             {
                 return null;
             }
