@@ -9,10 +9,12 @@ using dorvino.code.engine.ui.menus;
 using dorvino.code.game;
 using dorvino.code.game.behaviours;
 using dorvino.code.game.behaviours.dialogue;
+using dorvino.code.game.combat;
 using dorvino.code.game.components;
 using dorvino.code.game.enums;
 using dorvino.code.game.gameplay;
 using dorvino.code.game.items;
+using dorvino.code.game.map_generation;
 using dorvino.code.game.scriptable_objects.narrative;
 using dorvino.code.game.scriptableobjects.crafting;
 using dorvino.code.game.user_data;
@@ -245,6 +247,55 @@ namespace Dorvino.Tests
             Assert.False(DialogueManager.isConversationActive);
             Assert.False(DorvinoAudioManager.IsDialogueOpen);
             Assert.Equal(GameDirectorState.Gameplay, DorvinoGame.Director.State);
+        }
+
+        // A room fight turns the room's dialogues off while its waves last and turns back on, after
+        // it, those of living NPCs that were on before it; one that was already off stays off.
+        [Fact]
+        public void Room_fight_turns_off_the_room_dialogues_until_it_ends()
+        {
+            StoryFixture.BuildStart();
+            StoryFixture.SpawnPlayer();
+            GameObject room = StoryFixture.Root("room");
+            room.AddComponent<BoxCollider2D>();
+            CombatFixture.Add<DorvinoRoom>(room).AddRoomToProCamera = false;
+            GameObject fight = StoryFixture.Child(room, "combat_encounter");
+            CombatFixture.Add<Entity>(fight);
+            CombatEncounter encounter = CombatFixture.Add<CombatEncounter>(fight);
+            StoryFixture.Child(fight, "enemies");
+            GameObject talking = NpcDialogue(room, "domovoi");
+            GameObject finished = NpcDialogue(room, "vila");
+            room.SetActive(true);
+            EngineLoop.RunFrames(2);
+            finished.SetActive(false); // as a talk that is over switches it off
+
+            encounter.StartCombat();
+            EngineLoop.RunFrame();
+            Assert.False(talking.activeSelf);
+            encounter.ResetTriggers(); // a next wave starts the fight again, as the encounter's Update does
+            encounter.StartCombat();
+            encounter.EndCombat();
+
+            Assert.True(talking.activeSelf);
+            Assert.False(finished.activeSelf);
+        }
+
+        // An NPC of a room as its prefab holds it: the NPC entity with its dialogue actor, and its
+        // dialogue encounter with the parts that place the player for the talk.
+        private static GameObject NpcDialogue(GameObject room, string name)
+        {
+            GameObject npc = StoryFixture.Child(room, name);
+            CombatFixture.Add<Entity>(npc);
+            CombatFixture.Add<dorvino.code.game.behaviours.dialogue.DialogueActor>(npc).Entity = npc.GetComponent<Entity>();
+            GameObject dialogue = StoryFixture.Child(npc, "dialogue_encounter");
+            CombatFixture.Add<Entity>(dialogue);
+            GameObject moveAndLock = StoryFixture.Child(dialogue, "player_move_and_lock");
+            StoryFixture.Child(moveAndLock, "scene_center");
+            StoryFixture.Child(moveAndLock, "zaldezo_positions");
+            CombatFixture.Add<PlayerMoveAndLock>(moveAndLock);
+            StoryFixture.Child(dialogue, "player_detection");
+            CombatFixture.Add<DialogueEncounter>(dialogue);
+            return dialogue;
         }
 
         // Story and chapters. Leaving a finished chapter through an exit that shows chapter

@@ -411,6 +411,7 @@ namespace dorvino.code.game.combat
                             }
                         }
                     }
+                    dial = null;
                 }
             }
             else
@@ -424,9 +425,12 @@ namespace dorvino.code.game.combat
                         portal.TogglePortalUsage(false);
                     }
 
-                    // Stored so the enable path can turn the same dialogue objects back on after
-                    // the fight.
-                    dial = room.GetComponentsInChildren<DialogueEncounter>(true);
+                    // Stored at the first wave, only the dialogues that are on, so the enable path
+                    // turns just those back on after the fight.
+                    if (dial == null)
+                    {
+                        dial = room.GetComponentsInChildren<DialogueEncounter>();
+                    }
 
                     foreach (DialogueEncounter de in dial)
                     {
