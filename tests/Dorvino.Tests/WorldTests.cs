@@ -187,14 +187,15 @@ namespace Dorvino.Tests
             return prefab.Spawn(room.transform, new Vector3(-10, 0, 0)).GetComponent<BoxCollider2D>();
         }
 
-        // An entity that follows paths, with the components its path follower requires.
-        private static void Mover(GameObject go)
+        // An entity that follows paths (with the given follower, or the walking one), with the components its path
+        // follower requires.
+        private static void Mover(GameObject go, Type follower = null)
         {
             CombatFixture.Add<Entity>(go);
             CombatFixture.Add<Seeker>(go);
             CombatFixture.Add<MovementData>(go);
             CombatFixture.Add<CharacterState>(go);
-            CombatFixture.Add<PathfinderBehaviour>(go);
+            CombatFixture.Add(go, follower ?? typeof(PathfinderBehaviour));
         }
 
         private static PathfinderBehaviour Walker(Vector2 at, List<Path> paths)
@@ -273,11 +274,8 @@ namespace Dorvino.Tests
         {
             WorldFixture.Globals();
             GameObject crow = new GameObject("crow");
-            CombatFixture.Add<Entity>(crow);
-            CombatFixture.Add<Seeker>(crow);
-            CombatFixture.Add<MovementData>(crow);
-            CombatFixture.Add<CharacterState>(crow);
-            var flyer = (PathfinderBehaviour)CombatFixture.Add(crow, typeof(PathfinderBehaviour).Assembly.GetType("dorvino.code.game.behaviours.PathfinderFlyingBehaviour", true));
+            Mover(crow, typeof(PathfinderBehaviour).Assembly.GetType("dorvino.code.game.behaviours.PathfinderFlyingBehaviour", true));
+            PathfinderBehaviour flyer = crow.GetComponent<PathfinderBehaviour>();
             GameObject hero = new GameObject("hero");
             hero.transform.position = new Vector3(3, 0, 0);
             EngineLoop.RunFrame();
@@ -297,7 +295,7 @@ namespace Dorvino.Tests
             PathfindingLevel();
             GameObject worldItem = EngineLoop.Prefab(new GameObject("world_item"));
             CombatFixture.Add<Entity>(worldItem);
-            dorvino.code.game.utils.Globals.Content.Items.WorldItemTemplate = worldItem;
+            Globals.Content.Items.WorldItemTemplate = worldItem;
             GameObject guardian = new GameObject("guardian");
             CombatFixture.Add<Entity>(guardian);
             CombatFixture.Add<GiantHenGuardian>(guardian);
@@ -316,8 +314,9 @@ namespace Dorvino.Tests
             CombatFixture.Add<SkeletonAnimation>(hen).skeletonDataAsset = SkeletonDataAsset.CreateRuntimeInstance(skeleton);
             CombatFixture.Add<AnimationPlayback>(hen);
             CombatFixture.Add<GiantHen>(hen);
-            CombatFixture.Add<GiantHenNPC>(hen).HenDestination = new GameObject("hen_spot");
-            hen.GetComponent<GiantHenNPC>().HenDestination.transform.position = hen.transform.position;
+            GameObject spot = new GameObject("hen_spot");
+            spot.transform.position = hen.transform.position;
+            CombatFixture.Add<GiantHenNPC>(hen).HenDestination = spot;
             hen.SetActive(true);
             EngineLoop.RunFrames(2);
 
